@@ -1,0 +1,203 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Saga
+{
+	public class GameSession : SessionBase
+	{
+		private Dictionary<int, IMessage> messageCache = new Dictionary<int, IMessage>();
+
+		public GameSession()
+		{
+			this.Url = "ws://gw.ja.gameserver.example:9004";
+			this.RedirectUrl = string.Empty;
+			this.IsMaintenanceReservation = false;
+		}
+
+		public string Url {
+			get;
+			set;
+		}
+
+		public string RedirectUrl {
+			get;
+			set;
+		}
+
+		public bool IsMaintenanceReservation {
+			get;
+			set;
+		}
+
+		public void Connect()
+		{
+			this.Connect(this.Url);
+		}
+
+		public override void Connect(string _url)
+		{
+			base.Connect(_url);
+			if (this.socket == null) {
+				return;
+			}
+
+			this.socket.Opened += (object sender, System.EventArgs args) => {
+				PacketMessage message = PacketMessage.Create(5,
+					new Dictionary<string, object> {
+					{ Constant.DataKey.ACCOUNT_ID, this.accountId },
+				});
+				this.socket.Send2(message);
+			};
+			this.socket.Message += (object sender, SocketMessageEventArgs args) => {
+				this.LinkSession(args.Message);
+				if (this.handler != null) {
+					this.handler(args.Message);
+				}
+			};
+			this.socket.Closed += (object sender, System.EventArgs args) => {
+				if (this.handler != null) {
+					PacketMessage message = PacketMessage.Create(90002,
+						new Dictionary<string, object> {
+						{ Constant.DataKey.PACKET_TYPE, 90002 },
+						{ Constant.DataKey.SERVER_TYPE, 1 },
+					});
+
+					this.handler(message);
+				}
+			};
+			this.socket.Error += (object sender, SocketErrorEventArgs args) => {
+				if (this.handler != null) {
+					PacketMessage message = PacketMessage.Create(1,
+						new Dictionary<string, object> {
+						{ Constant.DataKey.PACKET_TYPE, 1 },
+						{ Constant.DataKey.ERROR_CODE, 2 },
+						{ Constant.DataKey.MESSAGE, args.Message },
+						{ Constant.DataKey.EXCEPTION, args.Exception },
+					});
+
+					this.handler(message);
+				}
+			};
+
+			this.socket.Connect();
+		}
+
+		public override void Disconnect()
+		{
+			if (this.messageCache != null) {
+				this.messageCache.Clear();
+			}
+
+         // Maintenance
+         this.RedirectUrl = string.Empty;
+         this.IsMaintenanceReservation = false;
+
+			base.Disconnect();
+		}
+
+		/// <summary>
+		/// Send the specified message.
+		/// </summary>
+		/// <param name="_msg">Message</param>
+		public override void Send(IMessage _msg)
+		{
+			System.Diagnostics.Debug.Assert(_msg != null, GetType() + ".Send PacketMessage == null");
+
+			if (this.messageCache != null) {
+				if (_msg.PacketType > 200) {
+					if (this.messageCache.ContainsKey(_msg.PacketType)) {
+						this.messageCache[_msg.PacketType] = _msg;
+					} else {
+						this.messageCache.Add(_msg.PacketType, _msg);
+					}
+				}
+			}
+
+			base.Send(_msg);
+		}
+
+		/// <summary>
+		/// Send2 the specified message.
+		/// </summary>
+		/// <param name="_msg">Message</param>
+		public override void Send2(IMessage _msg)
+		{
+			System.Diagnostics.Debug.Assert(_msg != null, GetType() + ".Send2 PacketMessage == null");
+
+			if (this.messageCache != null) {
+				if (_msg.PacketType > 200) {
+					if (this.messageCache.ContainsKey(_msg.PacketType)) {
+						this.messageCache[_msg.PacketType] = _msg;
+					} else {
+						this.messageCache.Add(_msg.PacketType, _msg);
+					}
+				}
+			}
+
+			if (Tutorials.Tutorial.isAvailable) {
+				Tutorials.Tutorial.AppendTutorialParameter(_msg);
+			}
+
+			base.Send2(_msg);
+		}
+
+		public void ClearCachedMessage(int _packetId)
+		{
+			if (this.messageCache == null) {
+				return;
+			}
+
+			if (this.messageCache.ContainsKey(_packetId)) {
+				this.messageCache.Remove(_packetId);
+			}
+		}
+
+		public void CheckTimeout()
+		{
+			if (this.messageCache == null) {
+				return;
+			}
+
+			List<int> deleteMigrateMessage = new List<int>();
+			foreach (var iter in this.messageCache) {
+				Message msg = iter.Value as Message;
+				if (msg == null) {
+					continue;
+				}
+				if (msg.TimeOutSecond <= 0) {
+					continue;
+				}
+
+				double timeout = (TimeUtil.UtcNow - msg.TimeOutStartTime).TotalSeconds;
+				if (timeout > msg.TimeOutSecond) {
+					if (msg.MessageData.ContainsKey(Constant.DataKey.STATE_CODE)) {
+						msg.MessageData[Constant.DataKey.STATE_CODE] = 3;
+					} else {
+						msg.MessageData.Add(Constant.DataKey.STATE_CODE, 3);
+					}
+					msg.StateCode = 3;
+					msg.IsStateOK = false;
+					if (msg.MessageData.ContainsKey(Constant.DataKey.CLIENT_ERROR)) {
+						msg.MessageData[Constant.DataKey.CLIENT_ERROR] = string.Format("Client TimeOut, SendState:{0}", msg.SendState);
+					} else {
+						msg.MessageData.Add(Constant.DataKey.CLIENT_ERROR, string.Format("Client TimeOut, SendState:{0}", msg.SendState));
+					}
+
+					if (this.handler != null) {
+						this.handler(msg);
+					}
+
+					deleteMigrateMessage.Add(msg.PacketType);
+
+					if (this.socket != null) {
+						this.socket.OnMessageSendAbort(msg);
+					}
+				}
+			}
+
+			for (int i = 0; i < deleteMigrateMessage.Count; i++) {
+				this.ClearCachedMessage(deleteMigrateMessage[i]);
+			}
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Saga
+{
+    /// <summary>
+    /// Holds no members or behaviour of its own.
+    /// </summary>
+    public class UILoadingPanelCharacterImage : MonoBehaviour
+    {
+    }
+}
