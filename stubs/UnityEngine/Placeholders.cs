@@ -1,0 +1,361 @@
+// The stand-in's blank placeholders (no Unity type): the scene wiring and art that a Unity scene or
+// prefab would hold are answered with blank objects, and Instantiate clones as Unity does.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine.Events;
+
+namespace UnityEngine.StandIn
+{
+	internal static class Placeholders
+	{
+		/// <summary>How deep blank components are filled in under a component that is added.</summary>
+		private const int MAX_DEPTH = 3;
+
+		private static readonly Dictionary<Type, Type> concreteFor = new Dictionary<Type, Type>
+		{
+			{ typeof(UI.Graphic), typeof(UI.Image) },
+			{ typeof(UI.MaskableGraphic), typeof(UI.Image) },
+			{ typeof(UI.Selectable), typeof(UI.Button) },
+			{ typeof(Renderer), typeof(MeshRenderer) },
+			{ typeof(Collider), typeof(BoxCollider) },
+		};
+
+		internal static bool IsEngineType(Type _type)
+		{
+			return _type.Assembly == typeof(Object).Assembly;
+		}
+
+		internal static bool IsSerialized(FieldInfo _field)
+		{
+			if (_field.IsStatic || _field.IsInitOnly || _field.IsLiteral || _field.IsDefined(typeof(NonSerializedAttribute), false))
+			{
+				return false;
+			}
+			return _field.IsPublic || _field.IsDefined(typeof(SerializeField), false);
+		}
+
+		internal static IEnumerable<FieldInfo> SerializedFields(Type _type)
+		{
+			for (Type t = _type; t != null && t != typeof(MonoBehaviour) && t != typeof(Object); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (IsSerialized(f))
+					{
+						yield return f;
+					}
+				}
+			}
+		}
+
+		internal static bool CanAdd(Type _type)
+		{
+			return typeof(Component).IsAssignableFrom(_type) && !_type.IsAbstract && !_type.IsInterface && !typeof(Transform).IsAssignableFrom(_type);
+		}
+
+		/// <summary>Gives each empty serialized field of a project component a blank value, as a scene would have wired it.</summary>
+		internal static void Fill(Component _component, int _depth)
+		{
+			if (IsEngineType(_component.GetType()))
+			{
+				return;
+			}
+			FillObject(_component, _component.GetType(), _component.gameObject, _depth);
+		}
+
+		internal static void FillAsset(Object _asset)
+		{
+			if (!IsEngineType(_asset.GetType()))
+			{
+				FillObject(_asset, _asset.GetType(), null, 1);
+			}
+		}
+
+		private static void FillObject(object _target, Type _type, GameObject _owner, int _depth)
+		{
+			foreach (FieldInfo field in SerializedFields(_type))
+			{
+				if (IsEngineType(field.DeclaringType) || field.GetValue(_target) != null)
+				{
+					continue;
+				}
+				object value = Blank(field.FieldType, field.Name, _owner, _depth);
+				if (value != null)
+				{
+					field.SetValue(_target, value);
+				}
+			}
+		}
+
+		private static object Blank(Type _type, string _name, GameObject _owner, int _depth)
+		{
+			if (_type == typeof(string))
+			{
+				return string.Empty;
+			}
+			if (_type.IsArray)
+			{
+				return Array.CreateInstance(_type.GetElementType(), 0);
+			}
+			if (_type.IsGenericType && _type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				return Activator.CreateInstance(_type);
+			}
+			if (typeof(Object).IsAssignableFrom(_type))
+			{
+				if (_depth > MAX_DEPTH || (_owner == null && (_type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type))))
+				{
+					return null;
+				}
+				if (_type == typeof(GameObject))
+				{
+					return BlankChild(_owner, _name, _depth).gameObject;
+				}
+				if (typeof(Component).IsAssignableFrom(_type))
+				{
+					Type concrete = _type;
+					if (concrete.IsAbstract && !concreteFor.TryGetValue(concrete, out concrete))
+					{
+						return null;
+					}
+					Transform child = BlankChild(_owner, _name, _depth);
+					return typeof(Transform).IsAssignableFrom(concrete) ? child : child.gameObject.AddComponent(concrete);
+				}
+				return BlankAsset(_type, _name);
+			}
+			if (typeof(UnityEventBase).IsAssignableFrom(_type) && !_type.IsAbstract)
+			{
+				return Activator.CreateInstance(_type);
+			}
+			if (_type.IsClass && !_type.IsAbstract && _type.IsDefined(typeof(SerializableAttribute), false)
+				&& !typeof(Delegate).IsAssignableFrom(_type) && !typeof(IEnumerable).IsAssignableFrom(_type)
+				&& _type.GetConstructor(Type.EmptyTypes) != null && _depth <= MAX_DEPTH)
+			{
+				object value = Activator.CreateInstance(_type);
+				FillObject(value, _type, _owner, _depth + 1);
+				return value;
+			}
+			return null;
+		}
+
+		/// <summary>A blank engine asset (a sprite, material, clip, ...) of the asked type.</summary>
+		internal static Object BlankAsset(Type _type, string _name)
+		{
+			if (_type.IsAbstract || typeof(Component).IsAssignableFrom(_type) || _type == typeof(GameObject))
+			{
+				return null;
+			}
+			Object asset = typeof(ScriptableObject).IsAssignableFrom(_type)
+				? ScriptableObject.CreateInstance(_type)
+				: (Object)Activator.CreateInstance(_type, true);
+			asset.name = _name;
+			return asset;
+		}
+
+		private static Transform BlankChild(GameObject _owner, string _name, int _depth)
+		{
+			GameObject child = new GameObject(_name, _owner.isAsset);
+			child.isPlaceholder = true;
+			child.placeholderDepth = _depth;
+			child.transform.SetParent(_owner.transform, false);
+			return child.transform;
+		}
+
+		internal static Transform BlankChildAtPath(Transform _parent, string _path)
+		{
+			Transform current = _parent;
+			foreach (string part in _path.Split('/'))
+			{
+				if (part.Length == 0)
+				{
+					continue;
+				}
+				Transform next = current.FindExisting(part);
+				if (next == null)
+				{
+					next = BlankChild(current.gameObject, part, current.gameObject.placeholderDepth + 1);
+				}
+				current = next;
+			}
+			return current;
+		}
+
+		/// <summary>A blank object at a scene path (the scene is not written).</summary>
+		internal static GameObject BlankAtPath(string _path)
+		{
+			string[] parts = _path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 0)
+			{
+				return null;
+			}
+			GameObject root = Engine.RootGameObjects().FirstOrDefault(go => go.name == parts[0] && go.activeSelf);
+			if (root == null)
+			{
+				root = new GameObject(parts[0]);
+				root.isPlaceholder = true;
+			}
+			if (parts.Length == 1)
+			{
+				return root;
+			}
+			return BlankChildAtPath(root.transform, string.Join("/", parts, 1, parts.Length - 1)).gameObject;
+		}
+	}
+
+	/// <summary>Unity's Instantiate: copies the serialized state, maps references inside the copied hierarchy, then wakes the copy.</summary>
+	internal static class Cloner
+	{
+		internal static Object Clone(Object _original, Transform _parent, bool _worldPositionStays)
+		{
+			if (Object.IsNull(_original))
+			{
+				throw new ArgumentException("The Object you want to instantiate is null.");
+			}
+			GameObject go = _original as GameObject;
+			Component component = _original as Component;
+			if (go == null && component == null)
+			{
+				Object copy = _original.ShallowCopy();
+				copy.name = _original.name + "(Clone)";
+				return copy;
+			}
+			GameObject source = go ?? component.gameObject;
+			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+			GameObject clone = CopyHierarchy(source, null, map);
+			clone.name = source.name + "(Clone)";
+			foreach (KeyValuePair<Object, Object> pair in map.ToArray())
+			{
+				Component from = pair.Key as Component;
+				if (from != null)
+				{
+					CopyFields(from, (Component)pair.Value, map);
+				}
+			}
+			if (_parent != null)
+			{
+				clone.transform.SetParent(_parent, _worldPositionStays);
+			}
+			if (clone.activeInHierarchy)
+			{
+				Lifecycle.HierarchyActiveChanged(clone, true);
+			}
+			return go != null ? (Object)clone : map[component];
+		}
+
+		internal static void Place(Object _clone, Vector3 _position, Quaternion _rotation)
+		{
+			Transform t = _clone is GameObject ? ((GameObject)_clone).transform : (_clone is Component ? ((Component)_clone).transform : null);
+			if (t != null)
+			{
+				t.position = _position;
+				t.rotation = _rotation;
+			}
+		}
+
+		private static GameObject CopyHierarchy(GameObject _source, Transform _parent, Dictionary<Object, Object> _map)
+		{
+			GameObject copy = new GameObject(_source.name, false);
+			copy.SetActiveSilently(_source.activeSelf);
+			copy.tag = _source.tag;
+			copy.layer = _source.layer;
+			copy.isPlaceholder = _source.isPlaceholder;
+			copy.placeholderDepth = _source.placeholderDepth;
+			_map[_source] = copy;
+			_map[_source.transform] = copy.transform;
+			Transform t = copy.transform;
+			t.localPosition = _source.transform.localPosition;
+			t.localRotation = _source.transform.localRotation;
+			t.localScale = _source.transform.localScale;
+			RectTransform rs = (RectTransform)_source.transform;
+			RectTransform rc = (RectTransform)t;
+			rc.anchorMin = rs.anchorMin;
+			rc.anchorMax = rs.anchorMax;
+			rc.pivot = rs.pivot;
+			rc.sizeDelta = rs.sizeDelta;
+			if (_parent != null)
+			{
+				copy.transform.SetParentSilently(_parent);
+			}
+			foreach (Component c in _source.ComponentList)
+			{
+				if (c is Transform || Object.IsNull(c))
+				{
+					continue;
+				}
+				Component cc = (Component)Activator.CreateInstance(c.GetType(), true);
+				cc.Attach(copy);
+				copy.ComponentList.Add(cc);
+				Behaviour b = c as Behaviour;
+				if (b != null)
+				{
+					((Behaviour)cc).SetEnabledSilently(b.enabled);
+				}
+				_map[c] = cc;
+			}
+			foreach (Transform child in _source.transform.Children)
+			{
+				CopyHierarchy(child.gameObject, copy.transform, _map);
+			}
+			return copy;
+		}
+
+		private static void CopyFields(Component _from, Component _to, Dictionary<Object, Object> _map)
+		{
+			foreach (FieldInfo field in Placeholders.SerializedFields(_from.GetType()))
+			{
+				if (field.DeclaringType == typeof(Component) || field.DeclaringType == typeof(Behaviour))
+				{
+					continue;
+				}
+				field.SetValue(_to, MapValue(field.GetValue(_from), _map));
+			}
+		}
+
+		private static object MapValue(object _value, Dictionary<Object, Object> _map)
+		{
+			if (_value == null)
+			{
+				return null;
+			}
+			Object obj = _value as Object;
+			if (obj != null)
+			{
+				Object mapped;
+				return _map.TryGetValue(obj, out mapped) ? mapped : obj;
+			}
+			if (_value is UnityEventBase)
+			{
+				return Activator.CreateInstance(_value.GetType());
+			}
+			Array array = _value as Array;
+			if (array != null)
+			{
+				Array copy = (Array)array.Clone();
+				for (int i = 0; i < copy.Length; i++)
+				{
+					object element = copy.GetValue(i);
+					if (element is Object)
+					{
+						copy.SetValue(MapValue(element, _map), i);
+					}
+				}
+				return copy;
+			}
+			Type type = _value.GetType();
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				IList source = (IList)_value;
+				IList copy = (IList)Activator.CreateInstance(type);
+				foreach (object element in source)
+				{
+					copy.Add(MapValue(element, _map));
+				}
+				return copy;
+			}
+			return _value;
+		}
+	}
+}

@@ -1,0 +1,202 @@
+// Stand-in for Unity's Resources, TextAsset and ScriptableObject: text assets are read from the
+// folder the host names; prefabs and other art are blank placeholders (DESIGN.md rule 6).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+	public static class Resources
+	{
+		private static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+
+		internal static void ClearCache()
+		{
+			cache.Clear();
+		}
+
+		public static Object Load(string _path)
+		{
+			return Load(_path, typeof(Object));
+		}
+
+		public static T Load<T>(string _path) where T : Object
+		{
+			return (T)Load(_path, typeof(T));
+		}
+
+		public static Object Load(string _path, Type _type)
+		{
+			string key = _path + "|" + _type.FullName;
+			Object cached;
+			if (cache.TryGetValue(key, out cached) && !Object.IsNull(cached))
+			{
+				return cached;
+			}
+			Object asset = LoadUncached(_path, _type);
+			cache[key] = asset;
+			return asset;
+		}
+
+		private static Object LoadUncached(string _path, Type _type)
+		{
+			string file = FindFile(_path);
+			string name = Path.GetFileName(_path);
+			if (file != null && (_type == typeof(Object) || _type == typeof(TextAsset)))
+			{
+				return new TextAsset(File.ReadAllBytes(file)) { name = name };
+			}
+			return Blank(_type, name);
+		}
+
+		/// <summary>A blank asset of the asked type: a prefab for GameObjects and components (untyped loads are prefabs).</summary>
+		internal static Object Blank(Type _type, string _name)
+		{
+			if (_type == typeof(TextAsset))
+			{
+				return new TextAsset(new byte[0]) { name = _name };
+			}
+			if (_type == typeof(Object) || _type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type))
+			{
+				GameObject prefab = new GameObject(_name, true);
+				prefab.isPlaceholder = true;
+				if (_type == typeof(Object) || _type == typeof(GameObject))
+				{
+					return prefab;
+				}
+				return prefab.GetComponent(_type);
+			}
+			return Placeholders.BlankAsset(_type, _name);
+		}
+
+		private static string FindFile(string _path)
+		{
+			string root = Engine.ResourcesPath;
+			if (string.IsNullOrEmpty(root))
+			{
+				return null;
+			}
+			string full = Path.Combine(root, _path);
+			string dir = Path.GetDirectoryName(full);
+			if (!Directory.Exists(dir))
+			{
+				return null;
+			}
+			string stem = Path.GetFileName(full);
+			return Directory.GetFiles(dir)
+				.Where(f => Path.GetFileNameWithoutExtension(f) == stem && !f.EndsWith(".meta", StringComparison.Ordinal))
+				.OrderBy(f => f, StringComparer.Ordinal)
+				.FirstOrDefault();
+		}
+
+		public static ResourceRequest LoadAsync(string _path)
+		{
+			return new ResourceRequest(Load(_path));
+		}
+
+		public static ResourceRequest LoadAsync<T>(string _path) where T : Object
+		{
+			return new ResourceRequest(Load(_path, typeof(T)));
+		}
+
+		public static ResourceRequest LoadAsync(string _path, Type _type)
+		{
+			return new ResourceRequest(Load(_path, _type));
+		}
+
+		public static T[] LoadAll<T>(string _path) where T : Object
+		{
+			return LoadAll(_path, typeof(T)).Cast<T>().ToArray();
+		}
+
+		public static Object[] LoadAll(string _path)
+		{
+			return LoadAll(_path, typeof(Object));
+		}
+
+		public static Object[] LoadAll(string _path, Type _type)
+		{
+			string root = Engine.ResourcesPath;
+			string dir = string.IsNullOrEmpty(root) ? null : Path.Combine(root, _path);
+			if (dir == null || !Directory.Exists(dir) || !(_type == typeof(Object) || _type == typeof(TextAsset)))
+			{
+				return (Object[])Array.CreateInstance(_type, 0);
+			}
+			return Directory.GetFiles(dir)
+				.Where(f => !f.EndsWith(".meta", StringComparison.Ordinal))
+				.OrderBy(f => f, StringComparer.Ordinal)
+				.Select(f => (Object)new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) })
+				.ToArray();
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			return new AsyncOperation(true);
+		}
+
+		public static void UnloadAsset(Object _asset)
+		{
+		}
+	}
+
+	public class TextAsset : Object
+	{
+		private readonly byte[] data;
+
+		public TextAsset() : this(new byte[0])
+		{
+		}
+
+		public TextAsset(string _text) : this(Encoding.UTF8.GetBytes(_text ?? string.Empty))
+		{
+		}
+
+		internal TextAsset(byte[] _data)
+		{
+			this.data = _data;
+		}
+
+		public string text
+		{
+			get
+			{
+				int start = this.data.Length >= 3 && this.data[0] == 0xEF && this.data[1] == 0xBB && this.data[2] == 0xBF ? 3 : 0;
+				return Encoding.UTF8.GetString(this.data, start, this.data.Length - start);
+			}
+		}
+
+		public byte[] bytes
+		{
+			get { return this.data; }
+		}
+
+		public override string ToString()
+		{
+			return this.text;
+		}
+	}
+
+	public class ScriptableObject : Object
+	{
+		public static ScriptableObject CreateInstance(Type _type)
+		{
+			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(_type, true);
+			Placeholders.FillAsset(so);
+			return so;
+		}
+
+		public static T CreateInstance<T>() where T : ScriptableObject
+		{
+			return (T)CreateInstance(typeof(T));
+		}
+
+		public static ScriptableObject CreateInstance(string _className)
+		{
+			Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(_className)).FirstOrDefault(t => t != null);
+			return type == null ? null : CreateInstance(type);
+		}
+	}
+}
