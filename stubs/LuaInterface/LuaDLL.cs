@@ -28,24 +28,24 @@ namespace LuaInterface
 		/// .NET, so the message is kept here and raised by the Lua-side guard that every C# function
 		/// is wrapped in (see SLua.LuaObject), as soon as the C# function returns.
 		/// </summary>
-		public static int luaL_error(IntPtr L, string message)
+		public static int luaL_error(IntPtr _l, string _message)
 		{
 			lock (pendingErrors)
 			{
-				pendingErrors[L] = message ?? "error";
+				pendingErrors[_l] = _message ?? "error";
 			}
 			return 0;
 		}
 
 		/// <summary>Takes the error raised for L by luaL_error, if any.</summary>
-		internal static string TakeError(IntPtr L)
+		internal static string TakeError(IntPtr _l)
 		{
 			lock (pendingErrors)
 			{
 				string message;
-				if (pendingErrors.TryGetValue(L, out message))
+				if (pendingErrors.TryGetValue(_l, out message))
 				{
-					pendingErrors.Remove(L);
+					pendingErrors.Remove(_l);
 					return message;
 				}
 				return null;

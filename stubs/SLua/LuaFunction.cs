@@ -61,16 +61,16 @@ namespace SLua
 		}
 
 		/// <summary>Calls the function. Returns null, the one result, or an object[] of several results; a Lua error throws InvalidOperationException.</summary>
-		public object call(params object[] args)
+		public object call(params object[] _args)
 		{
 			KLua lua = this.state.Lua;
 			int top = lua.GetTop();
 			this.state.PushRuntimeField("traceback");
 			this.Push(lua);
-			int count = args == null ? 0 : args.Length;
+			int count = _args == null ? 0 : _args.Length;
 			for (int i = 0; i < count; i++)
 			{
-				LuaObject.PushVar(lua, args[i]);
+				LuaObject.PushVar(lua, _args[i]);
 			}
 			return this.state.CallOnStack(top, count);
 		}

@@ -18,14 +18,14 @@ using KLuaRegistry = KeraLua.LuaRegistry;
 
 namespace SLua
 {
-	public class LuaObject
+	public partial class LuaObject
 	{
 		// Callbacks handed to native Lua live in static fields so the GC never collects them.
 		internal static readonly KLuaFunction TakeErrorFunction = TakeError;
 		internal static readonly KLuaFunction CollectObjectFunction = CollectObject;
 		internal static readonly KLuaFunction ObjectToStringFunction = ObjectToString;
 		private static readonly Dictionary<System.Reflection.MethodInfo, KLuaFunction> staticFunctions = new Dictionary<System.Reflection.MethodInfo, KLuaFunction>();
-		private static readonly List<KLuaFunction> otherFunctions = new List<KLuaFunction>();
+		private static readonly Dictionary<LuaCSFunction, KLuaFunction> otherFunctions = new Dictionary<LuaCSFunction, KLuaFunction>();
 
 		// Handles of C# objects held by Lua userdata.
 		private static readonly Dictionary<int, object> handleObjects = new Dictionary<int, object>();
@@ -38,12 +38,12 @@ namespace SLua
 		#region registration
 
 		/// <summary>Starts the type table of a C# type: pushes a new class table that addMember fills and createTypeMetatable completes.</summary>
-		public static void getTypeTable(IntPtr l, string t)
+		public static void getTypeTable(IntPtr _l, string _t)
 		{
-			KLua lua = KLua.FromIntPtr(l);
+			KLua lua = KLua.FromIntPtr(_l);
 			lua.NewTable();
 			PushText(lua, "name");
-			PushText(lua, t);
+			PushText(lua, _t);
 			lua.RawSet(-3);
 			foreach (string kind in new string[] { "methods", "getters", "setters", "smethods", "sgetters", "ssetters" })
 			{
@@ -54,41 +54,41 @@ namespace SLua
 		}
 
 		/// <summary>Adds a method, named after the C# method. A name ending in "_s" is a static method (the suffix is dropped).</summary>
-		public static void addMember(IntPtr l, LuaCSFunction func)
+		public static void addMember(IntPtr _l, LuaCSFunction _func)
 		{
-			string name = func.Method.Name;
+			string name = _func.Method.Name;
 			bool isStatic = name.EndsWith("_s", StringComparison.Ordinal);
 			if (isStatic)
 			{
 				name = name.Substring(0, name.Length - 2);
 			}
-			SetClassEntry(KLua.FromIntPtr(l), isStatic ? "smethods" : "methods", name, func);
+			SetClassEntry(KLua.FromIntPtr(_l), isStatic ? "smethods" : "methods", name, _func);
 		}
 
 		/// <summary>Adds a property: its getter and setter (either may be null), on instances or, when instance is false, on the type.</summary>
-		public static void addMember(IntPtr l, string name, LuaCSFunction get, LuaCSFunction set, bool instance)
+		public static void addMember(IntPtr _l, string _name, LuaCSFunction _get, LuaCSFunction _set, bool _instance)
 		{
-			KLua lua = KLua.FromIntPtr(l);
-			if (get != null)
+			KLua lua = KLua.FromIntPtr(_l);
+			if (_get != null)
 			{
-				SetClassEntry(lua, instance ? "getters" : "sgetters", name, get);
+				SetClassEntry(lua, _instance ? "getters" : "sgetters", _name, _get);
 			}
-			if (set != null)
+			if (_set != null)
 			{
-				SetClassEntry(lua, instance ? "setters" : "ssetters", name, set);
+				SetClassEntry(lua, _instance ? "setters" : "ssetters", _name, _set);
 			}
 		}
 
 		/// <summary>Completes the class table on the stack top and pops it: binds it to the C# type and sets the global of its name.</summary>
-		public static void createTypeMetatable(IntPtr l, LuaCSFunction con, Type self)
+		public static void createTypeMetatable(IntPtr _l, LuaCSFunction _con, Type _self)
 		{
-			createTypeMetatable(l, con, self, null);
+			createTypeMetatable(_l, _con, _self, null);
 		}
 
-		public static void createTypeMetatable(IntPtr l, LuaCSFunction con, Type self, Type parent)
+		public static void createTypeMetatable(IntPtr _l, LuaCSFunction _con, Type _self, Type _parent)
 		{
-			KLua lua = KLua.FromIntPtr(l);
-			LuaState state = LuaState.FromL(l);
+			KLua lua = KLua.FromIntPtr(_l);
+			LuaState state = LuaState.FromL(_l);
 			int cls = lua.AbsIndex(-1);
 			PushText(lua, "name");
 			lua.RawGet(cls);
@@ -96,17 +96,17 @@ namespace SLua
 			lua.Pop(1);
 			state.PushRuntimeField(lua, "finish");
 			lua.PushCopy(cls);
-			if (con != null)
+			if (_con != null)
 			{
-				PushFunction(lua, con);
+				PushFunction(lua, _con);
 			}
 			else
 			{
 				lua.PushNil();
 			}
-			if (parent != null)
+			if (_parent != null)
 			{
-				PushText(lua, parent.FullName);
+				PushText(lua, _parent.FullName);
 			}
 			else
 			{
@@ -121,7 +121,7 @@ namespace SLua
 			lua.SetTop(cls - 1);
 			lock (typeNames)
 			{
-				typeNames[self] = name;
+				typeNames[_self] = name;
 			}
 		}
 
@@ -140,39 +140,29 @@ namespace SLua
 
 		#region values from C# to Lua
 
-		public static void pushValue(IntPtr l, object o)
+		public static void pushValue(IntPtr _l, object _o)
 		{
-			PushVar(KLua.FromIntPtr(l), o);
+			PushVar(KLua.FromIntPtr(_l), _o);
 		}
 
-		public static void pushValue(IntPtr l, int o)
+		public static void pushValue(IntPtr _l, int _o)
 		{
-			KLua.FromIntPtr(l).PushInteger(o);
+			KLua.FromIntPtr(_l).PushInteger(_o);
 		}
 
-		public static void pushValue(IntPtr l, long o)
+		public static void pushValue(IntPtr _l, long _o)
 		{
-			KLua.FromIntPtr(l).PushInteger(o);
+			KLua.FromIntPtr(_l).PushInteger(_o);
 		}
 
-		public static void pushValue(IntPtr l, float o)
+		public static void pushValue(IntPtr _l, bool _o)
 		{
-			KLua.FromIntPtr(l).PushNumber(o);
+			KLua.FromIntPtr(_l).PushBoolean(_o);
 		}
 
-		public static void pushValue(IntPtr l, double o)
+		public static void pushValue(IntPtr _l, string _o)
 		{
-			KLua.FromIntPtr(l).PushNumber(o);
-		}
-
-		public static void pushValue(IntPtr l, bool o)
-		{
-			KLua.FromIntPtr(l).PushBoolean(o);
-		}
-
-		public static void pushValue(IntPtr l, string o)
-		{
-			PushVar(KLua.FromIntPtr(l), o);
+			PushVar(KLua.FromIntPtr(_l), _o);
 		}
 
 		/// <summary>
@@ -334,10 +324,10 @@ namespace SLua
 						staticFunctions[_func.Method] = native;
 					}
 				}
-				else
+				else if (!otherFunctions.TryGetValue(_func, out native))
 				{
 					native = new KLuaFunction(_func.Invoke);
-					otherFunctions.Add(native);
+					otherFunctions[_func] = native;
 				}
 			}
 			LuaState.FromL(_lua.Handle).PushRuntimeField(_lua, "guard");
@@ -360,169 +350,128 @@ namespace SLua
 		#region values from Lua to C#
 
 		/// <summary>The C# object in slot 1 (self of an instance member). Throws when slot 1 is not a C# object.</summary>
-		public static object checkSelf(IntPtr l)
+		public static object checkSelf(IntPtr _l)
 		{
-			object o = ToVar(KLua.FromIntPtr(l), 1);
-			if (o == null || !IsObjectSlot(KLua.FromIntPtr(l), 1))
+			KLua lua = KLua.FromIntPtr(_l);
+			object self = lua.Type(1) == KLuaType.UserData ? GetObject(lua, 1) : null;
+			if (self == null)
 			{
 				throw new ArgumentException("self expected: call the member with ':' on a C# object");
 			}
-			return o;
+			return self;
 		}
 
-		public static bool checkType(IntPtr l, int p, out int v)
+		public static bool checkType(IntPtr _l, int _p, out int _v)
 		{
-			v = (int)CheckNumber(KLua.FromIntPtr(l), p);
+			_v = (int)CheckNumber(KLua.FromIntPtr(_l), _p);
 			return true;
 		}
 
-		public static bool checkType(IntPtr l, int p, out long v)
+		public static bool checkType(IntPtr _l, int _p, out bool _v)
 		{
-			KLua lua = KLua.FromIntPtr(l);
-			v = lua.IsInteger(p) ? lua.ToInteger(p) : (long)CheckNumber(lua, p);
-			return true;
-		}
-
-		public static bool checkType(IntPtr l, int p, out float v)
-		{
-			v = (float)CheckNumber(KLua.FromIntPtr(l), p);
-			return true;
-		}
-
-		public static bool checkType(IntPtr l, int p, out double v)
-		{
-			v = CheckNumber(KLua.FromIntPtr(l), p);
-			return true;
-		}
-
-		public static bool checkType(IntPtr l, int p, out bool v)
-		{
-			KLua lua = KLua.FromIntPtr(l);
-			if (lua.Type(p) != KLuaType.Boolean)
+			KLua lua = KLua.FromIntPtr(_l);
+			if (lua.Type(_p) != KLuaType.Boolean)
 			{
-				throw new ArgumentException("boolean expected at argument " + p + ", got " + lua.Type(p));
+				throw new ArgumentException("boolean expected at argument " + _p + ", got " + lua.Type(_p));
 			}
-			v = lua.ToBoolean(p);
+			_v = lua.ToBoolean(_p);
 			return true;
 		}
 
 		/// <summary>A string (numbers are converted), or null for nil.</summary>
-		public static bool checkType(IntPtr l, int p, out string v)
+		public static bool checkType(IntPtr _l, int _p, out string _v)
 		{
-			KLua lua = KLua.FromIntPtr(l);
-			switch (lua.Type(p))
+			KLua lua = KLua.FromIntPtr(_l);
+			switch (lua.Type(_p))
 			{
 				case KLuaType.Nil:
 				case KLuaType.None:
-					v = null;
+					_v = null;
 					return true;
 				case KLuaType.String:
-					v = ToText(lua, p);
+					_v = ToText(lua, _p);
 					return true;
 				case KLuaType.Number:
-					v = Convert.ToString(ToVar(lua, p), System.Globalization.CultureInfo.InvariantCulture);
+					_v = Convert.ToString(ToVar(lua, _p), System.Globalization.CultureInfo.InvariantCulture);
 					return true;
 				default:
-					throw new ArgumentException("string expected at argument " + p + ", got " + lua.Type(p));
+					throw new ArgumentException("string expected at argument " + _p + ", got " + lua.Type(_p));
 			}
 		}
 
 		/// <summary>The bytes of a Lua string, or null for nil.</summary>
-		public static bool checkType(IntPtr l, int p, out byte[] v)
+		public static bool checkType(IntPtr _l, int _p, out byte[] _v)
 		{
-			KLua lua = KLua.FromIntPtr(l);
-			switch (lua.Type(p))
+			KLua lua = KLua.FromIntPtr(_l);
+			switch (lua.Type(_p))
 			{
 				case KLuaType.Nil:
 				case KLuaType.None:
-					v = null;
+					_v = null;
 					return true;
 				case KLuaType.String:
-					v = lua.ToBuffer(p);
+					_v = lua.ToBuffer(_p);
 					return true;
 				default:
-					v = ToVar(lua, p) as byte[];
-					if (v == null)
+					_v = ToVar(lua, _p) as byte[];
+					if (_v == null)
 					{
-						throw new ArgumentException("string expected at argument " + p + ", got " + lua.Type(p));
+						throw new ArgumentException("string expected at argument " + _p + ", got " + lua.Type(_p));
 					}
 					return true;
 			}
 		}
 
 		/// <summary>A Lua table copied into a new dictionary (nested tables become dictionaries, or lists when keyed 1..n), a C# dictionary as it is, or null for nil.</summary>
-		public static bool checkType(IntPtr l, int p, out Dictionary<string, object> v)
+		public static bool checkType(IntPtr _l, int _p, out Dictionary<string, object> _v)
 		{
-			KLua lua = KLua.FromIntPtr(l);
-			object o = ToVar(lua, p);
+			KLua lua = KLua.FromIntPtr(_l);
+			object o = ToVar(lua, _p);
 			LuaTable table = o as LuaTable;
 			if (table != null)
 			{
-				v = table.ToDictionary();
+				_v = table.ToDictionary();
 				table.Dispose();
 				return true;
 			}
 			if (o == null || o is Dictionary<string, object>)
 			{
-				v = (Dictionary<string, object>)o;
+				_v = (Dictionary<string, object>)o;
 				return true;
 			}
-			throw new ArgumentException("table expected at argument " + p + ", got " + lua.Type(p));
+			throw new ArgumentException("table expected at argument " + _p + ", got " + lua.Type(_p));
 		}
 
-		public static bool checkType(IntPtr l, int p, out LuaTable v)
+		/// <summary>A Lua function (or null for nil): what a LuaDelegation.checkDelegate needs to build a delegate.</summary>
+		public static bool checkType(IntPtr _l, int _p, out LuaFunction _v)
 		{
-			KLua lua = KLua.FromIntPtr(l);
-			v = ToVar(lua, p) as LuaTable;
-			if (v == null && !lua.IsNoneOrNil(p))
+			KLua lua = KLua.FromIntPtr(_l);
+			_v = ToVar(lua, _p) as LuaFunction;
+			if (_v == null && !lua.IsNoneOrNil(_p))
 			{
-				throw new ArgumentException("table expected at argument " + p + ", got " + lua.Type(p));
+				throw new ArgumentException("function expected at argument " + _p + ", got " + lua.Type(_p));
 			}
-			return true;
-		}
-
-		public static bool checkType(IntPtr l, int p, out LuaFunction v)
-		{
-			KLua lua = KLua.FromIntPtr(l);
-			v = ToVar(lua, p) as LuaFunction;
-			if (v == null && !lua.IsNoneOrNil(p))
-			{
-				throw new ArgumentException("function expected at argument " + p + ", got " + lua.Type(p));
-			}
-			return true;
-		}
-
-		/// <summary>A C# object of type T (or null for nil).</summary>
-		public static bool checkType<T>(IntPtr l, int p, out T v) where T : class
-		{
-			KLua lua = KLua.FromIntPtr(l);
-			object o = ToVar(lua, p);
-			if (o != null && !(o is T))
-			{
-				throw new ArgumentException(typeof(T).FullName + " expected at argument " + p + ", got " + (o.GetType().FullName));
-			}
-			v = (T)o;
 			return true;
 		}
 
 		/// <summary>A value type: a C# struct pushed as userdata, or a number for a numeric or enum type.</summary>
-		public static bool checkValueType<T>(IntPtr l, int p, out T v) where T : struct
+		public static bool checkValueType<T>(IntPtr _l, int _p, out T _v) where T : struct
 		{
-			KLua lua = KLua.FromIntPtr(l);
-			object o = ToVar(lua, p);
+			KLua lua = KLua.FromIntPtr(_l);
+			object o = ToVar(lua, _p);
 			if (o is T)
 			{
-				v = (T)o;
+				_v = (T)o;
 				return true;
 			}
-			if (o != null && lua.Type(p) == KLuaType.Number)
+			if (o != null && lua.Type(_p) == KLuaType.Number)
 			{
 				Type target = typeof(T).IsEnum ? Enum.GetUnderlyingType(typeof(T)) : typeof(T);
 				object n = Convert.ChangeType(o, target, System.Globalization.CultureInfo.InvariantCulture);
-				v = typeof(T).IsEnum ? (T)Enum.ToObject(typeof(T), n) : (T)n;
+				_v = typeof(T).IsEnum ? (T)Enum.ToObject(typeof(T), n) : (T)n;
 				return true;
 			}
-			throw new ArgumentException(typeof(T).FullName + " expected at argument " + p + ", got " + lua.Type(p));
+			throw new ArgumentException(typeof(T).FullName + " expected at argument " + _p + ", got " + lua.Type(_p));
 		}
 
 		private static double CheckNumber(KLua _lua, int _p)
@@ -576,11 +525,6 @@ namespace SLua
 			}
 		}
 
-		private static bool IsObjectSlot(KLua _lua, int _index)
-		{
-			return _lua.Type(_index) == KLuaType.UserData && GetObject(_lua, _index) != null;
-		}
-
 		private static object GetObject(KLua _lua, int _index)
 		{
 			IntPtr block = _lua.ToUserData(_index);
@@ -615,20 +559,20 @@ namespace SLua
 
 		#region native callbacks of the runtime
 
-		private static int TakeError(IntPtr l)
+		private static int TakeError(IntPtr _l)
 		{
-			string message = LuaDLL.TakeError(l);
+			string message = LuaDLL.TakeError(_l);
 			if (message == null)
 			{
 				return 0;
 			}
-			PushText(KLua.FromIntPtr(l), message);
+			PushText(KLua.FromIntPtr(_l), message);
 			return 1;
 		}
 
-		private static int CollectObject(IntPtr l)
+		private static int CollectObject(IntPtr _l)
 		{
-			IntPtr block = KLua.FromIntPtr(l).ToUserData(1);
+			IntPtr block = KLua.FromIntPtr(_l).ToUserData(1);
 			if (block == IntPtr.Zero)
 			{
 				return 0;
@@ -650,9 +594,9 @@ namespace SLua
 			return 0;
 		}
 
-		private static int ObjectToString(IntPtr l)
+		private static int ObjectToString(IntPtr _l)
 		{
-			KLua lua = KLua.FromIntPtr(l);
+			KLua lua = KLua.FromIntPtr(_l);
 			object o = GetObject(lua, 1);
 			try
 			{

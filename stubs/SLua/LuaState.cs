@@ -15,15 +15,15 @@ namespace SLua
 	{
 		// The Lua half of the runtime. Every C# function is wrapped by guard, which raises the
 		// error a C# function reported through LuaDLL.luaL_error once it has returned (a Lua error
-		// must not unwind through managed frames). newclass/finish build the type table of a
+		// must not unwind through managed frames). finish completes the type table of a
 		// wrapped C# type: instance methods and property accessors are looked up through the
-		// userdata's metatable, static ones through the global table named after the type.
+		// userdata's metatable, static ones through the global table named after the type. A
+		// member that no wrapper registered is looked up by reflection (see LuaReflection.cs).
 		private const string Prelude = @"
-local take, gcobj, tostr = ...
+local take, gcobj, tostr, reflindex, reflnewindex = ...
 local pack, unpack, err, gmatch, tostring, rawget, rawset, setmetatable = table.pack, table.unpack, error, string.gmatch, tostring, rawget, rawset, setmetatable
 local types = {}
 local rt = { types = types, traceback = debug.traceback }
-rt.cache = setmetatable({}, { __mode = 'v' })
 function rt.guard(f)
 	return function(...)
 		local r = pack(f(...))
@@ -32,6 +32,8 @@ function rt.guard(f)
 		return unpack(r, 1, r.n)
 	end
 end
+reflindex, reflnewindex = rt.guard(reflindex), rt.guard(reflnewindex)
+rt.cache = setmetatable({}, { __mode = 'v' })
 local function lookup(cls, kind, k)
 	local c = cls
 	while c ~= nil do
@@ -39,9 +41,6 @@ local function lookup(cls, kind, k)
 		if v ~= nil then return v end
 		c = c.basename and types[c.basename]
 	end
-end
-function rt.newclass(name)
-	return { name = name, methods = {}, getters = {}, setters = {}, smethods = {}, sgetters = {}, ssetters = {} }
 end
 function rt.finish(cls, ctor, basename)
 	cls.basename = basename
@@ -53,11 +52,11 @@ function rt.finish(cls, ctor, basename)
 			if m ~= nil then return m end
 			local g = lookup(cls, 'getters', k)
 			if g ~= nil then return g(o) end
-			return nil
+			return reflindex(o, k)
 		end,
 		__newindex = function(o, k, v)
 			local s = lookup(cls, 'setters', k)
-			if s == nil then err('no writable member ' .. tostring(k) .. ' in ' .. cls.name, 2) end
+			if s == nil then return reflnewindex(o, k, v) end
 			s(o, v)
 		end,
 		__gc = gcobj,
@@ -88,7 +87,7 @@ function rt.finish(cls, ctor, basename)
 	end
 	rawset(t, path[#path], static)
 end
-rt.objmeta = { __name = 'object', __gc = gcobj, __tostring = tostr }
+rt.objmeta = { __name = 'object', __gc = gcobj, __tostring = tostr, __index = reflindex, __newindex = reflnewindex }
 function rt.get(t, k) return t[k] end
 function rt.set(t, k, v) t[k] = v end
 function rt.getpath(path)
@@ -129,7 +128,9 @@ return rt
 			LuaObject.PushRawFunction(this.lua, LuaObject.TakeErrorFunction);
 			LuaObject.PushRawFunction(this.lua, LuaObject.CollectObjectFunction);
 			LuaObject.PushRawFunction(this.lua, LuaObject.ObjectToStringFunction);
-			if (this.lua.PCall(3, 1, 0) != KLuaStatus.OK)
+			LuaObject.PushRawFunction(this.lua, LuaObject.ReflectionIndexFunction);
+			LuaObject.PushRawFunction(this.lua, LuaObject.ReflectionNewIndexFunction);
+			if (this.lua.PCall(5, 1, 0) != KLuaStatus.OK)
 			{
 				throw new InvalidOperationException("Lua prelude: " + LuaObject.ToText(this.lua, -1));
 			}

@@ -1,5 +1,5 @@
 // Stand-in for SLua's LuaTable: a C# handle on a Lua table (a reference in the Lua registry).
-// Provides what the code uses: the indexers by string and int, and foreach over its pairs.
+// Provides what the code uses: the indexer by string, and foreach over its pairs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,12 +32,6 @@ namespace SLua
 		{
 			get { return this.state.CallRuntime("get", this, _key); }
 			set { this.state.CallRuntime("set", this, _key, value); }
-		}
-
-		public object this[int _index]
-		{
-			get { return this.state.CallRuntime("get", this, _index); }
-			set { this.state.CallRuntime("set", this, _index, value); }
 		}
 
 		internal void Push(KLua _lua)
