@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using KLua = KeraLua.Lua;
-using KLuaType = KeraLua.LuaType;
 using KLuaStatus = KeraLua.LuaStatus;
 using KLuaRegistry = KeraLua.LuaRegistry;
 
