@@ -1,4 +1,3 @@
-using ClientModels;
 
 namespace Saga
 {

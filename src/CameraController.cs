@@ -1,6 +1,4 @@
 using System;
-using Cross;
-using Cross.UnitController;
 using UnityEngine;
 
 namespace Saga

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 
-using BattleParameter.DataModel;
 
 namespace Saga
 {

@@ -1,10 +1,3 @@
-using Boomlagoon.JSON;
-using SagaBattle.ConnectBattle;
-using SagaBattle.Skill;
-using SagaLib;
-using SagaLib.VirtualFileSystem;
-using SagaML.Manager;
-using SagaMst;
 using System;
 using System.Collections;
 using System.Collections.Generic;

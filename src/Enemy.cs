@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Matrix;
 using UnityEngine;
 
 namespace Saga

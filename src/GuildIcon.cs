@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Frog.AssetBundles;
-using Saga.Extensions;
+using static Saga.Extensions;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Saga.Localization;
 
 namespace Saga
 {

@@ -1,10 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using Saga.Constant;
-using Saga.Extensions;
+using static Saga.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
-using Saga.Localization;
 
 namespace Saga
 {

@@ -1,10 +1,9 @@
 using Frog.AssetBundles;
 using Saga.Constant;
-using Saga.Extensions;
+using static Saga.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Saga.Localization;
 
 namespace Saga
 {

@@ -1,5 +1,4 @@
 using MsgPack;
-using MsgPack.Serialization;
 
 using UnityEngine;
 

@@ -4,8 +4,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-using Protocol;
-using GameDataConst;
 
 namespace Saga
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 namespace Saga
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 
 namespace Saga

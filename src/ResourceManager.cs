@@ -1,7 +1,7 @@
 namespace Saga
 {
     using Frog.AssetBundles;
-    using Frog.AssetBundles.WWWextention;
+    using static Frog.AssetBundles.WWWextention;
     using System;
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;

@@ -1,15 +1,11 @@
 using UnityEngine;
 using UnityEngine.UI;
 using LitJson;
-using ModestTree;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Data;
-using MstData;
-using MstData.Enum;
 using Saga;
 
 namespace Saga

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using ClientModels;
 using UnityEngine;
 using System.Text;
 using System.Reflection;
