@@ -141,7 +141,7 @@ namespace Saga {
 	/// パケット送受信用メッセージ.
 	/// </summary>
 	[CustomLuaClass]
-	public class PacketMessage : Message
+	public partial class PacketMessage : Message
 	{
 		public const int DEFAULT_TIMEOUT = 30;
 		public const string SEQUENCE_ID_KEY = "sequence";

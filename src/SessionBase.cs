@@ -4,6 +4,13 @@ namespace Saga
 {
 	public abstract class SessionBase : ISession
 	{
+		public enum SERVER_TYPE
+		{
+			GAME = 1,
+			CONNECT_BATTLE = 2,
+			AUTH = 3,
+		}
+
 		protected SocketClient socket;
 		protected bool isLinkSession = false;
 
