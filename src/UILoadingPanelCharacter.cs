@@ -1,9 +1,7 @@
 using System.Collections;
 using UnityEngine;
-using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using MaterialUI;
 
 namespace Saga
 {

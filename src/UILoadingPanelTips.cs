@@ -1,8 +1,6 @@
 using UnityEngine;
-using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using MaterialUI;
 
 namespace Saga
 {

@@ -44,10 +44,10 @@ namespace Toad
 			BillingProduct product = BillingProduct.Create(
 				_name, 
 				true,
-				new PlatformID[]
+				new VoxelBusters.NativePlugins.PlatformID[]
 				{
-					PlatformID.Android(_productId),
-					PlatformID.IOS(_productId)
+					VoxelBusters.NativePlugins.PlatformID.Android(_productId),
+					VoxelBusters.NativePlugins.PlatformID.IOS(_productId)
 				});
 			// InitializeProducts must be called first, or products is null here and in
 			// RequestProducts.
