@@ -190,7 +190,7 @@ namespace Saga
         /// </summary>
         /// <param name="_method">メソッド名</param>
         /// <param name="_args">引数</param>
-        public object LuaCall(string _method, object[] _args = null)
+        public object LuaCall(string _method, params object[] _args)
         {
             LuaFunction luaMethod;
             functionCache.TryGetValue(_method, out luaMethod);

@@ -200,11 +200,11 @@ public partial class Lua_Saga_PacketConst : LuaObject {
 		LuaObject.addMember(l, "PK_RANKING_GET_GUILD_BATTLLE", get_PK_RANKING_GET_GUILD_BATTLLE, null, false);
 		// This group is registered under its own category name, like the others. Its members are
 		// read-only from Lua in the same way.
-		LuaObject.addMember(l, "PK_ZALTEVIK_ID", get_PK_ZALTEVIK_ID, null, false);
-		LuaObject.addMember(l, "PK_ZALTEVIK_ID_REGIST_ACCESS_TOKEN", get_PK_ZALTEVIK_ID_REGIST_ACCESS_TOKEN, null, false);
-		LuaObject.addMember(l, "PK_ZALTEVIK_ID_CONFIRM_ACCESS_TOKEN", get_PK_ZALTEVIK_ID_CONFIRM_ACCESS_TOKEN, null, false);
-		LuaObject.addMember(l, "PK_ZALTEVIK_ID_REGIST_USER", get_PK_ZALTEVIK_ID_REGIST_USER, null, false);
-		LuaObject.addMember(l, "PK_ZALTEVIK_ID_SYNC_USER", get_PK_ZALTEVIK_ID_SYNC_USER, null, false);
+		LuaObject.addMember(l, "PK_ZALTEVIK_ID", get_PK_ATEAM_ID, null, false);
+		LuaObject.addMember(l, "PK_ZALTEVIK_ID_REGIST_ACCESS_TOKEN", get_PK_ATEAM_ID_REGIST_ACCESS_TOKEN, null, false);
+		LuaObject.addMember(l, "PK_ZALTEVIK_ID_CONFIRM_ACCESS_TOKEN", get_PK_ATEAM_ID_CONFIRM_ACCESS_TOKEN, null, false);
+		LuaObject.addMember(l, "PK_ZALTEVIK_ID_REGIST_USER", get_PK_ATEAM_ID_REGIST_USER, null, false);
+		LuaObject.addMember(l, "PK_ZALTEVIK_ID_SYNC_USER", get_PK_ATEAM_ID_SYNC_USER, null, false);
 		LuaObject.addMember(l, "PK_EVENT", get_PK_EVENT, null, false);
 		LuaObject.addMember(l, "PK_EVENT_TOP", get_PK_EVENT_TOP, null, false);
 		LuaObject.addMember(l, "PK_EVENT_CHARA_QUEST", get_PK_EVENT_CHARA_QUEST, null, false);

@@ -603,7 +603,7 @@ namespace Saga
 				{
 					continue;
 				}
-				if (ResourceManager.Instance.FetchCharacterIcon(characterId) == null)
+				if (ResourceManager.Instance.FetchCharacterIcon(characterId, 1) == null)
 				{
 					continue;
 				}
@@ -1124,7 +1124,7 @@ namespace Saga
 				}
 				else
 				{
-					unitTransforms[i].GetComponent<Image>().sprite = ResourceManager.Instance.FetchCharacterIcon(characterLists[selectingUnitType.ToInt()][i].characterId);
+					unitTransforms[i].GetComponent<Image>().sprite = ResourceManager.Instance.FetchCharacterIcon(characterLists[selectingUnitType.ToInt()][i].characterId, 1);
 				}
 			}
 		}
@@ -1150,8 +1150,8 @@ namespace Saga
 			else
 			{
 				selectCharacterName.text = I18n.Instance.t($"name_{character.characterId}", "characters");
-				unitTransforms[selectingUnitId].GetComponent<Image>().sprite = ResourceManager.Instance.FetchCharacterIcon(character.characterId);
-				selectCharacterImage.sprite = ResourceManager.Instance.FetchCharacterIcon(character.characterId);
+				unitTransforms[selectingUnitId].GetComponent<Image>().sprite = ResourceManager.Instance.FetchCharacterIcon(character.characterId, 1);
+				selectCharacterImage.sprite = ResourceManager.Instance.FetchCharacterIcon(character.characterId, 1);
 				strongestButton.interactable = true;
 				unsetCharacterButton.interactable = true;
 				levelSlider.interactable = true;

@@ -42,7 +42,7 @@ namespace Saga
                 var item = Transform.Instantiate(character);
                 item.SetParent(charactersTransform, false);
                 item.gameObject.SetActive(true);
-                item.Find("Image").GetComponent<Image>().sprite = ResourceManager.Instance.FetchCharacterIcon(characterId);
+                item.Find("Image").GetComponent<Image>().sprite = ResourceManager.Instance.FetchCharacterIcon(characterId, 1);
                 item.Find("Text").GetComponent<Text>().text = I18n.Instance.t(key, "characters") + "\n" + characterId;
                 item.Find("Image").GetComponent<Button>().onClick.AddListener(() =>
                 {
