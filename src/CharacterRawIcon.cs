@@ -3,7 +3,6 @@
 /// </summary>
 namespace Saga
 {
-    using Saga.Utils.ExtensionMethods;
     using UnityEngine;
     using UnityEngine.UI;
     using System;

@@ -248,6 +248,12 @@ namespace Saga
 			return this.LoadScene(id, data);
 		}
 
+		/// <summary>Starts the Lua state (once) with the game's bindings.</summary>
+		public IEnumerator InitializeLua()
+		{
+			yield return LuaManager.Instance.Initialize();
+		}
+
 		public void StoreSceneData(SceneId _id, object _data)
 		{
 			this.sceneData[_id] = _data;

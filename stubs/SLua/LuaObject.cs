@@ -145,6 +145,12 @@ namespace SLua
 			PushVar(KLua.FromIntPtr(_l), _o);
 		}
 
+		/// <summary>An engine object goes to Lua as itself (not as its implicit bool); a destroyed one as nil.</summary>
+		public static void pushValue(IntPtr _l, UnityEngine.Object _o)
+		{
+			PushVar(KLua.FromIntPtr(_l), _o == null ? null : (object)_o);
+		}
+
 		public static void pushValue(IntPtr _l, int _o)
 		{
 			KLua.FromIntPtr(_l).PushInteger(_o);

@@ -39,6 +39,9 @@ namespace UnityEngine
 		public virtual void OnStateUpdate(Animator _animator, AnimatorStateInfo _stateInfo, int _layerIndex) { }
 		public virtual void OnStateExit(Animator _animator, AnimatorStateInfo _stateInfo, int _layerIndex) { }
 		public virtual void OnStateMove(Animator _animator, AnimatorStateInfo _stateInfo, int _layerIndex) { }
+		public virtual void OnStateEnter(Animator _animator, AnimatorStateInfo _stateInfo, int _layerIndex, Experimental.Director.AnimatorControllerPlayable _controller) { }
+		public virtual void OnStateUpdate(Animator _animator, AnimatorStateInfo _stateInfo, int _layerIndex, Experimental.Director.AnimatorControllerPlayable _controller) { }
+		public virtual void OnStateExit(Animator _animator, AnimatorStateInfo _stateInfo, int _layerIndex, Experimental.Director.AnimatorControllerPlayable _controller) { }
 	}
 
 	public struct AnimatorStateInfo
@@ -494,5 +497,13 @@ namespace UnityEngine
 		public float floatParameter;
 		public string stringParameter;
 		public Object objectReferenceParameter;
+	}
+}
+
+namespace UnityEngine.Experimental.Director
+{
+	/// <summary>The playable of an animator controller, passed to state behaviours (Unity 5 era).</summary>
+	public class AnimatorControllerPlayable
+	{
 	}
 }
