@@ -1,7 +1,6 @@
 namespace Saga
 {
 	using UnityEngine;
-	using UnityEngine.Assertions;
 	using UnityEngine.UI;
 	using System.Collections.Generic;
 	using System.Linq;

@@ -1,7 +1,6 @@
 namespace Saga
 {
 	using UnityEngine;
-	using UnityEngine.Assertions;
 	using System.Collections;
 	using System.Collections.Generic;
 

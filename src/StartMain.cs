@@ -48,7 +48,7 @@ namespace Saga
 		[SerializeField]
 		private SmartBeatBehaviour					smartBeatObject;
 
-		private string authUrl						= "ws://gw.game.example:9000";
+		private string authUrl						= EncryptedPlayerPrefs.GetString(EncryptedPlayerPrefs.KEY_AUTH_SERVER, "ws://gw.game.example:9000");
 
 		private bool isConfirmdTutorial				= false;
 

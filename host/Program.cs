@@ -1,0 +1,92 @@
+// Starts the stand-in servers (unless --auth names one) and the game, then reads typed lines:
+// "Class.Method args" calls a method of the running scene, "screen" prints its texts,
+// "key escape" presses back, "quit" (or the end of input) stops.
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Threading;
+using GameServer;
+using UnityEngine.StandIn;
+
+namespace Host
+{
+	public static class Program
+	{
+		public static int Main(string[] _args)
+		{
+			string dataPath = Path.Combine(Directory.GetCurrentDirectory(), ".data");
+			string authUrl = null;
+			string scene = "Start";
+			for (int i = 0; i + 1 < _args.Length; i += 2)
+			{
+				switch (_args[i])
+				{
+					case "--data": dataPath = _args[i + 1]; break;
+					case "--auth": authUrl = _args[i + 1]; break;
+					case "--scene": scene = _args[i + 1]; break;
+				}
+			}
+			StandInServers servers = null;
+			if (authUrl == null)
+			{
+				servers = StandInServers.Start(new ServerSettings());
+				authUrl = servers.AuthUrl;
+			}
+
+			GamePlayer player = new GamePlayer(dataPath, authUrl);
+			BlockingCollection<string> lines = new BlockingCollection<string>();
+			Thread reader = new Thread(() => {
+				string line;
+				while ((line = Console.ReadLine()) != null)
+				{
+					lines.Add(line);
+				}
+				lines.Add("quit");
+			});
+			reader.IsBackground = true;
+			reader.Start();
+
+			player.Start(scene);
+			bool quit = false;
+			while (!quit && !Engine.QuitRequested)
+			{
+				string line;
+				while (lines.TryTake(out line))
+				{
+					if (line.Trim() == "quit")
+					{
+						quit = true;
+						break;
+					}
+					try
+					{
+						string output = player.Call(line);
+						if (output.Length > 0)
+						{
+							Console.WriteLine(output);
+						}
+					}
+					catch (Exception e)
+					{
+						Console.WriteLine((e.InnerException ?? e).Message);
+					}
+				}
+				player.Step();
+				lock (player.Log)
+				{
+					foreach (string entry in player.Log)
+					{
+						Console.Error.WriteLine(entry);
+					}
+					player.Log.Clear();
+				}
+				Thread.Sleep(33);
+			}
+			if (servers != null)
+			{
+				servers.Dispose();
+			}
+			return 0;
+		}
+	}
+}
