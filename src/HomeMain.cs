@@ -210,9 +210,9 @@ namespace Saga
 				goGuildNotifyBadge.SetActive(isActiveGuildNotify);
 			}
 
-			if (!(GameManager.Instance.partyHolder.IsInitializedWithType(GameWebAPI.RespDataPA_PartyData.PartyDataList.ETYPE.HOME)))
+			if (!(GameManager.Instance.partyHolder.IsInitializedWithType((int)HeroConst.PartyCategory.HOME)))
 			{
-				GameManager.Instance.partyHolder.InitializeWithType(GameWebAPI.RespDataPA_PartyData.PartyDataList.ETYPE.HOME);
+				GameManager.Instance.partyHolder.InitializeWithType((int)HeroConst.PartyCategory.HOME);
 			}
 
 			while (!(GameManager.Instance.partyHolder.ready))
@@ -220,7 +220,7 @@ namespace Saga
 				yield return null;
 			}
 
-			Party party = GameManager.Instance.partyHolder.Get(GameWebAPI.RespDataPA_PartyData.PartyDataList.ETYPE.HOME);
+			Party party = GameManager.Instance.partyHolder.Get((int)HeroConst.PartyCategory.HOME);
 			home2DCharacterController.Initialize(party);
 			// The character is held suspended until the entry animation ends, so no motion or
 			// voice plays under the loading fade.

@@ -8,6 +8,7 @@ namespace Saga
 	[Serializable]
 	public class ReceivedItem
 	{
+		public const int CONTENT_TYPE_SOUL_CRYSTAL = 1, CONTENT_TYPE_SOUL = 2, CONTENT_TYPE_ITEM = 3, CONTENT_TYPE_CHARA = 4, CONTENT_TYPE_TOKEN = 5, CONTENT_TYPE_STAMINA = 6, CONTENT_TYPE_USER_EXP = 7, CONTENT_TYPE_EQUIPMENT = 8;
 		/// <summary>
 		/// EquipmentType defaults to 1 when not given. The dictionary constructors instead leave
 		/// missing keys at 0.

@@ -48,7 +48,7 @@ namespace Saga
 			content.transform.SetParent(contents.transform, false);
 
 			var view = content.GetComponent<OtherPlayerInformationUIView>();
-			view.Initialize(_requester, _otherPlayer, isFriend: false);
+			view.Initialize(_requester, _otherPlayer, false);
 
 			view.SetPlayerInformation(content.transform, _otherPlayer, () => { Hide(); });
 

@@ -94,7 +94,7 @@ namespace Saga
 				{
 					// The "as" cast gives null when the entry is not a Dictionary<string, object>.
 					var arenaInformation = _otherPlayer.parties[(int)HeroConst.PartyCategory.ARENA] as Dictionary<string, object>;
-					view.SetArenaInformation(arenaInformation, isPartyOnly: false, otherPlayer: _otherPlayer, popupTransform: this.transform);
+					view.SetArenaInformation(arenaInformation, false, _otherPlayer, this.transform);
 				}
 					
 			}
@@ -139,7 +139,7 @@ namespace Saga
 				if (_otherPlayer.parties.ContainsKey((int)HeroConst.PartyCategory.ARENA))
 				{
 					var arenaInformation = _otherPlayer.parties[(int)HeroConst.PartyCategory.ARENA] as Dictionary<string, object>;
-					view.SetArenaInformation(arenaInformation, isPartyOnly: true, otherPlayer: _otherPlayer, popupTransform: this.transform);
+					view.SetArenaInformation(arenaInformation, true, _otherPlayer, this.transform);
 				}
 			}
 		}

@@ -10,7 +10,7 @@ namespace Saga
 	/// Asks the player to confirm setting or unsetting a character for rental, then passes that
 	/// character to okCallback.
 	/// </summary>
-	public class RentalRegistConfirm : global::Popup
+	public class RentalRegistConfirm : Popup
 	{
 		//確認種別
 		public enum Type{

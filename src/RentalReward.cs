@@ -8,7 +8,7 @@ namespace Saga
 	/// <summary>
 	/// Shows the tokens earned from rentals, split into the rental share and the set share.
 	/// </summary>
-	public class RentalReward : global::Popup
+	public class RentalReward : Popup
 	{
 		public static RentalReward Show (JSONNode _tokens,int _rental)
 		{
