@@ -1,6 +1,5 @@
 namespace Saga
 {
-  using Saga.Utils.ExtensionMethods;
   using System;
   using System.Collections.Generic;
   using System.Linq;
@@ -8,7 +7,6 @@ namespace Saga
   using UnityEngine.UI;
   using UnityEngine.Events;
   using UnityEngine.EventSystems;
-  using VS.Networking;
 
   /// <summary>
   /// Banner carousel: builds one page and one indicator toggle per live banner from the server
