@@ -164,11 +164,11 @@ namespace Saga
 							Dictionary<string, object> charaData = _characterData[_chara.characterId.ToString()] as Dictionary<string, object>;
 							charaData.Add("equipments", _equipmentData);
 							LoadingManager.Instance.HideLoading();
-							CharacterDetailPopup.Show(Character.Create(charaData), popupRoot.parent);
+							CharacterDetailPopup.Show(Character.Create(charaData), popupRoot.parent, null);
 						});
 					};
 
-					icon = CharacterHelper.CreateIcon(chara, CharacterRawIcon.DefineParts.BASIC_ICON, action);
+					icon = CharacterHelper.CreateIcon(chara, CharacterRawIcon.DefineParts.BASIC_ICON, action, false);
 				}
 
 				if (icon != null)
