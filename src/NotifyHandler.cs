@@ -20,9 +20,9 @@ namespace Saga
 		{
 		}
 
-		private List<INotifyListener> listeners = new List<INotifyListener>();
+		private List<object> listeners = new List<object>();
 
-		public void AddListener(INotifyListener _listener)
+		public void AddListener(object _listener)
 		{
 			if (_listener != null && !this.listeners.Contains(_listener))
 			{
@@ -30,7 +30,7 @@ namespace Saga
 			}
 		}
 
-		public void RemoveListener(INotifyListener _listener)
+		public void RemoveListener(object _listener)
 		{
 			this.listeners.Remove(_listener);
 		}
@@ -41,7 +41,7 @@ namespace Saga
 		/// </summary>
 		public void Notify<T>(SendNotify<T> _notify)
 		{
-			foreach (INotifyListener listener in this.listeners.ToArray())
+			foreach (object listener in this.listeners.ToArray())
 			{
 				if (listener is T)
 				{

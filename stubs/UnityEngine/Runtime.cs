@@ -343,6 +343,11 @@ namespace UnityEngine
 		public static bool fullScreen;
 		public static float dpi { get { return 326f; } }
 
+		public static void SetResolution(int _width, int _height, bool _fullscreen, int _preferredRefreshRate)
+		{
+			SetResolution(_width, _height, _fullscreen);
+		}
+
 		public static void SetResolution(int _width, int _height, bool _fullscreen)
 		{
 			width = _width;
