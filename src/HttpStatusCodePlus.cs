@@ -13,12 +13,4 @@ namespace Saga
 		public const int ATEAMID_REGIST_USER = 2103;
 		public const int ATEAMID_SYNC_USER = 2104;
 	}
-
-	/// <summary>
-	/// The HTTP-style state codes that a reply can carry.
-	/// </summary>
-	public enum HttpStatusCode
-	{
-		NO_CONTENT = 204,
-	}
 }
