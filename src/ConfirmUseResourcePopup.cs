@@ -6,6 +6,11 @@ namespace Saga
 {
 	public class ConfirmUseResourcePopup : Popup
 	{
+		/// <summary>
+		/// Resource content type of a token cost, for the first argument of Show.
+		/// </summary>
+		public const int CATEGORY_TOKEN = CommonConst.CONTENT_TYPE_TOKEN;
+
 		private ConfirmUseResourceUIView view;
 
 		/// <summary>

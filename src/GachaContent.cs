@@ -936,7 +936,7 @@ namespace Saga
                 Character chara = Character.Create(charaParam);
                 var UIRoot = GameObject.Find("UIRoot").transform;
                 PopupManager.Instance.AddImmediately(() => {
-                    return CharacterDetailPopup.Show(chara, UIRoot.transform).gameObject;
+                    return CharacterDetailPopup.Show(chara, UIRoot.transform, null).gameObject;
                 });
             }
             SoundPlayer.Instance.PlayButtonOK();

@@ -29,7 +29,7 @@ namespace Saga
             }
 
             // 配置する行の位置を探る
-            var contentIndex = display.CountToIndex(count);
+            var contentIndex = display.CountToIndex(count, 0);
 
             // アイコン配置
             CreateIcons(contentIndex, contentIndex + 6 - 1);
@@ -79,7 +79,7 @@ namespace Saga
                         var equipment = Equipment.Create(new Dictionary<string, object>{
                             {"equipment_id", data["equipment_id"].AsInt},
                             {"star", data["star"].AsInt},
-                            {"auto_skill_id", data["skill_id"].AsInt},
+                            {"auto_skill_id", data["auto_skill_id"].AsInt},
                         });
                         // アイコン生成
                         StartCoroutine(CreateEquipmentIconCroutine(equipment, displayContent, callback));

@@ -260,7 +260,7 @@ namespace Saga
             // callback and the end of the method dispose the character only once.
             Action charaDispose = () =>
             {
-                _effection.CharacterDispose();
+                _effection.CharacterDispose(false);
             };
 
             switch (_res["type"].AsInt)
@@ -292,7 +292,7 @@ namespace Saga
 
                         // ソウル獲得
                         var soulItem = GameManager.Instance.itemHolder.Get(chara.GetEvolutionItemId());
-                        var soulItemIcon = ItemHelper.CreateIcon(soulItem);
+                        var soulItemIcon = ItemHelper.CreateIcon(soulItem, ItemIcon.DefineParts.NONE);
 
                         SetWaitSec(2f);
                         // Skipping ends the two-second wait, but the soul icon load is still

@@ -1162,7 +1162,7 @@ namespace Saga
 			Transform UIRoot = GameObject.Find("UIRoot").transform;
 			PopupManager.Instance.AddImmediately(() =>
 			{
-				var popup = CharacterDetailPopup.Show(_chara, UIRoot.transform);
+				var popup = CharacterDetailPopup.Show(_chara, UIRoot.transform, null);
 				return popup.gameObject;
 			});
 		}

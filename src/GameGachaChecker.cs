@@ -67,11 +67,11 @@ namespace Saga
 			int nextFreeGachaMinTime = -1;
 			for (int i = 0; i < _gachaModels.Count; i++)
 			{
-				IEnumerable<ty<int>> nextFreeGachas = _gachaModels[i].gachas.Where(gacha =>
+				var nextFreeGachas = _gachaModels[i].gachas.Where(gacha =>
 						gacha.Value.IsWaitFree() && 0 < gacha.Value.counter.nextFreeRemainTime
 					)
 					.Select(gacha =>
-						new ty<int>(gacha.Value.counter.nextFreeRemainTime)
+						new { time = gacha.Value.counter.nextFreeRemainTime }
 					);
 				// Min throws on an empty sequence, so categories with no waiting free draw are
 				// skipped.

@@ -11,7 +11,7 @@ namespace Saga {
   /// Pop-up that points the player elsewhere; the Type picked in SetContents decides both the text
   /// UIRecommend shows and, for a few types, what OK does.
   /// </summary>
-  public class RecommendPopup : global::Popup {
+  public class RecommendPopup : Popup {
     public enum Type {
       MANA,
       GEM,
@@ -72,7 +72,9 @@ namespace Saga {
       CHARA_GO_TO_SHOP,
       CHARA_DONT_OPEN_CHARACTER_QUEST,
       CHARA_EVOLUTION,
-      ARENA_INCREASES_OVER_TIME
+      ARENA_INCREASES_OVER_TIME,
+      GUILD_CHANGE_MASTER,
+      GUILD_CHANGE_MASTER_FAILED
     }
 
     private Type type = Type.AMOUNT;

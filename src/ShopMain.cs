@@ -19,6 +19,14 @@ public class ShopMain : SceneMainBase, IDisposable
 
     private static float ACTIVE_ARROW_THRESHOLD = 50f;
 
+    /// <summary>
+    /// Shop ids that other scenes open this scene on (the scene data of SHOP).
+    /// </summary>
+    public enum TAB
+    {
+        BLACK_SMITH = CommonConst.SHOP_ID_BLACKSMITH,
+    }
+
 	[SerializeField] Transform           transformUIRoot;
     [SerializeField] GameObject          buttonRefresh;
     [SerializeField] Transform           transformItemList;

@@ -266,6 +266,12 @@ namespace Saga
 				case RecommendPopup.Type.GUILD_CHANGE_MASTER_TO_OTHER:
 					textBody.text = I18n.Instance.t("message_change_guild_master_to_other", "guild");
 					break;
+				case RecommendPopup.Type.GUILD_CHANGE_MASTER:
+					textBody.text = I18n.Instance.t("message_change_guild_master", "guild");
+					break;
+				case RecommendPopup.Type.GUILD_CHANGE_MASTER_FAILED:
+					textBody.text = I18n.Instance.t("message_change_guild_master_failed", "guild");
+					break;
 				case RecommendPopup.Type.GUILD_CONFIRM_DELETE_WAITING_PLAYER:
 					textBody.text = I18n.Instance.t("confirm_delete_waiting_player", "guild");
 					EnableButtonDouble();
