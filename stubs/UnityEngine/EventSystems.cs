@@ -358,18 +358,18 @@ namespace UnityEngine.EventSystems
 		public static EventFunction<ISubmitHandler> submitHandler { get { return (h, e) => h.OnSubmit(e); } }
 
 		/// <summary>Calls the function on each active component of the object that implements T.</summary>
-		public static bool Execute<T>(GameObject _target, BaseEventData _eventData, EventFunction<T> _functor) where T : IEventSystemHandler
+		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
 		{
-			if (_target == null)
+			if (target == null)
 			{
 				return false;
 			}
-			List<T> handlers = _target.ComponentList.OfType<T>().Where(h => !(h is Behaviour) || ((Behaviour)(object)h).isActiveAndEnabled).ToList();
+			List<T> handlers = target.ComponentList.OfType<T>().Where(h => !(h is Behaviour) || ((Behaviour)(object)h).isActiveAndEnabled).ToList();
 			foreach (T handler in handlers)
 			{
 				try
 				{
-					_functor(handler, _eventData);
+					functor(handler, eventData);
 				}
 				catch (Exception e)
 				{
