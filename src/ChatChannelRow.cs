@@ -11,7 +11,7 @@ namespace Saga
 {
     using RoomDictionary = Dictionary<string, object>;
 
-    public class ChatChannelRow : UIBehaviour, Item
+    public class ChatChannelRow : UIBehaviour, InfiniteScrolls.Item
     {
 		[SerializeField]
 		private ChatWorldChannels channels;

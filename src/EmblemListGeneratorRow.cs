@@ -11,7 +11,7 @@ namespace Saga
     /// One scroll row of GuildIcon clones filled with either equipment or skill IDs, depending on
     /// the generator's type.
     /// </summary>
-    public class EmblemListGeneratorRow : UIBehaviour, Item
+    public class EmblemListGeneratorRow : UIBehaviour, InfiniteScrolls.Item
     {
         [SerializeField]private EmblemListGenerator generator;
         [SerializeField]private GuildIcon baseObject;

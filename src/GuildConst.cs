@@ -83,6 +83,17 @@ namespace Saga
 			MIDNIGHT	= 4,
 		}
 
+		/// <summary>Reply state codes that the guild screens check.</summary>
+		public enum STATE
+		{
+			/// <summary>成功</summary>
+			SUCCESS								= 1,
+			/// <summary>No cheer left today</summary>
+			ERROR_GUILD_ALREADY_CHEERED			= 1913,
+			/// <summary>The member has already been cheered</summary>
+			ERROR_GUILD_CHEER_ALREADY_CHEERED	= 1914,
+		}
+
 		/// <summary>役職</summary>
 		public enum ROLE
 		{

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace Saga
 {
-    public class GuildActivityUIView : UIBehaviour, Item
+    public class GuildActivityUIView : UIBehaviour, InfiniteScrolls.Item
     {
         [SerializeField]
         private GuildActivityListUIView view;
