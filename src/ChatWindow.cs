@@ -240,7 +240,10 @@ namespace Saga
 			{
 				this.xmpp.Dispose();
 			}
-			this.CloseConnectChat();
+			if (this.connectBattleList != null)
+			{
+				this.connectBattleList.Dispose();
+			}
 			if (this.channelSelector != null)
 			{
 				this.channelSelector.changeWorldChannelEvent -= this.ChangeWorldChannel;
