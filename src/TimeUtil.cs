@@ -39,10 +39,10 @@ namespace Saga
 			return UNIX_EPOCH.AddSeconds(_unixTime);
 		}
 
-		/// <summary>Whole seconds from _from to _now.</summary>
-		public static long GetSpendSeconds(DateTime _now, DateTime _from)
+		/// <summary>Whole seconds from a Unix time to _now.</summary>
+		public static long GetSpendSeconds(DateTime _now, long _fromUnixTime)
 		{
-			return (long)(_now - _from).TotalSeconds;
+			return GetUnixTime(_now) - _fromUnixTime;
 		}
 
 		/// <summary>
@@ -51,7 +51,7 @@ namespace Saga
 		/// </summary>
 		public static string SecondsToStringTimeAgo(long _seconds, bool _isUnixTime)
 		{
-			long seconds = _isUnixTime ? GetSpendSeconds(UtcNow, GetDateTime(_seconds)) : _seconds;
+			long seconds = _isUnixTime ? GetSpendSeconds(UtcNow, _seconds) : _seconds;
 			seconds = Math.Max(0, seconds);
 			if (seconds < 3600)
 			{
