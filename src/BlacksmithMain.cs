@@ -917,7 +917,7 @@ namespace Saga
 			while( requester.waiting == true )		yield return null;
 
 
-			if( requester.state == ResultCode.SUCCESS )
+			if( requester.state == (int)ResultCode.SUCCESS )
 			{
 				RecommendPopup popup = RecommendPopup.Show( 600f, 350f );
 				popup.SetContents( RecommendPopup.Type.SOLD_BLACKSMITH, null );
@@ -1114,7 +1114,7 @@ namespace Saga
 			while( requester.waiting == true )		yield return null;
 
 
-			if( requester.state == ResultCode.SUCCESS )
+			if( requester.state == (int)ResultCode.SUCCESS )
 			{
 				enhanceDetail.SetDataAfter( requester.tempEquipment, requester.skillLevelUpRate );
 
@@ -1269,7 +1269,7 @@ namespace Saga
 			requester.EnhanceEquipment( targetEquipment.id, selectIds );
 			while( requester.waiting == true )		yield return null;
 
-			if( requester.state == ResultCode.SUCCESS )
+			if( requester.state == (int)ResultCode.SUCCESS )
 			{
 				var		type		= BlacksmithEffectUIView.TYPE.ENHANCE_SUCCESS;
 				// Any bonus outside NORMAL and HYPER is shown as the ultra-success effect.
@@ -1287,7 +1287,7 @@ namespace Saga
 				}
 				effect.Show( beforeEquipment, targetEquipment, materialEquipmentIds, type, FinishEnhance, requester.successRate, 1 );
 			}
-			else if( requester.state == ResultCode.INSUFFICIENT_MANA )
+			else if( requester.state == (int)ResultCode.INSUFFICIENT_MANA )
 			{
 				var popup = RecommendPopup.Show( 600f, 350f );
 				popup.SetContents( RecommendPopup.Type.MANA, null );
@@ -1334,7 +1334,7 @@ namespace Saga
 
 			// When enableEvolution is false, requester.state still holds the result of an earlier
 			// request. The || makes that value irrelevant.
-			if( requester.state == ResultCode.SUCCESS || enableEvolution == false )
+			if( requester.state == (int)ResultCode.SUCCESS || enableEvolution == false )
 			{
 				listGenerator.GetListItemByUniqueId( targetEquipment.id ).SetStateEnhanceTarget( true );
 				if( _autoSelect == true && enableEvolution == true )
@@ -1558,7 +1558,7 @@ namespace Saga
 			while( requester.waiting == true )					yield return null;
 
 			
-			if( requester.state == ResultCode.SUCCESS )
+			if( requester.state == (int)ResultCode.SUCCESS )
 			{
 				Equipment				equipment		= GameManager.Instance.equipmentHolder.Get( targetEquipment.id );
 				// Runs behind the effect: it clears the old materials and, if the item can still
@@ -1572,7 +1572,7 @@ namespace Saga
 				});
 				effect.Show( beforeEquipment, targetEquipment, materialEquipmentIds, BlacksmithEffectUIView.TYPE.EVOLUTION, FinishEvolution, 0, equipment.star );
 			}
-			else if( requester.state == ResultCode.INSUFFICIENT_MANA )
+			else if( requester.state == (int)ResultCode.INSUFFICIENT_MANA )
 			{
 				var popup = RecommendPopup.Show( 600f, 350f );
 				popup.SetContents( RecommendPopup.Type.MANA, null );
@@ -1680,12 +1680,12 @@ namespace Saga
 			requester.CapacityExtend();
 			while( requester.waiting == true )		yield return null;
 
-			if( requester.state == ResultCode.SUCCESS )
+			if( requester.state == (int)ResultCode.SUCCESS )
 			{
 				MessageBox.Show( I18n.Instance.t( "expanded_equipment_posession", "blacksmith" ) );
 				UpdateCapacityText();
 			}
-			else if( requester.state == ResultCode.INSUFFICIENT_MANA )
+			else if( requester.state == (int)ResultCode.INSUFFICIENT_MANA )
 			{
 				var popup = RecommendPopup.Show( 600f, 350f );
 				popup.SetContents( RecommendPopup.Type.MANA, null );

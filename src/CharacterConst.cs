@@ -115,6 +115,8 @@ namespace Saga
 			WIN					= 14,
 			/// <summary>勝利後のループ</summary>
 			WIN_END				= 15,
+			/// <summary>ホーム待機</summary>
+			HOME_WAIT			= 16,
 		}
 
 		/// <summary>エフェクト配置されたかの設置タイプ</summary>
@@ -224,7 +226,9 @@ namespace Saga
 			/// <summary>なし</summary>
 			FALSE				= 0,
 			/// <summary>あり</summary>
-			TRUE				= 1
+			TRUE				= 1,
+			/// <summary>未所持</summary>
+			NONE				= FALSE
 		}
 
 		/// <summary>キャラクターパラメーター名</summary>
@@ -335,7 +339,11 @@ namespace Saga
 			/// The value 8 is skipped; CHARA is 9.
 			/// </summary>
 			CHARA				= 9,						// キャラクター紹介
-			CHARA_GET			= 10						// キャラクター獲得
+			CHARA_GET			= 10,						// キャラクター獲得
+			/// <summary>配置</summary>
+			POSITION			= PARTY_JOIN,
+			/// <summary>ホーム待機</summary>
+			HOME_WAIT			= HOME
 		}
 	};
 }

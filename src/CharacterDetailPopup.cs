@@ -31,7 +31,7 @@ namespace Saga{
 		/// Builds the popup, fills it and only then attaches it under _parent with local layout
 		/// kept (worldPositionStays false), so the 1100x640 size is not rescaled by the parent.
 		/// </summary>
-		public static CharacterDetailPopup Show(Character _character, Transform _parent, Action _resultCallback, bool _isHiddenEquipmentTab = false, bool _isCharacter3d = true)
+		public static CharacterDetailPopup Show(Character _character, Transform _parent, Action _resultCallback = null, bool _isHiddenEquipmentTab = false, bool _isCharacter3d = true)
 		{
 			CharacterDetailPopup popup = Create(1100, 640, (GameObject _gameObject) => {
 				return _gameObject.AddComponent<CharacterDetailPopup>();

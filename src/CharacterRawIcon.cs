@@ -3,7 +3,6 @@
 /// </summary>
 namespace Saga
 {
-    using Saga.Utils.ExtensionMethods;
     using UnityEngine;
     using UnityEngine.UI;
     using System;
@@ -37,6 +36,12 @@ namespace Saga
             RENTAL		= 1 << 13,
 			LIMIT_ICON	= 1 << 15,
 
+			NORMAL			= (FRAME | ICON),
+			STAR			= STARS,
+			JOB				= FORMATION,
+			RARITY			= FRAME,
+			ULTIMATE_BURST	= LIMIT_ICON,
+
             SIMPLE_ICON			= (FRAME | ICON),
 			SIMPLE_STAR_ICON	= (FRAME | ICON | STARS),
 			BATTLE_ICON			= (FRAME | ICON | FORMATION | STARS),
@@ -55,7 +60,8 @@ namespace Saga
 		{
 			NORMAL, // 白
 			DANGER, // 赤
-			DISABLE // 灰色
+			DISABLE, // 灰色
+			GRAY = DISABLE
 		}
 
         private Image characterSprite;

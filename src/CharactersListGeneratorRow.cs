@@ -13,7 +13,7 @@ namespace Saga
     /// One scroll row holding up to colCount character icons, refilled whenever the scroll assigns
     /// it a row index.
     /// </summary>
-    public class CharactersListGeneratorRow : UIBehaviour, Item
+    public class CharactersListGeneratorRow : UIBehaviour, InfiniteScrolls.Item
     {
         [SerializeField]private CharactersListGenerator generator;
         [SerializeField] private CharacterRawIcon.DefineParts defineParts = CharacterRawIcon.DefineParts.BASIC_ICON;

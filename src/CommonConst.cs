@@ -81,6 +81,16 @@ namespace Saga {
 		public const int EQUIPMENT_TYPE_GEAR		= 1;	// 装備_武器
 		public const int EQUIPMENT_TYPE_ACCESSORY	= 2;	// 装備_装飾品
 
+		/// <summary>
+		/// Equipment types by the kind of skill they carry: gear carries an auto skill and
+		/// accessories a passive skill.
+		/// </summary>
+		public enum EQUIPMENT_TYPE
+		{
+			AUTO_SKILL		= EQUIPMENT_TYPE_GEAR,
+			PASSIVE_SKILL	= EQUIPMENT_TYPE_ACCESSORY,
+		}
+
 		// 出現コンテンツ
 		public const int CONTENT_CATEGORY_NONE			= 0;	// なし
 		/// <summary>

@@ -67,7 +67,7 @@ namespace Saga
 							convertItem["after_type"].AsInt,
 							convertItem["after_id"].AsInt,
 							convertItem["after_amount"].AsInt,
-							UIRoot.transform).gameObject);
+							UIRoot.transform, null).gameObject);
 				}
 			}
 		}

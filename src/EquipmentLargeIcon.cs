@@ -45,7 +45,7 @@ namespace Saga
 		public UnityAction<EquipmentLargeIcon, Equipment> clickAction { get; protected set; }
 		public UnityAction<EquipmentLargeIcon, Equipment> longPressAction { get; protected set; }
 		public bool isLoading { get; protected set; }
-		[SerializeField] public Animator animator{ get; protected set; }
+		[field: SerializeField] public Animator animator{ get; protected set; }
 		//--------------------------------------------------------
 		/**
 		 * 字義通り。

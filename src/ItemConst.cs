@@ -34,7 +34,20 @@ namespace Saga
 			/// <summary>オーブ・コア系</summary>
 			ORB_AND_CORE	= 6,
 			/// <summary>フラグメント系</summary>
-			ORB_AND_CORE_FRAGMENT	= 7
+			ORB_AND_CORE_FRAGMENT	= 7,
+			/// <summary>敵トークン</summary>
+			ENEMY_TOKEN	= 8
+		}
+
+		/// <summary>
+		/// Content types of icons, as ItemHelper.CreateIcon takes them.
+		/// </summary>
+		public class TYPE
+		{
+			public const int MANA		= CommonConst.CONTENT_TYPE_MANA;
+			public const int GEM		= CommonConst.CONTENT_TYPE_GEM;
+			public const int TOKEN		= CommonConst.CONTENT_TYPE_TOKEN;
+			public const int STAMINA	= CommonConst.CONTENT_TYPE_STAMINA;
 		}
 
 		/// <summary>オーブ・コア系</summary>

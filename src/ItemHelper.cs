@@ -5,6 +5,14 @@ namespace Saga
 	public static class ItemHelper
 	{
 		private static string	PATH	= "UI/Common/ItemIcon";
+
+		/// <summary>
+		/// Content types of icons, as CreateIcon takes them.
+		/// </summary>
+		public static class ItemType
+		{
+			public const int Money	= CommonConst.CONTENT_TYPE_GEM;
+		}
 		
 		
 // 指定ItemIconの作成

@@ -45,6 +45,14 @@ namespace Saga
             LONG_PRESS      // 長押し
         }
 
+        /// <summary>
+        /// Content types, as Initialize takes them.
+        /// </summary>
+        public class CATEGORY
+        {
+            public const int TOKEN = CommonConst.CONTENT_TYPE_TOKEN;
+        }
+
         public class Contents
         {
             public int type;

@@ -7,13 +7,13 @@ namespace Saga {
 	/// <summary>
 	/// One scroll row holding colCount ItemIcons; registers itself with the generator on Awake.
 	/// </summary>
-	public class ItemsListGeneratorRow : UnityEngine.EventSystems.UIBehaviour, Item {
+	public class ItemsListGeneratorRow : UnityEngine.EventSystems.UIBehaviour, InfiniteScrolls.Item {
 		[SerializeField] ItemsListGenerator generator;
 		[SerializeField] GameObject baseObject;
 		[SerializeField] ItemIcon.DefineParts defineParts;
 		RectTransform rectTransform;
 		List<ItemIcon> children = new List<ItemIcon>();
-		List<global::Item> items = new List<global::Item>();
+		List<Item> items = new List<Item>();
 
 		protected override void Awake () {
 			base.Awake();
@@ -63,7 +63,7 @@ namespace Saga {
 				if(i < this.items.Count)
 				{
 					child.gameObject.SetActive(true);
-					child.Initialize(this.items[i], this.defineParts);
+					child.Initialize(this.items[i], this.defineParts, false);
 					generator.CallOnPostUpdateItem(child, this.items[i]);
 				}
 				else
@@ -74,9 +74,9 @@ namespace Saga {
 		}
 
 		public ItemIcon GetItemByUniqueId(int _uniqueId) {
-			global::Item item = null;
+			Item item = null;
 			// With duplicate ids the last match wins; no match passes null on, which gives null.
-			foreach (global::Item i in items) {
+			foreach (Item i in items) {
                 if (i.id != _uniqueId) {
                 } else {
                     item = i;
@@ -85,7 +85,7 @@ namespace Saga {
 			return GetItemByItem(item);
 		}
 
-		public ItemIcon GetItemByItem(global::Item _item) {
+		public ItemIcon GetItemByItem(Item _item) {
 			int index = items.IndexOf(_item);
 			if (index == -1) 
 				return null;

@@ -282,7 +282,7 @@ namespace Saga
 			/// </summary>
 			public override GameObject CreateIconObject()
 			{
-				icon = CharacterHelper.CreateIcon(character, CharacterRawIcon.DefineParts.PARTY_FORMATION_ICON);
+				icon = CharacterHelper.CreateIcon(character, CharacterRawIcon.DefineParts.PARTY_FORMATION_ICON, false);
 				icon.ChangeScale(1.4f);
 
 				iconObject = icon.gameObject;
@@ -344,7 +344,7 @@ namespace Saga
 			/// </summary>
 			public override GameObject CreateIconObject()
 			{
-				icon = CharacterHelper.CreateIcon(character, CharacterRawIcon.DefineParts.PARTY_FORMATION_ICON);
+				icon = CharacterHelper.CreateIcon(character, CharacterRawIcon.DefineParts.PARTY_FORMATION_ICON, false);
 				icon.ChangeScale(1.4f);
 
 				// 傭兵用UIの生成

@@ -10,6 +10,11 @@ namespace Saga
     public class Token : IDisposable
     {
 		/// <summary>
+		/// Id of the token that selling equipment pays.
+		/// </summary>
+		public const int ID = 5002;
+
+		/// <summary>
 		/// Maps token id to amount. Ids not yet received are absent, and Get reports them as -1.
 		/// </summary>
 		private Dictionary<int, int> datas = new Dictionary<int, int>();

@@ -162,9 +162,9 @@ namespace Saga.Characters
 			var c = (this.characterActor.controller as CharacterBaseController);
 			GameObject ccc = GameObject.Find("CharacterRenderCamera");
 			if(c.model.info.Has )
-				c.view.SetResumeColor();
+				c.view.SetResumeColor(2);
 			else
-				c.view.SetPauseColor();
+				c.view.SetPauseColor(2);
 			ccc.SetActive(true);
 
 			var cccPos = ccc.transform.position;
