@@ -126,12 +126,12 @@ namespace Saga
                             {
                                 //0秒以下になったらイベント実行、ステートを「イベント中」に変更
                                 data.startInterval = 0;
-                                data.state = BattleCameraController.EventState.RUN;
+                                data.state = 1;
                                 if (data.action != null)
                                 {
                                     data.action(() =>
                                     {
-                                        data.state = BattleCameraController.EventState.END;
+                                        data.state = 2;
                                     });
                                 }
                             }
@@ -139,7 +139,7 @@ namespace Saga
                         break;
 
                     //イベント終了
-                    case BattleCameraController.EventState.END:
+                    case 2:
                         {
                             // After the action reports END, the event stays for endInterval
                             // seconds, which keeps its priority slot blocked until it is removed.
@@ -282,7 +282,7 @@ namespace Saga
         public void SetAttackEvent(CharacterBaseView _targetView, bool _isActionSkill = false)
         {
             // Normal attacks use the ATTACK slot and special moves use ACTION_SKILL.
-            BattleCameraController.EventPriority priority = !_isActionSkill ? BattleCameraController.EventPriority.ATTACK : BattleCameraController.EventPriority.ACTION_SKILL;
+            BattleCameraController.EventPriority priority = !_isActionSkill ? BattleCameraController.EventPriority.AUTO_SKILL : BattleCameraController.EventPriority.ACTION_SKILL;
 
             // A normal attack never interrupts a running skill or auto-skill shot, but a special
             // move replaces whatever is queued.

@@ -812,7 +812,7 @@ namespace Saga
 		 */
 		public override int BattleId
 		{
-			get { return (int)BattleConst.BATTLE_TYPE.CONNECT; }
+			get { return BattleConst.BATTLE_ID_CONNECT; }
 		}
 
 

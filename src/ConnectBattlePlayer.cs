@@ -179,7 +179,7 @@ namespace Saga {
                 // left as they are, so Actors still lists these actors afterwards.
                 var view = this.actorListCopy[i].view as CharacterBaseView;
                 if (view != null) {
-                    view.Dispose();
+                    view.Dispose(false);
                 }
             }
         }

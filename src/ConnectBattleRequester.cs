@@ -101,14 +101,14 @@ namespace Saga {
 			if (this.notifyHandler == null) {
 				this.notifyHandler = new NotifyHandler();
 			}
-			this.notifyHandler.AddListener(_listener);
+			this.notifyHandler.AddListener((NotifyHandler.INotifyListener)_listener);
 		}
 		/// <summary>
 		/// リスナーの削除
 		/// </summary>
 		public void RemoveListener(object _listener) {
 			if (this.notifyHandler != null) {
-				this.notifyHandler.RemoveListener(_listener);
+				this.notifyHandler.RemoveListener((NotifyHandler.INotifyListener)_listener);
 			}
 		}
 		/// <summary>
@@ -212,7 +212,7 @@ namespace Saga {
 				string message = I18n.Instance.t("error_connection", "error");
 				if (_msg.StateCode == PacketResponse.TIMEOUT_ERROR.Code) {
 					message = I18n.Instance.t("error_timeout", "error");
-				} else if ( _msg.StateCode == PacketResponse.INVALID_ROOM.Code || _msg.SendState == PacketResponse.BATTLE_FINISHED.Code) {
+				} else if ( _msg.StateCode == PacketResponse.INVALID_ROOM.Code || _msg.StateCode == PacketResponse.BATTLE_FINISHED.Code) {
 					message = I18n.Instance.t("error_battle_finished", "error");
 				} else if ( _msg.StateCode == PacketResponse.EXCEED_ENTRY_LIMIT.Code) {
 					message = I18n.Instance.t("error_reached_capacity", "error");

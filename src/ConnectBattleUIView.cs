@@ -7,7 +7,6 @@ namespace Saga
 	using UnityEngine;
 	using UnityEngine.EventSystems;
 	using Tutorials;
-	using UI.Popup;
 
 	#region MonoBehaviour
 
@@ -456,7 +455,7 @@ namespace Saga
 			resultView.Show();
 
 			// バトルリザルトの演出完了まで待機
-			while (resultView.step != ConnectBattleResultUIView.STEP.RESULT)
+			while (resultView.step != ConnectBattleResultUIView.STEP.SHOW_RESULT)
 			{
 				yield return null;
 			}
@@ -785,7 +784,7 @@ namespace Saga
 			}
 
 			// ロード中非表示のステータスもいったん追加し、ロード終了時に反映.
-			standbyView.AddPlayer(_playerId, _name, _level, _iconId, _frameId);
+			standbyView.AddPlayer(_playerId, _name, _level, _iconId, _frameId, _isLocal);
 
 			var ui = PlayerUIView.Create(_playerId, _name, _level, _iconId, _frameId, _isLocal, _placement);
 			ui.transform.SetParent(headerArea.transform, false);
