@@ -3345,7 +3345,7 @@ namespace Saga
 			{
 				return;
 			}
-			for (int i = 0; i < this.model.partyManager.playerParty.Count; i++)
+			for (int i = 0; i < this.model.partyManager.enemyParty.Count; i++)
 			{
 				Actor actor = this.model.partyManager.enemyParty[i];
 				if (actor != null)

@@ -131,7 +131,7 @@ namespace Saga {
 			// works because the coroutine is started by name.
 			this.StopCoroutine("SendConnectBattleEntryReservation");
 			this.notifyHandler.Notify<IConnectBattleListener>((_listener) => _listener.NotifyRequestConnectBattleJoin((_result) => {
-				if (_result == (int)MessageBoxConst.MsgBoxResult.OK) {
+				if (_result == 1) {
 					this.StartCoroutine("SendConnectBattleEntryReservation", _request);
 				}
 			}));
@@ -156,7 +156,7 @@ namespace Saga {
 			this.suspendedData.Clear();
 			this.suspendedData = null;
 			this.notifyHandler.Notify<IConnectBattleListener>((_listener) => _listener.NotifyRequestConnectBattleJoin((_result) => {
-				if (_result == (int)MessageBoxConst.MsgBoxResult.OK) {
+				if (_result == 1) {
 					this.StartCoroutine("SendConnectBattleEntryReservation", temp);
 				}
 			}));
