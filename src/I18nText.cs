@@ -49,10 +49,10 @@ namespace Saga
             string result = I18n.Instance.t(this.key, file);
             foreach (string key in replaceDictionary.Keys)
             {
-                // Each key is inserted into a regular expression and each value is used as a
-                // replacement pattern, so characters such as '.' or '$' are interpreted by Regex.
+                // Each "{key}" is matched literally and each value is used as a replacement
+                // pattern, so '$' in a value is interpreted by Regex.
                 // Example: {"n":"3"} turns "x{n}" into "x3".
-                result = Regex.Replace(result, "{" + key + "}", replaceDictionary[key]);
+                result = Regex.Replace(result, Regex.Escape("{" + key + "}"), replaceDictionary[key]);
             }
             text = result;
         }
