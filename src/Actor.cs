@@ -14,6 +14,8 @@ namespace Saga
 			NONE		= 0,
 			SKILL		= 2,
 			UI_PAUSE	= 4,
+			/// <summary>The pause a skill puts the battle in.</summary>
+			USE_SKILL_PAUSE	= SKILL,
 		}
 
 		public ActorModel model;

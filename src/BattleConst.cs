@@ -25,6 +25,13 @@ namespace Saga
 		public const int 			BATTLE_ID_ARENA				= 5;		// アリーナ
 		public const int 			BATTLE_ID_CONNECT			= 6;		// 共闘
 
+		/// <summary>戦闘種類</summary>
+		public enum BATTLE_TYPE
+		{
+			/// <summary>共闘</summary>
+			CONNECT	= BATTLE_ID_CONNECT
+		}
+
 		// 距離
 		public const float			RANGE_FRONT					= 1.4f;		// 前衛
 		public const float			RANGE_MAGIC					= 3.5f;		// 魔導
@@ -200,6 +207,8 @@ namespace Saga
 		{
 			/// <summary>なし</summary>
 			NONE	= 0,
+			/// <summary>通常</summary>
+			NORMAL	= NONE,
 			/// <summary>奥義</summary>
 			BURST	= 1
 		}
@@ -207,6 +216,8 @@ namespace Saga
 		/// <summary>攻撃タイプ</summary>
 		public enum AttackType
 		{
+			/// <summary>なし</summary>
+			NONE			= 0,
 			/// <summary>物理</summary>
 			PHYSICAL		= 1,
 			/// <summary>魔導</summary>
@@ -258,12 +269,18 @@ namespace Saga
 			/// <summary>プレイヤー側</summary>
 			PLAYER	= 1,
 			/// <summary>敵側</summary>
-			ENEMY	= 2
+			ENEMY	= 2,
+			/// <summary>敵側ミラー</summary>
+			ENEMY_MIRROR	= 3,
+			/// <summary>味方側ミラー</summary>
+			ALLY_MIRRLE	= 4
 		}
 
 		/// <summary>カメラタイプ</summary>
 		public enum CameraType
 		{
+			/// <summary>なし</summary>
+			NONE	= 0,
 			/// <summary>通常</summary>
 			ACTIVE	= 1,
 			/// <summary>ターゲット</summary>
@@ -392,6 +409,8 @@ namespace Saga
 		{
 			/// <summary>なし</summary>
 			NONE				= 0,
+			/// <summary>初期値</summary>
+			DEFAULT				= NONE,
 			/// <summary> 戦闘WAVE中</summary>
 			BATTLE_WAVE			= 1,
 			/// <summary> 必殺技発動中</summary>
@@ -417,6 +436,8 @@ namespace Saga
 		{
 			/// <summary> なし</summary>
 			NONE				= 0,
+			/// <summary>初期値</summary>
+			DEFAULT				= NONE,
 			/// <summary> 戦闘WAVEの準備</summary>
 			BATTLE_WAVE_INIT	= 1,
 			/// <summary> 戦闘WAVE中</summary>

@@ -27,7 +27,9 @@ public class BattleResultUIView : MonoBehaviour, IDisposable {
 		SHOW_PLAYER_EXP,
 		SHOW_CHARACTERS,
 		SHOW_CHARACTERS_LEVELUP,
-		SHOW_ITEMS
+		SHOW_ITEMS,
+		/// <summary>Player result shown: the step where the player level-up is checked.</summary>
+		RESULT = SHOW_CHARACTERS
 	}
 
 	/// <summary>

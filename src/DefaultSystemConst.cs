@@ -135,7 +135,13 @@ namespace Saga
             INVALID_DOT_DARKNESS = 2111, // 闇スリップダメージ無効
             INVINCIBLE = 2112, // 無敵
             COUNTER_ATTACK = 2113, // 反撃
-            INVALID_ALL = 2114 // 状態異常無効
+            INVALID_ALL = 2114, // 状態異常無効
+
+            // ステータス変化アイコンの基準値
+            INVALID = INVALID_ALL, // 属性耐性
+            ATK_UP = 2049, // 一時バフ（BUFF）
+            ATK_DOWN = 2057, // 一時デバフ（DEBUFF）
+            BUFF = 2076 // パッシブバフ（PASSIVE_BUFF）
         }
         //防御にかかわる状態異常
         public static List<StatusAliment> ShieldsGroup = new List<StatusAliment>
@@ -270,6 +276,7 @@ namespace Saga
         // アニメーションタイプ
         public enum AnimType
         {
+            NONE = -1,
             ACTION = 0,
             AUTO_01 = 1,
             AUTO_02 = 2,
@@ -287,7 +294,8 @@ namespace Saga
             GIANT = 1 << 6,
             MONSTER = 1 << 7,
             GROUND = 1 << 8,
-            AVIATION = 1 << 9
+            AVIATION = 1 << 9,
+            ALL = GOD | HUMAN | ELF | DWARF | THERIANTHROPY | GIANT | MONSTER | GROUND | AVIATION
         }
 
         // 盾無種類
