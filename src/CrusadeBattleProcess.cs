@@ -15,7 +15,7 @@ namespace Saga
 
 		private SessionBase.EventHandler packetDispatchHandler;
 
-		Hashtable battleData = new Hashtable();
+		Dictionary<string, object> battleData = new Dictionary<string, object>();
 
 		public CrusadeBattleProcess()
 		{

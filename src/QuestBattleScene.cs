@@ -208,7 +208,7 @@ namespace Saga
 		{
 			string stagePath = STAGE_PATH + _stageId;
 			bool isLoaded = false;
-			Singleton<ResourceManager>.Instance.GetAssetBundle(stagePath, AssetType.COMMON, false, delegate(Object _asset)
+			Singleton<ResourceManager>.Instance.GetAssetBundle(new Dictionary<string, AssetType> { { stagePath, AssetType.COMMON } }, false, delegate(string[] _paths)
 			{
 				isLoaded = true;
 			});

@@ -46,7 +46,7 @@ namespace Saga
 
 		public void Initialize ()
 		{
-			if (I18n.Instance.IsLoaded("quest")) {
+			if (!I18n.Instance.IsLoaded("quest")) {
 				I18n.Instance.Load("quest");
 			}
 			// Clearing everything makes IsInitialized false until the next GET_MAP reply arrives.

@@ -370,7 +370,7 @@ namespace Saga
 					_commands.AddRange(any);
 					// Camera shake only follows hits by friendly attackers that produced at least
 					// one command.
-					if (isCameraShake && attacker.partyType == PartyType.FRIEND)
+					if (isCameraShake && attacker.partyType == CharacterConst.PartyType.PLAYER)
 					{
 						cameraShake = true;
 					}
