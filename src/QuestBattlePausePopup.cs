@@ -42,8 +42,8 @@ namespace Saga
 			debugMenu = content.transform.Find("Debug").gameObject;
 			// Debug buttons get listeners only in debug builds, so their keys never fire in
 			// release builds even if handlers are registered.
-			debugMenu.SetActive(Saga.Debug.isDebugBuild);
-			if (Saga.Debug.isDebugBuild)
+			debugMenu.SetActive(Debug.isDebugBuild);
+			if (Debug.isDebugBuild)
 			{
 				debugMenu.transform.Find("ButtonStatus").GetComponent<Button>().onClick.AddListener(() => { ButtonAction("ButtonStatus"); });
 				debugMenu.transform.Find("ButtonSkillCharge").GetComponent<Button>().onClick.AddListener(() => { ButtonAction("ButtonSkillCharge"); });
