@@ -95,7 +95,7 @@ namespace Saga
 						return true;
 					case ProcessId.SYNC_USER :
 						this.syncUserFlag = true;
-						Authentication.Instance.Auth(this.authUrl);
+						Authentication.Instance.Auth(this.authUrl, null);
 						return true;
 					}
 				}

@@ -27,25 +27,12 @@ namespace Saga
 			AUTO_UPDATE_DISTANCE,
 			/// <summary>これ以上の優先度は下位イベントの追加を止める</summary>
 			CANCEL_BORDER = 0x0A,
-			/// <summary>通常攻撃時カメラ</summary>
-			ATTACK,
 			/// <summary>攻撃時カメラ</summary>
 			AUTO_SKILL,
 			/// <summary>アクションスキル中カメラ</summary>
 			ACTION_SKILL,
 			/// <summary>ウェーブ初期化時</summary>
 			WAVE_INIT,
-		}
-
-		/// <summary>
-		/// Values of CameraEvent.state.
-		/// </summary>
-		public static class EventState
-		{
-			/// <summary>アクション実行中</summary>
-			public const int RUN = 1;
-			/// <summary>アクション完了後の待機</summary>
-			public const int END = 2;
 		}
 
 		// タイミング管理用

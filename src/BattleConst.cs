@@ -25,13 +25,6 @@ namespace Saga
 		public const int 			BATTLE_ID_ARENA				= 5;		// アリーナ
 		public const int 			BATTLE_ID_CONNECT			= 6;		// 共闘
 
-		/// <summary>戦闘種類</summary>
-		public enum BATTLE_TYPE
-		{
-			/// <summary>共闘</summary>
-			CONNECT	= BATTLE_ID_CONNECT
-		}
-
 		// 距離
 		public const float			RANGE_FRONT					= 1.4f;		// 前衛
 		public const float			RANGE_MAGIC					= 3.5f;		// 魔導

@@ -27,9 +27,7 @@ public class BattleResultUIView : MonoBehaviour, IDisposable {
 		SHOW_PLAYER_EXP,
 		SHOW_CHARACTERS,
 		SHOW_CHARACTERS_LEVELUP,
-		SHOW_ITEMS,
-		/// <summary>Player result shown: the step where the player level-up is checked.</summary>
-		RESULT = SHOW_CHARACTERS
+		SHOW_ITEMS
 	}
 
 	/// <summary>

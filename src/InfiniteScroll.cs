@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Saga.InfiniteScrolls;
+
 
 namespace Saga.InfiniteScrolls
 {
@@ -134,7 +134,7 @@ namespace Saga
 				{
 					continue;
 				}
-				foreach (Item item in row.GetComponents<Item>())
+				foreach (InfiniteScrolls.Item item in row.GetComponents<InfiniteScrolls.Item>())
 				{
 					item.UpdateItem(index);
 				}

@@ -860,9 +860,9 @@ namespace Saga
 
         public void CheckAssetBundles()
         {
-            // Starts an update check only from the NONE state, so repeated calls while a check or
+            // Starts an update check only from the UNCHECKED state, so repeated calls while a check or
             // update is running do nothing.
-            if (this.abm.updateInfo.state == AssetBundleManager.UpdateInfomation.State.NONE)
+            if (this.abm.updateInfo.state == AssetBundleManager.UpdateState.UNCHECKED)
             {
                 this.abm.CheckUpdate();
             }

@@ -114,7 +114,7 @@ namespace Saga
 			this.packetDispatchHandler			= Network.Instance.GetPacketHandler(this);
 			Network.Instance.RegisterPacketHandler(this.packetDispatchHandler);
 
-			NativePluginManager.Instance.Initialize(NativePluginManager.NativePluginFeatures.USE_GAME_SERVICE);
+			NativePluginManager.Instance.Initialize(NativePluginManager.NativePluginFeatures.GAME_SERVICES);
 			string hit1stLoginCancelGameServicesFlg = EncryptedPlayerPrefs.GetString("first_login_cancel_gameservices", string.Empty);
 			// Game services sign-in is skipped once the first-login cancel flag has been stored.
 			if (string.IsNullOrEmpty(hit1stLoginCancelGameServicesFlg))
@@ -250,14 +250,14 @@ namespace Saga
 			// for First installation, try to update 
 			Singleton<ResourceManager>.Instance.ResetState();
 
-			// A check is started only from WAIT; the loop then waits until the check finishes in
+			// A check is started only from UNCHECKED; the loop then waits until the check finishes in
 			// any other state.
-			if(Singleton<ResourceManager>.Instance.GetUpdateState().state == AssetBundleManager.UpdateState.WAIT)
+			if(Singleton<ResourceManager>.Instance.GetUpdateState().state == AssetBundleManager.UpdateState.UNCHECKED)
 			{
 				Singleton<ResourceManager>.Instance.CheckAssetBundles();
 			}
 
-			while (Singleton<ResourceManager>.Instance.GetUpdateState().state == AssetBundleManager.UpdateState.WAIT
+			while (Singleton<ResourceManager>.Instance.GetUpdateState().state == AssetBundleManager.UpdateState.UNCHECKED
 			    || Singleton<ResourceManager>.Instance.GetUpdateState().state == AssetBundleManager.UpdateState.UPDATE_CHECKING)
 			{
 				yield return null;

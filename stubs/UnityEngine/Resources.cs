@@ -132,6 +132,17 @@ namespace UnityEngine
 				.ToArray();
 		}
 
+		/// <summary>The engine's built-in assets (a default font or mesh) are blank placeholders.</summary>
+		public static Object GetBuiltinResource(Type _type, string _path)
+		{
+			return Load("builtin/" + _path, _type);
+		}
+
+		public static T GetBuiltinResource<T>(string _path) where T : Object
+		{
+			return (T)GetBuiltinResource(typeof(T), _path);
+		}
+
 		public static AsyncOperation UnloadUnusedAssets()
 		{
 			return new AsyncOperation(true);

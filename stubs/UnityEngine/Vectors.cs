@@ -270,6 +270,7 @@ namespace UnityEngine
 		public static bool operator ==(Vector4 _a, Vector4 _b) { return _a.Equals(_b); }
 		public static bool operator !=(Vector4 _a, Vector4 _b) { return !_a.Equals(_b); }
 		public static implicit operator Vector4(Vector3 _v) { return new Vector4(_v.x, _v.y, _v.z, 0f); }
+		public static implicit operator Vector4(Vector2 _v) { return new Vector4(_v.x, _v.y, 0f, 0f); }
 		public static implicit operator Vector3(Vector4 _v) { return new Vector3(_v.x, _v.y, _v.z); }
 
 		public bool Equals(Vector4 _other) { return this.x.Equals(_other.x) && this.y.Equals(_other.y) && this.z.Equals(_other.z) && this.w.Equals(_other.w); }

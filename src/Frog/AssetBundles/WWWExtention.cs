@@ -25,7 +25,8 @@ namespace Frog.AssetBundles {
             NONE,
             UNDEFINED,
             TIMEOUT,
-            NOT_FOUND
+            NOT_FOUND,
+            INTERRUPT
         }
 
         /// <summary>
