@@ -29,7 +29,7 @@ namespace Host
 			StandInServers servers = null;
 			if (authUrl == null)
 			{
-				servers = StandInServers.Start(new ServerSettings());
+				servers = StandInServers.Start(new ServerSettings { Log = _line => Console.Error.WriteLine("[server] " + _line) });
 				authUrl = servers.AuthUrl;
 			}
 
@@ -68,7 +68,7 @@ namespace Host
 					}
 					catch (Exception e)
 					{
-						Console.WriteLine((e.InnerException ?? e).Message);
+						Console.WriteLine((e.InnerException ?? e).ToString());
 					}
 				}
 				player.Step();

@@ -90,7 +90,7 @@ namespace Saga
 		public void Connect()
 		{
 			this.closing = false;
-			this.socket.ConnectAsync();
+			System.Threading.Tasks.Task.Run(() => this.socket.Connect());
 		}
 
 		public void Close()
@@ -102,7 +102,7 @@ namespace Saga
 			}
 			if (this.socket.ReadyState == WebSocketState.Open || this.socket.ReadyState == WebSocketState.Connecting)
 			{
-				this.socket.CloseAsync();
+				System.Threading.Tasks.Task.Run(() => this.socket.Close());
 			}
 		}
 

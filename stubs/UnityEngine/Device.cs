@@ -1,41 +1,91 @@
-// Stand-in for Unity's device-side members (Android Java bridge, movies, on-screen keyboard,
-// clipboard): a desktop device has no Java classes, plays no movie and types nothing.
+// Stand-in for Unity's device-side members (the Android Java bridge of a plain Android device,
+// movies, on-screen keyboard, clipboard): it plays no movie and types nothing.
 using System;
 
 namespace UnityEngine
 {
+	/// <summary>
+	/// A Java object of the stand-in Android device. The device answers the few members the game
+	/// reads: external storage (a folder in the data folder, always mounted), the activity's
+	/// launch intent (its data string is the deep link the host started with, if any) and the
+	/// clipboard; any other member answers a default value or a blank object.
+	/// </summary>
 	public class AndroidJavaObject : IDisposable
 	{
+		private const string MEDIA_MOUNTED = "mounted";
+
+		/// <summary>The deep link the app was started with (an intent's data string).</summary>
+		public static string LaunchDataString { get; set; }
+
+		private readonly string path;
+
 		public AndroidJavaObject(string _className, params object[] _args)
 		{
 		}
 
+		private AndroidJavaObject(string _className, string _path) : this(_className)
+		{
+			this.path = _path;
+		}
+
+		private static object Answer(string _member, Type _type, object[] _args)
+		{
+			switch (_member)
+			{
+				case "MEDIA_MOUNTED":
+				case "getExternalStorageState":
+					return MEDIA_MOUNTED;
+				case "getExternalStorageDirectory":
+					string sdcard = System.IO.Path.Combine(StandIn.Engine.DataPath, "sdcard");
+					System.IO.Directory.CreateDirectory(sdcard);
+					return new AndroidJavaObject("java.io.File", sdcard);
+				case "getDataString":
+					return LaunchDataString;
+				case "SetClipBoard":
+					GUIUtility.systemCopyBuffer = _args.Length > 0 ? Convert.ToString(_args[0]) : string.Empty;
+					return null;
+			}
+			return typeof(AndroidJavaObject).IsAssignableFrom(_type) ? new AndroidJavaObject(_member) : null;
+		}
+
+		private T Get<T>(string _member, object[] _args)
+		{
+			if (_member == "getCanonicalPath" && this.path != null)
+			{
+				return (T)(object)this.path;
+			}
+			object answer = Answer(_member, typeof(T), _args);
+			return answer is T ? (T)answer : default(T);
+		}
+
 		public T Call<T>(string _methodName, params object[] _args)
 		{
-			return default(T);
+			return this.Get<T>(_methodName, _args);
 		}
 
 		public void Call(string _methodName, params object[] _args)
 		{
+			this.Get<object>(_methodName, _args);
 		}
 
 		public T CallStatic<T>(string _methodName, params object[] _args)
 		{
-			return default(T);
+			return this.Get<T>(_methodName, _args);
 		}
 
 		public void CallStatic(string _methodName, params object[] _args)
 		{
+			this.Get<object>(_methodName, _args);
 		}
 
 		public T Get<T>(string _fieldName)
 		{
-			return default(T);
+			return this.Get<T>(_fieldName, new object[0]);
 		}
 
 		public T GetStatic<T>(string _fieldName)
 		{
-			return default(T);
+			return this.Get<T>(_fieldName, new object[0]);
 		}
 
 		public void Dispose()

@@ -17,7 +17,6 @@ namespace UnityEngine
 		internal bool isAsset;
 		/// <summary>A blank placeholder (missing scene wiring or art): lookups on it answer with blanks.</summary>
 		internal bool isPlaceholder;
-		internal int placeholderDepth;
 
 		public string tag = "Untagged";
 		public int layer;
@@ -116,6 +115,12 @@ namespace UnityEngine
 
 		public Component AddComponent(Type _type)
 		{
+			return this.AddComponent(_type, 1);
+		}
+
+		/// <summary>Adds the component; its empty fields are filled with blanks from the given depth.</summary>
+		internal Component AddComponent(Type _type, int _fillDepth)
+		{
 			if (_type == typeof(Transform) || _type == typeof(RectTransform))
 			{
 				return this.transformComponent;
@@ -128,7 +133,7 @@ namespace UnityEngine
 			Component component = (Component)Activator.CreateInstance(_type, true);
 			component.Attach(this);
 			this.ComponentList.Add(component);
-			Placeholders.Fill(component, this.isPlaceholder ? this.placeholderDepth + 1 : 1);
+			Placeholders.Fill(component, _fillDepth);
 			Lifecycle.ComponentAdded(component);
 			return component;
 		}

@@ -112,7 +112,7 @@ namespace UnityEngine.StandIn
 				}
 				if (_type == typeof(GameObject))
 				{
-					return BlankChild(_owner, _name, _depth).gameObject;
+					return BlankChild(_owner, _name).gameObject;
 				}
 				if (typeof(Component).IsAssignableFrom(_type))
 				{
@@ -121,8 +121,8 @@ namespace UnityEngine.StandIn
 					{
 						return null;
 					}
-					Transform child = BlankChild(_owner, _name, _depth);
-					return typeof(Transform).IsAssignableFrom(concrete) ? child : child.gameObject.AddComponent(concrete);
+					Transform child = BlankChild(_owner, _name);
+					return typeof(Transform).IsAssignableFrom(concrete) ? child : child.gameObject.AddComponent(concrete, _depth + 1);
 				}
 				return BlankAsset(_type, _name);
 			}
@@ -155,11 +155,10 @@ namespace UnityEngine.StandIn
 			return asset;
 		}
 
-		private static Transform BlankChild(GameObject _owner, string _name, int _depth)
+		private static Transform BlankChild(GameObject _owner, string _name)
 		{
 			GameObject child = new GameObject(_name, _owner.isAsset);
 			child.isPlaceholder = true;
-			child.placeholderDepth = _depth;
 			child.transform.SetParent(_owner.transform, false);
 			return child.transform;
 		}
@@ -176,7 +175,7 @@ namespace UnityEngine.StandIn
 				Transform next = current.FindExisting(part);
 				if (next == null)
 				{
-					next = BlankChild(current.gameObject, part, current.gameObject.placeholderDepth + 1);
+					next = BlankChild(current.gameObject, part);
 				}
 				current = next;
 			}
@@ -262,7 +261,6 @@ namespace UnityEngine.StandIn
 			copy.tag = _source.tag;
 			copy.layer = _source.layer;
 			copy.isPlaceholder = _source.isPlaceholder;
-			copy.placeholderDepth = _source.placeholderDepth;
 			_map[_source] = copy;
 			_map[_source.transform] = copy.transform;
 			Transform t = copy.transform;
