@@ -18,6 +18,39 @@ namespace GameServer
 		private readonly Dictionary<int, Player> players = new Dictionary<int, Player>();
 		private readonly Dictionary<string, Account> linkTokens = new Dictionary<string, Account>();
 		private int nextPlayerId;
+		private readonly Dictionary<string, object> dataFiles = new Dictionary<string, object>();
+
+		private static readonly List<System.Reflection.MethodInfo> newPlayerInits = FindNewPlayerInits();
+
+		private static List<System.Reflection.MethodInfo> FindNewPlayerInits()
+		{
+			List<System.Reflection.MethodInfo> found = new List<System.Reflection.MethodInfo>();
+			foreach (Type type in typeof(World).Assembly.GetTypes()) {
+				foreach (System.Reflection.MethodInfo method in type.GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly)) {
+					if (method.IsDefined(typeof(NewPlayerAttribute), false)) {
+						found.Add(method);
+					}
+				}
+			}
+			return found;
+		}
+
+		/// <summary>The folder the seed and the areas' data files are read from.</summary>
+		public string DataPath { get; set; }
+
+		/// <summary>
+		/// A data file of Data/ (an area's seed or table) as plain values (objects as
+		/// Dictionary&lt;string, object&gt;, arrays as List&lt;object&gt;), read once.
+		/// </summary>
+		public object ReadData(string _fileName)
+		{
+			object data;
+			if (!this.dataFiles.TryGetValue(_fileName, out data)) {
+				data = Json.Parse(File.ReadAllText(Path.Combine(this.DataPath, _fileName)));
+				this.dataFiles[_fileName] = data;
+			}
+			return data;
+		}
 
 		public World(Seed _seed, IDictionary<string, int> _tutorialVersions)
 		{
@@ -36,7 +69,9 @@ namespace GameServer
 		public static World Load(string _seedPath, IDictionary<string, int> _tutorialVersions)
 		{
 			Seed seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(_seedPath));
-			return new World(seed, _tutorialVersions);
+			World world = new World(seed, _tutorialVersions);
+			world.DataPath = Path.GetDirectoryName(Path.GetFullPath(_seedPath));
+			return world;
 		}
 
 		/// <summary>
@@ -45,6 +80,9 @@ namespace GameServer
 		public Account CreateAccount(string _timeZone, bool _beginnerTutorialUnfinished)
 		{
 			Player player = this.Seed.NewPlayer(this.nextPlayerId++);
+			foreach (System.Reflection.MethodInfo init in newPlayerInits) {
+				init.Invoke(null, new object[] { this, player });
+			}
 			foreach (KeyValuePair<string, int> tutorial in this.TutorialVersions) {
 				bool unfinished = _beginnerTutorialUnfinished && tutorial.Key == TutorialProgress.BEGINNER;
 				player.Tutorials[tutorial.Key] = new TutorialProgress {
@@ -111,29 +149,45 @@ namespace GameServer
 		public Player Player { get; set; }
 	}
 
-	public sealed class Player
+	/// <summary>
+	/// A player's state. Each area of the game keeps its own part of it in a partial file of its
+	/// own (Model/*.cs), and sets up a new player in a [NewPlayer] method.
+	/// </summary>
+	public sealed partial class Player
 	{
 		public int PlayerId { get; set; }
 
 		public string Name { get; set; }
 
+		public string Comment { get; set; } = string.Empty;
+
 		public int Level { get; set; }
 
+		/// <summary>Total experience.</summary>
 		public int Exp { get; set; }
 
 		public int Mana { get; set; }
 
-		public int Gem { get; set; }
+		public int GemFree { get; set; }
+
+		public int GemPaid { get; set; }
 
 		public int Stamina { get; set; }
 
 		public int StaminaMax { get; set; }
 
-		public List<CharacterRow> Characters { get; set; } = new List<CharacterRow>();
+		/// <summary>Seconds for one point of stamina to come back.</summary>
+		public int StaminaRecoverInterval { get; set; }
 
-		public List<ItemRow> Items { get; set; } = new List<ItemRow>();
+		public int EquipmentMax { get; set; }
 
-		public List<EquipmentRow> Equipments { get; set; } = new List<EquipmentRow>();
+		public int FollowLimit { get; set; }
+
+		public int IconId { get; set; }
+
+		public int IconFrameId { get; set; }
+
+		public int GuildId { get; set; }
 
 		/// <summary>Tutorial progress by tutorial name.</summary>
 		public Dictionary<string, TutorialProgress> Tutorials { get; set; } = new Dictionary<string, TutorialProgress>();
@@ -151,31 +205,7 @@ namespace GameServer
 		public int Phase { get; set; }
 	}
 
-	public sealed class CharacterRow
-	{
-		[JsonPropertyName("character_id")]
-		public int CharacterId { get; set; }
-
-		[JsonPropertyName("level")]
-		public int Level { get; set; }
-	}
-
-	public sealed class ItemRow
-	{
-		[JsonPropertyName("item_id")]
-		public int ItemId { get; set; }
-
-		[JsonPropertyName("amount")]
-		public int Amount { get; set; }
-	}
-
-	public sealed class EquipmentRow
-	{
-		[JsonPropertyName("equipment_id")]
-		public int EquipmentId { get; set; }
-	}
-
-	/// <summary>The contents of Data/seed.json: what every new player starts with.</summary>
+	/// <summary>The contents of Data/seed.json: what every new player starts with (the other areas' parts are in their own data files).</summary>
 	public sealed class Seed
 	{
 		[JsonPropertyName("time_zone")]
@@ -187,37 +217,25 @@ namespace GameServer
 		[JsonPropertyName("player")]
 		public SeedPlayer Player { get; set; } = new SeedPlayer();
 
-		[JsonPropertyName("characters")]
-		public List<CharacterRow> Characters { get; set; } = new List<CharacterRow>();
-
-		[JsonPropertyName("items")]
-		public List<ItemRow> Items { get; set; } = new List<ItemRow>();
-
-		[JsonPropertyName("equipments")]
-		public List<EquipmentRow> Equipments { get; set; } = new List<EquipmentRow>();
-
 		public Player NewPlayer(int _playerId)
 		{
-			Player player = new Player {
+			return new Player {
 				PlayerId = _playerId,
 				Name = this.Player.Name,
+				Comment = this.Player.Comment,
 				Level = this.Player.Level,
 				Exp = this.Player.Exp,
 				Mana = this.Player.Mana,
-				Gem = this.Player.Gem,
+				GemFree = this.Player.GemFree,
+				GemPaid = this.Player.GemPaid,
 				Stamina = this.Player.Stamina,
 				StaminaMax = this.Player.StaminaMax,
+				StaminaRecoverInterval = this.Player.StaminaRecoverInterval,
+				EquipmentMax = this.Player.EquipmentMax,
+				FollowLimit = this.Player.FollowLimit,
+				IconId = this.Player.IconId,
+				IconFrameId = this.Player.IconFrameId,
 			};
-			foreach (CharacterRow row in this.Characters) {
-				player.Characters.Add(new CharacterRow { CharacterId = row.CharacterId, Level = row.Level });
-			}
-			foreach (ItemRow row in this.Items) {
-				player.Items.Add(new ItemRow { ItemId = row.ItemId, Amount = row.Amount });
-			}
-			foreach (EquipmentRow row in this.Equipments) {
-				player.Equipments.Add(new EquipmentRow { EquipmentId = row.EquipmentId });
-			}
-			return player;
 		}
 	}
 
@@ -225,6 +243,9 @@ namespace GameServer
 	{
 		[JsonPropertyName("name")]
 		public string Name { get; set; } = "Player";
+
+		[JsonPropertyName("comment")]
+		public string Comment { get; set; } = string.Empty;
 
 		[JsonPropertyName("level")]
 		public int Level { get; set; } = 1;
@@ -235,13 +256,40 @@ namespace GameServer
 		[JsonPropertyName("mana")]
 		public int Mana { get; set; }
 
-		[JsonPropertyName("gem")]
-		public int Gem { get; set; }
+		[JsonPropertyName("gem_free")]
+		public int GemFree { get; set; }
+
+		[JsonPropertyName("gem_paid")]
+		public int GemPaid { get; set; }
 
 		[JsonPropertyName("stamina")]
 		public int Stamina { get; set; }
 
 		[JsonPropertyName("stamina_max")]
 		public int StaminaMax { get; set; }
+
+		[JsonPropertyName("stamina_recover_interval")]
+		public int StaminaRecoverInterval { get; set; } = 300;
+
+		[JsonPropertyName("equipment_max")]
+		public int EquipmentMax { get; set; } = 100;
+
+		[JsonPropertyName("follow_limit")]
+		public int FollowLimit { get; set; } = 30;
+
+		[JsonPropertyName("icon_id")]
+		public int IconId { get; set; }
+
+		[JsonPropertyName("icon_frame_id")]
+		public int IconFrameId { get; set; }
+	}
+
+	/// <summary>
+	/// Marks a method that sets up each new player's part of an area: <c>[NewPlayer] static void
+	/// Name(World _world, Player _player)</c>; found by reflection, run when an account is made.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class NewPlayerAttribute : Attribute
+	{
 	}
 }
