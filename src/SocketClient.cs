@@ -63,7 +63,10 @@ namespace Saga
 		public SocketClient(string _url)
 		{
 			this.socket = new WebSocket(_url);
-			this.socket.OnOpen += (sender, e) => this.Raise(this.Opened);
+			this.socket.Log.Output = (data, file) => { };
+			// Opened runs after the socket has finished opening: a reply that arrives while it
+			// opens would otherwise be queued to a path that .NET does not support.
+			this.socket.OnOpen += (sender, e) => ThreadPool.QueueUserWorkItem(_ => this.Raise(this.Opened));
 			this.socket.OnMessage += this.OnSocketMessage;
 			this.socket.OnClose += (sender, e) => {
 				if (!this.closing && !this.IsBackgroundPaused)

@@ -1,69 +1,121 @@
-// Stands in for a game server's socket endpoint: one websocket-sharp behaviour per client connection.
+// Stands in for a game server's socket endpoint: a WebSocket server on loopback (.NET's own
+// WebSockets over HttpListener); each connection turns binary frames into requests for the
+// dispatcher, and replies into binary frames.
 using System;
 using System.Collections.Generic;
-using WebSocketSharp;
-using WebSocketSharp.Server;
+using System.IO;
+using System.Net;
+using System.Net.WebSockets;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace GameServer
 {
-	/// <summary>
-	/// Turns binary frames into requests for the dispatcher, and replies into binary frames.
-	/// </summary>
-	internal sealed class Connection : WebSocketBehavior
+	internal sealed class SocketEndpoint : IDisposable
 	{
-		private StandInServers servers;
-		private ServerRole role;
-		private Session session;
+		private readonly StandInServers servers;
+		private readonly ServerRole role;
+		private readonly HttpListener listener = new HttpListener();
+		private int nextId;
 
-		/// <summary>Called by the WebSocket server on each new connection, before it opens.</summary>
-		public void Attach(StandInServers _servers, ServerRole _role)
+		public SocketEndpoint(StandInServers _servers, ServerRole _role, int _port)
 		{
 			this.servers = _servers;
 			this.role = _role;
+			this.listener.Prefixes.Add(string.Format("http://{0}:{1}/", StandInServers.HOST, _port));
+			this.listener.Start();
+			Task.Run(this.AcceptLoop);
 		}
 
-		protected override void OnOpen()
+		private async Task AcceptLoop()
 		{
-			this.session = new Session(this.servers, this.role, this.ID, this.SendBytes, this.CloseFromServer);
-			this.servers.AddSession(this.session);
-		}
-
-		protected override void OnMessage(MessageEventArgs _e)
-		{
-			if (!_e.IsBinary) {
-				this.servers.LogLine(string.Format("[{0}] ignored a non-binary frame", this.role));
-				return;
+			while (this.listener.IsListening) {
+				HttpListenerContext context;
+				try {
+					context = await this.listener.GetContextAsync();
+				}
+				catch (Exception) {
+					return;
+				}
+				if (!context.Request.IsWebSocketRequest) {
+					context.Response.StatusCode = 400;
+					context.Response.Close();
+					continue;
+				}
+				_ = Task.Run(() => this.Serve(context));
 			}
-			Dictionary<string, object> request;
+		}
+
+		private async Task Serve(HttpListenerContext _context)
+		{
+			WebSocket socket;
 			try {
-				request = Wire.Decode(_e.RawData);
+				socket = (await _context.AcceptWebSocketAsync(null)).WebSocket;
 			}
 			catch (Exception e) {
-				this.servers.LogLine(string.Format("[{0}] bad frame: {1}", this.role, e.Message));
+				this.servers.LogLine(string.Format("[{0}] websocket: {1}", this.role, e.Message));
 				return;
 			}
-			this.servers.Dispatcher.Dispatch(this.session, request);
-		}
-
-		protected override void OnClose(CloseEventArgs _e)
-		{
-			if (this.session != null) {
-				this.servers.RemoveSession(this.session);
+			object sendLock = new object();
+			Action<byte[]> send = _bytes => {
+				lock (sendLock) {
+					if (socket.State == WebSocketState.Open) {
+						socket.SendAsync(new ArraySegment<byte>(_bytes), WebSocketMessageType.Binary, true, CancellationToken.None).GetAwaiter().GetResult();
+					}
+				}
+			};
+			Action close = () => {
+				if (socket.State == WebSocketState.Open) {
+					socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None).GetAwaiter().GetResult();
+				}
+			};
+			Session session = new Session(this.servers, this.role, Interlocked.Increment(ref this.nextId).ToString(), send, close);
+			this.servers.AddSession(session);
+			try {
+				byte[] buffer = new byte[64 * 1024];
+				while (socket.State == WebSocketState.Open) {
+					using (MemoryStream message = new MemoryStream()) {
+						WebSocketReceiveResult result;
+						do {
+							result = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+							message.Write(buffer, 0, result.Count);
+						}
+						while (!result.EndOfMessage && result.MessageType != WebSocketMessageType.Close);
+						if (result.MessageType == WebSocketMessageType.Close) {
+							break;
+						}
+						if (result.MessageType != WebSocketMessageType.Binary) {
+							this.servers.LogLine(string.Format("[{0}] ignored a non-binary frame", this.role));
+							continue;
+						}
+						Dictionary<string, object> request;
+						try {
+							request = Wire.Decode(message.ToArray());
+						}
+						catch (Exception e) {
+							this.servers.LogLine(string.Format("[{0}] bad frame: {1}", this.role, e.Message));
+							continue;
+						}
+						this.servers.Dispatcher.Dispatch(session, request);
+					}
+				}
+			}
+			catch (Exception) {
+				// The client went away.
+			}
+			finally {
+				this.servers.RemoveSession(session);
+				socket.Dispose();
 			}
 		}
 
-		private void SendBytes(byte[] _bytes)
+		public void Dispose()
 		{
-			if (this.State != WebSocketState.Open) {
-				return;
+			try {
+				this.listener.Stop();
+				this.listener.Close();
 			}
-			this.Send(_bytes);
-		}
-
-		private void CloseFromServer()
-		{
-			if (this.State == WebSocketState.Open) {
-				this.Sessions.CloseSession(this.ID);
+			catch (Exception) {
 			}
 		}
 	}

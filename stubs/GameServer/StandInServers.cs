@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.Json;
-using WebSocketSharp.Server;
 
 namespace GameServer
 {
@@ -20,7 +19,7 @@ namespace GameServer
 		/// <summary>The logical path of the tutorial defines in the bundle folder.</summary>
 		public const string TUTORIAL_DEFINES_PATH = "Additional/Tutorials/Defines";
 
-		private readonly Dictionary<ServerRole, WebSocketServer> sockets = new Dictionary<ServerRole, WebSocketServer>();
+		private readonly Dictionary<ServerRole, SocketEndpoint> sockets = new Dictionary<ServerRole, SocketEndpoint>();
 		private readonly List<Session> sessions = new List<Session>();
 		private ResourceServer resources;
 		private volatile BundleSet bundles;
@@ -97,12 +96,8 @@ namespace GameServer
 
 		public void Dispose()
 		{
-			foreach (WebSocketServer server in this.sockets.Values) {
-				try {
-					server.Stop();
-				}
-				catch (Exception) {
-				}
+			foreach (SocketEndpoint server in this.sockets.Values) {
+				server.Dispose();
 			}
 			this.sockets.Clear();
 			if (this.resources != null) {
@@ -149,11 +144,7 @@ namespace GameServer
 		private int OpenSocket(ServerRole _role, int _port)
 		{
 			int port = PickPort(_port);
-			WebSocketServer server = new WebSocketServer(IPAddress.Loopback, port);
-			server.Log.Output = (data, file) => this.LogLine(string.Format("[{0}] websocket: {1}", _role, data.Message));
-			server.AddWebSocketService<Connection>("/", _connection => _connection.Attach(this, _role));
-			server.Start();
-			this.sockets[_role] = server;
+			this.sockets[_role] = new SocketEndpoint(this, _role, port);
 			return port;
 		}
 
