@@ -1,0 +1,119 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GameServer;
+using Host;
+using Saga;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Tests
+{
+	/// <summary>
+	/// The program as the host runs it, with the stand-in servers in-process: a fresh device
+	/// (data folder), the game's singletons cleared, START loaded.
+	/// </summary>
+	public sealed class Game : IDisposable
+	{
+		public readonly StandInServers Servers;
+		public GamePlayer Player { get; private set; }
+		public readonly string DataPath;
+
+		public Game(ServerSettings _settings = null, string _dataPath = null)
+		{
+			ClearSingletons();
+			this.Servers = StandInServers.Start(_settings ?? new ServerSettings());
+			this.DataPath = _dataPath ?? Path.Combine(Path.GetTempPath(), "saga-test-" + Guid.NewGuid().ToString("N"));
+			this.Player = new GamePlayer(this.DataPath, this.Servers.AuthUrl);
+			this.Player.Start();
+		}
+
+		/// <summary>
+		/// A fresh start of the app on the same device and servers (a new engine, same data folder).
+		/// </summary>
+		public void Restart()
+		{
+			ClearSingletons();
+			this.Player = new GamePlayer(this.DataPath, this.Servers.AuthUrl);
+			this.Player.Start();
+		}
+
+		public SceneManager.SceneId Scene
+		{
+			get { return SceneManager.Instance.CurrentScene; }
+		}
+
+		/// <summary>True when the scene is up: its start-up is done and the loading screen is gone.</summary>
+		public bool IsShowing(SceneManager.SceneId _scene)
+		{
+			if (this.Scene != _scene || LoadingManager.Instance.IsShowLoading)
+			{
+				return false;
+			}
+			SceneMainBase main = UnityEngine.Object.FindObjectOfType<SceneMainBase>();
+			return main == null || (bool)typeof(SceneMainBase).GetField("readyForStart", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(main);
+		}
+
+		/// <summary>Taps START and answers the first-login question with "No" (this device's own new player).</summary>
+		public void LogInToHome()
+		{
+			this.Player.RunFor(0.5f);
+			this.Player.Call("StartMain.OnStartButton");
+			this.Player.RunFor(0.2f);
+			this.Player.Tap("No");
+			this.WaitFor(SceneManager.SceneId.HOME);
+		}
+
+		public void WaitFor(SceneManager.SceneId _scene)
+		{
+			if (!this.Player.RunUntil(() => this.IsShowing(_scene)))
+			{
+				throw new TimeoutException("did not reach " + _scene + " (at " + this.Scene + ")\n" + string.Join("\n", this.Player.Log.TakeLast(20)));
+			}
+			this.Player.RunFor(0.5f);
+		}
+
+		public bool ScreenShows(string _text)
+		{
+			return this.Player.ScreenTexts().Any(t => t.Contains(_text));
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+			this.Servers.Dispose();
+		}
+
+		/// <summary>
+		/// Clears the game's static singletons (a new process would start without them): every
+		/// static field of a game type that holds an instance of its own type, and the instance of
+		/// every Singleton&lt;T&gt;.
+		/// </summary>
+		private static void ClearSingletons()
+		{
+			Engine.Reset();
+			foreach (Type type in typeof(StartMain).Assembly.GetTypes())
+			{
+				if (type.ContainsGenericParameters)
+				{
+					continue;
+				}
+				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+				{
+					if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Singleton<>))
+					{
+						t.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+					}
+				}
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!field.IsLiteral && !field.IsInitOnly && field.FieldType == type)
+					{
+						field.SetValue(null, null);
+					}
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,81 @@
+using System.IO;
+using System.Linq;
+using ServerSettings = GameServer.ServerSettings;
+using Saga;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The START screen: log-in (J001), account storage (J002, J007, J128) and log-in errors.</summary>
+	public class StartTests
+	{
+		[Fact]
+		public void FreshInstallLogsInToHomeAndSavesTheAccount()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+
+				Account saved = Account.LoadFromVolatileStorage();
+				Assert.False(saved.isEmpty);
+				Assert.Equal(game.Servers.World.Accounts.Single().Player.PlayerId, saved.playerId);
+				Assert.False(Account.LoadFromInvolatileStorage().isEmpty);
+				Assert.True(game.ScreenShows("Player"));
+			}
+		}
+
+		[Fact]
+		public void SecondStartLogsInWithTheSavedAccount()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				int playerId = GameManager.GetPlayer().playerId;
+
+				game.Restart();
+				game.Player.RunFor(0.5f);
+				game.Player.Call("StartMain.OnStartButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+
+				Assert.Equal(playerId, GameManager.GetPlayer().playerId);
+				Assert.Single(game.Servers.World.Accounts);
+			}
+		}
+
+		[Fact]
+		public void ClearedSettingsRestoreTheAccountFromTheDeviceFile()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				int playerId = GameManager.GetPlayer().playerId;
+
+				game.Restart();
+				game.Player.RunFor(0.5f);
+				game.Player.Call("StartMain.OnSettingClearButton");
+				Assert.True(Account.LoadFromVolatileStorage().isEmpty);
+				game.Player.Call("StartMain.OnStartButton");
+				game.Player.RunFor(0.2f);
+				Assert.True(game.ScreenShows("Move your data from another device"));
+				game.Player.Tap("Yes");
+				game.WaitFor(SceneManager.SceneId.HOME);
+
+				Assert.Equal(playerId, GameManager.GetPlayer().playerId);
+			}
+		}
+
+		[Fact]
+		public void ABanAnswerShowsItsMessageAndStaysOnStart()
+		{
+			using (Game game = new Game(new ServerSettings { AuthStateCode = 111 }))
+			{
+				game.Player.RunFor(0.5f);
+				game.Player.Call("StartMain.OnStartButton");
+				game.Player.RunFor(0.2f);
+				game.Player.Tap("No");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("This account is suspended.")));
+				Assert.Equal(SceneManager.SceneId.START, game.Scene);
+			}
+		}
+	}
+}
