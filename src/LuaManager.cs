@@ -59,7 +59,7 @@ namespace Saga
 
 		/// <summary>
 		/// Starts the Lua state (once) and registers the bindings of Saga.Network, Saga.Message and
-		/// Saga.PacketConst in it. SceneManager.InitializeLua waits on this.
+		/// Saga.PacketConst in it, and the global LuaBridge. SceneManager.InitializeLua waits on this.
 		/// </summary>
 		public IEnumerator Initialize()
 		{
@@ -263,6 +263,8 @@ namespace Saga
 			Lua_Saga_Network.reg(this.luaState.L);
 			Lua_Saga_Message.reg(this.luaState.L);
 			Lua_Saga_PacketConst.reg(this.luaState.L);
+			// The scripts' reflection helper (LuaBridge:CallStatic("Saga", "SceneManager", ...)).
+			this.luaState["LuaBridge"] = Singleton<LuaBridge>.Instance;
 
 			this.compiler = this.luaState.DoString("return function(_bytes, _name) return load(_bytes, '@' .. _name) end", "LuaManager") as LuaFunction;
 		}

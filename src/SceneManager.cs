@@ -107,8 +107,13 @@ namespace Saga
 			return sceneNames.TryGetValue(_id, out name) ? name : _id.ToString();
 		}
 
+		/// <summary>The running scene's name; a scene with no id (a debug scene) by its own name.</summary>
 		public string GetCurrentSceneName()
 		{
+			if (this.CurrentScene == SceneId.UNKNOWN)
+			{
+				return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+			}
 			return this.GetSceneName(this.CurrentScene);
 		}
 
@@ -166,7 +171,20 @@ namespace Saga
 			this.StartCoroutine(this.Transit(back));
 		}
 
-		private IEnumerator Transit(SceneId _id)
+		/// <summary>
+		/// Loads a scene that has no SceneId (a debug scene) by its name, as the editor opens one;
+		/// it runs as UNKNOWN and BackScene returns from it.
+		/// </summary>
+		public void LoadScene(string _sceneName)
+		{
+			if (this.CurrentScene != SceneId.DUMMY && this.CurrentScene != SceneId.UNKNOWN && this.CurrentScene != SceneId.NONE)
+			{
+				this.sceneList.Add(this.CurrentScene);
+			}
+			this.StartCoroutine(this.Transit(SceneId.UNKNOWN, _sceneName));
+		}
+
+		private IEnumerator Transit(SceneId _id, string _sceneName = null)
 		{
 			this.DisposeAll();
 			this.backKeyActions.Clear();
@@ -183,7 +201,7 @@ namespace Saga
 			yield return null;
 
 			this.CurrentScene = _id;
-			UnityEngine.SceneManagement.SceneManager.LoadScene(this.GetSceneName(_id));
+			UnityEngine.SceneManagement.SceneManager.LoadScene(_sceneName ?? this.GetSceneName(_id));
 		}
 
 		/// <summary>

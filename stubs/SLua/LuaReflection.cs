@@ -124,50 +124,7 @@ namespace SLua
 			try
 			{
 				KLua lua = KLua.FromIntPtr(_l);
-				object self = checkSelf(_l);
-				int count = lua.GetTop() - 1;
-				object[] values = new object[count];
-				for (int i = 0; i < count; i++)
-				{
-					values[i] = ToVar(lua, i + 2);
-				}
-				foreach (MethodInfo method in _methods)
-				{
-					ParameterInfo[] parameters = method.GetParameters();
-					if (count > parameters.Length)
-					{
-						continue;
-					}
-					object[] args = new object[parameters.Length];
-					bool fits = true;
-					for (int i = 0; i < parameters.Length && fits; i++)
-					{
-						if (i < count)
-						{
-							fits = TryConvertArg(values[i], parameters[i].ParameterType, out args[i]);
-						}
-						else if (parameters[i].HasDefaultValue)
-						{
-							args[i] = parameters[i].DefaultValue;
-						}
-						else
-						{
-							fits = false;
-						}
-					}
-					if (!fits)
-					{
-						continue;
-					}
-					object result = method.Invoke(self, args);
-					if (method.ReturnType == typeof(void))
-					{
-						return 0;
-					}
-					PushVar(lua, result);
-					return 1;
-				}
-				throw new MissingMethodException(self.GetType().FullName + "." + _methods[0].Name + " takes no such arguments");
+				return InvokeBest(lua, checkSelf(_l), _methods, 2);
 			}
 			catch (TargetInvocationException e)
 			{
@@ -177,6 +134,57 @@ namespace SLua
 			{
 				return LuaDLL.luaL_error(_l, e.Message);
 			}
+		}
+
+		/// <summary>
+		/// Calls the first of the methods whose parameters take the arguments from stack slot
+		/// _firstArg on (missing trailing arguments take their defaults) and pushes its result.
+		/// </summary>
+		private static int InvokeBest(KLua _lua, object _self, List<MethodInfo> _methods, int _firstArg)
+		{
+			int count = _lua.GetTop() - _firstArg + 1;
+			object[] values = new object[count];
+			for (int i = 0; i < count; i++)
+			{
+				values[i] = ToVar(_lua, i + _firstArg);
+			}
+			foreach (MethodInfo method in _methods)
+			{
+				ParameterInfo[] parameters = method.GetParameters();
+				if (count > parameters.Length)
+				{
+					continue;
+				}
+				object[] args = new object[parameters.Length];
+				bool fits = true;
+				for (int i = 0; i < parameters.Length && fits; i++)
+				{
+					if (i < count)
+					{
+						fits = TryConvertArg(values[i], parameters[i].ParameterType, out args[i]);
+					}
+					else if (parameters[i].HasDefaultValue)
+					{
+						args[i] = parameters[i].DefaultValue;
+					}
+					else
+					{
+						fits = false;
+					}
+				}
+				if (!fits)
+				{
+					continue;
+				}
+				object result = method.Invoke(_self, args);
+				if (method.ReturnType == typeof(void))
+				{
+					return 0;
+				}
+				PushVar(_lua, result);
+				return 1;
+			}
+			throw new MissingMethodException(_methods[0].DeclaringType.FullName + "." + _methods[0].Name + " takes no such arguments");
 		}
 
 		private static bool Visible(MemberInfo _member)
@@ -194,7 +202,7 @@ namespace SLua
 			return result;
 		}
 
-		/// <summary>Lua values to a parameter type: numbers to any numeric or enum type, objects as they are.</summary>
+		/// <summary>Lua values to a parameter type: numbers to any numeric or enum type, tables to dictionaries, objects as they are.</summary>
 		private static bool TryConvertArg(object _value, Type _type, out object _result)
 		{
 			_result = null;
@@ -205,6 +213,13 @@ namespace SLua
 			if (_type.IsInstanceOfType(_value))
 			{
 				_result = _value;
+				return true;
+			}
+			// A table where a generated wrapper would take a dictionary (checkType does the same).
+			LuaTable table = _value as LuaTable;
+			if (table != null && _type.IsAssignableFrom(typeof(Dictionary<string, object>)))
+			{
+				_result = table.ToDictionary();
 				return true;
 			}
 			Type target = Nullable.GetUnderlyingType(_type) ?? _type;

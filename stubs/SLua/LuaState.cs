@@ -134,6 +134,7 @@ return rt
 				throw new InvalidOperationException("Lua prelude: " + LuaObject.ToText(this.lua, -1));
 			}
 			this.runtimeRef = this.lua.Ref(KLuaRegistry.Index);
+			LuaObject.BindCustomClasses(this);
 		}
 
 		/// <summary>The native state pointer, for the wrappers' reg(IntPtr l) functions.</summary>
