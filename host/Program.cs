@@ -17,23 +17,34 @@ namespace Host
 			string dataPath = Path.Combine(Directory.GetCurrentDirectory(), ".data");
 			string authUrl = null;
 			string scene = "Start";
-			for (int i = 0; i + 1 < _args.Length; i += 2)
+			bool beginnerTutorial = false;
+			bool debugBuild = false;
+			for (int i = 0; i < _args.Length; i++)
 			{
 				switch (_args[i])
 				{
-					case "--data": dataPath = _args[i + 1]; break;
-					case "--auth": authUrl = _args[i + 1]; break;
-					case "--scene": scene = _args[i + 1]; break;
+					case "--beginner-tutorial": beginnerTutorial = true; continue;
+					case "--debug-build": debugBuild = true; continue;
+				}
+				if (i + 1 < _args.Length)
+				{
+					switch (_args[i])
+					{
+						case "--data": dataPath = _args[++i]; break;
+						case "--auth": authUrl = _args[++i]; break;
+						case "--scene": scene = _args[++i]; break;
+					}
 				}
 			}
 			StandInServers servers = null;
 			if (authUrl == null)
 			{
-				servers = StandInServers.Start(new ServerSettings { Log = _line => Console.Error.WriteLine("[server] " + _line) });
+				servers = StandInServers.Start(new ServerSettings { Log = _line => Console.Error.WriteLine("[server] " + _line), BeginnerTutorialUnfinished = beginnerTutorial });
 				authUrl = servers.AuthUrl;
 			}
 
 			GamePlayer player = new GamePlayer(dataPath, authUrl);
+			Engine.DebugBuild = debugBuild;
 			BlockingCollection<string> lines = new BlockingCollection<string>();
 			Thread reader = new Thread(() => {
 				string line;

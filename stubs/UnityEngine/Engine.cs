@@ -30,6 +30,9 @@ namespace UnityEngine.StandIn
 		/// <summary>Set by Application.Quit: the host's loop ends.</summary>
 		public static bool QuitRequested { get; internal set; }
 
+		/// <summary>Whether the player is a development build (Debug.isDebugBuild); Reset makes it a release build.</summary>
+		public static bool DebugBuild { get; set; }
+
 		/// <summary>The folder that stands for a Unity build's Resources folders.</summary>
 		public static string ResourcesPath { get; set; }
 
@@ -147,6 +150,7 @@ namespace UnityEngine.StandIn
 			queuedKeys.Clear();
 			OpenedUrls.Clear();
 			QuitRequested = false;
+			DebugBuild = false;
 			Application.ClearHandlers();
 			Time.ResetClock();
 			Resources.ClearCache();

@@ -65,9 +65,10 @@ namespace UnityEngine
 
 	public static class Debug
 	{
+		/// <summary>A release build unless the host or a test runs a development build (Engine.DebugBuild).</summary>
 		public static bool isDebugBuild
 		{
-			get { return false; }
+			get { return StandIn.Engine.DebugBuild; }
 		}
 
 		public static void Log(object _message)
