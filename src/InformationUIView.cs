@@ -73,7 +73,7 @@ namespace Saga
 		{
 			// Registered scheme names are reported through DidReceiveMessageEvent rather than
 			// followed as links.
-			webView.AddNewURLSchemeName ("jpcoatmvconjp");
+			webView.AddNewURLSchemeName ("examplescheme");
 			webView.AddNewURLSchemeName ("mailto");
 			webView.AddNewURLSchemeName ("tel");
 			webView.LoadRequest (_url);

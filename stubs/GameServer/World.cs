@@ -61,6 +61,9 @@ namespace GameServer
 
 		public Seed Seed { get; }
 
+		/// <summary>The member sign-in site's stand-in (account-id links).</summary>
+		public MemberSignIn SignIn { get; } = new MemberSignIn();
+
 		/// <summary>Every tutorial of the bundle set's tutorial defines, with its current version.</summary>
 		public Dictionary<string, int> TutorialVersions { get; }
 
@@ -137,7 +140,7 @@ namespace GameServer
 		}
 	}
 
-	public sealed class Account
+	public sealed partial class Account
 	{
 		public string AccountId { get; set; }
 

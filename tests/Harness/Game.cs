@@ -18,7 +18,7 @@ namespace Tests
 	{
 		public readonly StandInServers Servers;
 		public GamePlayer Player { get; private set; }
-		public readonly string DataPath;
+		public string DataPath { get; private set; }
 
 		public Game(ServerSettings _settings = null, string _dataPath = null)
 		{
@@ -30,11 +30,16 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// A fresh start of the app on the same device and servers (a new engine, same data folder).
+		/// A fresh start of the app on the same servers: on the same device, or on a new one when
+		/// asked (a new engine; the same or a new data folder).
 		/// </summary>
-		public void Restart()
+		public void Restart(bool _newDevice = false)
 		{
 			ClearSingletons();
+			if (_newDevice)
+			{
+				this.DataPath = Path.Combine(Path.GetTempPath(), "saga-test-" + Guid.NewGuid().ToString("N"));
+			}
 			this.Player = new GamePlayer(this.DataPath, this.Servers.AuthUrl);
 			this.Player.Start();
 		}
@@ -93,6 +98,7 @@ namespace Tests
 		private static void ClearSingletons()
 		{
 			Engine.Reset();
+			VoxelBusters.NativePlugins.WebView.RequestedUrls.Clear();
 			foreach (Type type in typeof(StartMain).Assembly.GetTypes())
 			{
 				if (type.ContainsGenericParameters)
