@@ -23,15 +23,14 @@ namespace Tests
 				game.Restart(true);
 				game.Player.RunFor(0.5f);
 				game.Player.Call("StartMain.OnStartButton");
-				game.Player.RunFor(0.2f);
-				game.Player.Tap("Yes");
+				game.Tap("Yes");
 				game.Player.RunFor(0.5f);
 				Assert.Contains(WebView.RequestedUrls, u => u.Contains("/oauth/authorize"));
 
 				string code = game.Servers.World.SignIn.IssueCode("member-1");
 				Object.FindObjectOfType<WebView>().LoadRequest("examplescheme://ateamid/?code=" + code);
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The data was transferred.")));
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				game.WaitFor(SceneManager.SceneId.HOME);
 
 				Assert.Equal(playerId, GameManager.GetPlayer().playerId);
@@ -46,8 +45,7 @@ namespace Tests
 			{
 				game.Player.RunFor(0.5f);
 				game.Player.Call("StartMain.OnStartButton");
-				game.Player.RunFor(0.2f);
-				game.Player.Tap("Yes");
+				game.Tap("Yes");
 				game.Player.RunFor(0.5f);
 				string code = game.Servers.World.SignIn.IssueCode("member-without-account");
 				Object.FindObjectOfType<WebView>().LoadRequest("examplescheme://ateamid/?code=" + code);
@@ -75,7 +73,7 @@ namespace Tests
 					developer.onClick.Invoke();
 					Assert.True(Authentication.IsDeveloperMode);
 
-					game.Player.Tap("News");
+					game.Tap("News");
 					game.Player.RunFor(0.5f);
 					Assert.Contains(WebView.RequestedUrls, u => u.Contains("/information/top"));
 				}
@@ -124,7 +122,7 @@ namespace Tests
 				Engine.PressKey(KeyCode.Escape);
 				game.Player.RunFor(0.2f);
 				Assert.True(game.ScreenShows("Quit the game?"));
-				game.Player.Tap("Yes");
+				game.Tap("Yes");
 				Assert.True(Engine.QuitRequested);
 			}
 		}

@@ -57,7 +57,7 @@ namespace Tests
 				game.Player.Call("StartMain.OnStartButton");
 				game.Player.RunFor(0.2f);
 				Assert.True(game.ScreenShows("Move your data from another device"));
-				game.Player.Tap("Yes");
+				game.Tap("Yes");
 				game.WaitFor(SceneManager.SceneId.HOME);
 
 				Assert.Equal(playerId, GameManager.GetPlayer().playerId);
@@ -71,8 +71,7 @@ namespace Tests
 			{
 				game.Player.RunFor(0.5f);
 				game.Player.Call("StartMain.OnStartButton");
-				game.Player.RunFor(0.2f);
-				game.Player.Tap("No");
+				game.Tap("No");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("This account is suspended.")));
 				Assert.Equal(SceneManager.SceneId.START, game.Scene);
 			}

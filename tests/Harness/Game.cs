@@ -65,9 +65,17 @@ namespace Tests
 		{
 			this.Player.RunFor(0.5f);
 			this.Player.Call("StartMain.OnStartButton");
-			this.Player.RunFor(0.2f);
-			this.Player.Tap("No");
+			this.Tap("No");
 			this.WaitFor(SceneManager.SceneId.HOME);
+		}
+
+		/// <summary>Waits for an active button with that label and taps it.</summary>
+		public void Tap(string _label)
+		{
+			if (!this.Player.RunUntil(() => this.Player.Tap(_label), 30f))
+			{
+				throw new TimeoutException("no button \"" + _label + "\" on screen: " + string.Join(" | ", this.Player.ScreenTexts()));
+			}
 		}
 
 		public void WaitFor(SceneManager.SceneId _scene)
