@@ -365,42 +365,45 @@ namespace UnityEngine
 			{
 				return new AssetBundleManifest(Encoding.UTF8.GetString(data)) { name = name };
 			}
-			bool untyped = _type == typeof(Object);
-			if (_type == typeof(TextAsset) || (untyped && (textExtensions.Contains(ext) || ext.Length == 0)))
+			if (_type == typeof(TextAsset) || (_type == typeof(Object) && (textExtensions.Contains(ext) || ext.Length == 0)))
 			{
 				return new TextAsset(data) { name = name };
 			}
-			if (untyped)
+			if (_type == typeof(Object))
 			{
-				switch (ext)
-				{
-					case ".png":
-					case ".jpg":
-						_type = typeof(Texture2D);
-						break;
-					case ".mat":
-						_type = typeof(Material);
-						break;
-					case ".wav":
-					case ".mp3":
-					case ".ogg":
-						_type = typeof(AudioClip);
-						break;
-					case ".anim":
-						_type = typeof(AnimationClip);
-						break;
-					case ".controller":
-						_type = typeof(RuntimeAnimatorController);
-						break;
-					case ".ttf":
-						_type = typeof(Font);
-						break;
-					default:
-						_type = typeof(GameObject);
-						break;
-				}
+				_type = TypeOfExtension(ext);
 			}
 			return Resources.Blank(_type, name);
+		}
+
+		/// <summary>The engine type of an art file by its extension; anything else is a prefab (GameObject).</summary>
+		internal static Type TypeOfExtension(string _extension)
+		{
+			switch (_extension.ToLowerInvariant())
+			{
+				case ".png":
+				case ".jpg":
+					return typeof(Texture2D);
+				case ".mat":
+					return typeof(Material);
+				case ".wav":
+				case ".mp3":
+				case ".ogg":
+					return typeof(AudioClip);
+				case ".anim":
+					return typeof(AnimationClip);
+				case ".controller":
+					return typeof(RuntimeAnimatorController);
+				case ".ttf":
+					return typeof(Font);
+				default:
+					return typeof(GameObject);
+			}
+		}
+
+		internal static bool IsTextExtension(string _extension)
+		{
+			return textExtensions.Contains(_extension.ToLowerInvariant());
 		}
 
 		public AssetBundleRequest LoadAssetAsync(string _name)

@@ -83,6 +83,15 @@ namespace UnityEngine.StandIn
 			return pressedKeys.Contains(_key);
 		}
 
+		/// <summary>
+		/// Loads the scenes asked for now, without running a frame (the player runs its
+		/// after-scene-load methods between a scene's Awake and its first Start).
+		/// </summary>
+		public static void LoadPendingScenes()
+		{
+			SceneManagement.SceneManager.ProcessPendingLoads();
+		}
+
 		/// <summary>Runs one frame that advances the clock by the given seconds.</summary>
 		public static void Step(float _deltaTime)
 		{

@@ -17,6 +17,8 @@ namespace UnityEngine
 		internal bool isAsset;
 		/// <summary>A blank placeholder (missing scene wiring or art): lookups on it answer with blanks.</summary>
 		internal bool isPlaceholder;
+		/// <summary>The values of the prefab data file this object (or the prefab it was copied from) was loaded with.</summary>
+		internal Dictionary<string, object> prefabData;
 
 		public string tag = "Untagged";
 		public int layer;
@@ -134,6 +136,7 @@ namespace UnityEngine
 			component.Attach(this);
 			this.ComponentList.Add(component);
 			Placeholders.Fill(component, _fillDepth);
+			Placeholders.ApplyPrefabData(component, this.prefabData);
 			Lifecycle.ComponentAdded(component);
 			return component;
 		}

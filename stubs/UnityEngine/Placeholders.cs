@@ -141,6 +141,38 @@ namespace UnityEngine.StandIn
 			return null;
 		}
 
+		/// <summary>Sets the component's fields that the prefab's data file names.</summary>
+		internal static void ApplyPrefabData(Component _component, Dictionary<string, object> _data)
+		{
+			object values;
+			if (_data == null || !_data.TryGetValue(_component.GetType().Name, out values) || !(values is Dictionary<string, object>))
+			{
+				return;
+			}
+			foreach (KeyValuePair<string, object> pair in (Dictionary<string, object>)values)
+			{
+				FieldInfo field = SerializedFields(_component.GetType()).FirstOrDefault(f => f.Name == pair.Key);
+				if (field == null)
+				{
+					continue;
+				}
+				Type type = field.FieldType;
+				if (type.IsArray && typeof(Object).IsAssignableFrom(type.GetElementType()))
+				{
+					Array array = Array.CreateInstance(type.GetElementType(), Convert.ToInt32(pair.Value));
+					for (int i = 0; i < array.Length; i++)
+					{
+						array.SetValue(Blank(type.GetElementType(), field.Name + i, _component.gameObject, 1), i);
+					}
+					field.SetValue(_component, array);
+				}
+				else
+				{
+					field.SetValue(_component, type.IsEnum ? Enum.ToObject(type, pair.Value) : Convert.ChangeType(pair.Value, type, System.Globalization.CultureInfo.InvariantCulture));
+				}
+			}
+		}
+
 		/// <summary>A blank engine asset (a sprite, material, clip, ...) of the asked type.</summary>
 		internal static Object BlankAsset(Type _type, string _name)
 		{
@@ -261,6 +293,7 @@ namespace UnityEngine.StandIn
 			copy.tag = _source.tag;
 			copy.layer = _source.layer;
 			copy.isPlaceholder = _source.isPlaceholder;
+			copy.prefabData = _source.prefabData;
 			_map[_source] = copy;
 			_map[_source.transform] = copy.transform;
 			Transform t = copy.transform;

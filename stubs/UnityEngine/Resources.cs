@@ -45,15 +45,58 @@ namespace UnityEngine
 		{
 			string file = FindFile(_path);
 			string name = Path.GetFileName(_path);
-			if (file != null && (_type == typeof(Object) || _type == typeof(TextAsset)))
+			if (file == null)
+			{
+				return Blank(_type, name);
+			}
+			string ext = Path.GetExtension(file);
+			if (ext == PREFAB_EXTENSION)
+			{
+				return Blank(_type, name, new FileInfo(file).Length == 0 ? null : ReadPrefabData(file));
+			}
+			if (_type == typeof(TextAsset) || (_type == typeof(Object) && AssetBundle.IsTextExtension(ext)))
 			{
 				return new TextAsset(File.ReadAllBytes(file)) { name = name };
 			}
-			return Blank(_type, name);
+			return Blank(_type == typeof(Object) ? AssetBundle.TypeOfExtension(ext) : _type, name);
+		}
+
+		/// <summary>
+		/// Text assets and art files (an empty file whose extension gives the engine type) are read
+		/// from the Resources folder. A prefab's data file: JSON { "ComponentClass": { "field": value } } giving the values a
+		/// prefab would hold where a blank is not enough (for a field that is an array of engine
+		/// objects, the value is its length).
+		/// </summary>
+		private const string PREFAB_EXTENSION = ".prefab";
+
+		private static Dictionary<string, object> ReadPrefabData(string _file)
+		{
+			Dictionary<string, object> data = new Dictionary<string, object>();
+			using (System.Text.Json.JsonDocument document = System.Text.Json.JsonDocument.Parse(File.ReadAllText(_file)))
+			{
+				foreach (System.Text.Json.JsonProperty component in document.RootElement.EnumerateObject())
+				{
+					Dictionary<string, object> fields = new Dictionary<string, object>();
+					foreach (System.Text.Json.JsonProperty field in component.Value.EnumerateObject())
+					{
+						System.Text.Json.JsonElement v = field.Value;
+						fields[field.Name] = v.ValueKind == System.Text.Json.JsonValueKind.Number ? (object)v.GetDouble()
+							: v.ValueKind == System.Text.Json.JsonValueKind.String ? (object)v.GetString()
+							: (object)(v.ValueKind == System.Text.Json.JsonValueKind.True);
+					}
+					data[component.Name] = fields;
+				}
+			}
+			return data;
 		}
 
 		/// <summary>A blank asset of the asked type: a prefab for GameObjects and components (untyped loads are prefabs).</summary>
 		internal static Object Blank(Type _type, string _name)
+		{
+			return Blank(_type, _name, null);
+		}
+
+		private static Object Blank(Type _type, string _name, Dictionary<string, object> _prefabData)
 		{
 			if (_type == typeof(TextAsset))
 			{
@@ -63,6 +106,7 @@ namespace UnityEngine
 			{
 				GameObject prefab = new GameObject(_name, true);
 				prefab.isPlaceholder = true;
+				prefab.prefabData = _prefabData;
 				if (_type == typeof(Object) || _type == typeof(GameObject))
 				{
 					return prefab;
