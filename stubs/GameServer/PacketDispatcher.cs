@@ -15,6 +15,7 @@
 //   Payloads the client parses as JSON (player, characters, ...) go in as Json.Serialize(...) strings.
 // * Handlers run one at a time over all ports (one lock), so World needs no locks of its own.
 // * A packet with no handler, or a handler that throws, is answered with state_code 2 and logged.
+// * A test can force a packet's answer to a bare state code (ServerSettings.ForcedStates).
 // * Server-initiated messages: Session.Push; other connections: StandInServers.GetSessions(role).
 using System;
 using System.Collections.Generic;
@@ -57,7 +58,11 @@ namespace GameServer
 
 				Dictionary<string, object> reply;
 				MethodInfo method;
-				if (!this.handlers[_session.Role].TryGetValue(packetType, out method)) {
+				int forcedState;
+				if (_session.Settings.ForcedStates.TryGetValue(packetType, out forcedState)) {
+					reply = new Dictionary<string, object> { { "state_code", forcedState } };
+				}
+				else if (!this.handlers[_session.Role].TryGetValue(packetType, out method)) {
 					_session.Servers.LogLine(string.Format("[{0}] no handler for packet {1}", _session.Role, packetType));
 					reply = new Dictionary<string, object> {
 						{ "state_code", 2 },

@@ -53,6 +53,12 @@ namespace GameServer
 		/// <summary>Where the servers report requests and errors; null: nowhere.</summary>
 		public Action<string> Log { get; set; }
 
+		/// <summary>
+		/// Error answers a test asks for: a packet id here is answered with that state code alone,
+		/// without running its handler (a server failure, a maintenance state, ...).
+		/// </summary>
+		public System.Collections.Concurrent.ConcurrentDictionary<int, int> ForcedStates { get; } = new System.Collections.Concurrent.ConcurrentDictionary<int, int>();
+
 		private static string AssemblyDirectory()
 		{
 			return Path.GetDirectoryName(typeof(ServerSettings).Assembly.Location) ?? AppContext.BaseDirectory;
