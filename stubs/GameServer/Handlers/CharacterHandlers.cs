@@ -1,36 +1,201 @@
-// Stands in for the game server's character, item, equipment and party packets.
+// Stands in for the game server's character, item, equipment and party packets: the lists the
+// client loads at start-up, parties and the helpers (other players' characters) for quests.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace GameServer
 {
 	internal static class CharacterHandlers
 	{
-		/// <summary>301 {} -> {characters: JSON object of the player's characters by id}</summary>
+		/// <summary>Party slots.</summary>
+		private const int PARTY_SIZE = 5;
+
+		/// <summary>Helpers offered for a quest at most.</summary>
+		private const int MERCENARY_COUNT = 10;
+
+		/// <summary>Medals a helper's owner earns when the helper is used.</summary>
+		private const int MERCENARY_REWARD = 10;
+
+		/// <summary>
+		/// 301 {} -> {characters: JSON object of every character by id (those not held with player_id 0)};
+		/// 301 {other_player_id, character_id} -> {json_characters: {id: row with its "equipments"},
+		/// json_equipments: {sequence id: row}} of another player's character; state 2 when unknown.
+		/// </summary>
 		[Packet(301)]
 		private static Dictionary<string, object> CharacterList(Session _session, Dictionary<string, object> _request)
 		{
-			return new Dictionary<string, object> { { "characters", Json.Serialize(new Dictionary<string, object>()) } };
+			if (!_request.ContainsKey("other_player_id")) {
+				return new Dictionary<string, object> { { "characters", CharacterRows.CharactersJson(_session.Player) } };
+			}
+			Player other = _session.World.FindPlayer(_request.GetInt("other_player_id"));
+			int characterId = _request.GetInt("character_id");
+			if (other == null || !other.Characters.ContainsKey(characterId)) {
+				return Error(2, "no such character");
+			}
+			Dictionary<string, object> row = LentCharacterRow(other, characterId);
+			return new Dictionary<string, object> {
+				{ "json_characters", Json.Serialize(new Dictionary<string, object> { { characterId.ToString(), row } }) },
+				{ "json_equipments", Json.Serialize(row["equipments"]) },
+			};
 		}
 
 		/// <summary>501 {} -> {items: JSON object of the player's items by id}</summary>
 		[Packet(501)]
 		private static Dictionary<string, object> ItemList(Session _session, Dictionary<string, object> _request)
 		{
-			return new Dictionary<string, object> { { "items", Json.Serialize(new Dictionary<string, object>()) } };
+			return new Dictionary<string, object> { { "items", CharacterRows.ItemsJson(_session.Player) } };
+		}
+
+		/// <summary>504 {item_ids} -> {items: JSON object of those items (amount 0 when not held)}</summary>
+		[Packet(504)]
+		private static Dictionary<string, object> ItemsByIds(Session _session, Dictionary<string, object> _request)
+		{
+			return new Dictionary<string, object> { { "items", CharacterRows.ItemsJson(_session.Player, IntList(_request, "item_ids")) } };
+		}
+
+		/// <summary>506 {item_ids} -> {orb_masters: JSON object by item id of {necessity_level, hp, physical_attack, ...}} of the orbs among them</summary>
+		[Packet(506)]
+		private static Dictionary<string, object> OrbDetails(Session _session, Dictionary<string, object> _request)
+		{
+			Dictionary<string, object> orbs = new Dictionary<string, object>();
+			foreach (int itemId in IntList(_request, "item_ids")) {
+				Dictionary<string, object> detail = CharacterRows.OrbDetail(_session.Player.Catalog, itemId);
+				if (detail != null) {
+					orbs[itemId.ToString()] = detail;
+				}
+			}
+			return new Dictionary<string, object> { { "orb_masters", Json.Serialize(orbs) } };
 		}
 
 		/// <summary>1702 {} -> {equipments: JSON object of the player's equipment by sequence id}</summary>
 		[Packet(1702)]
 		private static Dictionary<string, object> EquipmentList(Session _session, Dictionary<string, object> _request)
 		{
-			return new Dictionary<string, object> { { "equipments", Json.Serialize(new Dictionary<string, object>()) } };
+			return new Dictionary<string, object> { { "equipments", CharacterRows.EquipmentsJson(_session.Player) } };
 		}
 
-		/// <summary>402 {player_id, party_id} -> the party</summary>
+		/// <summary>402 {player_id, party_id} -> {party_id, character_id_1..n}; a party never saved is empty.</summary>
 		[Packet(402)]
 		private static Dictionary<string, object> Party(Session _session, Dictionary<string, object> _request)
 		{
-			return new Dictionary<string, object> { { "party_id", _request.GetInt("party_id") } };
+			int partyId = _request.GetInt("party_id");
+			Dictionary<string, object> reply = new Dictionary<string, object> { { "party_id", partyId } };
+			List<int> members;
+			if (_session.Player.Parties.TryGetValue(partyId, out members)) {
+				for (int i = 0; i < members.Count; i++) {
+					reply["character_id_" + (i + 1)] = members[i];
+				}
+			}
+			return reply;
+		}
+
+		/// <summary>
+		/// 401 {player_id, party_id, character_id_1..5} -> {party_id}: saves the party. State 2 when a
+		/// member is not held or named twice.
+		/// </summary>
+		[Packet(401)]
+		private static Dictionary<string, object> SaveParty(Session _session, Dictionary<string, object> _request)
+		{
+			Player player = _session.Player;
+			List<int> members = new List<int>();
+			for (int i = 1; i <= PARTY_SIZE; i++) {
+				int characterId = _request.GetInt("character_id_" + i);
+				if (characterId == 0) {
+					continue;
+				}
+				if (!player.Characters.ContainsKey(characterId) || members.Contains(characterId)) {
+					return Error(2, "character " + characterId + " cannot join the party");
+				}
+				members.Add(characterId);
+			}
+			int partyId = _request.GetInt("party_id");
+			player.Parties[partyId] = members;
+			return new Dictionary<string, object> { { "party_id", partyId } };
+		}
+
+		/// <summary>
+		/// 1304 {} -> {json_characters: JSON array of {other_player, character (with its equipments),
+		/// sort, reward_amount}}: the leader of each other player's main party, as a helper.
+		/// </summary>
+		[Packet(1304)]
+		private static Dictionary<string, object> Mercenaries(Session _session, Dictionary<string, object> _request)
+		{
+			List<object> helpers = new List<object>();
+			foreach (Account account in _session.World.Accounts) {
+				Player other = account.Player;
+				if (other == null || other.PlayerId == _session.Player.PlayerId || helpers.Count >= MERCENARY_COUNT) {
+					continue;
+				}
+				int characterId = LentCharacterId(other);
+				if (characterId == 0) {
+					continue;
+				}
+				helpers.Add(new Dictionary<string, object> {
+					{ "other_player", OtherPlayerRow(other) },
+					{ "character", LentCharacterRow(other, characterId) },
+					{ "sort", 1 },
+					{ "reward_amount", MERCENARY_REWARD },
+				});
+			}
+			return new Dictionary<string, object> { { "json_characters", Json.Serialize(helpers) } };
+		}
+
+		/// <summary>The character another player lends: the leader of its main party, else its first character (0: none).</summary>
+		private static int LentCharacterId(Player _owner)
+		{
+			List<int> party;
+			if (_owner.Parties.TryGetValue(1, out party) && party.Count > 0 && _owner.Characters.ContainsKey(party[0])) {
+				return party[0];
+			}
+			return _owner.Characters.Keys.OrderBy(id => id).FirstOrDefault();
+		}
+
+		/// <summary>Another player's character with the equipment it wears under "equipments" (by sequence id).</summary>
+		private static Dictionary<string, object> LentCharacterRow(Player _owner, int _characterId)
+		{
+			Dictionary<string, object> row = CharacterRows.CharacterRow(_owner, _characterId);
+			IEnumerable<long> worn = _owner.Characters[_characterId].Equipped.Values.SelectMany(slots => slots).Where(id => id != 0);
+			row["equipments"] = CharacterRows.EquipmentRows(_owner, worn);
+			return row;
+		}
+
+		/// <summary>The public face of another player, as OtherPlayer reads it.</summary>
+		private static Dictionary<string, object> OtherPlayerRow(Player _other)
+		{
+			return new Dictionary<string, object> {
+				{ "player_id", _other.PlayerId },
+				{ "name", _other.Name },
+				{ "comment", _other.Comment },
+				{ "level", _other.Level },
+				{ "icon_id", _other.IconId },
+				{ "icon_frame_id", _other.IconFrameId },
+				{ "last_login_at", 0 },
+				{ "state", new Dictionary<string, object> { { "follow", 0 }, { "follower", 0 }, { "block", 0 } } },
+			};
+		}
+
+		/// <summary>A list of ints in a request (the packer may give any list or number type).</summary>
+		internal static List<int> IntList(Dictionary<string, object> _request, string _key)
+		{
+			return LongList(_request, _key).Select(id => (int)id).ToList();
+		}
+
+		internal static List<long> LongList(Dictionary<string, object> _request, string _key)
+		{
+			List<long> result = new List<long>();
+			object value;
+			if (_request.TryGetValue(_key, out value) && value is System.Collections.IEnumerable && !(value is string)) {
+				foreach (object item in (System.Collections.IEnumerable)value) {
+					result.Add(Convert.ToInt64(item));
+				}
+			}
+			return result;
+		}
+
+		internal static Dictionary<string, object> Error(int _stateCode, string _error)
+		{
+			return new Dictionary<string, object> { { "state_code", _stateCode }, { "error", _error } };
 		}
 	}
 }
