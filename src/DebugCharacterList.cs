@@ -57,7 +57,7 @@ namespace Saga
             int initialize = 0;
             // A copy is made so the enemy entries added below never reach the holder's own
             // dictionary.
-            Dictionary<int, Character> characters = new Dictionary<int, Character>(GameManager.Instance.charactersHolder.Gets());
+            Dictionary<int, Character> characters = new Dictionary<int, Character>(GameManager.Instance.charactersHolder.Gets(false));
 
             if (isEnemy)
             {
@@ -142,7 +142,7 @@ namespace Saga
         public void OnEnable()
         {
             //モーダルの裏はキャラ所持状態が変化するので再描画する
-            var characters = GameManager.Instance.charactersHolder.Gets();
+            var characters = GameManager.Instance.charactersHolder.Gets(false);
             foreach (var noCharacter in characters)
             {
                 var chara = noCharacter.Value;

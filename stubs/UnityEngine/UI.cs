@@ -753,6 +753,19 @@ namespace UnityEngine.UI
 		private int m_Value;
 		public DropdownEvent onValueChanged = new DropdownEvent();
 
+		/// <summary>A dropdown made in the editor comes with its caption label; a blank one gets it here.</summary>
+		protected override void Awake()
+		{
+			base.Awake();
+			if (this.captionText == null)
+			{
+				GameObject label = new GameObject("Label");
+				label.transform.SetParent(this.transform, false);
+				this.captionText = label.AddComponent<Text>();
+				this.RefreshShownValue();
+			}
+		}
+
 		public List<OptionData> options
 		{
 			get { return this.m_Options; }
