@@ -76,5 +76,27 @@ namespace Tests
 				Assert.Equal(SceneManager.SceneId.START, game.Scene);
 			}
 		}
+
+		[Fact]
+		public void AFailedLogInShowsTheConnectionErrorAndTheNextTapLogsIn()
+		{
+			ServerSettings settings = new ServerSettings();
+			settings.ForcedStates[103] = 2;
+			using (Game game = new Game(settings))
+			{
+				game.Player.RunFor(0.5f);
+				game.Player.Call("StartMain.OnStartButton");
+				game.Tap("No");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("A connection error occurred.")));
+				game.Tap("OK");
+				game.Player.RunFor(0.2f);
+				Assert.False(game.ScreenShows("A connection error occurred."));
+
+				settings.ForcedStates.Clear();
+				game.Player.Call("StartMain.OnStartButton");
+				game.Tap("No");
+				game.WaitFor(SceneManager.SceneId.HOME);
+			}
+		}
 	}
 }
