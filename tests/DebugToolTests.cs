@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The debug windows and scenes that need no server: the account window (J120), ...</summary>
+	/// <summary>The debug windows and scenes: the account window (J120), the effect test scene (J119), ...</summary>
 	public class DebugToolTests
 	{
 		[Fact]
@@ -27,6 +27,25 @@ namespace Tests
 				game.Player.Call("AccountDebugWindow.OnAccountClearButton");
 				Assert.True(Account.LoadFromVolatileStorage().isEmpty);
 				Assert.True(Account.LoadFromInvolatileStorage().isEmpty);
+			}
+		}
+	
+		[Fact]
+		public void EffectSceneSetsItsFogAndLoadsItsSpriteSheet()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				game.Player.Call("scene _TestEffectMain");
+				Assert.True(game.Player.RunUntil(() => game.Player.Find("_TestEffectMain") != null));
+				game.Player.RunFor(1f);
+
+				Assert.Equal(UnityEngine.Color.black, ShaderSetting.fogColor);
+				Assert.Equal(60f, ShaderSetting.fogEnd);
+				Assert.True(ResourceManager.Instance.IsCached("additional/images/icon_quest_001"));
+				Assert.False(game.Logged("Exception"));
+				game.Player.Call("_TestEffectMain.ReloadScene");
+				Assert.Equal(UnityEngine.Color.red, ShaderSetting.fogColor);
 			}
 		}
 	}
