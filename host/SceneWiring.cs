@@ -14,6 +14,7 @@ namespace Host
 		private static readonly Dictionary<string, Action<Component>> wirings = new Dictionary<string, Action<Component>>
 		{
 			{ "SuperUser", WireSuperUser },
+			{ "_CreateAnimation", WireCreateAnimation },
 		};
 
 		/// <summary>Links the scene's objects to its main behaviour, when the scene needs it.</summary>
@@ -51,6 +52,15 @@ namespace Host
 			Component blank = (Component)Get(view, "superUser");
 			Set(view, "superUser", _main);
 			UnityEngine.Object.DestroyImmediate(blank.gameObject);
+		}
+
+		/// <summary>The win-pose test: the character model the scene shows (chr101_1), animated, is the one it poses.</summary>
+		private static void WireCreateAnimation(Component _main)
+		{
+			GameObject model = new GameObject("chr101_1");
+			model.transform.SetParent(_main.transform, false);
+			model.AddComponent<Animator>();
+			Set(_main, "charas", new[] { model.AddComponent<CharacterBaseView>() });
 		}
 
 		private static object Get(object _target, string _field)

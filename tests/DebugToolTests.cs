@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The debug windows and scenes: the account window (J120), the effect test scene (J119), ...</summary>
+	/// <summary>The debug windows and scenes: the account window (J120), the effect test scene (J119), the win-pose test (J122)</summary>
 	public class DebugToolTests
 	{
 		[Fact]
@@ -46,6 +46,24 @@ namespace Tests
 				Assert.False(game.Logged("Exception"));
 				game.Player.Call("_TestEffectMain.ReloadScene");
 				Assert.Equal(UnityEngine.Color.red, ShaderSetting.fogColor);
+			}
+		}
+	
+		[Fact]
+		public void WinPoseTestTriggersTheCharactersAndTheCamera()
+		{
+			using (Game game = new Game())
+			{
+				game.Player.Call("scene _CreateAnimation");
+				Assert.True(game.Player.RunUntil(() => game.Player.Find("_CreateAnimation") != null));
+				game.Player.RunFor(0.1f);
+
+				game.Player.Call("_CreateAnimation.OnWin2");
+
+				UnityEngine.GameObject main = game.Player.Find("_CreateAnimation").gameObject;
+				Assert.True(main.transform.Find("chr101_1").GetComponent<UnityEngine.Animator>().GetCurrentAnimatorStateInfo(0).IsName("onWin"));
+				Assert.True(main.transform.Find("mainCamera").GetComponent<UnityEngine.Animator>().GetCurrentAnimatorStateInfo(0).IsName("onWin2"));
+				Assert.False(game.Logged("Exception"));
 			}
 		}
 	}
