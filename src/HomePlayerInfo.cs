@@ -34,8 +34,8 @@ namespace Saga
 
 		private IEnumerator Initialize()
 		{
-			// Player data must be ready before the avatar and labels are built.
-			while (!GameManager.Instance.IsInitializedGameData)
+			// Player data and the preloaded text tables must be ready before the avatar and labels are built.
+			while (!GameManager.Instance.IsInitializedGameData || !I18n.Instance.IsPreLoaded())
 			{
 				yield return null;
 			}

@@ -16,6 +16,7 @@
 // * Handlers run one at a time over all ports (one lock), so World needs no locks of its own.
 // * A packet with no handler, or a handler that throws, is answered with state_code 2 and logged.
 // * Server-initiated messages: Session.Push; other connections: StandInServers.GetSessions(role).
+// * Maintenance settings (ServerSettings.GameMaintenance...) act before the handler: Maintenance.cs.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -57,7 +58,10 @@ namespace GameServer
 
 				Dictionary<string, object> reply;
 				MethodInfo method;
-				if (!this.handlers[_session.Role].TryGetValue(packetType, out method)) {
+				if (Maintenance.Intercept(_session, packetType, out reply)) {
+					// Answered (or the connection dropped) as a test's maintenance setting asks.
+				}
+				else if (!this.handlers[_session.Role].TryGetValue(packetType, out method)) {
 					_session.Servers.LogLine(string.Format("[{0}] no handler for packet {1}", _session.Role, packetType));
 					reply = new Dictionary<string, object> {
 						{ "state_code", 2 },

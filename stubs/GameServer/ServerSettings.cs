@@ -50,6 +50,27 @@ namespace GameServer
 		/// <summary>When set, an account created from now on has the beginner tutorial unfinished.</summary>
 		public bool BeginnerTutorialUnfinished { get; set; }
 
+		/// <summary>
+		/// When set, the game server answers every request but 5 (link session) with state 19
+		/// (maintenance).
+		/// </summary>
+		public bool GameMaintenance { get; set; }
+
+		/// <summary>
+		/// When set, the game server pushes packet 8 with state 24 (maintenance reserved) before its
+		/// next reply on each connection: the client stops at its next scene.
+		/// </summary>
+		public bool MaintenanceReserved { get; set; }
+
+		/// <summary>
+		/// When set, the game server pushes packet 8 {game_addr, game_port} (its own address) before
+		/// its next reply on each connection: the client reconnects there at its next scene.
+		/// </summary>
+		public bool RedirectGame { get; set; }
+
+		/// <summary>A packet id the game server answers by closing the connection (the client's 90002); 0: none.</summary>
+		public int DropConnectionOn { get; set; }
+
 		/// <summary>Where the servers report requests and errors; null: nowhere.</summary>
 		public Action<string> Log { get; set; }
 
