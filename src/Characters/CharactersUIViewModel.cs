@@ -9,7 +9,7 @@ namespace Saga.Characters
 	/// Relays selection, refresh and view-state changes to the listed GameObjects through the event
 	/// system.
 	/// </summary>
-	public class CharactersUIViewModel : MonoBehaviour, IDisposable
+	public class CharactersUIViewModel : MonoBehaviour, IDisposable, CharactersMain.ISelectListener
 	{
 		[SerializeField] private CharactersViewState viewState;
 

@@ -78,8 +78,26 @@ namespace UnityEngine.StandIn
 		{
 			foreach (FieldInfo field in SerializedFields(_type))
 			{
-				if (IsEngineType(field.DeclaringType) || field.GetValue(_target) != null)
+				if (IsEngineType(field.DeclaringType))
 				{
+					continue;
+				}
+				object current = field.GetValue(_target);
+				if (current != null)
+				{
+					// A sized array of Unity objects (new Image[5]) gets a blank in each empty slot, as
+					// a scene would have filled every element.
+					Array array = current as Array;
+					if (array != null && array.Rank == 1 && typeof(Object).IsAssignableFrom(field.FieldType.GetElementType()))
+					{
+						for (int i = 0; i < array.Length; i++)
+						{
+							if (array.GetValue(i) == null)
+							{
+								array.SetValue(Blank(field.FieldType.GetElementType(), field.Name + i, _owner, _depth), i);
+							}
+						}
+					}
 					continue;
 				}
 				object value = Blank(field.FieldType, field.Name, _owner, _depth);
