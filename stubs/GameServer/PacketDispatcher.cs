@@ -41,6 +41,9 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>The lock handlers run under; other threads that touch the World (the chat server) take it too.</summary>
+		public object Gate { get { return this.gate; } }
+
 		public bool Handles(ServerRole _role, int _packetType)
 		{
 			return this.handlers[_role].ContainsKey(_packetType);

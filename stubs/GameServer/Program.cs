@@ -5,9 +5,9 @@ using System.Threading;
 namespace GameServer
 {
 	/// <summary>
-	/// Usage: GameServer [--auth-port N] [--game-port N] [--battle-port N] [--res-port N]
+	/// Usage: GameServer [--auth-port N] [--game-port N] [--battle-port N] [--res-port N] [--chat-port N]
 	/// [--bundles DIR] [--seed FILE] [--quiet] [--no-stdin]. Defaults: auth 19000, game 19004,
-	/// battle 19006, res 19080. Runs until standard input closes (or, with --no-stdin, until killed).
+	/// battle 19006, res 19080, chat 19222. Runs until standard input closes (or, with --no-stdin, until killed).
 	/// </summary>
 	public static class Program
 	{
@@ -18,6 +18,7 @@ namespace GameServer
 				GamePort = 19004,
 				BattlePort = 19006,
 				ResourcePort = 19080,
+				ChatPort = 19222,
 				Log = Console.WriteLine,
 			};
 			bool waitForStdin = true;
@@ -29,6 +30,7 @@ namespace GameServer
 				case "--game-port": settings.GamePort = int.Parse(value); i++; break;
 				case "--battle-port": settings.BattlePort = int.Parse(value); i++; break;
 				case "--res-port": settings.ResourcePort = int.Parse(value); i++; break;
+				case "--chat-port": settings.ChatPort = int.Parse(value); i++; break;
 				case "--bundles": settings.BundlesPath = value; i++; break;
 				case "--seed": settings.SeedPath = value; i++; break;
 				case "--quiet": settings.Log = null; break;
@@ -44,6 +46,7 @@ namespace GameServer
 				Console.WriteLine("game     " + servers.GameUrl);
 				Console.WriteLine("battle   " + servers.BattleUrl);
 				Console.WriteLine("resource " + servers.ResourceUrl + ResourceServer.PATH_PREFIX);
+				Console.WriteLine("chat     " + StandInServers.HOST + ":" + servers.ChatPort);
 				Console.WriteLine("res_hash " + servers.Bundles.ResHash);
 
 				ManualResetEventSlim stop = new ManualResetEventSlim(false);

@@ -22,6 +22,8 @@ namespace GameServer
 
 		public int ResourcePort { get; set; }
 
+		public int ChatPort { get; set; }
+
 		/// <summary>Folder of source assets by logical path; default: Bundles beside the server's assembly.</summary>
 		public string BundlesPath { get; set; } = Path.Combine(AssemblyDirectory(), "Bundles");
 

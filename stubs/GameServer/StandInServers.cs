@@ -1,4 +1,4 @@
-// Stands in for the game's servers as a whole: starts the auth, game and battle WebSocket servers and the bundle HTTP server on loopback.
+// Stands in for the game's servers as a whole: starts the auth, game and battle WebSocket servers, the chat server and the bundle HTTP server on loopback.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -22,6 +22,7 @@ namespace GameServer
 		private readonly Dictionary<ServerRole, SocketEndpoint> sockets = new Dictionary<ServerRole, SocketEndpoint>();
 		private readonly List<Session> sessions = new List<Session>();
 		private ResourceServer resources;
+		private ChatServer chat;
 		private volatile BundleSet bundles;
 
 		private StandInServers(ServerSettings _settings)
@@ -44,6 +45,11 @@ namespace GameServer
 		public int BattlePort { get; private set; }
 
 		public int ResourcePort { get; private set; }
+
+		/// <summary>The chat (XMPP) server, sent as openfire_addr and openfire_port.</summary>
+		public ChatServer Chat { get { return this.chat; } }
+
+		public int ChatPort { get { return this.chat.Port; } }
 
 		/// <summary>ws://127.0.0.1:AuthPort, the one address the client needs to be told.</summary>
 		public string AuthUrl { get { return string.Format("ws://{0}:{1}", HOST, this.AuthPort); } }
@@ -104,6 +110,10 @@ namespace GameServer
 				this.resources.Dispose();
 				this.resources = null;
 			}
+			if (this.chat != null) {
+				this.chat.Dispose();
+				this.chat = null;
+			}
 		}
 
 		internal void AddSession(Session _session)
@@ -139,6 +149,7 @@ namespace GameServer
 			this.AuthPort = this.OpenSocket(ServerRole.Auth, this.Settings.AuthPort);
 			this.GamePort = this.OpenSocket(ServerRole.Game, this.Settings.GamePort);
 			this.BattlePort = this.OpenSocket(ServerRole.Battle, this.Settings.BattlePort);
+			this.chat = new ChatServer(this, this.Settings.ChatPort);
 		}
 
 		private int OpenSocket(ServerRole _role, int _port)

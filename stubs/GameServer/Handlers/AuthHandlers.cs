@@ -108,6 +108,8 @@ namespace GameServer
 				{ "time_zone", account.TimeZone },
 				{ "server_addr", StandInServers.HOST },
 				{ "server_port", _session.Servers.GamePort },
+				{ "openfire_addr", StandInServers.HOST },
+				{ "openfire_port", _session.Servers.ChatPort },
 			};
 		}
 
