@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using GameServer;
 using Saga;
@@ -9,19 +10,59 @@ namespace Tests
 	/// <summary>The guild scene (J086-J099, J101) against the stand-in guild server, with a second player where a job needs one.</summary>
 	public class GuildTests
 	{
-		/// <summary>Logs in and opens the guild scene from HOME.</summary>
-		private static Game OpenGuild(ServerSettings _settings = null)
+		/// <summary>Logs the game's player in to HOME.</summary>
+		private static Game LogIn()
 		{
-			Game game = new Game(_settings);
+			Game game = new Game();
 			game.LogInToHome();
-			game.Player.Call("HomeMain.PressGuildButton");
-			game.WaitFor(SceneManager.SceneId.GUILD);
 			return game;
 		}
 
-		private static GuildWorld Guilds(Game _game)
+		/// <summary>HOME's guild button; the scene's lists get their rows.</summary>
+		private static void EnterGuild(Game _game)
 		{
-			return GuildWorld.Of(_game.Servers.World);
+			_game.Player.Call("HomeMain.PressGuildButton");
+			_game.Player.RunUntil(() => _game.Player.Find<GuildMain>() != null);
+			GuildInformationUIView information = View<GuildInformationUIView>(_game, "information");
+			Wiring.GiveRows<GuildMemberUIView>(Scroll(information, "memberListGenerator"));
+			Wiring.GiveRows<GuildMemberUIView>(Scroll(information, "otherMemberListGenerator"));
+			Wiring.GiveRows<GuildMemberUIView>(Scroll(View<GuildManageUIView>(_game, "manage"), "generator"));
+			Wiring.GiveRows<GuildListUIView>(Scroll(View<GuildSearchUIView>(_game, "search"), "generatorSearch"));
+			Wiring.GiveRows<GuildListUIView>(Scroll(View<GuildSearchUIView>(_game, "search"), "generatorRecommend"));
+			_game.WaitFor(SceneManager.SceneId.GUILD);
+		}
+
+		/// <summary>
+		/// A view of the guild scene as its main holds it (the scene's views also link to one
+		/// another, and the engine gives such a link a view of its own).
+		/// </summary>
+		private static T View<T>(Game _game, string _field)
+		{
+			return Wiring.Field<T>(_game.Player.Find<GuildMain>(), _field);
+		}
+
+		private static InfiniteScroll Scroll(object _view, string _generator)
+		{
+			return Wiring.Field<InfiniteScroll>(Wiring.Field<UnityEngine.Component>(_view, _generator), "infiniteScroll");
+		}
+
+		/// <summary>The row of a player in one of the guild's member lists.</summary>
+		private static GuildMemberUIView MemberRow(int _playerId)
+		{
+			return Wiring.Rows<GuildMemberUIView>().Single(r => r.data != null && r.data.playerId == _playerId);
+		}
+
+		/// <summary>OK on the newest confirmation.</summary>
+		private static void Ok(Game _game)
+		{
+			Wiring.Rows<UIRecommend>().Last().OnOk();
+		}
+
+		/// <summary>Runs until the screen shows the text.</summary>
+		private static void See(Game _game, string _text)
+		{
+			Assert.True(_game.Player.RunUntil(() => _game.ScreenShows(_text), 10f),
+				"not shown: " + _text + "\nscreen: " + string.Join(" | ", _game.Player.ScreenTexts()) + "\n" + string.Join("\n", _game.Player.Log.Where(l => !l.StartsWith("Warning: Master")).TakeLast(10)));
 		}
 
 		private static GameServer.Player Me(Game _game)
@@ -29,10 +70,28 @@ namespace Tests
 			return _game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
 		}
 
+		/// <summary>A guild made on the server with _master as its master.</summary>
+		private static GuildRecord MakeGuild(Game _game, GameServer.Player _master, string _name, int _joinRule = GuildJoinRule.AUTO)
+		{
+			return _game.Servers.Change(w => {
+				GuildRecord guild = GuildWorld.Of(w).Create(_master, _name);
+				guild.CfgJoinRule = _joinRule;
+				guild.Intro = "Friendly folk";
+				return guild;
+			});
+		}
+
+		/// <summary>The second player joins (or asks to join) through the game server.</summary>
+		private static void Join(SecondClient _second, GuildRecord _guild)
+		{
+			Assert.Equal(1, _second.Send(1907, new System.Collections.Generic.Dictionary<string, object> { { "guild_id", _guild.Id }, { "invite_flag", 0 } }).GetInt("state_code"));
+		}
+
 		[Fact]
 		public void CreatingAGuildMakesThePlayerItsMaster()
 		{
-			using (Game game = OpenGuild()) {
+			using (Game game = LogIn()) {
+				EnterGuild(game);
 				game.Player.Call("GuildMain.ShowGenerate");
 				game.Player.Call("GuildGenerateUIView.EditGuildName");
 				Wiring.Field<InputField>(game.Player.Find<GuildGenerateUIView>(), "inputField").text = "Knights";
@@ -41,16 +100,385 @@ namespace Tests
 				game.Player.RunFor(0.2f);
 				Assert.True(game.Player.Tap("Every day"));
 				game.Player.Call("GuildGenerateUIView.CreateGuild");
-				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The guild was created.")));
-				game.Player.Call("UIRecommend.OnOk");
-				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Player joined Knights.")), string.Join("|", game.Player.ScreenTexts()) + string.Join("\n", game.Player.Log.TakeLast(30)));
+				See(game, "The guild was created.");
+				Ok(game);
+				See(game, "Player joined Knights.");
 
-				GuildRecord guild = Guilds(game).Guilds.Values.Single();
+				GuildRecord guild = GuildWorld.Of(game.Servers.World).Guilds.Values.Single();
 				Assert.Equal("Knights", guild.Name);
 				Assert.Equal(1, guild.CfgActivity);
 				Assert.Equal(GuildRoleId.MASTER, guild.Member(Me(game).PlayerId).Role);
 				Assert.True(game.ScreenShows("1/30"));
 				Assert.Equal(GuildConst.ROLE.MASTER, GameManager.GetGuild().playerRole);
+			}
+		}
+
+		[Fact]
+		public void AGuildNameWithAnNgWordIsRefused()
+		{
+			using (Game game = LogIn()) {
+				EnterGuild(game);
+				game.Player.Call("GuildMain.ShowGenerate");
+				game.Player.Call("GuildGenerateUIView.EditGuildName");
+				Wiring.Field<InputField>(game.Player.Find<GuildGenerateUIView>(), "inputField").text = "badword club";
+				game.Player.Call("GuildGenerateUIView.ChangeGuildName");
+				game.Player.Call("GuildGenerateUIView.CreateGuild");
+
+				See(game, "The text has words that cannot be used.");
+				Assert.Empty(GuildWorld.Of(game.Servers.World).Guilds);
+			}
+		}
+
+		[Fact]
+		public void OwnGuildShowsItsMembersLevelAndActivity()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				GuildRecord guild = MakeGuild(game, Me(game), "Knights");
+				Join(second, guild);
+				EnterGuild(game);
+
+				Assert.True(game.ScreenShows("Knights"));
+				Assert.True(game.ScreenShows("Guild Lv 1"));
+				Assert.True(game.ScreenShows("2/30"));
+				Assert.True(game.ScreenShows("Second joined Knights."));
+				Assert.Equal("Second", MemberRow(second.PlayerId).data.name);
+
+				// Members sorted by role, the master first.
+				game.Player.Call("GuildInformationUIView.OnButtonSort");
+				game.Player.RunFor(0.2f);
+				Wiring.Rows<Toggle>().Single(t => t.name == "OrderByRole").isOn = true;
+				game.Player.Call("GuildInformationUIView.PressChangeDesc");
+				game.Player.RunFor(0.2f);
+				GuildMembersListGenerator members = Wiring.Field<GuildMembersListGenerator>(game.Player.Find<GuildInformationUIView>(), "memberListGenerator");
+				Assert.Equal(Me(game).PlayerId, members.GetMember(0).playerId);
+				Assert.Equal(GuildMembersListGenerator.OrderField.ROLE, members.orderField);
+			}
+		}
+
+		[Fact]
+		public void AnotherGuildShowsItsSettingsAndABrokenUpOneSendsHome()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				GuildRecord guild = MakeGuild(game, second.Player, "Knights", GuildJoinRule.APPROVE);
+				EnterGuild(game);
+
+				game.Player.Call("GuildMain.ShowOtherInformation " + guild.Id);
+				See(game, "Friendly folk");
+				Assert.True(game.ScreenShows("Needs approval"));
+				Assert.True(game.ScreenShows("Ask to join"));
+
+				game.Servers.Change(w => { GuildWorld.Of(w).BreakUp(guild); return 0; });
+				game.Player.Call("GuildMain.ShowOtherInformation " + guild.Id);
+				See(game, "This guild has been broken up.");
+				game.Player.Tap("OK");
+				game.WaitFor(SceneManager.SceneId.HOME);
+			}
+		}
+
+		[Fact]
+		public void SearchFindsAGuildByNameAndTheRecommendedListShowsIt()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				MakeGuild(game, second.Player, "Knights");
+				EnterGuild(game);
+				game.Player.Call("GuildMain.ShowSearch");
+				GuildSearchUIView search = View<GuildSearchUIView>(game, "search");
+				search.OnCheckGuildName();
+				Wiring.Field<InputField>(search, "inputField").text = "knig";
+				search.SearchGuild();
+				Assert.True(game.Player.RunUntil(() => Wiring.Rows<GuildListUIView>().Any(r => r.data != null && r.data.name == "Knights")));
+				Assert.True(game.ScreenShows("Second"));
+
+				search.OnRecommendGuild();
+				GuildsListGenerator recommended = Wiring.Field<GuildsListGenerator>(search, "generatorRecommend");
+				Assert.True(game.Player.RunUntil(() => Wiring.Field<System.Collections.Generic.List<GuildData>>(recommended, "datas") != null && recommended.GetData(0) != null));
+				Assert.Equal("Knights", recommended.GetData(0).name);
+			}
+		}
+
+		[Fact]
+		public void AskingToJoinAGuildAndTakingItBack()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				GuildRecord guild = MakeGuild(game, second.Player, "Knights", GuildJoinRule.APPROVE);
+				EnterGuild(game);
+
+				// The recommended guild's request button.
+				GuildListUIView recommended = Wiring.Field<GuildListUIView>(View<GuildRecommendUIView>(game, "recommend"), "view");
+				recommended.OnRequest();
+				See(game, "Ask to join this guild?");
+				Ok(game);
+				See(game, "You asked to join Knights.");
+				Assert.Equal(new[] { Me(game).PlayerId }, guild.Enrolls);
+				Ok(game);
+				See(game, "Cancel request");
+
+				recommended.OnRequest();
+				See(game, "Cancel your join request?");
+				Ok(game);
+				Assert.True(game.Player.RunUntil(() => guild.Enrolls.Count == 0));
+			}
+		}
+
+		[Fact]
+		public void AMemberLeavesButTheMasterMayNot()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				GuildRecord guild = MakeGuild(game, second.Player, "Knights");
+				game.Servers.Change(w => { GuildWorld.Of(w).Join(guild, w.FindPlayer(Me(game).PlayerId), GuildRoleId.MEMBER); return 0; });
+				EnterGuild(game);
+
+				game.Player.Call("GuildInformationUIView.OnButtonInformation");
+				game.Player.Call("GuildDetailUIView.OnLeaveGuild");
+				See(game, "Leave the guild?");
+				Ok(game);
+				See(game, "You left the guild.");
+				Assert.Equal(0, Me(game).GuildId);
+				Assert.Null(guild.Member(Me(game).PlayerId));
+
+				Assert.Equal(GuildState.ERROR, second.Send(1910).GetInt("state_code"));
+			}
+		}
+
+		[Fact]
+		public void TheMasterApprovesOneJoinRequestAndTurnsAnotherAway()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers))
+			using (SecondClient third = SecondClient.LogIn(game.Servers, "Third")) {
+				GuildRecord guild = MakeGuild(game, Me(game), "Knights", GuildJoinRule.APPROVE);
+				Join(second, guild);
+				Join(third, guild);
+				EnterGuild(game);
+				Assert.Equal(2, GameManager.GetGuild().enrollNum);
+
+				game.Player.Call("GuildInformationUIView.OnButtonManagement");
+				game.Player.Call("GuildManageUIView.OnJoinRequest");
+				Assert.True(game.Player.RunUntil(() => Wiring.Rows<GuildMemberUIView>().Any(r => r.data != null && r.data.playerId == third.PlayerId)), string.Join("|", game.Player.ScreenTexts()));
+				MemberRow(second.PlayerId).OnApprovalAction();
+				See(game, "Let Second join the guild?");
+				Ok(game);
+				See(game, "The player joined the guild.");
+				Assert.Equal(guild.Id, second.Player.GuildId);
+
+				MemberRow(third.PlayerId).OnDenialAction();
+				See(game, "Turn down Third's request?");
+				Ok(game);
+				Assert.True(game.Player.RunUntil(() => guild.Enrolls.Count == 0 && GameManager.GetGuild().enrollNum == 0));
+				Assert.Equal(0, third.Player.GuildId);
+			}
+		}
+
+		[Fact]
+		public void TheMasterChangesTheGuildSettings()
+		{
+			using (Game game = LogIn()) {
+				GuildRecord guild = MakeGuild(game, Me(game), "Knights");
+				EnterGuild(game);
+				game.Player.Call("GuildInformationUIView.OnButtonManagement");
+
+				game.Player.Call("GuildManageUIView.EditGuildName");
+				Wiring.Field<InputField>(game.Player.Find<GuildManageUIView>(), "inputFieldForGuildName").text = "Night Knights";
+				game.Player.Call("GuildManageUIView.FinishEditGuildName");
+				Assert.True(game.Player.RunUntil(() => guild.Name == "Night Knights"));
+
+				game.Player.Call("GuildManageUIView.ShowActivityPopup");
+				game.Player.RunFor(0.2f);
+				Assert.True(game.Player.Tap("Often"));
+				Assert.True(game.Player.RunUntil(() => guild.CfgActivity == (int)GuildConst.ACTIVITY.SOSO));
+				game.Player.RunFor(0.5f);
+				Assert.Equal("Night Knights", GameManager.GetGuild().playerGuild.name);
+				Assert.True(game.ScreenShows("Often"));
+			}
+		}
+
+		[Fact]
+		public void OnlyTheMasterMayChangeTheSettings()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				GuildRecord guild = MakeGuild(game, second.Player, "Knights");
+				game.Servers.Change(w => { GuildWorld.Of(w).Join(guild, w.FindPlayer(Me(game).PlayerId), GuildRoleId.SUB_MASTER); return 0; });
+				EnterGuild(game);
+				game.Player.Call("GuildInformationUIView.OnButtonManagement");
+				game.Player.Call("GuildManageUIView.ShowChatPopup");
+				See(game, "Only the guild master can change this.");
+
+				Assert.Equal(GuildState.ERROR, Send1906(game, second, guild));
+			}
+		}
+
+		private static int Send1906(Game _game, SecondClient _asMember, GuildRecord _guild)
+		{
+			_game.Servers.Change(w => { GuildWorld.Of(w).SetRole(_guild, _asMember.Player, GuildRoleId.MEMBER); return 0; });
+			return _asMember.Send(1906, new System.Collections.Generic.Dictionary<string, object> { { "name", "Taken" } }).GetInt("state_code");
+		}
+
+		[Fact]
+		public void TheMasterBreaksTheGuildUp()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				GuildRecord guild = MakeGuild(game, Me(game), "Knights");
+				Join(second, guild);
+				EnterGuild(game);
+				game.Player.Call("GuildInformationUIView.OnButtonManagement");
+				game.Player.Call("GuildManageUIView.OnBreakUp");
+				See(game, "Break up the guild?");
+				Ok(game);
+				See(game, "This cannot be undone. Really break up the guild?");
+				Ok(game);
+				See(game, "The guild was broken up.");
+				Ok(game);
+
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<GuildMain>().state == GuildMain.State.RECOMMEND));
+				Assert.Empty(GuildWorld.Of(game.Servers.World).Guilds);
+				Assert.Equal(0, second.Player.GuildId);
+				Assert.Null(GameManager.GetGuild().playerGuild);
+			}
+		}
+
+		[Fact]
+		public void TheMasterGivesARoleThenHandsOverTheMasterRole()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				GuildRecord guild = MakeGuild(game, Me(game), "Knights");
+				Join(second, guild);
+				EnterGuild(game);
+
+				MemberRow(second.PlayerId).OnRoleAction();
+				game.Player.RunFor(0.2f);
+				RoleRow(GuildConst.ROLE.SUB_MASTER).OnGive();
+				game.Player.Call("GuildConfirmChangeRoleUIView.OnOK");
+				See(game, "The role was given.");
+				Assert.Equal(GuildRoleId.SUB_MASTER, guild.Member(second.PlayerId).Role);
+				Ok(game);
+
+				RoleRow(GuildConst.ROLE.MASTER).OnChange();
+				game.Player.Call("GuildConfirmChangeRoleUIView.OnOK");
+				See(game, "Are you sure?");
+				Ok(game);
+				See(game, "The role was changed.");
+				Assert.Equal(GuildRoleId.MASTER, guild.Member(second.PlayerId).Role);
+				Assert.Equal(GuildRoleId.MEMBER, guild.Member(Me(game).PlayerId).Role);
+				Assert.True(game.Player.RunUntil(() => GameManager.GetGuild().playerRole == GuildConst.ROLE.MEMBER));
+			}
+		}
+
+		private static GuildRoleListUIView RoleRow(GuildConst.ROLE _role)
+		{
+			return Wiring.Rows<GuildRoleListUIView>().Single(r => Wiring.Field<Guild.RoleData>(r, "roleData").role == _role);
+		}
+
+		[Fact]
+		public void TheMasterRemovesAMember()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				GuildRecord guild = MakeGuild(game, Me(game), "Knights");
+				Join(second, guild);
+				EnterGuild(game);
+
+				MemberRow(second.PlayerId).OnRoleAction();
+				game.Player.RunFor(0.2f);
+				game.Player.Call("GuildRoleUIView.OnRemoveMember");
+				See(game, "Remove this member from the guild?");
+				Ok(game);
+				See(game, "The member was removed.");
+				Assert.Equal(0, second.Player.GuildId);
+				Assert.Equal(1, GameManager.GetGuild().playerGuild.members.Count);
+				Assert.Equal(GuildConst.ROLE.MASTER, GameManager.GetGuild().playerRole);
+			}
+		}
+
+		[Fact]
+		public void CheeringAMemberGivesStaminaOncePerMemberADay()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				GuildRecord guild = MakeGuild(game, second.Player, "Knights");
+				game.Servers.Change(w => {
+					GameServer.Player me = w.FindPlayer(Me(game).PlayerId);
+					GuildWorld.Of(w).Join(guild, me, GuildRoleId.MEMBER);
+					me.Stamina = 5;
+					return 0;
+				});
+				// The app learns of the lower stamina at its next start.
+				game.Restart();
+				game.Player.RunFor(0.5f);
+				game.Player.Call("StartMain.OnStartButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				EnterGuild(game);
+
+				MemberRow(second.PlayerId).OnCheerAction();
+				See(game, "4/5");
+				Assert.Equal(15, Me(game).Stamina);
+				Assert.Equal(15, GameManager.GetPlayer().stamina);
+
+				MemberRow(second.PlayerId).OnCheerAction();
+				See(game, "You already cheered this member today.");
+
+				System.Collections.Generic.Dictionary<string, object> cheer = new System.Collections.Generic.Dictionary<string, object> { { "target_player_id", Me(game).PlayerId } };
+				Assert.Equal(1, second.Send(1913, cheer).GetInt("state_code"));
+				Assert.Equal(GuildState.CHEER_ALREADY, second.Send(1913, cheer).GetInt("state_code"));
+			}
+		}
+
+		[Fact]
+		public void TheActivityLogListsWhatHappened()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				GuildRecord guild = MakeGuild(game, Me(game), "Knights");
+				Join(second, guild);
+				Assert.Equal(1, second.Send(1910).GetInt("state_code"));
+				EnterGuild(game);
+
+				game.Player.Call("GuildInformationUIView.OnTopics");
+				game.Player.RunFor(0.2f);
+				GuildActivityListUIView log = game.Player.Find<GuildActivityListUIView>();
+				Assert.Equal("Second left the guild.", log.GetAcitvityLog(0).message);
+				Assert.Equal("Second joined Knights.", log.GetAcitvityLog(1).message);
+				Assert.Equal("Player joined Knights.", log.GetAcitvityLog(2).message);
+				Assert.Null(log.GetAcitvityLog(3));
+			}
+		}
+
+		[Fact]
+		public void AMemberTakesTheMasterRoleFromAMasterLongAway()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				GuildRecord guild = MakeGuild(game, second.Player, "Knights");
+				game.Servers.Change(w => {
+					GuildWorld.Of(w).Join(guild, w.FindPlayer(Me(game).PlayerId), GuildRoleId.MEMBER);
+					second.Player.GuildLastSeen = DateTime.UtcNow.AddDays(-15);
+					return 0;
+				});
+				EnterGuild(game);
+
+				See(game, "The guild master has not played for 14 days. Become the new master?");
+				game.Player.Call("ChangeGuildMasterUIView.OnOk");
+				See(game, "The guild master was changed.");
+				Assert.Equal(GuildRoleId.MASTER, guild.Member(Me(game).PlayerId).Role);
+				Assert.Equal(GuildRoleId.MEMBER, guild.Member(second.PlayerId).Role);
+			}
+		}
+
+		[Fact]
+		public void TheGuildShopIsShopSeven()
+		{
+			using (Game game = LogIn()) {
+				EnterGuild(game);
+				game.Player.Call("GuildMain.PressShopButton");
+				Assert.True(game.Player.RunUntil(() => game.Scene == SceneManager.SceneId.SHOP));
+				Assert.Equal(7, SceneManager.Instance.LoadSceneData(SceneManager.SceneId.SHOP));
 			}
 		}
 	}

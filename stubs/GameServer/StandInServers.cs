@@ -76,6 +76,14 @@ namespace GameServer
 			return servers;
 		}
 
+		/// <summary>Changes (or reads) the server state as a test sets it up, one at a time with the handlers.</summary>
+		public T Change<T>(Func<World, T> _change)
+		{
+			lock (this.Dispatcher.Gate) {
+				return _change(this.World);
+			}
+		}
+
 		/// <summary>Rebuilds the bundle set from the bundle folder (for example after a test changed a file).</summary>
 		public void RebuildBundles()
 		{

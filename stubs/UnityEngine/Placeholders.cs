@@ -130,7 +130,9 @@ namespace UnityEngine.StandIn
 			}
 			if (typeof(Object).IsAssignableFrom(_type))
 			{
-				if (_depth > MAX_DEPTH || (_owner == null && (_type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type))))
+				// The depth bounds the filling of project components; engine objects are leaves and
+				// get a blank at any depth.
+				if ((_depth > MAX_DEPTH && !IsEngineType(_type)) || (_owner == null && (_type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type))))
 				{
 					return null;
 				}

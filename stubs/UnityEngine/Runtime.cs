@@ -117,7 +117,9 @@ namespace UnityEngine
 
 		public static void LogException(Exception _exception)
 		{
-			Application.RaiseLog(_exception.GetType().Name + ": " + _exception.Message, _exception.StackTrace ?? string.Empty, LogType.Exception);
+			// As Unity's console does, an exception that wraps another shows the inner one too.
+			string inner = _exception.InnerException != null ? _exception.InnerException + "\nRethrow as " + _exception.GetType().Name + "\n" : string.Empty;
+			Application.RaiseLog(_exception.GetType().Name + ": " + _exception.Message, inner + (_exception.StackTrace ?? string.Empty), LogType.Exception);
 		}
 
 		public static void LogException(Exception _exception, Object _context)
