@@ -178,12 +178,11 @@ namespace Saga
 
 			// Two rooms are shown per row, so an odd count leaves a half-filled last row.
 			int rows = Mathf.CeilToInt((float)this.currentState.Count / 2f);
-			infScroll.Initialize(rows, 0, false);
-
 			if (infScroll.isInitialized)
 			{
 				infScroll.ResetData();
 			}
+			infScroll.Initialize(rows, 0, false);
 
 			channelCaption.text = selectOptions[chunkNo].ToString();
 			return PacketResult.SUCCESS;
