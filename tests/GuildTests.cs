@@ -81,6 +81,14 @@ namespace Tests
 			});
 		}
 
+		/// <summary>Opens another guild's page and waits for its data.</summary>
+		private static void ShowOther(Game _game, GuildRecord _guild)
+		{
+			_game.Player.Call("GuildMain.ShowOtherInformation " + _guild.Id);
+			GuildInformationUIView information = View<GuildInformationUIView>(_game, "information");
+			Assert.True(_game.Player.RunUntil(() => Wiring.Field<GuildData>(information, "data") != null && Wiring.Field<GuildData>(information, "data").guildId == _guild.Id));
+		}
+
 		/// <summary>The second player joins (or asks to join) through the game server.</summary>
 		private static void Join(SecondClient _second, GuildRecord _guild)
 		{
@@ -99,6 +107,11 @@ namespace Tests
 				game.Player.Call("GuildGenerateUIView.ShowActivityPopup");
 				game.Player.RunFor(0.2f);
 				Assert.True(game.Player.Tap("Every day"));
+				// The emblem editor offers the server's emblem parts.
+				game.Player.Call("GuildGenerateUIView.ShowEmblemPopup");
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<EmblemEditorUIView>() != null));
+				Assert.Equal(GuildWorld.Of(game.Servers.World).EmblemEquipments, Wiring.Field<System.Collections.Generic.List<int>>(game.Player.Find<EmblemEditorUIView>(), "equipments"));
+				game.Player.Call("EmblemEditorUIView.OnSubmit");
 				game.Player.Call("GuildGenerateUIView.CreateGuild");
 				See(game, "The guild was created.");
 				Ok(game);
@@ -153,6 +166,9 @@ namespace Tests
 				GuildMembersListGenerator members = Wiring.Field<GuildMembersListGenerator>(game.Player.Find<GuildInformationUIView>(), "memberListGenerator");
 				Assert.Equal(Me(game).PlayerId, members.GetMember(0).playerId);
 				Assert.Equal(GuildMembersListGenerator.OrderField.ROLE, members.orderField);
+
+				game.Player.Call("GuildInformationUIView.OnButtonRanking");
+				Assert.True(game.Player.RunUntil(() => game.Scene == SceneManager.SceneId.RANKING));
 			}
 		}
 
@@ -221,6 +237,36 @@ namespace Tests
 				See(game, "Cancel your join request?");
 				Ok(game);
 				Assert.True(game.Player.RunUntil(() => guild.Enrolls.Count == 0));
+			}
+		}
+
+		[Fact]
+		public void AskingToJoinWhileAnotherRequestWaitsMovesItAndAFullGuildRefuses()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers))
+			using (SecondClient third = SecondClient.LogIn(game.Servers, "Third")) {
+				GuildRecord first = MakeGuild(game, second.Player, "Knights", GuildJoinRule.APPROVE);
+				GuildRecord other = MakeGuild(game, third.Player, "Rangers", GuildJoinRule.APPROVE);
+				game.Servers.Change(w => { first.Enrolls.Add(Me(game).PlayerId); return 0; });
+				EnterGuild(game);
+
+				ShowOther(game, other);
+				game.Player.Call("GuildInformationUIView.OnButtonRequest");
+				Ok(game);
+				See(game, "You already asked to join Knights. Cancel that and ask here?");
+				Ok(game);
+				See(game, "You asked to join Rangers.");
+				Ok(game);
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<GuildMain>().enrollGuildIds.Contains(other.Id)));
+				Assert.Empty(first.Enrolls);
+				Assert.Equal(new[] { Me(game).PlayerId }, other.Enrolls);
+
+				game.Servers.Change(w => GuildWorld.Of(w).MaxMembers = 1);
+				ShowOther(game, first);
+				game.Player.Call("GuildInformationUIView.OnButtonRequest");
+				Ok(game);
+				See(game, "This guild is full.");
 			}
 		}
 
