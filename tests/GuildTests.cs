@@ -323,8 +323,10 @@ namespace Tests
 		[Fact]
 		public void TheMasterChangesTheGuildSettings()
 		{
-			using (Game game = LogIn()) {
-				GuildRecord guild = MakeGuild(game, Me(game), "Knights");
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				GuildRecord guild = MakeGuild(game, Me(game), "Knights", GuildJoinRule.APPROVE);
+				Join(second, guild);
 				EnterGuild(game);
 				game.Player.Call("GuildInformationUIView.OnButtonManagement");
 
@@ -340,6 +342,15 @@ namespace Tests
 				game.Player.RunFor(0.5f);
 				Assert.Equal("Night Knights", GameManager.GetGuild().playerGuild.name);
 				Assert.True(game.ScreenShows("Often"));
+
+				// A new join rule turns the waiting players away.
+				game.Player.Call("GuildManageUIView.ShowJoinRulePopup");
+				game.Player.RunFor(0.2f);
+				Assert.True(game.Player.Tap("Anyone can join"));
+				See(game, "Remove this player from the waiting list?");
+				Ok(game);
+				Assert.True(game.Player.RunUntil(() => guild.CfgJoinRule == GuildJoinRule.AUTO));
+				Assert.Empty(guild.Enrolls);
 			}
 		}
 
