@@ -7,13 +7,14 @@ namespace Saga
 	public enum REWARD_TYPE
 	{
 		/// <summary>
-		/// An item ("item_id" is the item id), the content type ItemHelper draws as an item icon.
+		/// An item ("item_id" is the item id), the content type CommonConst.CONTENT_TYPE_ITEM.
 		/// </summary>
 		ITEM = 3,
 
 		/// <summary>
-		/// An equipment ("item_id" is the equipment id, with an optional "star").
+		/// An equipment ("item_id" is the equipment id, with an optional "star"), the content type
+		/// CommonConst.CONTENT_TYPE_EQUIPMENT.
 		/// </summary>
-		EQUIPMENT = 4,
+		EQUIPMENT = 8,
 	}
 }
