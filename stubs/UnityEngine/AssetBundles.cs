@@ -1,7 +1,8 @@
 // Stand-in for Unity's WWW, AssetBundle, AssetBundleManifest, Caching and Hash128: WWW does a real
 // HTTP GET; a bundle is the stand-in file server's format (a ZIP whose entries are the assets, named
 // with their extension; the manifest bundle holds an "AssetBundleManifest" entry with one
-// "bundle<TAB>hash<TAB>deps" line per bundle); the cache is a folder under the data folder.
+// "bundle<TAB>hash<TAB>deps" line per bundle; a ".asset" entry of JSON is a ScriptableObject, see
+// ScriptableAssets); the cache is a folder under the data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -366,6 +367,14 @@ namespace UnityEngine
 				return new AssetBundleManifest(Encoding.UTF8.GetString(data)) { name = name };
 			}
 			bool untyped = _type == typeof(Object);
+			if (ext == ".asset")
+			{
+				Object scriptable = ScriptableAssets.FromJson(data, name);
+				if (scriptable != null && _type.IsInstanceOfType(scriptable))
+				{
+					return scriptable;
+				}
+			}
 			if (_type == typeof(TextAsset) || (untyped && (textExtensions.Contains(ext) || ext.Length == 0)))
 			{
 				return new TextAsset(data) { name = name };
