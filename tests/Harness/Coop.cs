@@ -38,6 +38,26 @@ namespace Tests
 			_game.CoopBadge().GetComponent<Button>().onClick.Invoke();
 		}
 
+		/// <summary>Taps the icon of one of the player's characters (in the party scene's list).</summary>
+		public static void TapCharacterIcon(this Game _game, int _characterId)
+		{
+			CharacterIcon icon = UnityEngine.Object.FindObjectsOfType<CharacterIcon>()
+				.Last(i => i.character != null && i.character.characterId == _characterId);
+			UnityEngine.EventSystems.PointerEventData tap = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+			icon.OnPointerDown(tap);
+			icon.OnPointerUp(tap);
+		}
+
+		/// <summary>From the co-op party scene: forms the party with the characters and starts (the party is fixed on the co-op server).</summary>
+		public static void StartCoopParty(this Game _game, params int[] _characterIds)
+		{
+			foreach (int characterId in _characterIds)
+			{
+				_game.TapCharacterIcon(characterId);
+			}
+			_game.Player.Call("PartyFormation.OnStartButton");
+		}
+
 		public static ConnectBattleMain CoopMain(this Game _game)
 		{
 			return _game.Player.Find<ConnectBattleMain>();
