@@ -190,12 +190,12 @@ namespace Tests
 			return this.Battle(5009, new Dictionary<string, object> { { "room_id", _roomId } });
 		}
 
-		/// <summary>The player's character ids, from the game server's character list (301).</summary>
+		/// <summary>The ids of the characters the player holds, from the game server's character list (301).</summary>
 		public List<int> CharacterIds()
 		{
 			object characters = GameServer.Json.Parse((string)this.Game(301)["characters"]);
 			IEnumerable<object> rows = characters is Dictionary<string, object> ? ((Dictionary<string, object>)characters).Values : (List<object>)characters;
-			return rows.Select(r => Convert.ToInt32(((Dictionary<string, object>)r)["character_id"])).ToList();
+			return rows.Cast<Dictionary<string, object>>().Where(r => Convert.ToInt32(r["player_id"]) != 0).Select(r => Convert.ToInt32(r["character_id"])).ToList();
 		}
 
 		public void Dispose()

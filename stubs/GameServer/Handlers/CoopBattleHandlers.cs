@@ -566,8 +566,9 @@ namespace GameServer
 					items.Add(RewardItem(1, 0, room.Battle.RewardMana, 1));
 					foreach (object row in room.Battle.RewardItems) {
 						Dictionary<string, object> item = row as Dictionary<string, object>;
-						CoopRewards.GiveItem(player, item.GetInt("item_id"), item.GetInt("num"));
-						items.Add(RewardItem(3, item.GetInt("item_id"), item.GetInt("num"), 1));
+						if (CoopParties.GiveItem(player, item.GetInt("item_id"), item.GetInt("num"))) {
+							items.Add(RewardItem(3, item.GetInt("item_id"), item.GetInt("num"), 1));
+						}
 					}
 					int met = 0;
 					foreach (CoopRoomPlayer other in room.Players) {
@@ -633,14 +634,17 @@ namespace GameServer
 			}
 			List<CoopActor> actors = new List<CoopActor>();
 			foreach (object id in _characterIds) {
-				Dictionary<string, object> row = CoopRewards.CharacterRow(_session, Convert.ToInt32(id));
+				int characterId = Convert.ToInt32(id);
+				Dictionary<string, object> row = CoopParties.CharacterRow(player, characterId);
 				if (row == null) {
 					return null;
 				}
+				int hp = CoopParties.MaxHp(player, characterId);
 				actors.Add(new CoopActor {
 					ActorId = string.Format("P{0}_{1}", player.PlayerId, actors.Count + 1),
 					Row = row,
-					Hp = row.ContainsKey("base_parameters") ? CoopBattle.EnemyHp(row) : 0,
+					Hp = hp,
+					MaxHp = hp,
 				});
 			}
 			return actors;
@@ -758,7 +762,7 @@ namespace GameServer
 			}, 0);
 		}
 
-		/// <summary>Counts one command of a party: damage and defeats of the enemies and of the parties' characters.</summary>
+		/// <summary>Counts one command of a party: hp changes and defeats of the enemies and of the parties' characters.</summary>
 		private static void ApplyCommand(CoopRoom _room, CoopRoomPlayer _sender, Dictionary<string, object> _command, DateTime _now)
 		{
 			if (_command == null) {
@@ -766,35 +770,50 @@ namespace GameServer
 			}
 			string actorId = _command.GetString("actorId");
 			string method = _command.GetString("method");
-			List<object> param = _command.ContainsKey("param") ? _command["param"] as List<object> : null;
+			List<object> param = _command.ContainsKey("param") ? _command["param"] as List<object> : new List<object>();
 			CoopActor enemy = _room.FindEnemy(actorId);
-			if (enemy != null) {
-				if (method == "ChangePhaseDamage" && param != null && param.Count > 1 && !enemy.Defeated) {
-					int damage = Math.Max(0, Convert.ToInt32(param[1]));
-					string attackerId = Convert.ToString(param[0]);
-					CoopRoomPlayer attacker = _room.OwnerOf(attackerId) ?? _sender;
-					attacker.Damage += damage;
-					long total;
-					_room.ActorDamage.TryGetValue(attackerId, out total);
-					_room.ActorDamage[attackerId] = total + damage;
-					enemy.Hp = Math.Max(0, enemy.Hp - damage);
-					if (enemy.IsBoss) {
-						HitBoss(_room, enemy, attacker, _now);
-					}
-				}
-				else if (method == "ChangePhaseDefeat") {
-					enemy.Defeated = true;
-					enemy.Hp = 0;
-					if (enemy.IsBoss) {
-						CheckBossStep(_room, enemy);
-					}
-				}
+			CoopRoomPlayer owner = enemy == null ? _room.OwnerOf(actorId) : null;
+			CoopActor actor = enemy ?? (owner != null ? owner.Actors.Find(a => a.ActorId == actorId) : null);
+			if (actor == null) {
 				return;
 			}
-			CoopRoomPlayer owner = _room.OwnerOf(actorId);
-			if (owner != null && method == "ChangePhaseDefeat") {
-				owner.Actors.Find(a => a.ActorId == actorId).Defeated = true;
-				if (owner.PartyState == CoopPartyState.IN_BATTLE && owner.Actors.All(a => a.Defeated)) {
+			switch (method) {
+			case "ChangePhaseDamage":
+				if (param.Count > 1 && !actor.Defeated) {
+					int damage = Math.Max(0, Convert.ToInt32(param[1]));
+					actor.Hp = Math.Max(0, actor.Hp - damage);
+					if (enemy != null) {
+						string attackerId = Convert.ToString(param[0]);
+						CoopRoomPlayer attacker = _room.OwnerOf(attackerId) ?? _sender;
+						attacker.Damage += damage;
+						long total;
+						_room.ActorDamage.TryGetValue(attackerId, out total);
+						_room.ActorDamage[attackerId] = total + damage;
+						if (enemy.IsBoss) {
+							HitBoss(_room, enemy, attacker, _now);
+						}
+					}
+				}
+				break;
+			case "AddHp":
+			case "Heal":
+				if (param.Count > 0 && !actor.Defeated) {
+					actor.Hp = Math.Min(actor.MaxHp, Math.Max(0, actor.Hp + Convert.ToInt32(param[param.Count - 1])));
+				}
+				break;
+			case "ChangePhaseRevive":
+				if (param.Count > 1) {
+					actor.Defeated = false;
+					actor.Hp = Math.Min(actor.MaxHp, Math.Max(1, Convert.ToInt32(param[1])));
+				}
+				break;
+			case "ChangePhaseDefeat":
+				actor.Defeated = true;
+				actor.Hp = 0;
+				if (enemy != null && enemy.IsBoss) {
+					CheckBossStep(_room, enemy);
+				}
+				else if (owner != null && owner.PartyState == CoopPartyState.IN_BATTLE && owner.Actors.All(a => a.Defeated)) {
 					SetPartyState(_room, owner, CoopPartyState.DEFEATED);
 					PushAll(_room, new Dictionary<string, object> {
 						{ "packet_type", 5017 },
@@ -806,6 +825,7 @@ namespace GameServer
 						Finish(_room, CoopRoomState.ON_FINISH_DEFEAT);
 					}
 				}
+				break;
 			}
 		}
 

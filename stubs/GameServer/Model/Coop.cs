@@ -156,6 +156,7 @@ namespace GameServer
 		public Dictionary<string, object> Row { get; set; }
 		public bool IsBoss { get; set; }
 		public int Hp { get; set; }
+		public int MaxHp { get; set; }
 		public int SkillPoint { get; set; }
 		public bool Defeated { get; set; }
 
@@ -329,10 +330,11 @@ namespace GameServer
 					Row = row,
 					IsBoss = row.GetInt("boss_flag") == 1,
 					Hp = CoopBattle.EnemyHp(row),
+					MaxHp = CoopBattle.EnemyHp(row),
 				};
 				if (enemy.IsBoss && oldBoss != null && oldBoss.Row.GetInt("character_id") == row.GetInt("character_id") && oldBoss.Row.GetInt("star") == row.GetInt("star")) {
 					enemy.ActorId = oldBoss.ActorId;
-					enemy.Hp = oldBoss.Hp;
+					enemy.Hp = Math.Min(oldBoss.Hp, enemy.MaxHp);
 				}
 				this.Enemies.Add(enemy);
 			}

@@ -1,57 +1,38 @@
-// Stands in for the co-op battle server's look at the players' own data: their characters as the
-// game server answers them (packet 301, area B's model) and the items a win gives.
-using System;
+// Stands in for the co-op battle server's look at the players' own data (area B's model): the
+// characters a party is formed of, their hp, and the items a win gives.
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace GameServer
 {
-	/// <summary>
-	/// The co-op server's view of a player's characters and item stock. Characters are read from the
-	/// game server's own character list answer, so a party fights with the characters the player has.
-	/// </summary>
-	internal static class CoopRewards
+	/// <summary>The co-op server's view of a player's characters and item stock.</summary>
+	internal static class CoopParties
 	{
-		private static readonly MethodInfo characterList = FindHandler(301);
-
-		/// <summary>
-		/// One of the player's characters as the client's Character reads it (the row of the 301
-		/// answer); null when the player has no such character.
-		/// </summary>
-		public static Dictionary<string, object> CharacterRow(Session _session, int _characterId)
+		/// <summary>One of the player's characters as the client's Character reads it; null when the player does not hold it.</summary>
+		public static Dictionary<string, object> CharacterRow(Player _player, int _characterId)
 		{
-			Dictionary<string, object> answer = characterList.Invoke(null, new object[] { _session, new Dictionary<string, object> { { "packet_type", 301 } } }) as Dictionary<string, object>;
-			object characters = answer != null && answer.ContainsKey("characters") ? Json.Parse(answer["characters"] as string) : null;
-			IEnumerable<object> rows = characters is Dictionary<string, object> ? (characters as Dictionary<string, object>).Values : characters as List<object>;
-			if (rows == null) {
-				return null;
-			}
-			foreach (object row in rows) {
-				Dictionary<string, object> character = row as Dictionary<string, object>;
-				if (character != null && character.GetInt("character_id") == _characterId) {
-					return character;
-				}
-			}
-			return null;
+			return _player.Characters.ContainsKey(_characterId) ? CharacterRows.CharacterRow(_player, _characterId) : null;
 		}
 
-		/// <summary>Adds _num of an item to the player's stock.</summary>
-		public static void GiveItem(Player _player, int _itemId, int _num)
+		/// <summary>The character's full hp: its base hp raised by its orbs, plus its equipment's.</summary>
+		public static int MaxHp(Player _player, int _characterId)
 		{
-		}
-
-		private static MethodInfo FindHandler(int _packetType)
-		{
-			foreach (Type type in typeof(CoopRewards).Assembly.GetTypes()) {
-				foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					foreach (PacketAttribute attribute in method.GetCustomAttributes<PacketAttribute>()) {
-						if (attribute.PacketType == _packetType && (attribute.Roles & ServerRole.Game) != 0) {
-							return method;
-						}
+			CharacterState state = _player.Characters[_characterId];
+			int hp = CharacterRows.BaseParameters(_player.Catalog.Character(_characterId), state)["hp"] * (100 + CharacterRows.OrbParameters(_player, state)["hp"]) / 100;
+			foreach (long[] slots in state.Equipped.Values) {
+				foreach (long sequenceId in slots) {
+					EquipmentState piece;
+					if (sequenceId != 0 && _player.Equipments.TryGetValue(sequenceId, out piece)) {
+						hp += CharacterRows.EquipmentParameters(_player.Catalog, piece)["hp"];
 					}
 				}
 			}
-			throw new InvalidOperationException("no game server handler for packet " + _packetType);
+			return hp;
+		}
+
+		/// <summary>Adds _num of an item to the player's stock; false (nothing given) past the item's limit.</summary>
+		public static bool GiveItem(Player _player, int _itemId, int _num)
+		{
+			return _player.AddItem(_itemId, _num);
 		}
 	}
 }
