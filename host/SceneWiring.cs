@@ -28,7 +28,7 @@ namespace Host
 
 		/// <summary>
 		/// The admin screen: its pages (the first one shown; the fourth holds the item list) and the
-		/// item list's row, a SUAddItemUIView that reports to the screen.
+		/// item list's row, a SUAddItemUIView.
 		/// </summary>
 		private static void WireSuperUser(Component _main)
 		{
@@ -44,13 +44,10 @@ namespace Host
 
 			InfiniteScroll itemList = (InfiniteScroll)Get(_main, "infiniteScollItemIds");
 			RectTransform row = (RectTransform)Get(itemList, "itemPrototype");
-			// The prototype is hidden (the list shows copies of it), so the blank screen the new
-			// view's field gets never wakes; the field then points at the scene's screen.
+			// The list shows copies of its row prototype: a SUAddItemUIView, which the engine links
+			// to the screen that holds the list.
 			row.gameObject.SetActive(false);
-			SUAddItemUIView view = row.gameObject.AddComponent<SUAddItemUIView>();
-			Component blank = (Component)Get(view, "superUser");
-			Set(view, "superUser", _main);
-			UnityEngine.Object.DestroyImmediate(blank.gameObject);
+			row.gameObject.AddComponent<SUAddItemUIView>();
 		}
 
 		private static object Get(object _target, string _field)
