@@ -15,6 +15,7 @@ namespace Host
 		{
 			{ "SuperUser", WireSuperUser },
 			{ "_CreateAnimation", WireCreateAnimation },
+			{ "TestBattle", WireTestBattle },
 		};
 
 		/// <summary>Links the scene's objects to its main behaviour, when the scene needs it.</summary>
@@ -49,6 +50,61 @@ namespace Host
 			// to the screen that holds the list.
 			row.gameObject.SetActive(false);
 			row.gameObject.AddComponent<SUAddItemUIView>();
+		}
+
+		/// <summary>
+		/// The battle builder: its five unit frames (each with its selection frame), its six orb
+		/// toggles, its popups hidden until opened, and the ranges of the settings' sliders (wave
+		/// times 30-180 s, level limit 1-60).
+		/// </summary>
+		private static void WireTestBattle(Component _main)
+		{
+			List<Transform> units = new List<Transform>();
+			for (int i = 0; i < 5; i++)
+			{
+				GameObject unit = new GameObject("Unit" + i);
+				unit.transform.SetParent(_main.transform, false);
+				unit.AddComponent<UnityEngine.UI.Image>();
+				new GameObject("SelectFlame").transform.SetParent(unit.transform, false);
+				units.Add(unit.transform);
+			}
+			Set(_main, "unitTransforms", units);
+
+			List<UnityEngine.UI.Toggle> orbs = new List<UnityEngine.UI.Toggle>();
+			for (int i = 0; i < 6; i++)
+			{
+				GameObject orb = new GameObject("Orb" + i);
+				orb.transform.SetParent(_main.transform, false);
+				orbs.Add(orb.AddComponent<UnityEngine.UI.Toggle>());
+			}
+			Set(_main, "orbToggles", orbs);
+
+			Component config = (Component)Get(_main, "testBattleConfigPopup");
+			List<UnityEngine.UI.Slider> waveSliders = new List<UnityEngine.UI.Slider>();
+			List<UnityEngine.UI.InputField> waveInputs = new List<UnityEngine.UI.InputField>();
+			for (int i = 0; i < 3; i++)
+			{
+				GameObject wave = new GameObject("Wave" + (i + 1));
+				wave.transform.SetParent(config.transform, false);
+				UnityEngine.UI.Slider slider = wave.AddComponent<UnityEngine.UI.Slider>();
+				slider.minValue = 30;
+				slider.maxValue = 180;
+				waveSliders.Add(slider);
+				GameObject input = new GameObject("WaveTimeInputField");
+				input.transform.SetParent(wave.transform, false);
+				waveInputs.Add(input.AddComponent<UnityEngine.UI.InputField>());
+			}
+			Set(config, "waveTimeSliders", waveSliders);
+			Set(config, "waveTimeInputFields", waveInputs);
+			UnityEngine.UI.Slider levelLimit = (UnityEngine.UI.Slider)Get(config, "levelLimitSlider");
+			levelLimit.minValue = 1;
+			levelLimit.maxValue = 60;
+			((UnityEngine.UI.Slider)Get(_main, "levelSlider")).minValue = 1;
+
+			foreach (string popup in new[] { "testBattleCharacterPopup", "testBattleEquipmentPopup", "testBattleSkillPopup", "testBattleParameterPopup", "testBattleSavePopup", "testBattleConfigPopup" })
+			{
+				((Component)Get(_main, popup)).gameObject.SetActive(false);
+			}
 		}
 
 		/// <summary>The win-pose test: the character model the scene shows (chr101_1), animated, is the one it poses.</summary>

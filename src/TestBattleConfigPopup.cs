@@ -110,7 +110,7 @@ namespace Saga
         {
             MessageBox.Show("全キャラクターを初期化します。\nよろしいですか？", (sender, result) =>
             {
-                if (result == MessageBoxConst.MsgBoxResult.OK)
+                if (result == MessageBoxConst.MsgBoxResult.YES)
                 {
                     testBattle.InitializeCharacterData();
                 }
@@ -123,7 +123,7 @@ namespace Saga
             // passed to TestBattle as UnitType.
             MessageBox.Show(string.Format("{0}をランダムで設定します。\nよろしいですか？", ((TestBattle.UnitType) _unitType).ToString()), (sender, result) =>
             {
-                if (result == MessageBoxConst.MsgBoxResult.OK)
+                if (result == MessageBoxConst.MsgBoxResult.YES)
                 {
                     testBattle.RandomCharacterData((TestBattle.UnitType)_unitType);
                 }

@@ -285,6 +285,95 @@ namespace GameServer
 			});
 		}
 
+		/// <summary>
+		/// 100029 {unit_type, unit_id, character_id, level, star, grade, orbs[6], equipment_ids[],
+		/// equipment_levels[], equipment_stars[], equipment_skill_ids[], equipment_skill_levels[]} ->
+		/// {unit_type, unit_id, character, equipment}: the battle builder's made-up character as a
+		/// character row (JSON) with its equipment rows (JSON, by made-up sequence ids 1..n); the
+		/// equipment lists hold the gear slots, then as many accessory slots. Nothing is stored.
+		/// </summary>
+		[Packet(100029)]
+		private static Dictionary<string, object> CharacterGetParameters(Session _session, Dictionary<string, object> _request)
+		{
+			Player player = _session.Player;
+			int characterId = _request.GetInt("character_id");
+			Dictionary<string, object> master = player.Catalog.Character(characterId);
+			if (master == null) {
+				return Failure("unknown character " + characterId);
+			}
+			List<int> levels = GrowthMasters.Of(_session).CharacterLevels;
+			CharacterState character = new CharacterState {
+				CharacterId = characterId,
+				Level = Clamp(_request.GetInt("level"), 1, levels.Count - 1),
+				Grade = Clamp(_request.GetInt("grade"), 1, CharacterCatalog.Int(master, "max_grade")),
+				Star = Clamp(_request.GetInt("star"), 1, MaxStar(_session)),
+			};
+			character.Exp = levels[character.Level - 1];
+			List<int> orbs = Ints(_request, "orbs");
+			for (int i = 0; i < CharacterCatalog.ORB_SLOTS && i < orbs.Count; i++) {
+				character.OrbEquipped[i] = orbs[i] != 0;
+			}
+
+			// A player of its own holds the made-up character and its equipment, so the rows are
+			// computed as for a held character.
+			Player made = new Player { PlayerId = player.PlayerId, Level = player.Level, Catalog = player.Catalog };
+			made.Characters[characterId] = character;
+			List<int> ids = Ints(_request, "equipment_ids");
+			List<int> equipmentLevels = Ints(_request, "equipment_levels");
+			List<int> stars = Ints(_request, "equipment_stars");
+			List<int> skillLevels = Ints(_request, "equipment_skill_levels");
+			int slots = ids.Count / 2;
+			character.Equipped[CharacterCatalog.EQUIP_GEAR] = new long[slots];
+			character.Equipped[CharacterCatalog.EQUIP_ACCESSORY] = new long[ids.Count - slots];
+			for (int i = 0; i < ids.Count; i++) {
+				Dictionary<string, object> row = player.Catalog.Equipment(ids[i]);
+				if (row == null) {
+					continue;
+				}
+				EquipmentState equipment = made.AddEquipment(ids[i]);
+				equipment.Star = Clamp(At(stars, i), CharacterCatalog.Int(row, "star"), CharacterCatalog.Int(row, "max_star"));
+				equipment.Level = Clamp(At(equipmentLevels, i), 1, player.Catalog.ByStar("max_level_by_star", equipment.Star));
+				equipment.SkillLevel = Clamp(At(skillLevels, i), 1, CharacterCatalog.Int(row, "max_skill_level", 1));
+				equipment.EquippedCharacterId = characterId;
+				bool gear = i < slots;
+				character.Equipped[gear ? CharacterCatalog.EQUIP_GEAR : CharacterCatalog.EQUIP_ACCESSORY][gear ? i : i - slots] = equipment.SequenceId;
+			}
+			return new Dictionary<string, object> {
+				{ "unit_type", _request.GetInt("unit_type") },
+				{ "unit_id", _request.GetInt("unit_id") },
+				{ "character", Json.Serialize(CharacterRows.CharacterRow(made, characterId)) },
+				{ "equipment", CharacterRows.EquipmentsJson(made) },
+			};
+		}
+
+		/// <summary>
+		/// 100031 {unit_type, unit_id, equipment_type, slot_id, equipment_id, level, star, skill_id,
+		/// skill_level} -> {unit_type, unit_id, equipment_type, slot_id, parameter}: a made-up piece
+		/// of equipment as an equipment row (JSON; its own skill is auto_skill_id).
+		/// </summary>
+		[Packet(100031)]
+		private static Dictionary<string, object> EquipmentGetParameters(Session _session, Dictionary<string, object> _request)
+		{
+			Player player = _session.Player;
+			int equipmentId = _request.GetInt("equipment_id");
+			Dictionary<string, object> row = player.Catalog.Equipment(equipmentId);
+			if (row == null) {
+				return Failure("unknown equipment " + equipmentId);
+			}
+			Player made = new Player { PlayerId = player.PlayerId, Catalog = player.Catalog };
+			EquipmentState equipment = made.AddEquipment(equipmentId);
+			equipment.Star = Clamp(_request.GetInt("star"), CharacterCatalog.Int(row, "star"), CharacterCatalog.Int(row, "max_star"));
+			equipment.Level = Clamp(_request.GetInt("level"), 1, player.Catalog.ByStar("max_level_by_star", equipment.Star));
+			equipment.SkillLevel = Clamp(_request.GetInt("skill_level"), 1, CharacterCatalog.Int(row, "max_skill_level", 1));
+			return new Dictionary<string, object> {
+				{ "unit_type", _request.GetInt("unit_type") },
+				{ "unit_id", _request.GetInt("unit_id") },
+				{ "equipment_type", _request.GetInt("equipment_type") },
+				{ "slot_id", _request.GetInt("slot_id") },
+				{ "parameter", Json.Serialize(CharacterRows.EquipmentRow(made, equipment)) },
+			};
+		}
+
 		/// <summary>100032 {} -> {}: the characters tutorial runs again (its progress back to the start).</summary>
 		[Packet(100032)]
 		private static Dictionary<string, object> TutorialCharacterInit(Session _session, Dictionary<string, object> _request)
@@ -350,6 +439,21 @@ namespace GameServer
 			string text = _session.Servers.Bundles.ReadSourceText(PATH_COMMON);
 			Dictionary<string, object> common = text == null ? null : Json.Parse(text) as Dictionary<string, object>;
 			return common != null && common.ContainsKey(_key) ? CharacterCatalog.Int(common, _key) : int.MaxValue;
+		}
+
+		/// <summary>A list of numbers of the request (a missing key: empty).</summary>
+		private static List<int> Ints(Dictionary<string, object> _request, string _key)
+		{
+			object value;
+			if (!_request.TryGetValue(_key, out value) || !(value is System.Collections.IEnumerable) || value is string) {
+				return new List<int>();
+			}
+			return ((System.Collections.IEnumerable)value).Cast<object>().Select(v => Convert.ToInt32(v)).ToList();
+		}
+
+		private static int At(List<int> _list, int _index)
+		{
+			return _index < _list.Count ? _list[_index] : 0;
 		}
 
 		private static int Clamp(long _value, int _min, int _max)

@@ -1,0 +1,63 @@
+using System.Linq;
+using Saga;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The battle builder TestBattle (J116): units, equipment, parameters from 100029/100031, saved setups.</summary>
+	public class TestBattleTests
+	{
+		private static string Shown(Game _game, string _field)
+		{
+			return UnityEngine.GameObject.Find("TestBattle/" + _field).GetComponent<UnityEngine.UI.Text>().text;
+		}
+
+		[Fact]
+		public void AUnitTakesACharacterAndGearAndShowsTheServersParameters()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				game.OpenScene("TestBattle", SceneManager.SceneId.TEST_BATTLE);
+
+				game.Player.Call("TestBattle.OnSelectCharacterButton");
+				Assert.True(game.Player.Tap("101"));
+				Assert.True(game.Player.RunUntil(() => Shown(game, "hpText") != "0"));
+				Assert.Equal("Aria", Shown(game, "selectCharacterName"));
+				int hp = int.Parse(Shown(game, "hpText"));
+				int power = int.Parse(Shown(game, "totalPowerText"));
+
+				Assert.True(game.Player.Tap("武器防具選択"));
+				Assert.True(game.Player.Tap("500001"));
+				Assert.True(game.Player.RunUntil(() => int.Parse(Shown(game, "totalPowerText")) > power));
+				Assert.True(game.ScreenShows("Iron sword"));
+				Assert.True(game.ScreenShows("Counter"));
+				Assert.True(int.Parse(Shown(game, "hpText")) >= hp);
+			}
+		}
+
+		[Fact]
+		public void ASavedSetupLoadsBackIntoItsUnits()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				game.OpenScene("TestBattle", SceneManager.SceneId.TEST_BATTLE);
+				game.Player.Call("TestBattle.OnSelectCharacterButton");
+				game.Player.Tap("102");
+				Assert.True(game.Player.RunUntil(() => Shown(game, "selectCharacterName") == "Bran"));
+
+				game.Player.Call("TestBattle.OnSaveButton");
+				game.Player.Tap("1");
+				game.Player.Call("TestBattleSavePopup.OnSaveButton");
+				game.Player.Tap("Yes");
+				game.Player.Call("TestBattle.OnUnsetCharacterButton");
+				Assert.Equal("未選択", Shown(game, "selectCharacterName"));
+
+				game.Player.Call("TestBattleSavePopup.OnLoadButton");
+				game.Player.Tap("Yes");
+				Assert.True(game.Player.RunUntil(() => Shown(game, "selectCharacterName") == "Bran"));
+			}
+		}
+	}
+}
