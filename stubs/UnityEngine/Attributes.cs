@@ -80,12 +80,18 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
+		public Type m_Type0;
+		public Type m_Type1;
+
 		public RequireComponent(Type _type)
 		{
+			this.m_Type0 = _type;
 		}
 
 		public RequireComponent(Type _type, Type _type2)
 		{
+			this.m_Type0 = _type;
+			this.m_Type1 = _type2;
 		}
 	}
 

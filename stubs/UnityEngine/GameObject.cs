@@ -130,6 +130,13 @@ namespace UnityEngine
 				Debug.LogError("AddComponent: cannot add an abstract type " + _type.Name);
 				return null;
 			}
+			foreach (Type required in Wiring.RequiredBy(_type))
+			{
+				if (this.GetComponents(required).Length == 0)
+				{
+					this.AddComponent(required, _fillDepth);
+				}
+			}
 			Component component = (Component)Activator.CreateInstance(_type, true);
 			component.Attach(this);
 			this.ComponentList.Add(component);
@@ -156,7 +163,14 @@ namespace UnityEngine
 			{
 				return this.AddComponent(_type);
 			}
-			return null;
+			return this.AddRowComponent(_type);
+		}
+
+		/// <summary>On a blank row, the row component that the asked interface stands for (see Wiring.RowComponent); else null.</summary>
+		private Component AddRowComponent(Type _interface)
+		{
+			Type row = this.isPlaceholder ? Wiring.RowComponent(_interface, this) : null;
+			return row == null ? null : this.AddComponent(row);
 		}
 
 		public Component GetComponent(string _typeName)
@@ -173,12 +187,17 @@ namespace UnityEngine
 
 		public T[] GetComponents<T>()
 		{
-			return this.ComponentList.Where(c => !Object.IsNull(c) && c is T).Cast<T>().ToArray();
+			return this.GetComponents(typeof(T)).Cast<T>().ToArray();
 		}
 
 		public Component[] GetComponents(Type _type)
 		{
-			return this.ComponentList.Where(c => !Object.IsNull(c) && _type.IsInstanceOfType(c)).ToArray();
+			Component[] found = this.ComponentList.Where(c => !Object.IsNull(c) && _type.IsInstanceOfType(c)).ToArray();
+			if (found.Length == 0 && this.AddRowComponent(_type) != null)
+			{
+				found = this.ComponentList.Where(c => !Object.IsNull(c) && _type.IsInstanceOfType(c)).ToArray();
+			}
+			return found;
 		}
 
 		public T GetComponentInChildren<T>()

@@ -82,7 +82,7 @@ namespace UnityEngine.StandIn
 				{
 					continue;
 				}
-				object value = Blank(field.FieldType, field.Name, _owner, _depth);
+				object value = (object)Wiring.Linked(field.FieldType, _target, _owner) ?? Blank(field.FieldType, field.Name, _owner, _depth);
 				if (value != null)
 				{
 					field.SetValue(_target, value);
@@ -112,7 +112,7 @@ namespace UnityEngine.StandIn
 				}
 				if (_type == typeof(GameObject))
 				{
-					return BlankChild(_owner, _name).gameObject;
+					return FieldChild(_owner, _name).gameObject;
 				}
 				if (typeof(Component).IsAssignableFrom(_type))
 				{
@@ -121,7 +121,7 @@ namespace UnityEngine.StandIn
 					{
 						return null;
 					}
-					Transform child = BlankChild(_owner, _name);
+					Transform child = FieldChild(_owner, _name);
 					return typeof(Transform).IsAssignableFrom(concrete) ? child : child.gameObject.AddComponent(concrete, _depth + 1);
 				}
 				return BlankAsset(_type, _name);
@@ -153,6 +153,16 @@ namespace UnityEngine.StandIn
 				: (Object)Activator.CreateInstance(_type, true);
 			asset.name = _name;
 			return asset;
+		}
+
+		/// <summary>
+		/// The blank object of a serialized field: it sits in a blank frame of its own under the
+		/// owner, as scene elements sit in their panels, so hiding a field's parent never hides the
+		/// owner itself.
+		/// </summary>
+		private static Transform FieldChild(GameObject _owner, string _name)
+		{
+			return BlankChild(BlankChild(_owner, _name + "Frame").gameObject, _name);
 		}
 
 		private static Transform BlankChild(GameObject _owner, string _name)
