@@ -8,7 +8,7 @@ namespace Saga
 	/// Another player as the server describes it (profile, ranking row, arena rival, mercenary
 	/// owner, chat partner). Built from a JSON object, given either as a SimpleJSON node or as a
 	/// MiniJSON dictionary. Keys read: player_id, name, comment, level, icon_id, icon_frame_id,
-	/// is_npc, last_login_at (seconds ago), total_power, latest_arena_best_ranking,
+	/// is_npc, last_login_at (unix time; 0: now), total_power, latest_arena_best_ranking,
 	/// total_arena_winning_count, guild_id, guild_name, guild_level, guild_emblem_equipment_id,
 	/// guild_emblem_skill_id, state {follow, follower, block, follow_count, follower_count},
 	/// parties (an object keyed by party id, or a list of objects carrying party_id; each party's
@@ -46,7 +46,7 @@ namespace Saga
 		public int iconId { get; private set; }
 		public int iconFrameId { get; private set; }
 		public bool isNpcPlayer { get; private set; }
-		/// <summary>Seconds since the last login.</summary>
+		/// <summary>Unix time of the last login (0: playing now).</summary>
 		public int lastLoginTime { get; private set; }
 		/// <summary>Last login as text ("x minutes ago").</summary>
 		public string lastPlayTime { get; private set; }

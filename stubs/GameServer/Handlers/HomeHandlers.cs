@@ -1,4 +1,4 @@
-// Stands in for the game server's HOME screen checks: banners, login bonus, missions, present box,
+// Stands in for the game server's HOME screen checks: banners, login bonus, present box,
 // news, lending and arena notices.
 using System.Collections.Generic;
 
@@ -18,13 +18,6 @@ namespace GameServer
 		private static Dictionary<string, object> LoginBonus(Session _session, Dictionary<string, object> _request)
 		{
 			return new Dictionary<string, object>();
-		}
-
-		/// <summary>2602 {} -> {clear_achievement_ids: native list}</summary>
-		[Packet(2602)]
-		private static Dictionary<string, object> ClearedMissions(Session _session, Dictionary<string, object> _request)
-		{
-			return new Dictionary<string, object> { { "clear_achievement_ids", new List<object>() } };
 		}
 
 		/// <summary>210 {} -> the free stamina check</summary>

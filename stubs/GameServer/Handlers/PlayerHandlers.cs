@@ -25,6 +25,7 @@ namespace GameServer
 				{ "stamina_recover_remain_time", Math.Max(0, _player.StaminaMax - _player.Stamina) * _player.StaminaRecoverInterval },
 				{ "equipment_max", _player.EquipmentMax },
 				{ "follow_limit", _player.FollowLimit },
+				{ "follow_num", _player.Follows.Count },
 				{ "icon_id", _player.IconId },
 				{ "icon_frame_id", _player.IconFrameId },
 				{ "guild_id", _player.GuildId },
