@@ -32,7 +32,9 @@ namespace Saga
 
 			if (this.textDescription != null)
 			{
-				this.textDescription.text = _data.description;
+				// Read here rather than from _data.description: a mission parsed before the
+				// achievement texts finished loading holds its key as its description.
+				this.textDescription.text = I18n.Instance.t(string.Format("achievement_description_{0}", _data.achievementId), "achievement");
 			}
 			int value = Math.Min(_data.achievementValue, _data.achievementTarget);
 			if (this.textProgress != null)

@@ -1,0 +1,56 @@
+using Saga;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Follow, unfollow, block and unblock another player (J108).</summary>
+	public class FriendTests
+	{
+		private static void OpenProfile(Game _game, string _name, string _comment)
+		{
+			_game.OpenRankings();
+			_game.Showing<RankingPlayerView>(_name).OnClickShowDescription();
+			_game.WaitForText(_comment);
+		}
+
+		[Fact]
+		public void FollowThenBlockThenUnblockAPlayer()
+		{
+			using (Game game = new Game())
+			{
+				OpenProfile(game, "Aria", "Arena every day.");
+				game.Player.Tap("Follow");
+				game.WaitForText("Unfollow");
+				Assert.Contains(900001, game.ServerPlayer().Follows);
+				Assert.Equal(1, GameManager.GetPlayer().followNum);
+				Assert.True(game.Showing<RankingPlayerView>("Aria").transform.Find("followIconFrame/followIcon").gameObject.activeSelf);
+
+				game.Player.Tap("Block");
+				game.WaitForText("Block Aria?");
+				game.Player.Tap("OK");
+				game.WaitForText("Unblock");
+				Assert.Contains(900001, game.ServerPlayer().Blocks);
+				Assert.Empty(game.ServerPlayer().Follows);
+				Assert.True(game.ScreenShows("Follow"));
+
+				game.Player.Tap("Unblock");
+				game.WaitForText("Block");
+				Assert.Empty(game.ServerPlayer().Blocks);
+			}
+		}
+
+		[Fact]
+		public void AFollowPastTheServersLimitIsRefused()
+		{
+			using (Game game = new Game())
+			{
+				OpenProfile(game, "Bram", "Looking for a guild.");
+				game.ServerPlayer().FollowLimit = 0;
+				game.Player.Tap("Follow");
+				game.WaitForText("A network error occurred. 1206-1206");
+				Assert.Empty(game.ServerPlayer().Follows);
+				Assert.False(game.ScreenShows("Unfollow"));
+			}
+		}
+	}
+}

@@ -1,0 +1,79 @@
+using System;
+using System.Linq;
+using Saga;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Tests
+{
+	/// <summary>Area H's helpers: rows and panels picked by what they show, buttons by their place in a prefab.</summary>
+	public static class SocialHarness
+	{
+		/// <summary>The active component of type T whose texts show _text (the row or panel a player would tap).</summary>
+		public static T Showing<T>(this Game _game, string _text) where T : Component
+		{
+			T found = UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.GetComponentsInChildren<Text>().Any(t => t.text == _text));
+			if (found == null)
+			{
+				throw new InvalidOperationException("no active " + typeof(T).Name + " shows " + _text + "\n" + string.Join("\n", _game.Player.ScreenTexts()));
+			}
+			return found;
+		}
+
+		/// <summary>Clicks the button at a path under the newest active component of type T (a button the prefab wires, with no label).</summary>
+		public static void Click<T>(this Game _game, string _path) where T : Component
+		{
+			T owner = UnityEngine.Object.FindObjectsOfType<T>().Last();
+			Transform button = owner.GetComponentsInChildren<Transform>(true).First(t => PathOf(t).EndsWith("/" + _path));
+			button.GetComponent<Button>().onClick.Invoke();
+		}
+
+		private static string PathOf(Transform _transform)
+		{
+			return _transform.parent == null ? _transform.name : PathOf(_transform.parent) + "/" + _transform.name;
+		}
+
+		/// <summary>Turns on the active toggle whose label is the text (a tab).</summary>
+		public static void Toggle(this Game _game, string _label)
+		{
+			_game.Showing<Toggle>(_label).isOn = true;
+		}
+
+		/// <summary>Runs frames until the screen shows the text; fails with what it shows instead.</summary>
+		public static void WaitForText(this Game _game, string _text)
+		{
+			if (!_game.Player.RunUntil(() => _game.ScreenShows(_text), 30f))
+			{
+				throw new TimeoutException("the screen does not show " + _text + "\n" + string.Join("\n", _game.Player.ScreenTexts()) + "\n" + string.Join("\n", _game.Player.Log.TakeLast(10)));
+			}
+		}
+
+		/// <summary>The logged-in player as the server keeps it.</summary>
+		public static GameServer.Player ServerPlayer(this Game _game)
+		{
+			return _game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
+		}
+
+		/// <summary>
+		/// Taps a button of the side menu (HomeMainMenu.PressToMission, ...). The menu is an object
+		/// of each scene, and scenes are not written: it is put in the running scene as the scene
+		/// would hold it.
+		/// </summary>
+		public static void SideMenu(this Game _game, string _method)
+		{
+			if (_game.Player.Find<HomeMainMenu>() == null)
+			{
+				new GameObject("HomeMainMenu").AddComponent<HomeMainMenu>();
+			}
+			_game.Player.Call("HomeMainMenu." + _method);
+		}
+
+		/// <summary>Logs in and opens the rankings (the power board).</summary>
+		public static void OpenRankings(this Game _game)
+		{
+			_game.LogInToHome();
+			_game.Player.Call("HomeMain.PressRankingButton");
+			_game.WaitFor(SceneManager.SceneId.RANKING);
+		}
+	}
+}

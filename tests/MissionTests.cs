@@ -1,0 +1,98 @@
+using Saga;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The missions (J104), taking a reward or going where a mission is done (J105).</summary>
+	public class MissionTests
+	{
+		private static void OpenMissions(Game _game)
+		{
+			_game.SideMenu("PressToMission");
+			_game.WaitFor(SceneManager.SceneId.ACHIEVEMENT);
+		}
+
+		[Fact]
+		public void TheTabsListTheMissionsWithTheirProgress()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				OpenMissions(game);
+				Assert.True(game.ScreenShows("Log in today."));
+				Assert.True(game.ScreenShows("1/1"));
+				Assert.True(game.ScreenShows("Clear 1 quest."));
+
+				game.Toggle("Total");
+				game.WaitForText("Clear 3 quests.");
+				Assert.True(game.ScreenShows("0/3"));
+				Assert.True(game.Player.RunUntil(() => !game.ScreenShows("Log in today.")));
+
+				game.Toggle("Limited");
+				game.WaitForText("Summon once.");
+			}
+		}
+
+		[Fact]
+		public void TakingARewardGivesItAndTheMissionLeavesTheList()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				int gems = game.ServerPlayer().GemFree;
+				OpenMissions(game);
+				game.Showing<AchievementContentView>("Log in today.").OnReceive();
+				game.WaitForText("You received:");
+				Assert.True(game.Player.RunUntil(() => !game.ScreenShows("Log in today.")));
+				Assert.Equal(gems + 5, game.ServerPlayer().GemFree);
+				Assert.Equal(gems + 5, GameManager.GetPlayer().gemFree);
+
+				game.Toggle("Total");
+				game.Showing<AchievementContentView>("Follow a player.").OnChallenge();
+				Assert.True(game.Player.RunUntil(() => game.Scene == SceneManager.SceneId.FRIEND_LIST));
+			}
+		}
+
+		[Fact]
+		public void AFollowClearsTheFollowMission()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenRankings();
+				game.Showing<RankingPlayerView>("Cleo").OnClickShowDescription();
+				game.WaitForText("Follow");
+				game.Player.Tap("Follow");
+				game.WaitForText("Unfollow");
+				game.Player.Call("RankingMain.PressBackButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				OpenMissions(game);
+				game.Toggle("Total");
+				game.WaitForText("Follow a player.");
+				game.Showing<AchievementContentView>("Follow a player.").OnReceive();
+				game.WaitForText("You received:");
+				Assert.Equal(3500, GameManager.GetPlayer().mana);
+			}
+		}
+
+		[Fact]
+		public void ARewardNotReachedOrAlreadyTakenIsRefusedWithItsMessage()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				OpenMissions(game);
+				AchievementHolder holder = GameManager.Instance.achievementHolder;
+				holder.GetRewardFromServer(1);
+				Assert.True(game.Player.RunUntil(() => holder.IsInitializedGetReward()));
+				Assert.Equal(2602, holder.state);
+
+				game.Showing<AchievementContentView>("Log in today.").OnReceive();
+				game.WaitForText("You received:");
+				holder.GetRewardFromServer(3);
+				Assert.True(game.Player.RunUntil(() => holder.IsInitializedGetReward()));
+				ItemReceivedPopup.Show(holder.GetRecievedAwardDataList(), null, holder.state);
+				game.WaitForText("You already got this reward.");
+			}
+		}
+	}
+}

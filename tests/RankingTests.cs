@@ -1,0 +1,64 @@
+using Saga;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The rankings (J102) and a ranked player's profile (J103).</summary>
+	public class RankingTests
+	{
+		[Fact]
+		public void TheBoardsListThePlayersAndTheOwnRank()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenRankings();
+				Assert.True(game.ScreenShows("Power ranking"));
+				Assert.Equal("48200", game.Showing<RankingPlayerView>("Aria").transform.Find("messageTextFrame/messageText").GetComponent<UnityEngine.UI.Text>().text);
+				Assert.Equal("6", game.Showing<ItemRanking>("Player").GetComponentInChildren<RankingPlayerView>().transform.Find("playerRankTextFrame/playerRankText").GetComponent<UnityEngine.UI.Text>().text);
+
+				game.Player.Call("RankingUIView.ChangeArenaContent true");
+				game.WaitForText("Arena ranking");
+				Assert.True(game.ScreenShows("Group -"));
+				Assert.True(game.ScreenShows("You have no arena rank yet."));
+				Assert.True(game.ScreenShows("Sentinel"));
+
+				game.Player.Call("RankingUIView.ChangeGuildContent true");
+				game.WaitForText("Guild ranking");
+				Assert.True(game.ScreenShows("You are not in a guild."));
+				Assert.False(game.ScreenShows("Aria"));
+			}
+		}
+
+		[Fact]
+		public void TheRookieBoardLeavesOutPlayersPastTheRookieLevel()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenRankings();
+				game.Player.Call("RankingUIView.ChangeRookiePowerContent true");
+				game.WaitForText("Rookie power ranking");
+				Assert.True(game.ScreenShows("Cleo"));
+				Assert.False(game.ScreenShows("Bram"));
+
+				game.ServerPlayer().Level = 31;
+				game.Player.Call("RankingUIView.ChangeTotalPowerContent true");
+				game.WaitForText("Power ranking");
+				game.Player.Call("RankingUIView.ChangeRookiePowerContent true");
+				game.WaitForText("Only new players are ranked here.");
+			}
+		}
+
+		[Fact]
+		public void ARankedPlayerOpensTheirProfile()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenRankings();
+				game.Showing<RankingPlayerView>("Bram").OnClickShowDescription();
+				game.WaitForText("Looking for a guild.");
+				Assert.True(game.ScreenShows("120 wins"));
+				Assert.True(game.ScreenShows("Follow"));
+			}
+		}
+	}
+}
