@@ -1,6 +1,5 @@
 // Stands in for the game servers' social data: the other players (seeded in Data/others.json and
-// the other accounts' players), follows and blocks, the arena history a player can look back on,
-// and the link of an account to a member id.
+// the other accounts' players), follows and blocks, and the arena history a player can look back on.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,12 +19,6 @@ namespace GameServer
 
 		/// <summary>Arena battles to look back on: sequence id to the rival's player id.</summary>
 		public Dictionary<long, int> ArenaHistory { get; set; } = new Dictionary<long, int>();
-
-		/// <summary>The member-id code of a link that 2101 accepted and 2103 has not registered yet.</summary>
-		public string PendingLinkCode { get; set; }
-
-		/// <summary>The member id this account is linked to (2103); null when not linked.</summary>
-		public string LinkedMemberId { get; set; }
 	}
 
 	/// <summary>
