@@ -141,7 +141,7 @@ namespace UnityEngine.StandIn
 			return null;
 		}
 
-		/// <summary>Sets the component's fields that the prefab's data file names.</summary>
+		/// <summary>Sets the component's fields that the prefab's data file names (for an array or list of engine objects, its length).</summary>
 		internal static void ApplyPrefabData(Component _component, Dictionary<string, object> _data)
 		{
 			object values;
@@ -165,6 +165,15 @@ namespace UnityEngine.StandIn
 						array.SetValue(Blank(type.GetElementType(), field.Name + i, _component.gameObject, 1), i);
 					}
 					field.SetValue(_component, array);
+				}
+				else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && typeof(Object).IsAssignableFrom(type.GetGenericArguments()[0]))
+				{
+					IList list = (IList)Activator.CreateInstance(type);
+					for (int i = 0; i < Convert.ToInt32(pair.Value); i++)
+					{
+						list.Add(Blank(type.GetGenericArguments()[0], field.Name + i, _component.gameObject, 1));
+					}
+					field.SetValue(_component, list);
 				}
 				else
 				{

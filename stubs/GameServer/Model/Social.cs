@@ -113,8 +113,9 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A real player as others see it. Its total power and arena party are not kept by any
-		/// model yet (no party power, no arena), so they show as none.
+		/// A real player as others see it: its total power is its home party's (the characters'
+		/// powers as the character model computes them). There is no arena yet, so it has no arena
+		/// party.
 		/// </summary>
 		private static OtherPlayerInfo FromPlayer(Player _player)
 		{
@@ -125,12 +126,31 @@ namespace GameServer
 				Level = _player.Level,
 				IconId = _player.IconId,
 				IconFrameId = _player.IconFrameId,
-				TotalPower = 0,
+				TotalPower = TotalPower(_player),
 				GuildId = _player.GuildId,
 				FollowCount = 0,
 				FollowerCount = 0,
 				Real = _player,
 			};
+		}
+
+		/// <summary>Party id of the home party, whose power is the player's total power.</summary>
+		private const int HOME_PARTY_ID = 1;
+
+		public static int TotalPower(Player _player)
+		{
+			List<int> party;
+			if (!_player.Parties.TryGetValue(HOME_PARTY_ID, out party)) {
+				return 0;
+			}
+			int power = 0;
+			foreach (int characterId in party) {
+				CharacterState character;
+				if (_player.Characters.TryGetValue(characterId, out character)) {
+					power += CharacterRows.TotalPower(_player, character, CharacterRows.BaseParameters(_player.Catalog.Character(characterId), character), CharacterRows.OrbParameters(_player, character));
+				}
+			}
+			return power;
 		}
 
 		/// <summary>True when _other follows _player.</summary>
