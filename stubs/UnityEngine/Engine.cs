@@ -158,6 +158,7 @@ namespace UnityEngine.StandIn
 			QuitRequested = false;
 			Application.ClearHandlers();
 			Time.ResetClock();
+			QualitySettings.ResetLevel();
 			Resources.ClearCache();
 			SceneManagement.SceneManager.ResetScenes();
 			PlayerPrefs.Load();

@@ -394,6 +394,12 @@ namespace UnityEngine
 		}
 
 		public static string[] names { get { return new[] { "Low", "Medium", "High" }; } }
+
+		/// <summary>A new process starts at the project's default level.</summary>
+		internal static void ResetLevel()
+		{
+			level = 2;
+		}
 	}
 
 	public class UnityException : Exception
