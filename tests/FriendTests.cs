@@ -14,7 +14,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void FollowThenBlockThenUnblockAPlayer()
+		public void FollowUnfollowBlockAndUnblockAPlayer()
 		{
 			using (Game game = new Game())
 			{
@@ -24,6 +24,13 @@ namespace Tests
 				Assert.Contains(900001, game.ServerPlayer().Follows);
 				Assert.Equal(1, GameManager.GetPlayer().followNum);
 				Assert.True(game.Showing<RankingPlayerView>("Aria").transform.Find("followIconFrame/followIcon").gameObject.activeSelf);
+
+				game.Player.Tap("Unfollow");
+				game.WaitForText("Stop following this player?");
+				game.Player.Tap("OK");
+				Assert.True(game.Player.RunUntil(() => game.ServerPlayer().Follows.Count == 0 && !game.ScreenShows("Unfollow")));
+				game.Player.Tap("Follow");
+				game.WaitForText("Unfollow");
 
 				game.Player.Tap("Block");
 				game.WaitForText("Block Aria?");
