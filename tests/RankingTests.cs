@@ -30,7 +30,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheRookieBoardLeavesOutPlayersPastTheRookieLevel()
+		public void TheRookieBoardLeavesOutPlayersPastTheRookieLevelAndABoardBeingCountedSaysSo()
 		{
 			using (Game game = new Game())
 			{
@@ -45,6 +45,11 @@ namespace Tests
 				game.WaitForText("Power ranking");
 				game.Player.Call("RankingUIView.ChangeRookiePowerContent true");
 				game.WaitForText("Only new players are ranked here.");
+
+				game.Servers.Settings.ForcedStates[2002] = (int)ResponseState.TEN_MILI_CALC;
+				game.Player.Call("RankingUIView.ChangeTotalPowerContent true");
+				game.WaitForText("The ranking is being counted.");
+				Assert.False(game.ScreenShows("Aria"));
 			}
 		}
 
