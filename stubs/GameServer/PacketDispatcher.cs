@@ -17,6 +17,7 @@
 // * A packet with no handler, or a handler that throws, is answered with state_code 2 and logged.
 // * A test can force a packet's answer to a bare state code (ServerSettings.ForcedStates).
 // * Server-initiated messages: Session.Push; other connections: StandInServers.GetSessions(role).
+// * Maintenance settings (ServerSettings.GameMaintenance...) act before the handler: Maintenance.cs.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -61,6 +62,9 @@ namespace GameServer
 				int forcedState;
 				if (_session.Settings.ForcedStates.TryGetValue(packetType, out forcedState)) {
 					reply = new Dictionary<string, object> { { "state_code", forcedState } };
+				}
+				else if (Maintenance.Intercept(_session, packetType, out reply)) {
+					// Answered (or the connection dropped) as a test's maintenance setting asks.
 				}
 				else if (!this.handlers[_session.Role].TryGetValue(packetType, out method)) {
 					_session.Servers.LogLine(string.Format("[{0}] no handler for packet {1}", _session.Role, packetType));
