@@ -8,7 +8,7 @@ namespace Tests
 	{
 		private static void OpenMissions(Game _game)
 		{
-			_game.SideMenu("PressToMission");
+			_game.Player.Call("HomeMainMenu.PressToMission");
 			_game.WaitFor(SceneManager.SceneId.ACHIEVEMENT);
 		}
 

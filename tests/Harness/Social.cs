@@ -54,20 +54,6 @@ namespace Tests
 			return _game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
 		}
 
-		/// <summary>
-		/// Taps a button of the side menu (HomeMainMenu.PressToMission, ...). The menu is an object
-		/// of each scene, and scenes are not written: it is put in the running scene as the scene
-		/// would hold it.
-		/// </summary>
-		public static void SideMenu(this Game _game, string _method)
-		{
-			if (_game.Player.Find<HomeMainMenu>() == null)
-			{
-				new GameObject("HomeMainMenu").AddComponent<HomeMainMenu>();
-			}
-			_game.Player.Call("HomeMainMenu." + _method);
-		}
-
 		/// <summary>Logs in and opens the rankings (the power board).</summary>
 		public static void OpenRankings(this Game _game)
 		{
