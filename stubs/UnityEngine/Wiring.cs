@@ -1,6 +1,6 @@
-// The stand-in's scene wiring rules (no Unity type): what a scene or prefab would link, found from
-// the code's own declarations: [RequireComponent] companions, a field that points at a component
-// on the same object or above it, and the row component of a blank list row.
+// The stand-in's scene wiring rules (no Unity type): what a scene or prefab would hold, found from
+// the code's own declarations: [RequireComponent] companions, and the row component of a blank
+// list row (a field linked to the component above it: Placeholders.LinkedAncestor).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,30 +25,6 @@ namespace UnityEngine.StandIn
 					}
 				}
 			}
-		}
-
-		/// <summary>
-		/// A scene links a field of a project component type to the component of that type on the
-		/// same object (as a [RequireComponent] companion is wired) or on an object above it (a
-		/// row's link to the view or generator that holds it). Null when there is none.
-		/// </summary>
-		internal static Component Linked(Type _fieldType, object _target, GameObject _owner)
-		{
-			if (_owner == null || Placeholders.IsEngineType(_fieldType) || !typeof(Component).IsAssignableFrom(_fieldType))
-			{
-				return null;
-			}
-			for (Transform t = _owner.transform; t != null; t = t.parent)
-			{
-				foreach (Component c in t.gameObject.ComponentList)
-				{
-					if (!Object.IsNull(c) && !ReferenceEquals(c, _target) && _fieldType.IsInstanceOfType(c))
-					{
-						return c;
-					}
-				}
-			}
-			return null;
 		}
 
 		/// <summary>
