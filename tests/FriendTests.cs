@@ -23,7 +23,7 @@ namespace Tests
 				game.WaitForText("Unfollow");
 				Assert.Contains(900001, game.ServerPlayer().Follows);
 				Assert.Equal(1, GameManager.GetPlayer().followNum);
-				Assert.True(game.Showing<RankingPlayerView>("Aria").transform.Find("followIconFrame/followIcon").gameObject.activeSelf);
+				Assert.True(game.Showing<RankingPlayerView>("Aria").transform.Find("followIcon").gameObject.activeSelf);
 
 				game.Player.Tap("Unfollow");
 				game.WaitForText("Stop following this player?");

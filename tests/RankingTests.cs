@@ -13,8 +13,8 @@ namespace Tests
 			{
 				game.OpenRankings();
 				Assert.True(game.ScreenShows("Power ranking"));
-				Assert.Equal("48200", game.Showing<RankingPlayerView>("Aria").transform.Find("messageTextFrame/messageText").GetComponent<UnityEngine.UI.Text>().text);
-				Assert.Equal("6", game.Showing<ItemRanking>("Player").GetComponentInChildren<RankingPlayerView>().transform.Find("playerRankTextFrame/playerRankText").GetComponent<UnityEngine.UI.Text>().text);
+				Assert.Equal("48200", game.Showing<RankingPlayerView>("Aria").transform.Find("messageText").GetComponent<UnityEngine.UI.Text>().text);
+				Assert.Equal("6", game.Showing<ItemRanking>("Player").GetComponentInChildren<RankingPlayerView>().transform.Find("playerRankText").GetComponent<UnityEngine.UI.Text>().text);
 
 				game.Player.Call("RankingUIView.ChangeArenaContent true");
 				game.WaitForText("Arena ranking");

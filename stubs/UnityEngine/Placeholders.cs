@@ -156,7 +156,7 @@ namespace UnityEngine.StandIn
 				}
 				if (_type == typeof(GameObject))
 				{
-					return FieldChild(_owner, _name).gameObject;
+					return BlankChild(_owner, _name).gameObject;
 				}
 				if (typeof(Component).IsAssignableFrom(_type))
 				{
@@ -165,7 +165,7 @@ namespace UnityEngine.StandIn
 					{
 						return null;
 					}
-					Transform child = FieldChild(_owner, _name);
+					Transform child = BlankChild(_owner, _name);
 					return typeof(Transform).IsAssignableFrom(concrete) ? child : child.gameObject.AddComponent(concrete, _depth + 1);
 				}
 				return BlankAsset(_type, _name);
@@ -238,16 +238,6 @@ namespace UnityEngine.StandIn
 				: (Object)Activator.CreateInstance(_type, true);
 			asset.name = _name;
 			return asset;
-		}
-
-		/// <summary>
-		/// The blank object of a serialized field: it sits in a blank frame of its own under the
-		/// owner, as scene elements sit in their panels, so hiding a field's parent never hides the
-		/// owner itself.
-		/// </summary>
-		private static Transform FieldChild(GameObject _owner, string _name)
-		{
-			return BlankChild(BlankChild(_owner, _name + "Frame").gameObject, _name);
 		}
 
 		private static Transform BlankChild(GameObject _owner, string _name)
