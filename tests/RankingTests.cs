@@ -54,6 +54,30 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheGuildBoardListsTheGuildsAndAGuildOpensItsScreen()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				GameServer.GuildWorld guilds = GameServer.GuildWorld.Of(game.Servers.World);
+				guilds.Create(game.ServerPlayer(), "Knights");
+				GameServer.Account rival = game.Servers.World.CreateAccount(null, false);
+				guilds.Create(rival.Player, "Rivals").Exp = 500;
+
+				game.Player.Call("HomeMain.PressRankingButton");
+				game.WaitFor(SceneManager.SceneId.RANKING);
+				game.Player.Call("RankingUIView.ChangeGuildContent true");
+				game.WaitForText("Rivals");
+				Assert.True(game.ScreenShows("Knights"));
+				Assert.False(game.ScreenShows("You are not in a guild."));
+
+				game.Showing<RankingPlayerView>("Rivals").OnClickShowDescription();
+				game.WaitFor(SceneManager.SceneId.OTHER_GUILD);
+				Assert.True(game.ScreenShows("Rivals"));
+			}
+		}
+
+		[Fact]
 		public void ARankedPlayerOpensTheirProfile()
 		{
 			using (Game game = new Game())

@@ -1,5 +1,6 @@
 // Stands in for the game server's ranking boards: 2001 arena, 2002 total power, 2003 guilds,
-// 2004 rookie power, computed from the players the server knows (Model/Social.cs).
+// 2004 rookie power, computed from the players the server knows (Model/Social.cs) and the
+// guilds (Model/Guild.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,17 +79,39 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// 2003 {} -> {ranking: JSON array of guilds, my_ranking: JSON object of the player's guild
-		/// (guild_id 0: none), next_updatetime (unix seconds of the next daily update)}. No guild
-		/// model is kept by this server yet, so the board is empty.
+		/// 2003 {} -> {ranking: JSON array of guilds (GuildData objects) by their guild ranking,
+		/// my_ranking: JSON object of the player's guild (guild_id 0: none), next_updatetime (unix
+		/// seconds of the next daily update)}.
 		/// </summary>
 		[Packet(2003)]
 		private static Dictionary<string, object> Guild(Session _session, Dictionary<string, object> _request)
 		{
+			GuildWorld guilds = GuildWorld.Of(_session.World);
+			List<object> rows = guilds.Guilds.Values.OrderBy(g => guilds.Ranking(g)).Take(Social.RankingSize(_session.World))
+				.Select(g => (object)GuildRow(guilds, g)).ToList();
+			GuildRecord mine = guilds.GuildOf(_session.Player);
 			return new Dictionary<string, object> {
-				{ "ranking", Json.Serialize(new List<object>()) },
-				{ "my_ranking", Json.Serialize(new Dictionary<string, object> { { "guild_id", _session.Player.GuildId } }) },
+				{ "ranking", Json.Serialize(rows) },
+				{ "my_ranking", Json.Serialize(mine != null ? GuildRow(guilds, mine) : new Dictionary<string, object> { { "guild_id", 0 } }) },
 				{ "next_updatetime", DateTimeOffset.UtcNow.ToUnixTimeSeconds() + Missions.SecondsToNextDay(_session.World) },
+			};
+		}
+
+		/// <summary>A guild's ranking row: what the ranking's rows and GuildData read of it.</summary>
+		private static Dictionary<string, object> GuildRow(GuildWorld _guilds, GuildRecord _guild)
+		{
+			GuildMembership master = _guild.Master;
+			Player masterPlayer = master != null ? _guilds.PlayerOf(master.PlayerId) : null;
+			return new Dictionary<string, object> {
+				{ "guild_id", _guild.Id },
+				{ "name", _guild.Name },
+				{ "level", _guild.Level },
+				{ "exp", _guild.Exp },
+				{ "ranking", _guilds.Ranking(_guild) },
+				{ "emblem_equipment_id", _guild.EmblemEquipmentId },
+				{ "emblem_skill_id", _guild.EmblemSkillId },
+				{ "cnt_members", _guild.Members.Count },
+				{ "master_name", masterPlayer != null ? masterPlayer.Name : string.Empty },
 			};
 		}
 	}
