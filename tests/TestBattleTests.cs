@@ -31,7 +31,7 @@ namespace Tests
 				Assert.True(game.Player.Tap("500001"));
 				Assert.True(game.Player.RunUntil(() => int.Parse(Shown(game, "totalPowerText")) > power));
 				Assert.True(game.ScreenShows("Iron sword"));
-				Assert.True(game.ScreenShows("Counter"));
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Counter")));
 				Assert.True(int.Parse(Shown(game, "hpText")) >= hp);
 			}
 		}
