@@ -91,5 +91,28 @@ namespace Tests
 				Assert.True(game.Servers.World.Accounts.Single().Player.Characters.ContainsKey(105));
 			}
 		}
+	
+		[Fact]
+		public void AdminPresentsGoToTheBoxSilentlyAndAreCleared()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				game.OpenScene("SuperUser");
+				GameServer.Player player = game.Servers.World.Accounts.Single().Player;
+				player.Presents.Clear();
+
+				game.Player.Call("SuperUser.OnSendPacket 100030 type=3 id=10001 num=2");
+				game.Player.Call("SuperUser.OnSendPacket 100034");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("PacketType:PK_DEBUG_INBOX_SEND_ALL_ORB")));
+				Assert.DoesNotContain(game.Player.ScreenTexts(), t => t.EndsWith("PacketType:PK_DEBUG_INBOX_SEND"));
+				Assert.Equal(2, player.Presents.Single(p => p.Content.Id == 10001).Content.Amount);
+				Assert.Equal(7, player.Presents.Count(p => p.Content.Id / 10000 == 61));
+
+				game.Player.Call("SuperUser.OnSendPacket 100027");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("PacketType:PK_DEBUG_INBOX_REMOVE_ALL")));
+				Assert.Empty(player.Presents);
+			}
+		}
 	}
 }

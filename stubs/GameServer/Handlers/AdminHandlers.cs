@@ -16,6 +16,12 @@ namespace GameServer
 	{
 		private const string PATH_COMMON = "Additional/Masters/common";
 
+		/// <summary>The comment of the presents the admin screen sends.</summary>
+		private const string DEBUG_PRESENT_TEXT = "Debug";
+
+		/// <summary>The item type of orbs (items.json).</summary>
+		private const int ITEM_TYPE_ORB = 6;
+
 		/// <summary>100001 {id} -> {player}: the player's icon.</summary>
 		[Packet(100001)]
 		private static Dictionary<string, object> ModifyIcon(Session _session, Dictionary<string, object> _request)
@@ -283,6 +289,44 @@ namespace GameServer
 				_equipment.Star = CharacterCatalog.Int(_master, "star");
 				_equipment.SkillLevel = 1;
 			});
+		}
+
+		/// <summary>100027 {} -> {}: empties the present box.</summary>
+		[Packet(100027)]
+		private static Dictionary<string, object> InboxRemoveAll(Session _session, Dictionary<string, object> _request)
+		{
+			_session.Player.Presents.Clear();
+			return new Dictionary<string, object>();
+		}
+
+		/// <summary>
+		/// 100030 {type, id, num} -> {}: a present of num of that content (a content type of
+		/// CommonConst: 1 mana ... 8 equipment; id: the item, character, token or equipment) in
+		/// the box, with no time limit.
+		/// </summary>
+		[Packet(100030)]
+		private static Dictionary<string, object> InboxSend(Session _session, Dictionary<string, object> _request)
+		{
+			int type = _request.GetInt("type");
+			if (type < Content.MANA || Content.EQUIPMENT < type) {
+				return Failure("unknown content type " + type);
+			}
+			_session.Player.AddPresent(new Content { Type = type, Id = _request.GetInt("id"), Amount = Math.Max(1, _request.GetInt("num", 1)) }, 0, DEBUG_PRESENT_TEXT, 0);
+			return new Dictionary<string, object>();
+		}
+
+		/// <summary>100034 {num?} -> {}: a present of every orb of the catalog (num each, at least one) in the box.</summary>
+		[Packet(100034)]
+		private static Dictionary<string, object> InboxSendAllOrbs(Session _session, Dictionary<string, object> _request)
+		{
+			Player player = _session.Player;
+			int amount = Math.Max(1, _request.GetInt("num", 1));
+			foreach (Dictionary<string, object> row in ((List<object>)((Dictionary<string, object>)_session.World.ReadData("items.json"))["items"]).Cast<Dictionary<string, object>>()) {
+				if (CharacterCatalog.Int(row, "item_type") == ITEM_TYPE_ORB) {
+					player.AddPresent(new Content { Type = Content.ITEM, Id = CharacterCatalog.Int(row, "item_id"), Amount = amount }, 0, DEBUG_PRESENT_TEXT, 0);
+				}
+			}
+			return new Dictionary<string, object>();
 		}
 
 		/// <summary>
