@@ -29,8 +29,8 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The admin screen: its pages (the first one shown; the fourth holds the item list) and the
-		/// item list's row, a SUAddItemUIView.
+		/// The admin screen: its pages (the first one shown; the fourth holds the item list), the rows
+		/// of its max mana and max gem buttons, and the item list's row, a SUAddItemUIView.
 		/// </summary>
 		private static void WireSuperUser(Component _main)
 		{
@@ -43,6 +43,15 @@ namespace Host
 				pages.Add(page);
 			}
 			Set(_main, "pages", pages);
+
+			// The max mana and max gem buttons each sit in a row with the amount field ("num") they fill.
+			foreach (string button in new[] { "maxManaButton", "maxGemButton" })
+			{
+				GameObject buttonRow = new GameObject(button + "Row");
+				buttonRow.transform.SetParent(_main.transform, false);
+				((Component)Get(_main, button)).transform.SetParent(buttonRow.transform, false);
+				new GameObject("num").AddComponent<UnityEngine.UI.InputField>().transform.SetParent(buttonRow.transform, false);
+			}
 
 			InfiniteScroll itemList = (InfiniteScroll)Get(_main, "infiniteScollItemIds");
 			RectTransform row = (RectTransform)Get(itemList, "itemPrototype");

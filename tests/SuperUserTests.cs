@@ -114,5 +114,28 @@ namespace Tests
 				Assert.Empty(player.Presents);
 			}
 		}
+	
+		[Fact]
+		public void MaxManaAndGemsComeFromTheCommonMasterAndTheServerKeepsTheLimit()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				game.OpenScene("SuperUser");
+				CommonMaster.MasterData limits = GameManager.Instance.master.CommonMaster.Data;
+
+				game.Player.Call("SuperUser.OnMaxMana");
+				game.Player.Call("SuperUser.OnMaxGem");
+				string mana = UnityEngine.GameObject.Find("SuperUserMain/maxManaButtonRow/num").GetComponent<UnityEngine.UI.InputField>().text;
+				string gems = UnityEngine.GameObject.Find("SuperUserMain/maxGemButtonRow/num").GetComponent<UnityEngine.UI.InputField>().text;
+				Assert.Equal(limits.MANA_LIMIT.ToString(), mana);
+				Assert.Equal((limits.GEM_LIMIT - GameManager.GetPlayer().gemFree).ToString(), gems);
+
+				game.Player.Call("SuperUser.OnSendPacket 100007 num=" + mana);
+				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().mana == limits.MANA_LIMIT));
+				game.Player.Call("SuperUser.OnSendPacket 100008 num=" + gems);
+				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().gemFree + GameManager.GetPlayer().gemPaid == limits.GEM_LIMIT));
+			}
+		}
 	}
 }
