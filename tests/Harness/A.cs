@@ -1,0 +1,69 @@
+using System.Linq;
+using System.Reflection;
+using Saga;
+using UnityEngine;
+
+namespace Tests
+{
+	/// <summary>Helpers of the HOME screen's tests (area A).</summary>
+	public static class A
+	{
+		/// <summary>The one player of the stand-in server (a test makes one account).</summary>
+		public static GameServer.Player ServerPlayer(this Game _game)
+		{
+			return _game.Servers.World.Accounts.Single().Player;
+		}
+
+		/// <summary>
+		/// Logs in, closes the day's login bonus with the back key (its popup's button has no label)
+		/// and lets HOME finish its start (news, queued popups).
+		/// </summary>
+		public static void LogInToHomeScreen(this Game _game)
+		{
+			_game.LogInToHome();
+			_game.CloseLoginBonus();
+		}
+
+		/// <summary>
+		/// Closes the login bonus popup, if the login bonus scene is up, and lets HOME's start end:
+		/// HOME waits for the end event of its entry animation, an animation event of the clip
+		/// (art the engine stand-in does not have), which this raises as the clip would.
+		/// </summary>
+		public static void CloseLoginBonus(this Game _game)
+		{
+			if (LoginBonusMain.IsLevelWasLoaded)
+			{
+				_game.Player.RunUntil(() => LoginBonusPopupShown());
+				_game.Player.Call("key escape");
+				_game.Player.RunUntil(() => !LoginBonusMain.IsLevelWasLoaded);
+			}
+			_game.Player.RunFor(0.5f);
+			_game.Player.Call("HomeUIAnimationController.OnEndAnimation");
+			_game.Player.RunFor(0.5f);
+		}
+
+		private static bool LoginBonusPopupShown()
+		{
+			return Object.FindObjectOfType<LoginBonusPopup>() != null;
+		}
+
+		/// <summary>
+		/// Puts the side menu in the running scene, as each scene of the game holds one (the stand-in
+		/// builds only the scene's main behaviour).
+		/// </summary>
+		public static void AddSideMenu(this Game _game)
+		{
+			GameObject menu = new GameObject("MainMenu");
+			menu.SetActive(false);
+			HomeMainMenu component = menu.AddComponent<HomeMainMenu>();
+			typeof(HomeMainMenu).GetField("sceneId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, _game.Scene);
+			menu.SetActive(true);
+		}
+
+		/// <summary>Runs until the scene is the given one (an empty scene keeps its loading screen).</summary>
+		public static bool Reaches(this Game _game, SceneManager.SceneId _scene)
+		{
+			return _game.Player.RunUntil(() => _game.Scene == _scene);
+		}
+	}
+}

@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Saga;
+using VoxelBusters.NativePlugins;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The HOME screen: its start-up checks (J016), login bonus (J017), news (J018), present box (J019), banners (J025), buttons (J026).</summary>
+	public class HomeTests
+	{
+		[Fact]
+		public void HomeShowsTheBannerAndCountsThePresents()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHomeScreen();
+
+				Assert.NotNull(game.Player.Find<BannerScrollView>());
+				// Three welcome presents, today's login bonus and the one-time welcome bonus.
+				Assert.Equal(5, GameManager.GetGameAnnounce().PresentBoxCount);
+				Assert.False(GameManager.GetFeature().IsUnlock("guild"));
+				Assert.True(game.ScreenShows("Lv 1"));
+			}
+		}
+
+		[Fact]
+		public void TheLoginBonusComesOnceADayAndGoesToThePresentBox()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("x 1000")));
+				Assert.True(game.ScreenShows("Login bonus"));
+				game.CloseLoginBonus();
+				Assert.Contains(game.ServerPlayer().Presents, p => p.CommentId == 2 && p.Content.Amount == 1000);
+
+				// The same day: no bonus.
+				game.Player.Call("HomeMain.PressHomeButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				Assert.False(LoginBonusMain.IsLevelWasLoaded);
+
+				// The next day: the second day of the loop; after the seventh, the first again.
+				game.ServerPlayer().LoginBonusDate = "2000-01-01";
+				game.Player.Call("HomeMain.PressHomeButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("x 5")));
+				game.CloseLoginBonus();
+				game.ServerPlayer().LoginBonusDate = "2000-01-01";
+				game.ServerPlayer().LoginBonusCount = 7;
+				game.Player.Call("HomeMain.PressHomeButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("x 1000")));
+				Assert.Equal(1, game.ServerPlayer().LoginBonusCount);
+			}
+		}
+
+		[Fact]
+		public void UnreadNewsOpensByItselfOnceAndIsMarkedRead()
+		{
+			using (Game game = new Game())
+			{
+				List<object> news = (List<object>)game.Servers.World.ReadData("news.json");
+				news.Add(new Dictionary<string, object> { { "id", 2 }, { "published_at", DateTime.UtcNow.AddHours(-1).ToString("o") } });
+				int opened = WebView.RequestedUrls.Count;
+
+				game.LogInToHomeScreen();
+
+				Assert.Contains("/information/top", WebView.RequestedUrls.Skip(opened).Single());
+				Assert.True(game.Player.RunUntil(() => game.ServerPlayer().NewsReadTime > 0));
+				Assert.False(GameManager.GetGameAnnounce().IsNewInfo);
+			}
+		}
+
+		[Fact]
+		public void PresentsAreReceivedOneOrAll()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHomeScreen();
+				game.Player.Call("HomeMain.PressStashButton");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 5")));
+
+				long gems = game.ServerPlayer().Presents.First(p => p.Content.Type == 2).Id;
+				game.Player.Call("HomeMain.ReceiveStash " + gems);
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 4")));
+				Assert.True(game.ScreenShows("x 100"));
+				Assert.Equal(150, GameManager.GetPlayer().gem);
+
+				game.Player.Call("StashUIView.OnReceiveAll");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 0")));
+				Assert.Empty(game.ServerPlayer().Presents);
+				Assert.Equal(3, GameManager.GetPlayer().level);
+				Assert.True(game.ScreenShows("Lv 3"));
+			}
+		}
+
+		[Fact]
+		public void PresentsPastALimitStayInTheBox()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHomeScreen();
+				game.ServerPlayer().GemFree = 99950;
+				// Any reply that carries the player brings the new gem count: the profile's.
+				game.Player.Call("HomePlayerInfo.ShowPopupPlayerInformation");
+				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().gem == 99950));
+				game.Player.Call("key escape");
+				game.Player.Call("HomeMain.PressStashButton");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 5")));
+
+				// The client refuses the gem present by itself.
+				long gems = game.ServerPlayer().Presents.First(p => p.Content.Type == 2).Id;
+				game.Player.Call("HomeMain.ReceiveStash " + gems);
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("You cannot hold more than 99999 gems.")));
+
+				// The server gives what fits and keeps the gem presents.
+				game.Player.Call("StashUIView.OnReceiveAll");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 2")));
+				Assert.All(game.ServerPlayer().Presents, p => Assert.Equal(2, p.Content.Type));
+				Assert.Equal(99950, game.ServerPlayer().GemFree);
+			}
+		}
+
+		[Fact]
+		public void TappingTheBannerOpensItsScene()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHomeScreen();
+				game.Player.Call("BannerScrollView.OnClickAction");
+				Assert.True(game.Reaches(SceneManager.SceneId.EVENT));
+			}
+		}
+
+		[Fact]
+		public void HomeAndSideMenuButtonsLoadTheirScenes()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHomeScreen();
+				game.AddSideMenu();
+				game.Player.Call("HomeMainMenu.ToggleAnimation");
+				Assert.Equal(0, EncryptedPlayerPrefs.GetInt("main_menu_visible", -1));
+
+				game.Player.Call("HomeMain.PressArenaButton");
+				Assert.True(game.Reaches(SceneManager.SceneId.ARENA));
+				game.AddSideMenu();
+				game.Player.Call("HomeMainMenu.PressToOption");
+				Assert.True(game.Reaches(SceneManager.SceneId.OPTION));
+				game.AddSideMenu();
+				game.Player.Call("HomeMainMenu.PressToHome");
+				game.WaitFor(SceneManager.SceneId.HOME);
+			}
+		}
+	}
+}
