@@ -24,6 +24,7 @@ namespace Host
 					case "--data": dataPath = _args[i + 1]; break;
 					case "--auth": authUrl = _args[i + 1]; break;
 					case "--scene": scene = _args[i + 1]; break;
+					case "--link": UnityEngine.AndroidJavaObject.LaunchDataString = _args[i + 1]; break;
 				}
 			}
 			StandInServers servers = null;

@@ -107,6 +107,8 @@ namespace Saga
 				AndroidJavaObject _intent = _androidJavaObject.Call<AndroidJavaObject>("getIntent");
 
 				String _dataString = _intent.Call<String>("getDataString");
+				// Kept for SchemeReceiver.InitialCheckScheme, which opens it once the game data is loaded.
+				PlayerPrefs.SetString("galrozo", _dataString ?? string.Empty);
 			}
 
 			// Registers this object's [PacketDispatch] methods; they stay registered until

@@ -1,0 +1,56 @@
+using System.Linq;
+using Saga;
+using UnityEngine;
+using UnityEngine.StandIn;
+using VoxelBusters.NativePlugins;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Local notifications scheduled when the app goes away (J129), and the deep link the app is started with (J132).</summary>
+	public class DeviceTests
+	{
+		[Fact]
+		public void LeavingTheAppSchedulesTheDailyNoticesAndTheStaminaOne()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHomeScreen();
+				Engine.Pause(true);
+				Assert.Equal(8, NPBinding.NotificationService.ScheduledNotifications.Count);
+				Assert.All(NPBinding.NotificationService.ScheduledNotifications, n => Assert.Equal(eNotificationRepeatInterval.DAY, n.RepeatInterval));
+				Assert.Equal(5, NPBinding.NotificationService.ScheduledNotifications.Count(n => n.AlertBody == "The shop has new goods."));
+				Engine.Pause(false);
+
+				// With stamina to recover, one more notice comes when it is full.
+				game.ServerPlayer().Stamina = 10;
+				game.Player.Call("HomePlayerInfo.ShowPopupPlayerInformation");
+				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().stamina == 10));
+				Engine.Pause(true);
+				CrossPlatformNotification full = NPBinding.NotificationService.ScheduledNotifications.Single(n => n.AlertBody == "Your stamina is full.");
+				Assert.InRange((full.FireDate - System.DateTime.Now).TotalSeconds, 2900, 3000);
+			}
+		}
+
+		[Fact]
+		public void TheLinkTheAppStartedWithOpensItsScene()
+		{
+			AndroidJavaObject.LaunchDataString = "galrozo://scene/gacha";
+			try
+			{
+				using (Game game = new Game())
+				{
+					game.Player.RunFor(0.5f);
+					game.Player.Call("StartMain.OnStartButton");
+					game.Player.RunFor(0.2f);
+					game.Player.Tap("No");
+					game.WaitFor(SceneManager.SceneId.GACHA);
+				}
+			}
+			finally
+			{
+				AndroidJavaObject.LaunchDataString = null;
+			}
+		}
+	}
+}

@@ -1,0 +1,100 @@
+using Saga;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The player's own profile (J020) and its edits: name (J021), comment (J022), avatar (J023), id copy and guild (J024).</summary>
+	public class ProfileTests
+	{
+		private static void OpenProfile(Game _game)
+		{
+			_game.LogInToHomeScreen();
+			_game.Player.Call("HomePlayerInfo.ShowPopupPlayerInformation");
+			Assert.True(_game.Player.RunUntil(() => _game.Player.Find<PlayerInformationUIView>() != null));
+		}
+
+		[Fact]
+		public void TheProfileShowsThePlayer()
+		{
+			using (Game game = new Game())
+			{
+				OpenProfile(game);
+				Assert.True(game.ScreenShows(game.ServerPlayer().PlayerId.ToString()));
+				Assert.True(game.ScreenShows("100 EXP to next level"));
+			}
+		}
+
+		[Fact]
+		public void ANameTooLongIsRefusedAndAGoodOneIsKept()
+		{
+			using (Game game = new Game())
+			{
+				OpenProfile(game);
+				game.Player.Call("PlayerInformationUIView.EditPlayerName");
+				game.Player.Call("type Alexandrina Victoria");
+				game.Player.Call("PlayerInformationUIView.ChangePlayerName");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Please use 10 characters or fewer.")));
+				game.Player.Tap("OK");
+				Assert.Equal("Player", game.ServerPlayer().Name);
+
+				game.Player.Call("PlayerInformationUIView.EditPlayerName");
+				game.Player.Call("type Rin");
+				game.Player.Call("PlayerInformationUIView.ChangePlayerName");
+				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().name == "Rin"));
+				Assert.Equal("Rin", game.ServerPlayer().Name);
+				Assert.DoesNotContain("Player", game.Player.ScreenTexts());
+			}
+		}
+
+		[Fact]
+		public void TheServerRefusesNgWordsAndBlankNames()
+		{
+			using (Game game = new Game())
+			{
+				OpenProfile(game);
+				game.Player.Call("PlayerInformationUIView.EditPlayerName");
+				game.Player.Call("type Cheater");
+				game.Player.Call("PlayerInformationUIView.ChangePlayerName");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The text has words that cannot be used.")));
+				game.Player.Tap("OK");
+
+				game.Player.Call("PlayerInformationUIView.EditPlayerName");
+				game.Player.Type("   ");
+				game.Player.Call("PlayerInformationUIView.ChangePlayerName");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The text cannot be only spaces.")));
+				Assert.Equal("Player", game.ServerPlayer().Name);
+			}
+		}
+
+		[Fact]
+		public void ANewCommentShowsOnTheProfile()
+		{
+			using (Game game = new Game())
+			{
+				OpenProfile(game);
+				game.Player.Call("PlayerInformationUIView.EditComment");
+				game.Player.Call("type Looking for a guild");
+				game.Player.Call("PlayerInformationUIView.ChangeComment");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Looking for a guild")));
+				Assert.Equal("Looking for a guild", game.ServerPlayer().Comment);
+			}
+		}
+
+		[Fact]
+		public void ThePlayerIdIsCopiedAndTheGuildButtonLeavesForTheGuild()
+		{
+			using (Game game = new Game())
+			{
+				OpenProfile(game);
+				game.Player.Call("PlayerInformationUIView.CopyPlayerId");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Copied.")));
+				Assert.Equal(game.ServerPlayer().PlayerId.ToString(), GUIUtility.systemCopyBuffer);
+				game.Player.Tap("OK");
+
+				game.Player.Call("PlayerInformationUIView.EditGuild");
+				Assert.True(game.Reaches(SceneManager.SceneId.GUILD));
+			}
+		}
+	}
+}
