@@ -140,18 +140,18 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.LogInToHomeScreen();
-				game.AddSideMenu();
 				game.Player.Call("HomeMainMenu.ToggleAnimation");
 				Assert.Equal(0, EncryptedPlayerPrefs.GetInt("main_menu_visible", -1));
 
-				game.Player.Call("HomeMain.PressArenaButton");
-				Assert.True(game.Reaches(SceneManager.SceneId.ARENA));
-				game.AddSideMenu();
-				game.Player.Call("HomeMainMenu.PressToOption");
-				Assert.True(game.Reaches(SceneManager.SceneId.OPTION));
-				game.AddSideMenu();
+				game.Player.Call("HomeMainMenu.PressToItemList");
+				game.WaitFor(SceneManager.SceneId.INVENTORY);
+				game.Player.Call("HomeMainMenu.PressToMission");
+				game.WaitFor(SceneManager.SceneId.ACHIEVEMENT);
 				game.Player.Call("HomeMainMenu.PressToHome");
 				game.WaitFor(SceneManager.SceneId.HOME);
+				// A scene with no main class in the code loads empty.
+				game.Player.Call("HomeMain.PressArenaButton");
+				Assert.True(game.Reaches(SceneManager.SceneId.ARENA));
 			}
 		}
 	}

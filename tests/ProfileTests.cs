@@ -32,14 +32,14 @@ namespace Tests
 			{
 				OpenProfile(game);
 				game.Player.Call("PlayerInformationUIView.EditPlayerName");
-				game.Player.Call("type Alexandrina Victoria");
+				game.Player.Call("type inputNameField Alexandrina Victoria");
 				game.Player.Call("PlayerInformationUIView.ChangePlayerName");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Please use 10 characters or fewer.")));
 				game.Player.Tap("OK");
 				Assert.Equal("Player", game.ServerPlayer().Name);
 
 				game.Player.Call("PlayerInformationUIView.EditPlayerName");
-				game.Player.Call("type Rin");
+				game.Player.Call("type inputNameField Rin");
 				game.Player.Call("PlayerInformationUIView.ChangePlayerName");
 				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().name == "Rin"));
 				Assert.Equal("Rin", game.ServerPlayer().Name);
@@ -54,13 +54,13 @@ namespace Tests
 			{
 				OpenProfile(game);
 				game.Player.Call("PlayerInformationUIView.EditPlayerName");
-				game.Player.Call("type Cheater");
+				game.Player.Call("type inputNameField Cheater");
 				game.Player.Call("PlayerInformationUIView.ChangePlayerName");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The text has words that cannot be used.")));
 				game.Player.Tap("OK");
 
 				game.Player.Call("PlayerInformationUIView.EditPlayerName");
-				game.Player.Type("   ");
+				game.Player.Type("inputNameField", "   ");
 				game.Player.Call("PlayerInformationUIView.ChangePlayerName");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The text cannot be only spaces.")));
 				Assert.Equal("Player", game.ServerPlayer().Name);
@@ -74,7 +74,7 @@ namespace Tests
 			{
 				OpenProfile(game);
 				game.Player.Call("PlayerInformationUIView.EditComment");
-				game.Player.Call("type Looking for a guild");
+				game.Player.Call("type inputCommentField Looking for a guild");
 				game.Player.Call("PlayerInformationUIView.ChangeComment");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Looking for a guild")));
 				Assert.Equal("Looking for a guild", game.ServerPlayer().Comment);

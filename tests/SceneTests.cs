@@ -128,7 +128,6 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.LogInToHomeScreen();
-				game.AddSideMenu();
 				game.Player.Call("HomeMainMenu.PressToItemList");
 				game.WaitFor(SceneId.INVENTORY);
 

@@ -22,6 +22,8 @@ namespace GameServer
 
 		public int ResourcePort { get; set; }
 
+		public int ChatPort { get; set; }
+
 		/// <summary>Folder of source assets by logical path; default: Bundles beside the server's assembly.</summary>
 		public string BundlesPath { get; set; } = Path.Combine(AssemblyDirectory(), "Bundles");
 
@@ -73,6 +75,12 @@ namespace GameServer
 
 		/// <summary>Where the servers report requests and errors; null: nowhere.</summary>
 		public Action<string> Log { get; set; }
+
+		/// <summary>
+		/// Error answers a test asks for: a packet id here is answered with that state code alone,
+		/// without running its handler (a server failure, a maintenance state, ...).
+		/// </summary>
+		public System.Collections.Concurrent.ConcurrentDictionary<int, int> ForcedStates { get; } = new System.Collections.Concurrent.ConcurrentDictionary<int, int>();
 
 		private static string AssemblyDirectory()
 		{

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Saga;
 using UnityEngine;
 
@@ -45,19 +44,6 @@ namespace Tests
 		private static bool LoginBonusPopupShown()
 		{
 			return Object.FindObjectOfType<LoginBonusPopup>() != null;
-		}
-
-		/// <summary>
-		/// Puts the side menu in the running scene, as each scene of the game holds one (the stand-in
-		/// builds only the scene's main behaviour).
-		/// </summary>
-		public static void AddSideMenu(this Game _game)
-		{
-			GameObject menu = new GameObject("MainMenu");
-			menu.SetActive(false);
-			HomeMainMenu component = menu.AddComponent<HomeMainMenu>();
-			typeof(HomeMainMenu).GetField("sceneId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, _game.Scene);
-			menu.SetActive(true);
 		}
 
 		/// <summary>Runs until the scene is the given one (an empty scene keeps its loading screen).</summary>
