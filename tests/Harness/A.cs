@@ -1,4 +1,3 @@
-using System.Linq;
 using Saga;
 using UnityEngine;
 
@@ -7,12 +6,6 @@ namespace Tests
 	/// <summary>Helpers of the HOME screen's tests (area A).</summary>
 	public static class A
 	{
-		/// <summary>The one player of the stand-in server (a test makes one account).</summary>
-		public static GameServer.Player ServerPlayer(this Game _game)
-		{
-			return _game.Servers.World.Accounts.Single().Player;
-		}
-
 		/// <summary>
 		/// Logs in, closes the day's login bonus with the back key (its popup's button has no label)
 		/// and lets HOME finish its start (news, queued popups).
