@@ -82,6 +82,22 @@ namespace Tests
 		}
 
 		[Fact]
+		public void APickedFaceBecomesTheAvatar()
+		{
+			using (Game game = new Game())
+			{
+				OpenProfile(game);
+				game.Player.Call("PlayerInformationUIView.ShowAvatorEditor");
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<AvatarEditorUIView>() != null));
+				game.Player.Call("AvatarEditorUIView.SelectFace 10201");
+				game.Player.Call("AvatarEditorUIView.Decide");
+				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().iconId == 10201));
+				Assert.Equal(10201, game.ServerPlayer().IconId);
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<AvatarEditorUIView>() == null));
+			}
+		}
+
+		[Fact]
 		public void ThePlayerIdIsCopiedAndTheGuildButtonLeavesForTheGuild()
 		{
 			using (Game game = new Game())

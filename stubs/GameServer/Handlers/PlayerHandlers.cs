@@ -108,15 +108,20 @@ namespace GameServer
 			return new Dictionary<string, object> { { "player", PlayerJson(_session.Player) } };
 		}
 
+		/// <summary>The star of a character's last evolution, which shows its second face (the client's Character.IsMaxEvolution).</summary>
+		public const int MAX_EVOLUTION_STAR = 5;
+
 		/// <summary>
 		/// 204 {icon_id} -> {player} with the new face: icon ids are character id * 100 + display
-		/// level (1 or 2). State 2 for another shape.
+		/// level, of a character the player holds (level 2 once it has its last evolution). State
+		/// 2 for another face.
 		/// </summary>
 		[Packet(204)]
 		private static Dictionary<string, object> ChangeIcon(Session _session, Dictionary<string, object> _request)
 		{
 			int iconId = _request.GetInt("icon_id");
-			if (iconId / 100 <= 0 || iconId % 100 < 1 || iconId % 100 > 2) {
+			CharacterState character;
+			if (!_session.Player.Characters.TryGetValue(iconId / 100, out character) || iconId % 100 < 1 || iconId % 100 > (character.Star == MAX_EVOLUTION_STAR ? 2 : 1)) {
 				return new Dictionary<string, object> { { "state_code", 2 }, { "error", "no such icon" } };
 			}
 			_session.Player.IconId = iconId;

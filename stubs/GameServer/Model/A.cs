@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 
 namespace GameServer
 {
@@ -111,27 +110,10 @@ namespace GameServer
 	}
 
 	/// <summary>
-	/// Marks a method that gives a kind of content that another area's model keeps (items,
-	/// characters, equipment, tokens): <c>[ContentGrant(type)] static int Name(Session _session,
-	/// Content _content, Dictionary&lt;string, object&gt; _reply)</c>. It returns 1 when given, or
-	/// the state code of the limit that stops it (219 equipment box full...), and adds what changed
-	/// to the reply ("items", "characters", "equipments" JSON, as the client's holders read them).
-	/// </summary>
-	[AttributeUsage(AttributeTargets.Method)]
-	public sealed class ContentGrantAttribute : Attribute
-	{
-		public ContentGrantAttribute(int _contentType)
-		{
-			this.ContentType = _contentType;
-		}
-
-		public int ContentType { get; }
-	}
-
-	/// <summary>
 	/// Gives contents to a player, within the limits of the common master: gems (209), stamina
-	/// (204); mana stops at its cap; player exp raises the level by the player master. Other
-	/// contents go to the [ContentGrant] method of the area that keeps them.
+	/// (204); mana stops at its cap; player exp raises the level by the player master. Items,
+	/// characters, tokens and equipment go to the characters' model (Model/Characters.cs), within
+	/// its limits (an item's maximum, a character held already: 2; a full equipment box: 219).
 	/// </summary>
 	public static class Contents
 	{
@@ -139,24 +121,13 @@ namespace GameServer
 		public const int STATE_NOT_GIVEN = 2;
 		public const int STATE_LIMIT_STAMINA = 204;
 		public const int STATE_LIMIT_GEM = 209;
+		public const int STATE_LIMIT_EQUIPMENT = 219;
 
-		private static readonly Dictionary<int, MethodInfo> granters = FindGranters();
-
-		private static Dictionary<int, MethodInfo> FindGranters()
-		{
-			Dictionary<int, MethodInfo> found = new Dictionary<int, MethodInfo>();
-			foreach (Type type in typeof(Contents).Assembly.GetTypes()) {
-				foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					ContentGrantAttribute attribute = method.GetCustomAttribute<ContentGrantAttribute>();
-					if (attribute != null) {
-						found[attribute.ContentType] = method;
-					}
-				}
-			}
-			return found;
-		}
-
-		/// <summary>Gives the content; returns 1, or the state code of what stopped it (nothing is given then).</summary>
+		/// <summary>
+		/// Gives the content; returns 1, or the state code of what stopped it (nothing is given
+		/// then). What changed in the characters' model goes in the reply ("items", "characters",
+		/// "equipments").
+		/// </summary>
 		public static int Grant(Session _session, Content _content, Dictionary<string, object> _reply)
 		{
 			Player player = _session.Player;
@@ -180,12 +151,33 @@ namespace GameServer
 			case Content.PLAYER_EXP:
 				AddExp(_session, _content.Amount);
 				return STATE_OK;
+			case Content.ITEM:
+				if (!player.AddItem(_content.Id, _content.Amount)) {
+					return STATE_NOT_GIVEN;
+				}
+				_reply["items"] = CharacterRows.ItemsJson(player);
+				return STATE_OK;
+			case Content.CHARACTER:
+				if (!player.AddCharacter(_content.Id)) {
+					return STATE_NOT_GIVEN;
+				}
+				_reply["characters"] = CharacterRows.CharactersJson(player);
+				return STATE_OK;
+			case Content.TOKEN:
+				return player.AddToken(_content.Id, _content.Amount) ? STATE_OK : STATE_NOT_GIVEN;
+			case Content.EQUIPMENT:
+				if (player.Equipments.Count + Math.Max(1, _content.Amount) > player.EquipmentMax) {
+					return STATE_LIMIT_EQUIPMENT;
+				}
+				for (int i = 0; i < Math.Max(1, _content.Amount); i++) {
+					if (player.AddEquipment(_content.Id) == null) {
+						return STATE_NOT_GIVEN;
+					}
+				}
+				_reply["equipments"] = CharacterRows.EquipmentsJson(player);
+				return STATE_OK;
 			}
-			MethodInfo granter;
-			if (!granters.TryGetValue(_content.Type, out granter)) {
-				return STATE_NOT_GIVEN;
-			}
-			return (int)granter.Invoke(null, new object[] { _session, _content, _reply });
+			return STATE_NOT_GIVEN;
 		}
 
 		/// <summary>
