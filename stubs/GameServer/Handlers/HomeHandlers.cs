@@ -149,9 +149,9 @@ namespace GameServer
 
 		/// <summary>
 		/// 1502 {inbox_id} -> {received: JSON array of the present, converted: [], player}; the
-		/// present leaves the box and its content is given. State 2 for a present not in the box;
-		/// 209 / 204 (or another area's limit code) when the content would pass a limit (the present
-		/// stays).
+		/// present leaves the box and its content is given. State 2 for a present not in the box or
+		/// a content that cannot be given; 209 (gems), 204 (stamina), 219 (equipment box) when the
+		/// content would pass a limit (the present stays).
 		/// </summary>
 		[Packet(1502)]
 		private static Dictionary<string, object> InboxGet(Session _session, Dictionary<string, object> _request)
