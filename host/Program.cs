@@ -98,6 +98,9 @@ namespace Host
 			{
 				servers.Dispose();
 			}
+			// The Unity player ends its process when it quits, with the game's own threads (the
+			// worker of Saga.Threading.WorkerThread is a foreground thread).
+			Environment.Exit(0);
 			return 0;
 		}
 	}
