@@ -35,7 +35,7 @@ namespace Tests
 		[Fact]
 		public void TheLinkTheAppStartedWithOpensItsScene()
 		{
-			AndroidJavaObject.LaunchDataString = "galrozo://scene/gacha";
+			AndroidJavaObject.LaunchDataString = SchemeReceiver.SCHEME_CHANGE_SCENE + "gacha";
 			try
 			{
 				using (Game game = new Game())

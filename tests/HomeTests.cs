@@ -114,6 +114,8 @@ namespace Tests
 				long gems = game.ServerPlayer().Presents.First(p => p.Content.Type == 2).Id;
 				game.Player.Call("HomeMain.ReceiveStash " + gems);
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("You cannot hold more than 99999 gems.")));
+				// The list reloads its page after a receive; a player taps on once it has.
+				game.Player.RunFor(1f);
 
 				// The server gives what fits and keeps the gem presents.
 				game.Player.Call("StashUIView.OnReceiveAll");
