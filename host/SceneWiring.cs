@@ -50,7 +50,11 @@ namespace Host
 			SUAddItemUIView view = row.gameObject.AddComponent<SUAddItemUIView>();
 			Component blank = (Component)Get(view, "superUser");
 			Set(view, "superUser", _main);
-			UnityEngine.Object.DestroyImmediate(blank.gameObject);
+			// The engine links the field to the screen above the row already; only a blank goes.
+			if (blank != _main)
+			{
+				UnityEngine.Object.DestroyImmediate(blank.gameObject);
+			}
 		}
 
 		private static object Get(object _target, string _field)
