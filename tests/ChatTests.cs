@@ -235,5 +235,29 @@ namespace Tests
 				Assert.Null(game.Player.Find<ConnectBattleRequestListUIView>());
 			}
 		}
+
+		[Fact]
+		public void ARenamedPlayerShowsTheNewNameOnTheChatServer()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				game.Player.Call("HomePlayerInfo.ShowPopupPlayerInformation");
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<PlayerInformationUIView>() != null));
+				game.Player.Call("PlayerInformationUIView.EditPlayerName");
+				Wiring.Field<InputField>(game.Player.Find<PlayerInformationUIView>(), "inputNameField").text = "Aria";
+				game.Player.Call("PlayerInformationUIView.ChangePlayerName");
+
+				GameServer.Player me = game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
+				Assert.True(game.Player.RunUntil(() => me.ChatCard != null && me.ChatCard.Nickname == "Aria"));
+				Assert.Equal(me.IconId + "," + me.IconFrameId, me.ChatCard.Description);
+				Assert.NotNull(me.ChatCard.Photo);
+
+				second.ChatSignIn();
+				string nickname = null;
+				second.Chat.onVCard += (_user, _nickname, _description) => nickname = _nickname;
+				second.Chat.RequestVCard(me.PlayerId.ToString());
+				Assert.True(second.WaitChat(() => nickname == "Aria"));
+			}
+		}
 	}
 }

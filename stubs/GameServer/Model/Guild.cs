@@ -1,5 +1,5 @@
 // Stands in for the guild server's state: the guilds with their members, roles, join requests,
-// activity log and cheers, and the rules of Data/guild.json.
+// activity log and cheers, and the rules of Data/guild.json (texts also pass Data/ng_words.json).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -168,7 +168,7 @@ namespace GameServer
 			this.NameMax = rules.GetInt("name_max");
 			this.IntroMax = rules.GetInt("intro_max");
 			this.StrategyMax = rules.GetInt("strategy_max");
-			this.NgWords = ((List<object>)rules["ng_words"]).Select(w => (string)w).ToList();
+			this.NgWords = ((List<object>)_world.ReadData("ng_words.json")).Select(w => (string)w).ToList();
 			this.CheerMax = rules.GetInt("cheer_max");
 			this.CheerStamina = rules.GetInt("cheer_stamina");
 			this.ChangeMasterDays = rules.GetInt("change_master_days");
@@ -203,6 +203,7 @@ namespace GameServer
 
 		public int StrategyMax { get; set; }
 
+		/// <summary>Words no text may hold (the game's list, Data/ng_words.json).</summary>
 		public List<string> NgWords { get; }
 
 		/// <summary>Cheers a player may give a day.</summary>
