@@ -35,12 +35,6 @@ namespace Tests
 			_game.Player.Call("ChatWindow.OnSendButton");
 		}
 
-		private static void See(Game _game, string _text)
-		{
-			Assert.True(_game.Player.RunUntil(() => _game.ScreenShows(_text), 10f),
-				"not shown: " + _text + "\nscreen: " + string.Join(" | ", _game.Player.ScreenTexts()) + "\n" + string.Join("\n", _game.Player.Log.Where(l => !l.StartsWith("Warning: Master")).TakeLast(10)));
-		}
-
 		/// <summary>The second player in the world channel's room and on the chat server.</summary>
 		private static SecondClient SecondInWorld(Game _game)
 		{
@@ -57,13 +51,13 @@ namespace Tests
 			using (Game game = LogIn())
 			using (SecondClient second = SecondInWorld(game)) {
 				second.Chat.SendRoomMessage("world_1", "Hello all", second.Profile());
-				See(game, "Second: Hello all");
+				game.See("Second: Hello all");
 
 				game.Player.Call("ChatWindow.OnOpenButton");
-				See(game, "Hello all");
+				game.See("Hello all");
 				Say(game, "Hi there");
 				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.room == "world_1" && m.body == "Hi there" && m.properties["name"] == "Player")));
-				See(game, "Hi there");
+				game.See("Hi there");
 				Assert.Equal(string.Empty, Wiring.Field<InputField>(Window(), "inputField").text);
 			}
 		}
@@ -86,7 +80,7 @@ namespace Tests
 				second.JoinRoom("guild_1");
 
 				second.Chat.SendRoomMessage("guild_1", "Raid tonight?", second.Profile());
-				See(game, "Second: Raid tonight?");
+				game.See("Second: Raid tonight?");
 				game.Player.Call("ChatWindow.OnOpenButton");
 				Wiring.Field<Toggle>(Window(), "guildTab").isOn = true;
 				Say(game, "Count me in");
@@ -141,7 +135,7 @@ namespace Tests
 				Assert.True(game.Player.RunUntil(() => game.Servers.Chat.Occupants("world_2").Contains(me)));
 				Assert.DoesNotContain(me, game.Servers.Chat.Occupants("world_1"));
 				Assert.Equal(2, game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId).WorldChannel);
-				See(game, "You joined channel 2.");
+				game.See("You joined channel 2.");
 			}
 		}
 
@@ -154,7 +148,7 @@ namespace Tests
 				game.Servers.Change(w => ChatWorld.Of(w).ChannelCapacity = 1);
 				OpenChannels(game);
 				Assert.True(game.Player.Tap("CH3"));
-				See(game, "Capacity");
+				game.See("Capacity");
 				Assert.Equal(1, game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId).WorldChannel);
 				Assert.Contains(GameManager.GetPlayer().playerId.ToString(), game.Servers.Chat.Occupants("world_1"));
 			}
@@ -178,7 +172,7 @@ namespace Tests
 				Say(game, "Hello Second");
 				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.type == "chat" && m.body == "Hello Second" && m.sender == GameManager.GetPlayer().playerId.ToString())));
 				second.Chat.SendPrivateMessage(GameManager.GetPlayer().playerId.ToString(), "Hello Player", second.Profile());
-				See(game, "Hello Player");
+				game.See("Hello Player");
 				Assert.Contains(second.PlayerId, game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId).ChatRoster);
 			}
 		}
@@ -195,7 +189,7 @@ namespace Tests
 				});
 				second.ChatSignIn();
 				second.Chat.SendPrivateMessage(GameManager.GetPlayer().playerId.ToString(), "Join us!", second.Profile("invite_guild:" + guild.Id));
-				See(game, "Second: Join us!");
+				game.See("Second: Join us!");
 
 				game.Player.Call("ChatWindow.OnOpenButton");
 				Wiring.Field<Toggle>(Window(), "privateTab").isOn = true;
@@ -203,18 +197,18 @@ namespace Tests
 				game.Player.RunFor(0.1f);
 				Wiring.Rows<ChatMessageItem>().Single(r => !(r is ChatListItem) && r.Content.Content == "Join us!").GetComponent<Button>().onClick.Invoke();
 				Assert.True(game.Player.RunUntil(() => game.IsShowing(SceneManager.SceneId.OTHER_GUILD)));
-				See(game, "Invitation only");
+				game.See("Invitation only");
 
 				game.Player.Call("GuildInformationUIView.OnButtonRequest");
-				Wiring.Rows<UIRecommend>().Last().OnOk();
-				See(game, "You joined Knights.");
+				game.Ok();
+				game.See("You joined Knights.");
 				Assert.Equal(guild.Id, game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId).GuildId);
 
 				// The chat's guild button goes to the own guild.
 				Assert.True(game.Player.RunUntil(() => game.Servers.Chat.Occupants("guild_" + guild.Id).Contains(GameManager.GetPlayer().playerId.ToString())));
 				game.Player.Call("ChatWindow.OnGuildButton");
 				game.WaitFor(SceneManager.SceneId.GUILD);
-				See(game, "Player joined Knights.");
+				game.See("Player joined Knights.");
 			}
 		}
 

@@ -52,19 +52,6 @@ namespace Tests
 			return Wiring.Rows<GuildMemberUIView>().Single(r => r.data != null && r.data.playerId == _playerId);
 		}
 
-		/// <summary>OK on the newest confirmation.</summary>
-		private static void Ok(Game _game)
-		{
-			Wiring.Rows<UIRecommend>().Last().OnOk();
-		}
-
-		/// <summary>Runs until the screen shows the text.</summary>
-		private static void See(Game _game, string _text)
-		{
-			Assert.True(_game.Player.RunUntil(() => _game.ScreenShows(_text), 10f),
-				"not shown: " + _text + "\nscreen: " + string.Join(" | ", _game.Player.ScreenTexts()) + "\n" + string.Join("\n", _game.Player.Log.Where(l => !l.StartsWith("Warning: Master")).TakeLast(10)));
-		}
-
 		private static GameServer.Player Me(Game _game)
 		{
 			return _game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
@@ -113,9 +100,9 @@ namespace Tests
 				Assert.Equal(GuildWorld.Of(game.Servers.World).EmblemEquipments, Wiring.Field<System.Collections.Generic.List<int>>(game.Player.Find<EmblemEditorUIView>(), "equipments"));
 				game.Player.Call("EmblemEditorUIView.OnSubmit");
 				game.Player.Call("GuildGenerateUIView.CreateGuild");
-				See(game, "The guild was created.");
-				Ok(game);
-				See(game, "Player joined Knights.");
+				game.See("The guild was created.");
+				game.Ok();
+				game.See("Player joined Knights.");
 
 				GuildRecord guild = GuildWorld.Of(game.Servers.World).Guilds.Values.Single();
 				Assert.Equal("Knights", guild.Name);
@@ -137,7 +124,7 @@ namespace Tests
 				game.Player.Call("GuildGenerateUIView.ChangeGuildName");
 				game.Player.Call("GuildGenerateUIView.CreateGuild");
 
-				See(game, "The text has words that cannot be used.");
+				game.See("The text has words that cannot be used.");
 				Assert.Empty(GuildWorld.Of(game.Servers.World).Guilds);
 			}
 		}
@@ -181,13 +168,13 @@ namespace Tests
 				EnterGuild(game);
 
 				game.Player.Call("GuildMain.ShowOtherInformation " + guild.Id);
-				See(game, "Friendly folk");
+				game.See("Friendly folk");
 				Assert.True(game.ScreenShows("Needs approval"));
 				Assert.True(game.ScreenShows("Ask to join"));
 
 				game.Servers.Change(w => { GuildWorld.Of(w).BreakUp(guild); return 0; });
 				game.Player.Call("GuildMain.ShowOtherInformation " + guild.Id);
-				See(game, "This guild has been broken up.");
+				game.See("This guild has been broken up.");
 				game.Player.Tap("OK");
 				game.WaitFor(SceneManager.SceneId.HOME);
 			}
@@ -226,16 +213,16 @@ namespace Tests
 				// The recommended guild's request button.
 				GuildListUIView recommended = Wiring.Field<GuildListUIView>(View<GuildRecommendUIView>(game, "recommend"), "view");
 				recommended.OnRequest();
-				See(game, "Ask to join this guild?");
-				Ok(game);
-				See(game, "You asked to join Knights.");
+				game.See("Ask to join this guild?");
+				game.Ok();
+				game.See("You asked to join Knights.");
 				Assert.Equal(new[] { Me(game).PlayerId }, guild.Enrolls);
-				Ok(game);
-				See(game, "Cancel request");
+				game.Ok();
+				game.See("Cancel request");
 
 				recommended.OnRequest();
-				See(game, "Cancel your join request?");
-				Ok(game);
+				game.See("Cancel your join request?");
+				game.Ok();
 				Assert.True(game.Player.RunUntil(() => guild.Enrolls.Count == 0));
 			}
 		}
@@ -253,11 +240,11 @@ namespace Tests
 
 				ShowOther(game, other);
 				game.Player.Call("GuildInformationUIView.OnButtonRequest");
-				Ok(game);
-				See(game, "You already asked to join Knights. Cancel that and ask here?");
-				Ok(game);
-				See(game, "You asked to join Rangers.");
-				Ok(game);
+				game.Ok();
+				game.See("You already asked to join Knights. Cancel that and ask here?");
+				game.Ok();
+				game.See("You asked to join Rangers.");
+				game.Ok();
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<GuildMain>().enrollGuildIds.Contains(other.Id)));
 				Assert.Empty(first.Enrolls);
 				Assert.Equal(new[] { Me(game).PlayerId }, other.Enrolls);
@@ -265,8 +252,8 @@ namespace Tests
 				game.Servers.Change(w => GuildWorld.Of(w).MaxMembers = 1);
 				ShowOther(game, first);
 				game.Player.Call("GuildInformationUIView.OnButtonRequest");
-				Ok(game);
-				See(game, "This guild is full.");
+				game.Ok();
+				game.See("This guild is full.");
 			}
 		}
 
@@ -281,9 +268,9 @@ namespace Tests
 
 				game.Player.Call("GuildInformationUIView.OnButtonInformation");
 				game.Player.Call("GuildDetailUIView.OnLeaveGuild");
-				See(game, "Leave the guild?");
-				Ok(game);
-				See(game, "You left the guild.");
+				game.See("Leave the guild?");
+				game.Ok();
+				game.See("You left the guild.");
 				Assert.Equal(0, Me(game).GuildId);
 				Assert.Null(guild.Member(Me(game).PlayerId));
 
@@ -305,16 +292,16 @@ namespace Tests
 
 				game.Player.Call("GuildInformationUIView.OnButtonManagement");
 				game.Player.Call("GuildManageUIView.OnJoinRequest");
-				Assert.True(game.Player.RunUntil(() => Wiring.Rows<GuildMemberUIView>().Any(r => r.data != null && r.data.playerId == third.PlayerId)), string.Join("|", game.Player.ScreenTexts()));
+				Assert.True(game.Player.RunUntil(() => Wiring.Rows<GuildMemberUIView>().Any(r => r.data != null && r.data.playerId == third.PlayerId)));
 				MemberRow(second.PlayerId).OnApprovalAction();
-				See(game, "Let Second join the guild?");
-				Ok(game);
-				See(game, "The player joined the guild.");
+				game.See("Let Second join the guild?");
+				game.Ok();
+				game.See("The player joined the guild.");
 				Assert.Equal(guild.Id, second.Player.GuildId);
 
 				MemberRow(third.PlayerId).OnDenialAction();
-				See(game, "Turn down Third's request?");
-				Ok(game);
+				game.See("Turn down Third's request?");
+				game.Ok();
 				Assert.True(game.Player.RunUntil(() => guild.Enrolls.Count == 0 && GameManager.GetGuild().enrollNum == 0));
 				Assert.Equal(0, third.Player.GuildId);
 			}
@@ -347,8 +334,8 @@ namespace Tests
 				game.Player.Call("GuildManageUIView.ShowJoinRulePopup");
 				game.Player.RunFor(0.2f);
 				Assert.True(game.Player.Tap("Anyone can join"));
-				See(game, "Remove this player from the waiting list?");
-				Ok(game);
+				game.See("Remove this player from the waiting list?");
+				game.Ok();
 				Assert.True(game.Player.RunUntil(() => guild.CfgJoinRule == GuildJoinRule.AUTO));
 				Assert.Empty(guild.Enrolls);
 			}
@@ -364,7 +351,7 @@ namespace Tests
 				EnterGuild(game);
 				game.Player.Call("GuildInformationUIView.OnButtonManagement");
 				game.Player.Call("GuildManageUIView.ShowChatPopup");
-				See(game, "Only the guild master can change this.");
+				game.See("Only the guild master can change this.");
 
 				Assert.Equal(GuildState.ERROR, Send1906(game, second, guild));
 			}
@@ -386,12 +373,12 @@ namespace Tests
 				EnterGuild(game);
 				game.Player.Call("GuildInformationUIView.OnButtonManagement");
 				game.Player.Call("GuildManageUIView.OnBreakUp");
-				See(game, "Break up the guild?");
-				Ok(game);
-				See(game, "This cannot be undone. Really break up the guild?");
-				Ok(game);
-				See(game, "The guild was broken up.");
-				Ok(game);
+				game.See("Break up the guild?");
+				game.Ok();
+				game.See("This cannot be undone. Really break up the guild?");
+				game.Ok();
+				game.See("The guild was broken up.");
+				game.Ok();
 
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<GuildMain>().state == GuildMain.State.RECOMMEND));
 				Assert.Empty(GuildWorld.Of(game.Servers.World).Guilds);
@@ -413,15 +400,15 @@ namespace Tests
 				game.Player.RunFor(0.2f);
 				RoleRow(GuildConst.ROLE.SUB_MASTER).OnGive();
 				game.Player.Call("GuildConfirmChangeRoleUIView.OnOK");
-				See(game, "The role was given.");
+				game.See("The role was given.");
 				Assert.Equal(GuildRoleId.SUB_MASTER, guild.Member(second.PlayerId).Role);
-				Ok(game);
+				game.Ok();
 
 				RoleRow(GuildConst.ROLE.MASTER).OnChange();
 				game.Player.Call("GuildConfirmChangeRoleUIView.OnOK");
-				See(game, "Are you sure?");
-				Ok(game);
-				See(game, "The role was changed.");
+				game.See("Are you sure?");
+				game.Ok();
+				game.See("The role was changed.");
 				Assert.Equal(GuildRoleId.MASTER, guild.Member(second.PlayerId).Role);
 				Assert.Equal(GuildRoleId.MEMBER, guild.Member(Me(game).PlayerId).Role);
 				Assert.True(game.Player.RunUntil(() => GameManager.GetGuild().playerRole == GuildConst.ROLE.MEMBER));
@@ -445,9 +432,9 @@ namespace Tests
 				MemberRow(second.PlayerId).OnRoleAction();
 				game.Player.RunFor(0.2f);
 				game.Player.Call("GuildRoleUIView.OnRemoveMember");
-				See(game, "Remove this member from the guild?");
-				Ok(game);
-				See(game, "The member was removed.");
+				game.See("Remove this member from the guild?");
+				game.Ok();
+				game.See("The member was removed.");
 				Assert.Equal(0, second.Player.GuildId);
 				Assert.Equal(1, GameManager.GetGuild().playerGuild.members.Count);
 				Assert.Equal(GuildConst.ROLE.MASTER, GameManager.GetGuild().playerRole);
@@ -474,12 +461,12 @@ namespace Tests
 				EnterGuild(game);
 
 				MemberRow(second.PlayerId).OnCheerAction();
-				See(game, "4/5");
+				game.See("4/5");
 				Assert.Equal(15, Me(game).Stamina);
 				Assert.Equal(15, GameManager.GetPlayer().stamina);
 
 				MemberRow(second.PlayerId).OnCheerAction();
-				See(game, "You already cheered this member today.");
+				game.See("You already cheered this member today.");
 
 				System.Collections.Generic.Dictionary<string, object> cheer = new System.Collections.Generic.Dictionary<string, object> { { "target_player_id", Me(game).PlayerId } };
 				Assert.Equal(1, second.Send(1913, cheer).GetInt("state_code"));
@@ -520,9 +507,9 @@ namespace Tests
 				});
 				EnterGuild(game);
 
-				See(game, "The guild master has not played for 14 days. Become the new master?");
+				game.See("The guild master has not played for 14 days. Become the new master?");
 				game.Player.Call("ChangeGuildMasterUIView.OnOk");
-				See(game, "The guild master was changed.");
+				game.See("The guild master was changed.");
 				Assert.Equal(GuildRoleId.MASTER, guild.Member(Me(game).PlayerId).Role);
 				Assert.Equal(GuildRoleId.MEMBER, guild.Member(second.PlayerId).Role);
 			}

@@ -196,6 +196,24 @@ namespace Tests
 		}
 	}
 
+	/// <summary>What a player reads and taps in the guild and chat tests.</summary>
+	public static class GameF
+	{
+		/// <summary>Runs until the screen shows the text; a failure tells what it shows instead.</summary>
+		public static void See(this Game _game, string _text)
+		{
+			Xunit.Assert.True(_game.Player.RunUntil(() => _game.ScreenShows(_text), 10f),
+				"not shown: " + _text + "\nscreen: " + string.Join(" | ", _game.Player.ScreenTexts())
+				+ "\n" + string.Join("\n", _game.Player.Log.Where(l => !l.StartsWith("Warning: Master")).TakeLast(10)));
+		}
+
+		/// <summary>OK on the newest confirmation (a RecommendPopup).</summary>
+		public static void Ok(this Game _game)
+		{
+			Wiring.Rows<UIRecommend>().Last().OnOk();
+		}
+	}
+
 	/// <summary>Scene wiring that the tests give the stand-in engine where a scene file would hold it.</summary>
 	public static class Wiring
 	{
