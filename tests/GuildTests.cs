@@ -18,32 +18,17 @@ namespace Tests
 			return game;
 		}
 
-		/// <summary>HOME's guild button; the scene's lists get their rows.</summary>
+		/// <summary>HOME's guild button.</summary>
 		private static void EnterGuild(Game _game)
 		{
 			_game.Player.Call("HomeMain.PressGuildButton");
-			_game.Player.RunUntil(() => _game.Player.Find<GuildMain>() != null);
-			GuildInformationUIView information = View<GuildInformationUIView>(_game, "information");
-			Wiring.GiveRows<GuildMemberUIView>(Scroll(information, "memberListGenerator"));
-			Wiring.GiveRows<GuildMemberUIView>(Scroll(information, "otherMemberListGenerator"));
-			Wiring.GiveRows<GuildMemberUIView>(Scroll(View<GuildManageUIView>(_game, "manage"), "generator"));
-			Wiring.GiveRows<GuildListUIView>(Scroll(View<GuildSearchUIView>(_game, "search"), "generatorSearch"));
-			Wiring.GiveRows<GuildListUIView>(Scroll(View<GuildSearchUIView>(_game, "search"), "generatorRecommend"));
 			_game.WaitFor(SceneManager.SceneId.GUILD);
 		}
 
-		/// <summary>
-		/// A view of the guild scene as its main holds it (the scene's views also link to one
-		/// another, and the engine gives such a link a view of its own).
-		/// </summary>
+		/// <summary>A view of the guild scene, as its main holds it.</summary>
 		private static T View<T>(Game _game, string _field)
 		{
 			return Wiring.Field<T>(_game.Player.Find<GuildMain>(), _field);
-		}
-
-		private static InfiniteScroll Scroll(object _view, string _generator)
-		{
-			return Wiring.Field<InfiniteScroll>(Wiring.Field<UnityEngine.Component>(_view, _generator), "infiniteScroll");
 		}
 
 		/// <summary>The row of a player in one of the guild's member lists.</summary>
