@@ -213,6 +213,26 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AProfilesGuildButtonOpensThatGuild()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondInWorld(game)) {
+				game.Servers.Change(w => GuildWorld.Of(w).Create(second.Player, "Knights"));
+				second.Chat.SendRoomMessage("world_1", "Knights recruiting", second.Profile());
+				game.Player.Call("ChatWindow.OnOpenButton");
+				Assert.True(game.Player.RunUntil(() => Wiring.Rows<ChatMessageItem>().Any(r => r.Content.Content == "Knights recruiting")));
+				ChatMessageItem row = Wiring.Rows<ChatMessageItem>().First(r => r.Content.Content == "Knights recruiting");
+				Wiring.Field<AvatarIcon>(row, "avatarIcon").GetComponent<Button>().onClick.Invoke();
+				Assert.True(game.Player.RunUntil(() => Wiring.Rows<Button>().Any(b => b.name == "ButtonGuild")));
+
+				Wiring.Rows<Button>().Single(b => b.name == "ButtonGuild").onClick.Invoke();
+				Assert.True(game.Player.RunUntil(() => game.IsShowing(SceneManager.SceneId.OTHER_GUILD)));
+				game.See("Ask to join");
+				game.See("Knights");
+			}
+		}
+
+		[Fact]
 		public void TheCoopTabAsksForTheRequestList()
 		{
 			List<string> log = new List<string>();
@@ -252,6 +272,97 @@ namespace Tests
 				second.Chat.RequestVCard(me.PlayerId.ToString());
 				Assert.True(second.WaitChat(() => nickname == "Aria"));
 			}
+		}
+
+		/// <summary>The game's player, master of a guild, with the guild scene up (its data loaded).</summary>
+		private static GuildRecord MasterOfAGuild(Game _game)
+		{
+			GuildRecord guild = _game.Servers.Change(w => GuildWorld.Of(w).Create(w.FindPlayer(GameManager.GetPlayer().playerId), "Knights"));
+			_game.Player.Call("HomeMain.PressGuildButton");
+			_game.WaitFor(SceneManager.SceneId.GUILD);
+			return guild;
+		}
+
+		[Fact]
+		public void AMasterInvitesAPlayerFromTheirProfile()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondInWorld(game)) {
+				GuildRecord guild = MasterOfAGuild(game);
+				second.Chat.SendRoomMessage("world_1", "Anyone recruiting?", second.Profile());
+				game.Player.Call("ChatWindow.OnOpenButton");
+				Assert.True(game.Player.RunUntil(() => Wiring.Rows<ChatMessageItem>().Any(r => r.Content.Content == "Anyone recruiting?")));
+
+				// The sender's avatar opens the profile; its invite button, the invitation form.
+				ChatMessageItem row = Wiring.Rows<ChatMessageItem>().First(r => r.Content.Content == "Anyone recruiting?");
+				Wiring.Field<AvatarIcon>(row, "avatarIcon").GetComponent<Button>().onClick.Invoke();
+				Assert.True(game.Player.RunUntil(() => Wiring.Rows<Button>().Any(b => b.name == "InviteButton")));
+				Wiring.Rows<Button>().Single(b => b.name == "InviteButton").onClick.Invoke();
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<InviteMessageUIView>() != null));
+				InviteMessageUIView form = game.Player.Find<InviteMessageUIView>();
+				Wiring.Field<InputField>(form, "inputMessage").text = "Join Knights!";
+				form.OnOK();
+
+				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.type == "chat" && m.body.StartsWith("Join Knights!") && m.properties["link"] == "invite_guild:" + guild.Id)));
+			}
+		}
+
+		[Fact]
+		public void AGuildMatePickedFromThePartnerListGetsAPrivateMessage()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				GuildRecord guild = MasterOfAGuild(game);
+				game.Servers.Change(w => { GuildWorld.Of(w).Join(guild, second.Player, GuildRoleId.MEMBER); return 0; });
+				game.Player.Call("GuildMain.Initialize");
+				Assert.True(game.Player.RunUntil(() => GameManager.GetGuild().playerGuild != null && GameManager.GetGuild().playerGuild.members.Count == 2));
+				second.ChatSignIn();
+
+				game.Player.Call("ChatWindow.OnOpenButton");
+				Wiring.Field<Toggle>(Window(), "privateTab").isOn = true;
+				ChatPartnerListUIView partners = OpenPartnerList(game);
+				partners.OnGuildTab(true);
+				Assert.True(game.Player.RunUntil(() => partners.GetFriend(0) != null));
+				Pick(partners, 0);
+				partners.OpenPrivateChat();
+
+				Say(game, "See you at the raid");
+				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.type == "chat" && m.body == "See you at the raid")));
+
+				// The history tab lists the partners chatted with.
+				game.Player.Call("ChatWindow.OnBackButton");
+				partners = OpenPartnerList(game);
+				partners.OnHistoryTab(true);
+				Assert.True(game.Player.RunUntil(() => partners.GetFriend(0) != null));
+				Assert.Equal(second.PlayerId, partners.GetFriend(0).playerId);
+			}
+		}
+
+		/// <summary>
+		/// The private tab's partner button. The popup's prefab holds the partner list, which the
+		/// code never asks for by type, so the test puts it on the prefab's copy.
+		/// </summary>
+		private static ChatPartnerListUIView OpenPartnerList(Game _game)
+		{
+			_game.Player.Call("ChatWindow.OnPartnerListButton");
+			ChatOpenPopup popup = Wiring.Rows<ChatOpenPopup>().Last();
+			ChatPartnerListUIView list = popup.contents.transform.GetChild(0).gameObject.AddComponent<ChatPartnerListUIView>();
+			// The friend tab opens first.
+			Assert.True(_game.Player.RunUntil(() => Wiring.Field<List<OtherPlayer>>(list, "currentList") != null));
+			return list;
+		}
+
+		/// <summary>
+		/// A tap on the list's row of the partner at _index. The tree holds no row that binds the
+		/// list's partners (GetFriend) to a ChatPartnerItem, so the test binds one as such a row would.
+		/// </summary>
+		private static void Pick(ChatPartnerListUIView _list, int _index)
+		{
+			UnityEngine.GameObject row = new UnityEngine.GameObject("Partner");
+			row.transform.SetParent(_list.transform, false);
+			ChatPartnerItem item = row.AddComponent<ChatPartnerItem>();
+			item.Initialize(GameManager.GetFriendRequester(), _list.GetFriend(_index));
+			item.SelectPlayer();
 		}
 	}
 }
