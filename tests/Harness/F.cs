@@ -202,7 +202,7 @@ namespace Tests
 		/// <summary>Runs until the screen shows the text; a failure tells what it shows instead.</summary>
 		public static void See(this Game _game, string _text)
 		{
-			Xunit.Assert.True(_game.Player.RunUntil(() => _game.ScreenShows(_text), 10f),
+			Xunit.Assert.True(_game.Player.RunUntil(() => _game.ScreenShows(_text)),
 				"not shown: " + _text + "\nscreen: " + string.Join(" | ", _game.Player.ScreenTexts())
 				+ "\n" + string.Join("\n", _game.Player.Log.Where(l => !l.StartsWith("Warning: Master")).TakeLast(10)));
 		}
