@@ -1,0 +1,48 @@
+using Saga;
+using UnityEngine;
+
+namespace Tests
+{
+	/// <summary>Helpers of the HOME screen's tests (area A).</summary>
+	public static class A
+	{
+		/// <summary>
+		/// Logs in, closes the day's login bonus with the back key (its popup's button has no label)
+		/// and lets HOME finish its start (news, queued popups).
+		/// </summary>
+		public static void LogInToHomeScreen(this Game _game)
+		{
+			_game.LogInToHome();
+			_game.CloseLoginBonus();
+		}
+
+		/// <summary>
+		/// Closes the login bonus popup, if the login bonus scene is up, and lets HOME's start end:
+		/// HOME waits for the end event of its entry animation, an animation event of the clip
+		/// (art the engine stand-in does not have), which this raises as the clip would.
+		/// </summary>
+		public static void CloseLoginBonus(this Game _game)
+		{
+			if (LoginBonusMain.IsLevelWasLoaded)
+			{
+				_game.Player.RunUntil(() => LoginBonusPopupShown());
+				_game.Player.Call("key escape");
+				_game.Player.RunUntil(() => !LoginBonusMain.IsLevelWasLoaded);
+			}
+			_game.Player.RunFor(0.5f);
+			_game.Player.Call("HomeUIAnimationController.OnEndAnimation");
+			_game.Player.RunFor(0.5f);
+		}
+
+		private static bool LoginBonusPopupShown()
+		{
+			return Object.FindObjectOfType<LoginBonusPopup>() != null;
+		}
+
+		/// <summary>Runs until the scene is the given one (an empty scene keeps its loading screen).</summary>
+		public static bool Reaches(this Game _game, SceneManager.SceneId _scene)
+		{
+			return _game.Player.RunUntil(() => _game.Scene == _scene);
+		}
+	}
+}
