@@ -35,12 +35,6 @@ namespace Tests
 			_game.Player.Call("ChatWindow.OnSendButton");
 		}
 
-		private static void See(Game _game, string _text)
-		{
-			Assert.True(_game.Player.RunUntil(() => _game.ScreenShows(_text), 10f),
-				"not shown: " + _text + "\nscreen: " + string.Join(" | ", _game.Player.ScreenTexts()) + "\n" + string.Join("\n", _game.Player.Log.Where(l => !l.StartsWith("Warning: Master")).TakeLast(10)));
-		}
-
 		/// <summary>The second player in the world channel's room and on the chat server.</summary>
 		private static SecondClient SecondInWorld(Game _game)
 		{
@@ -57,13 +51,13 @@ namespace Tests
 			using (Game game = LogIn())
 			using (SecondClient second = SecondInWorld(game)) {
 				second.Chat.SendRoomMessage("world_1", "Hello all", second.Profile());
-				See(game, "Second: Hello all");
+				game.See("Second: Hello all");
 
 				game.Player.Call("ChatWindow.OnOpenButton");
-				See(game, "Hello all");
+				game.See("Hello all");
 				Say(game, "Hi there");
 				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.room == "world_1" && m.body == "Hi there" && m.properties["name"] == "Player")));
-				See(game, "Hi there");
+				game.See("Hi there");
 				Assert.Equal(string.Empty, Wiring.Field<InputField>(Window(), "inputField").text);
 			}
 		}
@@ -86,7 +80,7 @@ namespace Tests
 				second.JoinRoom("guild_1");
 
 				second.Chat.SendRoomMessage("guild_1", "Raid tonight?", second.Profile());
-				See(game, "Second: Raid tonight?");
+				game.See("Second: Raid tonight?");
 				game.Player.Call("ChatWindow.OnOpenButton");
 				Wiring.Field<Toggle>(Window(), "guildTab").isOn = true;
 				Say(game, "Count me in");
@@ -141,7 +135,7 @@ namespace Tests
 				Assert.True(game.Player.RunUntil(() => game.Servers.Chat.Occupants("world_2").Contains(me)));
 				Assert.DoesNotContain(me, game.Servers.Chat.Occupants("world_1"));
 				Assert.Equal(2, game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId).WorldChannel);
-				See(game, "You joined channel 2.");
+				game.See("You joined channel 2.");
 			}
 		}
 
@@ -154,7 +148,7 @@ namespace Tests
 				game.Servers.Change(w => ChatWorld.Of(w).ChannelCapacity = 1);
 				OpenChannels(game);
 				Assert.True(game.Player.Tap("CH3"));
-				See(game, "Capacity");
+				game.See("Capacity");
 				Assert.Equal(1, game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId).WorldChannel);
 				Assert.Contains(GameManager.GetPlayer().playerId.ToString(), game.Servers.Chat.Occupants("world_1"));
 			}
@@ -178,7 +172,7 @@ namespace Tests
 				Say(game, "Hello Second");
 				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.type == "chat" && m.body == "Hello Second" && m.sender == GameManager.GetPlayer().playerId.ToString())));
 				second.Chat.SendPrivateMessage(GameManager.GetPlayer().playerId.ToString(), "Hello Player", second.Profile());
-				See(game, "Hello Player");
+				game.See("Hello Player");
 				Assert.Contains(second.PlayerId, game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId).ChatRoster);
 			}
 		}
@@ -195,7 +189,7 @@ namespace Tests
 				});
 				second.ChatSignIn();
 				second.Chat.SendPrivateMessage(GameManager.GetPlayer().playerId.ToString(), "Join us!", second.Profile("invite_guild:" + guild.Id));
-				See(game, "Second: Join us!");
+				game.See("Second: Join us!");
 
 				game.Player.Call("ChatWindow.OnOpenButton");
 				Wiring.Field<Toggle>(Window(), "privateTab").isOn = true;
@@ -203,18 +197,38 @@ namespace Tests
 				game.Player.RunFor(0.1f);
 				Wiring.Rows<ChatMessageItem>().Single(r => !(r is ChatListItem) && r.Content.Content == "Join us!").GetComponent<Button>().onClick.Invoke();
 				Assert.True(game.Player.RunUntil(() => game.IsShowing(SceneManager.SceneId.OTHER_GUILD)));
-				See(game, "Invitation only");
+				game.See("Invitation only");
 
 				game.Player.Call("GuildInformationUIView.OnButtonRequest");
-				Wiring.Rows<UIRecommend>().Last().OnOk();
-				See(game, "You joined Knights.");
+				game.Ok();
+				game.See("You joined Knights.");
 				Assert.Equal(guild.Id, game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId).GuildId);
 
 				// The chat's guild button goes to the own guild.
 				Assert.True(game.Player.RunUntil(() => game.Servers.Chat.Occupants("guild_" + guild.Id).Contains(GameManager.GetPlayer().playerId.ToString())));
 				game.Player.Call("ChatWindow.OnGuildButton");
 				game.WaitFor(SceneManager.SceneId.GUILD);
-				See(game, "Player joined Knights.");
+				game.See("Player joined Knights.");
+			}
+		}
+
+		[Fact]
+		public void AProfilesGuildButtonOpensThatGuild()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondInWorld(game)) {
+				game.Servers.Change(w => GuildWorld.Of(w).Create(second.Player, "Knights"));
+				second.Chat.SendRoomMessage("world_1", "Knights recruiting", second.Profile());
+				game.Player.Call("ChatWindow.OnOpenButton");
+				Assert.True(game.Player.RunUntil(() => Wiring.Rows<ChatMessageItem>().Any(r => r.Content.Content == "Knights recruiting")));
+				ChatMessageItem row = Wiring.Rows<ChatMessageItem>().First(r => r.Content.Content == "Knights recruiting");
+				Wiring.Field<AvatarIcon>(row, "avatarIcon").GetComponent<Button>().onClick.Invoke();
+				Assert.True(game.Player.RunUntil(() => Wiring.Rows<Button>().Any(b => b.name == "ButtonGuild")));
+
+				Wiring.Rows<Button>().Single(b => b.name == "ButtonGuild").onClick.Invoke();
+				Assert.True(game.Player.RunUntil(() => game.IsShowing(SceneManager.SceneId.OTHER_GUILD)));
+				game.See("Ask to join");
+				game.See("Knights");
 			}
 		}
 
@@ -234,6 +248,121 @@ namespace Tests
 				game.Player.RunFor(0.1f);
 				Assert.Null(game.Player.Find<ConnectBattleRequestListUIView>());
 			}
+		}
+
+		[Fact]
+		public void ARenamedPlayerShowsTheNewNameOnTheChatServer()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				game.Player.Call("HomePlayerInfo.ShowPopupPlayerInformation");
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<PlayerInformationUIView>() != null));
+				game.Player.Call("PlayerInformationUIView.EditPlayerName");
+				Wiring.Field<InputField>(game.Player.Find<PlayerInformationUIView>(), "inputNameField").text = "Aria";
+				game.Player.Call("PlayerInformationUIView.ChangePlayerName");
+
+				GameServer.Player me = game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
+				Assert.True(game.Player.RunUntil(() => me.ChatCard != null && me.ChatCard.Nickname == "Aria"));
+				Assert.Equal(me.IconId + "," + me.IconFrameId, me.ChatCard.Description);
+				Assert.NotNull(me.ChatCard.Photo);
+
+				second.ChatSignIn();
+				string nickname = null;
+				second.Chat.onVCard += (_user, _nickname, _description) => nickname = _nickname;
+				second.Chat.RequestVCard(me.PlayerId.ToString());
+				Assert.True(second.WaitChat(() => nickname == "Aria"));
+			}
+		}
+
+		/// <summary>The game's player, master of a guild, with the guild scene up (its data loaded).</summary>
+		private static GuildRecord MasterOfAGuild(Game _game)
+		{
+			GuildRecord guild = _game.Servers.Change(w => GuildWorld.Of(w).Create(w.FindPlayer(GameManager.GetPlayer().playerId), "Knights"));
+			_game.Player.Call("HomeMain.PressGuildButton");
+			_game.WaitFor(SceneManager.SceneId.GUILD);
+			return guild;
+		}
+
+		[Fact]
+		public void AMasterInvitesAPlayerFromTheirProfile()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondInWorld(game)) {
+				GuildRecord guild = MasterOfAGuild(game);
+				second.Chat.SendRoomMessage("world_1", "Anyone recruiting?", second.Profile());
+				game.Player.Call("ChatWindow.OnOpenButton");
+				Assert.True(game.Player.RunUntil(() => Wiring.Rows<ChatMessageItem>().Any(r => r.Content.Content == "Anyone recruiting?")));
+
+				// The sender's avatar opens the profile; its invite button, the invitation form.
+				ChatMessageItem row = Wiring.Rows<ChatMessageItem>().First(r => r.Content.Content == "Anyone recruiting?");
+				Wiring.Field<AvatarIcon>(row, "avatarIcon").GetComponent<Button>().onClick.Invoke();
+				Assert.True(game.Player.RunUntil(() => Wiring.Rows<Button>().Any(b => b.name == "InviteButton")));
+				Wiring.Rows<Button>().Single(b => b.name == "InviteButton").onClick.Invoke();
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<InviteMessageUIView>() != null));
+				InviteMessageUIView form = game.Player.Find<InviteMessageUIView>();
+				Wiring.Field<InputField>(form, "inputMessage").text = "Join Knights!";
+				form.OnOK();
+
+				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.type == "chat" && m.body.StartsWith("Join Knights!") && m.properties["link"] == "invite_guild:" + guild.Id)));
+			}
+		}
+
+		[Fact]
+		public void AGuildMatePickedFromThePartnerListGetsAPrivateMessage()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				GuildRecord guild = MasterOfAGuild(game);
+				game.Servers.Change(w => { GuildWorld.Of(w).Join(guild, second.Player, GuildRoleId.MEMBER); return 0; });
+				game.Player.Call("GuildMain.Initialize");
+				Assert.True(game.Player.RunUntil(() => GameManager.GetGuild().playerGuild != null && GameManager.GetGuild().playerGuild.members.Count == 2));
+				second.ChatSignIn();
+
+				game.Player.Call("ChatWindow.OnOpenButton");
+				Wiring.Field<Toggle>(Window(), "privateTab").isOn = true;
+				ChatPartnerListUIView partners = OpenPartnerList(game);
+				partners.OnGuildTab(true);
+				Assert.True(game.Player.RunUntil(() => partners.GetFriend(0) != null));
+				Pick(partners, 0);
+				partners.OpenPrivateChat();
+
+				Say(game, "See you at the raid");
+				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.type == "chat" && m.body == "See you at the raid")));
+
+				// The history tab lists the partners chatted with.
+				game.Player.Call("ChatWindow.OnBackButton");
+				partners = OpenPartnerList(game);
+				partners.OnHistoryTab(true);
+				Assert.True(game.Player.RunUntil(() => partners.GetFriend(0) != null));
+				Assert.Equal(second.PlayerId, partners.GetFriend(0).playerId);
+			}
+		}
+
+		/// <summary>
+		/// The private tab's partner button. The popup's prefab holds the partner list, which the
+		/// code never asks for by type, so the test puts it on the prefab's copy.
+		/// </summary>
+		private static ChatPartnerListUIView OpenPartnerList(Game _game)
+		{
+			_game.Player.Call("ChatWindow.OnPartnerListButton");
+			ChatOpenPopup popup = Wiring.Rows<ChatOpenPopup>().Last();
+			ChatPartnerListUIView list = popup.contents.transform.GetChild(0).gameObject.AddComponent<ChatPartnerListUIView>();
+			// The friend tab opens first.
+			Assert.True(_game.Player.RunUntil(() => Wiring.Field<List<OtherPlayer>>(list, "currentList") != null));
+			return list;
+		}
+
+		/// <summary>
+		/// A tap on the list's row of the partner at _index. The tree holds no row that binds the
+		/// list's partners (GetFriend) to a ChatPartnerItem, so the test binds one as such a row would.
+		/// </summary>
+		private static void Pick(ChatPartnerListUIView _list, int _index)
+		{
+			UnityEngine.GameObject row = new UnityEngine.GameObject("Partner");
+			row.transform.SetParent(_list.transform, false);
+			ChatPartnerItem item = row.AddComponent<ChatPartnerItem>();
+			item.Initialize(GameManager.GetFriendRequester(), _list.GetFriend(_index));
+			item.SelectPlayer();
 		}
 	}
 }
