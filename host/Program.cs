@@ -33,6 +33,7 @@ namespace Host
 						case "--data": dataPath = _args[++i]; break;
 						case "--auth": authUrl = _args[++i]; break;
 						case "--scene": scene = _args[++i]; break;
+						case "--link": UnityEngine.AndroidJavaObject.LaunchDataString = _args[++i]; break;
 					}
 				}
 			}
@@ -97,6 +98,9 @@ namespace Host
 			{
 				servers.Dispose();
 			}
+			// The Unity player ends its process when it quits, with the game's own threads (the
+			// worker of Saga.Threading.WorkerThread is a foreground thread).
+			Environment.Exit(0);
 			return 0;
 		}
 	}
