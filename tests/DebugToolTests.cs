@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The debug windows and scenes: the account window (J120), the effect test scene (J119), the win-pose test (J122)</summary>
+	/// <summary>The debug windows and scenes: the account window (J120), the effect test scene (J119), the win-pose test and the server choice (J122)</summary>
 	public class DebugToolTests
 	{
 		[Fact]
@@ -64,6 +64,23 @@ namespace Tests
 				Assert.True(main.transform.Find("chr101_1").GetComponent<UnityEngine.Animator>().GetCurrentAnimatorStateInfo(0).IsName("onWin"));
 				Assert.True(main.transform.Find("mainCamera").GetComponent<UnityEngine.Animator>().GetCurrentAnimatorStateInfo(0).IsName("onWin2"));
 				Assert.False(game.Logged("Exception"));
+			}
+		}
+	
+		[Fact]
+		public void ServerChoiceReportsThePickedServer()
+		{
+			using (Game game = new Game())
+			{
+				game.Player.RunFor(0.5f);
+				string picked = null;
+				ServerSelectDialog.Show(new System.Collections.Generic.Dictionary<string, string> { { "dev", "ws://127.0.0.1:1" }, { "staging", "ws://127.0.0.1:2" } }, "Server",
+					(_sender, _result) => picked = ((ServerSelectDialog)_sender).serverKey);
+				game.Player.RunFor(0.2f);
+
+				Assert.True(game.Player.Tap("staging"));
+				game.Player.RunFor(0.2f);
+				Assert.Equal("staging", picked);
 			}
 		}
 	}
