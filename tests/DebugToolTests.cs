@@ -42,7 +42,7 @@ namespace Tests
 
 				Assert.Equal(UnityEngine.Color.black, ShaderSetting.fogColor);
 				Assert.Equal(60f, ShaderSetting.fogEnd);
-				Assert.True(ResourceManager.Instance.IsCached("additional/images/icon_quest_001"));
+				Assert.True(game.Player.RunUntil(() => ResourceManager.Instance.IsCached("additional/images/icon_quest_001")));
 				Assert.False(game.Logged("Exception"));
 				game.Player.Call("_TestEffectMain.ReloadScene");
 				Assert.Equal(UnityEngine.Color.red, ShaderSetting.fogColor);
