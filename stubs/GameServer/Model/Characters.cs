@@ -322,6 +322,12 @@ namespace GameServer
 			return Convert.ToInt32(list[Math.Min(Math.Max(_star, 1), list.Count) - 1]);
 		}
 
+		/// <summary>The grade a character needs for its equipment slot (0-based) to open: the grade of that slot's frame colour.</summary>
+		public static int SlotReleaseGrade(int _slot)
+		{
+			return FRAME_GRADES[Math.Min(_slot, FRAME_GRADES.Length - 1)];
+		}
+
 		/// <summary>Equipment slots of each type that a character of this top grade has (its top frame colour).</summary>
 		public static int EquipSlots(int _maxGrade)
 		{
