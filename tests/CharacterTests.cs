@@ -76,5 +76,81 @@ namespace Tests
 				game.Expect(() => game.ScreenShows("Oak staff"), "the staff's name in the slot");
 			}
 		}
+
+		[Fact]
+		public void EquippingAnOrbUsesOneAndFillsTheSlot()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(101);
+				game.Player.Call("CharactersViewState.OnPressOrb true");
+				game.Player.RunFor(1f);
+				game.Player.Call("OrbUIView.OnPressOrb 0");
+				game.Player.RunFor(1f);
+				game.Player.Call("ItemWizard.OnPressEquip");
+
+				game.Expect(() => game.ServerPlayer().Characters[101].OrbEquipped[0], "the orb in 101's first slot on the server");
+				Assert.Equal(2, game.ServerPlayer().ItemAmount(610001));
+				game.Expect(() => GameManager.Instance.charactersHolder.Get(101).GetOrbState(0) == Character.OrbState.EQUIPED, "the client's slot filled");
+				game.Expect(() => GameManager.Instance.itemHolder.Get(610001).amount == 2, "the client's orb count");
+				game.NoExceptions();
+			}
+		}
+
+		[Fact]
+		public void WithSixOrbsInAGradeUpSpendsManaAndRaisesTheGrade()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(101);
+				game.Player.Call("CharactersViewState.OnPressOrb true");
+				game.Player.RunFor(1f);
+				for (int slot = 0; slot < 6; slot++)
+				{
+					game.Player.Call("OrbUIView.OnPressOrb " + slot);
+					game.Player.RunFor(1f);
+					game.Player.Call("ItemWizard.OnPressEquip");
+					game.Player.RunFor(3f);
+				}
+				Assert.All(game.ServerPlayer().Characters[101].OrbEquipped, Assert.True);
+
+				game.Player.Call("OrbUIView.OnPressGradeUp");
+				game.Player.RunFor(0.5f);
+				Assert.True(game.ScreenShows("Use mana to grade up?"));
+				game.Player.Call("ConfirmUseResourceUIView.OnOk");
+
+				game.Expect(() => game.ScreenShows("Grade up complete!"), "the grade-up popup");
+				Assert.Equal(2, game.ServerPlayer().Characters[101].Grade);
+				Assert.Equal(3000 - 500, game.ServerPlayer().Mana);
+				Assert.Equal(2, GameManager.Instance.charactersHolder.Get(101).grade);
+				Assert.Equal(3000 - 500, GameManager.GetPlayer().mana);
+				game.NoExceptions();
+			}
+		}
+
+		[Fact]
+		public void AGradeUpWithAnEmptyOrbSlotIsRefusedWithItsMessage()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(101);
+				game.Player.Call("CharactersViewState.OnPressOrb true");
+				game.Player.RunFor(1f);
+				game.Player.Call("OrbUIView.OnPressGradeUp");
+				game.Expect(() => game.ScreenShows("Equip every orb to grade up."), "the equip-all-orbs message");
+				Assert.Equal(1, game.ServerPlayer().Characters[101].Grade);
+			}
+		}
+
+		[Fact]
+		public void TheBlacksmithButtonLeavesForTheBlacksmith()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(101);
+				game.Player.Call("CharactersMain.JumpToBlackSmith");
+				game.WaitFor(SceneManager.SceneId.BLACKSMITH);
+			}
+		}
 	}
 }

@@ -166,7 +166,18 @@ namespace UnityEngine.StandIn
 						return null;
 					}
 					Transform child = BlankChild(_owner, _name);
-					return typeof(Transform).IsAssignableFrom(concrete) ? child : child.gameObject.AddComponent(concrete, _depth + 1);
+					if (typeof(Transform).IsAssignableFrom(concrete))
+					{
+						return child;
+					}
+					Component blank = child.gameObject.AddComponent(concrete, _depth + 1);
+					UI.Selectable selectable = blank as UI.Selectable;
+					if (selectable != null && selectable.targetGraphic == null)
+					{
+						// As a button made in the editor: its own image is what it tints.
+						selectable.targetGraphic = child.gameObject.GetComponent<UI.Image>() ?? child.gameObject.AddComponent<UI.Image>();
+					}
+					return blank;
 				}
 				return BlankAsset(_type, _name);
 			}

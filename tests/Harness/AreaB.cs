@@ -83,6 +83,16 @@ namespace Tests
 			return _game.Find<EquipmentIcon>(_icon => _icon.data != null && _match(_icon.data));
 		}
 
+		/// <summary>Fails the test with the exceptions the game logged, if any.</summary>
+		public static void NoExceptions(this Game _game)
+		{
+			string[] exceptions = _game.Player.Log.Where(_line => _line.StartsWith("Exception")).ToArray();
+			if (exceptions.Length > 0)
+			{
+				throw new Xunit.Sdk.XunitException(string.Join("\n", exceptions));
+			}
+		}
+
 		/// <summary>Runs until the condition holds or fails the test with the game's last log lines.</summary>
 		public static void Expect(this Game _game, Func<bool> _condition, string _what)
 		{
