@@ -86,17 +86,19 @@ namespace Saga
 			}
 		}
 
-		/// <summary>Removes the rows and the items; Initialize can run again.</summary>
+		/// <summary>
+		/// Removes the items and hides the rows; Initialize can run again. The rows are kept (the
+		/// list generators resize their rows just before a reset and show them again after it).
+		/// </summary>
 		public void ResetData()
 		{
 			foreach (RectTransform row in this.itemList)
 			{
 				if (row != null)
 				{
-					Destroy(row.gameObject);
+					row.gameObject.SetActive(false);
 				}
 			}
-			this.itemList.Clear();
 			this.max = 0;
 			this.topIndex = 0;
 			this.position = 0f;

@@ -1,0 +1,116 @@
+using System.Linq;
+using Saga;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The inventory: its tabs (J055), selling an item (J056), an orb's information (J057).</summary>
+	public class InventoryTests
+	{
+		/// <summary>The item ids that the inventory's list shows.</summary>
+		private static int[] ListedItems()
+		{
+			return UnityEngine.Object.FindObjectsOfType<ItemIcon>()
+				.Where(_icon => _icon.item != null && _icon.GetComponentInParent<ItemsListGeneratorRow>() != null)
+				.Select(_icon => _icon.item.id).OrderBy(_id => _id).ToArray();
+		}
+
+		private static ItemIcon ListedIcon(int _itemId)
+		{
+			return UnityEngine.Object.FindObjectsOfType<ItemIcon>()
+				.First(_icon => _icon.item != null && _icon.item.id == _itemId && _icon.GetComponentInParent<ItemsListGeneratorRow>() != null);
+		}
+
+		private static void OpenInventory(Game _game)
+		{
+			_game.LogInToHome();
+			_game.OpenFromMenu("PressToItemList", SceneManager.SceneId.INVENTORY);
+		}
+
+		[Fact]
+		public void EachTabListsTheHeldItemsOfItsKind()
+		{
+			using (Game game = new Game())
+			{
+				OpenInventory(game);
+				Assert.Equal(new[] { 4000101, 4000104 }, ListedItems());
+
+				game.Player.Call("InventoryMain.OnOrb");
+				game.Player.RunFor(0.5f);
+				Assert.Equal(new[] { 610001, 610002, 610003, 610004, 610005, 610006 }, ListedItems());
+
+				game.Player.Call("InventoryMain.OnOrbFragment");
+				game.Player.RunFor(0.5f);
+				Assert.Equal(new[] { 730006, 730007 }, ListedItems());
+
+				game.Player.Call("InventoryMain.OnItem");
+				game.Player.RunFor(0.5f);
+				Assert.Equal(new[] { 10001, 10002, 10004, 10005 }, ListedItems());
+				game.NoExceptions();
+			}
+		}
+
+		[Fact]
+		public void SellingItemsTakesThemAndGivesTheirPriceInMana()
+		{
+			using (Game game = new Game())
+			{
+				OpenInventory(game);
+				game.Player.Call("InventoryMain.OnItem");
+				game.Player.RunFor(0.5f);
+				game.TapIcon(ListedIcon(10001));
+				Assert.True(game.ScreenShows("Potion"));
+				game.Player.Call("InventoryDetailPopupUIView.OnPlus");
+				Assert.True(game.ScreenShows("2/5"));
+				game.Player.Call("InventoryDetailPopupUIView.OnSell");
+
+				game.Expect(() => game.ScreenShows("Sold."), "the sold message");
+				Assert.Equal(3, game.ServerPlayer().ItemAmount(10001));
+				Assert.Equal(3000 + 2 * 10, game.ServerPlayer().Mana);
+				Assert.Equal(3, GameManager.Instance.itemHolder.Get(10001).amount);
+				Assert.Equal(3000 + 2 * 10, GameManager.GetPlayer().mana);
+				game.NoExceptions();
+			}
+		}
+
+		[Fact]
+		public void SellingSoulStonesGivesSoulMedals()
+		{
+			using (Game game = new Game())
+			{
+				OpenInventory(game);
+				game.TapIcon(ListedIcon(4000104));
+				game.Player.Call("InventoryDetailPopupUIView.OnMax");
+				game.Player.Call("InventoryDetailPopupUIView.OnSell");
+
+				game.Expect(() => game.ScreenShows("Sold."), "the sold message");
+				Assert.Equal(0, game.ServerPlayer().ItemAmount(4000104));
+				Assert.Equal(10 * 10, game.ServerPlayer().TokenAmount(GameServer.InventoryHandlers.SOUL_MEDAL));
+				Assert.Equal(3000, game.ServerPlayer().Mana);
+				Assert.DoesNotContain(4000104, ListedItems());
+			}
+		}
+
+		[Fact]
+		public void HoldingAnOrbsIconShowsItsInformation()
+		{
+			using (Game game = new Game())
+			{
+				OpenInventory(game);
+				game.Player.Call("InventoryMain.OnOrb");
+				game.Player.RunFor(0.5f);
+				game.TapIcon(ListedIcon(610006));
+				ItemIcon popupIcon = game.Find<ItemIcon>(_icon => _icon.item != null && _icon.item.id == 610006 && _icon.GetComponentInParent<InventoryDetailPopupUIView>() != null);
+				popupIcon.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+				game.Player.RunFor(1f);
+
+				game.Expect(() => game.Player.Find<OrbInformationPopup>() != null && game.Player.Find<OrbInformationPopup>().isInitialized, "the orb information");
+				Assert.True(game.ScreenShows("Orb of speed"));
+				Assert.True(game.ScreenShows("Character level needed"));
+				Assert.Equal(1, GameManager.Instance.itemHolder.Get(610006).orbDetail.necessityLevel);
+				Assert.Equal(5, GameManager.Instance.itemHolder.Get(610006).orbDetail.agility);
+				game.NoExceptions();
+			}
+		}
+	}
+}
