@@ -37,6 +37,7 @@ namespace Tests
 				Assert.Equal(3000 - server.Exp, game.ServerPlayer().Mana);
 				game.Expect(() => GameManager.Instance.charactersHolder.Get(101).level == server.Level, "the client's level");
 				game.Expect(() => game.ScreenShows("Lv " + server.Level), "the level shown");
+				game.NoExceptions();
 			}
 		}
 

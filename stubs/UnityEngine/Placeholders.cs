@@ -196,7 +196,10 @@ namespace UnityEngine.StandIn
 			return null;
 		}
 
-		/// <summary>Sets the component's fields that the prefab's data file names (for an array or list of engine objects, its length).</summary>
+		/// <summary>
+		/// Sets the component's fields that the prefab's data file names (for an array or list of
+		/// engine objects, its length; for a part, "frame" when the part sits in a frame of its own).
+		/// </summary>
 		internal static void ApplyPrefabData(Component _component, Dictionary<string, object> _data)
 		{
 			object values;
@@ -230,12 +233,28 @@ namespace UnityEngine.StandIn
 					}
 					field.SetValue(_component, list);
 				}
+				else if (typeof(Component).IsAssignableFrom(type) && FRAME.Equals(pair.Value))
+				{
+					// The prefab holds this part inside a frame of its own (the code shows and hides
+					// the part's parent): its blank moves into a frame object under the component.
+					Component part = field.GetValue(_component) as Component;
+					if (part != null && part.transform.parent == _component.transform)
+					{
+						GameObject frame = new GameObject(field.Name + "Frame", _component.gameObject.isAsset);
+						frame.isPlaceholder = true;
+						frame.transform.SetParent(_component.transform, false);
+						part.transform.SetParent(frame.transform, false);
+					}
+				}
 				else
 				{
 					field.SetValue(_component, type.IsEnum ? Enum.ToObject(type, pair.Value) : Convert.ChangeType(pair.Value, type, System.Globalization.CultureInfo.InvariantCulture));
 				}
 			}
 		}
+
+		/// <summary>The prefab data value that puts a part field's blank in a frame of its own.</summary>
+		private const string FRAME = "frame";
 
 		/// <summary>A blank engine asset (a sprite, material, clip, ...) of the asked type.</summary>
 		internal static Object BlankAsset(Type _type, string _name)
