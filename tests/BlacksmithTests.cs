@@ -68,5 +68,140 @@ namespace Tests
 				Assert.Equal(1, game.ServerPlayer().Equipments[4].Level);
 			}
 		}
+	
+		[Fact]
+		public void EvolvingWithACopyOfThePieceAddsAStar()
+		{
+			using (Game game = new Game())
+			{
+				OpenBlacksmith(game);
+				game.Player.Call("BlacksmithMain.PressEvolutionButton");
+				TapListed(game, 4);
+				game.Player.RunFor(0.5f);
+				game.Player.Call("BlacksmithMain.PressChooseMaterialsForEvolution");
+				TapListed(game, 5);
+				game.Player.Call("BlacksmithMain.OnDecideButtonForMaterials true");
+				game.Player.RunFor(0.5f);
+				game.Player.Call("BlacksmithMain.OnEvolutionButton");
+
+				game.Expect(() => game.ServerPlayer().Equipments[4].Star == 2, "the piece a star up on the server");
+				Assert.False(game.ServerPlayer().Equipments.ContainsKey(5));
+				Assert.Equal(3000 - 500, game.ServerPlayer().Mana);
+				game.Expect(() => GameManager.Instance.equipmentHolder.Get(4).star == 2 && GameManager.Instance.equipmentHolder.Get(5) == null, "the client's piece and materials");
+				Assert.Equal(20, GameManager.Instance.equipmentHolder.Get(4).maxLevel);
+				game.NoExceptions();
+			}
+		}
+
+		[Fact]
+		public void SellingPiecesGivesSmithTokensAndFreesRoom()
+		{
+			using (Game game = new Game())
+			{
+				OpenBlacksmith(game);
+				game.Player.Call("BlacksmithMain.PressSellButton");
+				TapListed(game, 6);
+				TapListed(game, 7);
+				game.Player.Call("BlacksmithMain.OnSellButton");
+				game.Player.RunFor(0.5f);
+				EquipmentSellPopup popup = game.Player.Find<EquipmentSellPopup>();
+				game.Click(popup.GetComponentsInChildren<UnityEngine.UI.Button>().Single(_button => _button.name == "ButtonOK"));
+
+				game.Expect(() => game.ScreenShows("Sold."), "the sold message");
+				Assert.Equal(100 + 10 + 10, game.ServerPlayer().TokenAmount(GameServer.BlacksmithHandlers.SMITH_TOKEN));
+				Assert.Equal(new long[] { 1, 2, 3, 4, 5, 8, 9 }, game.ServerPlayer().Equipments.Keys.ToArray());
+				game.Expect(() => game.ScreenShows("7/100"), "the equipment count");
+				game.NoExceptions();
+			}
+		}
+
+		[Fact]
+		public void AFavouritePieceCannotBeSold()
+		{
+			using (Game game = new Game())
+			{
+				OpenBlacksmith(game);
+				game.Player.Call("BlacksmithMain.PressSellButton");
+				EquipmentIcon icon = game.Find<EquipmentIcon>(_icon => _icon.data != null && _icon.data.id == 6 && _icon.GetComponentInParent<EquipmentsListGeneratorRow>() != null);
+				icon.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+				game.Player.RunFor(1f);
+				game.ClickField(game.Find<EquipmentDetailUIView>(_view => _view.GetComponentInParent<EquipmentDetailPopup>() != null), "buttonFavorite");
+				game.Expect(() => game.ServerPlayer().Equipments[6].Favorite, "the favourite mark on the server");
+				game.Expect(() => GameManager.Instance.equipmentHolder.Get(6).favorite, "the client's favourite mark");
+				game.Player.Find<EquipmentDetailPopup>().Close();
+				game.Player.RunFor(0.5f);
+
+				TapListed(game, 6);
+				Assert.Empty(game.Player.Find<BlacksmithMain>().selectIds);
+				game.NoExceptions();
+			}
+		}
+
+		[Fact]
+		public void RaisingTheLimitSpendsSmithTokens()
+		{
+			using (Game game = new Game())
+			{
+				OpenBlacksmith(game);
+				game.Player.Call("BlacksmithMain.PressCapacityExpandButton");
+				game.Expect(() => game.ScreenShows("Raise the equipment limit by 10?"), "the raise confirmation");
+				game.Player.Call("ConfirmUseResourceUIView.OnOk");
+
+				game.Expect(() => game.ScreenShows("The equipment limit was raised."), "the raised message");
+				Assert.Equal(110, game.ServerPlayer().EquipmentMax);
+				Assert.Equal(100 - 50, game.ServerPlayer().TokenAmount(GameServer.BlacksmithHandlers.SMITH_TOKEN));
+				Assert.Equal(110, GameManager.GetPlayer().equipmentMax);
+			}
+		}
+
+		[Fact]
+		public void AtTheTopLimitTheRaiseIsRefusedWithItsMessage()
+		{
+			using (Game game = new Game(AreaB.WithSeed(_player => _player["equipment_max"] = 200)))
+			{
+				OpenBlacksmith(game);
+				game.Player.Call("BlacksmithMain.PressCapacityExpandButton");
+				game.Expect(() => game.ScreenShows("The limit cannot be raised any more."), "the top limit message");
+				Assert.Equal(100, game.ServerPlayer().TokenAmount(GameServer.BlacksmithHandlers.SMITH_TOKEN));
+			}
+		}
+
+		[Fact]
+		public void ASortPickedInTheSettingReordersTheListAndIsKept()
+		{
+			using (Game game = new Game())
+			{
+				OpenBlacksmith(game);
+				game.Player.Call("BlacksmithMain.PressEnhanceButton");
+				game.Player.Call("BlacksmithMain.PressSortSetting");
+				game.Player.RunFor(0.5f);
+				UnityEngine.UI.Toggle byLevel = game.Find<UnityEngine.UI.Toggle>(_toggle => _toggle.name == "OrderByRarity");
+				byLevel.isOn = true;
+				game.Player.RunFor(0.5f);
+				game.Player.Call("BlacksmithMain.PressChangeDesc");
+				game.Player.RunFor(0.5f);
+
+				// Gear by rarity, highest first: the 2-star shield leads.
+				long[] listed = UnityEngine.Object.FindObjectsOfType<EquipmentIcon>()
+					.Where(_icon => _icon.data != null && _icon.GetComponentInParent<EquipmentsListGeneratorRow>() != null)
+					.OrderBy(_icon => _icon.transform.parent.GetSiblingIndex() * 100 + _icon.transform.GetSiblingIndex())
+					.Select(_icon => _icon.data.id).ToArray();
+				Assert.Equal(8, listed[0]);
+				Assert.Equal((int)EquipmentsListGenerator.OrderField.RARITY, EncryptedPlayerPrefs.GetInt(EquipmentConst.PREFS_EQUIP_SORT_ORDERFIELD_KEY, -1));
+				Assert.Equal((int)EquipmentsListGenerator.Order.DESC, EncryptedPlayerPrefs.GetInt(EquipmentConst.PREFS_EQUIP_SORT_ORDER_KEY, -1));
+			}
+		}
+
+		[Fact]
+		public void TheShopButtonOpensTheBlacksmithShop()
+		{
+			using (Game game = new Game())
+			{
+				OpenBlacksmith(game);
+				game.Player.Call("BlacksmithMain.PressShopButton");
+				game.Expect(() => game.Scene == SceneManager.SceneId.SHOP, "the shop scene");
+				Assert.Equal((int)ShopMain.TAB.BLACK_SMITH, SceneManager.Instance.LoadSceneData(SceneManager.SceneId.SHOP));
+			}
+		}
 	}
 }

@@ -65,6 +65,17 @@ namespace Tests
 			_game.Player.RunFor(0.2f);
 		}
 
+		/// <summary>A tap on a button that a view holds in a field (a button without a label).</summary>
+		public static void ClickField(this Game _game, UnityEngine.Component _view, string _buttonField)
+		{
+			System.Reflection.FieldInfo field = null;
+			for (Type type = _view.GetType(); type != null && field == null; type = type.BaseType)
+			{
+				field = type.GetField(_buttonField, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+			}
+			_game.Click((UnityEngine.UI.Button)field.GetValue(_view));
+		}
+
 		/// <summary>The active components of a type that match.</summary>
 		public static T Find<T>(this Game _game, Func<T, bool> _match) where T : UnityEngine.Component
 		{

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace GameServer
 {
-	internal static class BlacksmithHandlers
+	public static class BlacksmithHandlers
 	{
 		/// <summary>The token equipment sells for and the equipment limit is raised with (the client's Token.ID).</summary>
 		public const int SMITH_TOKEN = 5002;
