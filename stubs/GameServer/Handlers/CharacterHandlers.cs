@@ -20,7 +20,8 @@ namespace GameServer
 		/// <summary>
 		/// 301 {} -> {characters: JSON object of every character by id (those not held with player_id 0)};
 		/// 301 {other_player_id, character_id} -> {json_characters: {id: row with its "equipments"},
-		/// json_equipments: {sequence id: row}} of another player's character; state 2 when unknown.
+		/// json_equipments: {sequence id: row}} of another player's (seeded or real) character; state
+		/// 2 when unknown.
 		/// </summary>
 		[Packet(301)]
 		private static Dictionary<string, object> CharacterList(Session _session, Dictionary<string, object> _request)
@@ -28,12 +29,12 @@ namespace GameServer
 			if (!_request.ContainsKey("other_player_id")) {
 				return new Dictionary<string, object> { { "characters", CharacterRows.CharactersJson(_session.Player) } };
 			}
-			Player other = _session.World.FindPlayer(_request.GetInt("other_player_id"));
+			OtherPlayerInfo other = Social.Find(_session.World, _request.GetInt("other_player_id"));
 			int characterId = _request.GetInt("character_id");
-			if (other == null || !other.Characters.ContainsKey(characterId)) {
+			Dictionary<string, object> row = other == null ? null : OtherCharacterRow(_session, other, characterId);
+			if (row == null) {
 				return Error(2, "no such character");
 			}
-			Dictionary<string, object> row = LentCharacterRow(other, characterId);
 			return new Dictionary<string, object> {
 				{ "json_characters", Json.Serialize(new Dictionary<string, object> { { characterId.ToString(), row } }) },
 				{ "json_equipments", Json.Serialize(row["equipments"]) },
@@ -115,64 +116,80 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// 1304 {} -> {json_characters: JSON array of {other_player, character (with its equipments),
-		/// sort, reward_amount}}: the leader of each other player's main party, as a helper.
+		/// 1304 {} -> {json_characters: JSON array of {other_player (with the follow marks),
+		/// character (with its equipments), sort, reward_amount}}: one helper of each other player
+		/// (seeded or real, not blocked), the players the player follows first. A seeded player lends
+		/// the first of its characters, a real one the leader of its main party.
 		/// </summary>
 		[Packet(1304)]
 		private static Dictionary<string, object> Mercenaries(Session _session, Dictionary<string, object> _request)
 		{
+			Player player = _session.Player;
 			List<object> helpers = new List<object>();
-			foreach (Account account in _session.World.Accounts) {
-				Player other = account.Player;
-				if (other == null || other.PlayerId == _session.Player.PlayerId || helpers.Count >= MERCENARY_COUNT) {
-					continue;
-				}
+			IEnumerable<OtherPlayerInfo> others = Social.All(_session.World)
+				.Where(other => other.PlayerId != player.PlayerId && !player.Blocks.Contains(other.PlayerId))
+				.OrderBy(other => player.Follows.Contains(other.PlayerId) ? 0 : 1);
+			foreach (OtherPlayerInfo other in others) {
 				int characterId = LentCharacterId(other);
-				if (characterId == 0) {
+				Dictionary<string, object> row = characterId == 0 ? null : OtherCharacterRow(_session, other, characterId);
+				if (row == null) {
 					continue;
 				}
 				helpers.Add(new Dictionary<string, object> {
-					{ "other_player", OtherPlayerRow(other) },
-					{ "character", LentCharacterRow(other, characterId) },
+					{ "other_player", Social.ToJson(_session.World, other, player, false) },
+					{ "character", row },
 					{ "sort", 1 },
 					{ "reward_amount", MERCENARY_REWARD },
 				});
+				if (helpers.Count >= MERCENARY_COUNT) {
+					break;
+				}
 			}
 			return new Dictionary<string, object> { { "json_characters", Json.Serialize(helpers) } };
 		}
 
-		/// <summary>The character another player lends: the leader of its main party, else its first character (0: none).</summary>
-		private static int LentCharacterId(Player _owner)
+		/// <summary>The character another player lends: a seeded player's first, a real player's main party leader (else its first); 0: none.</summary>
+		private static int LentCharacterId(OtherPlayerInfo _other)
 		{
+			if (_other.Real == null) {
+				Dictionary<string, object> first = _other.Characters.Cast<Dictionary<string, object>>().OrderBy(row => row.GetInt("sort")).FirstOrDefault();
+				return first == null ? 0 : first.GetInt("character_id");
+			}
 			List<int> party;
-			if (_owner.Parties.TryGetValue(1, out party) && party.Count > 0 && _owner.Characters.ContainsKey(party[0])) {
+			if (_other.Real.Parties.TryGetValue(1, out party) && party.Count > 0 && _other.Real.Characters.ContainsKey(party[0])) {
 				return party[0];
 			}
-			return _owner.Characters.Keys.OrderBy(id => id).FirstOrDefault();
+			return _other.Real.Characters.Keys.OrderBy(id => id).FirstOrDefault();
 		}
 
-		/// <summary>Another player's character with the equipment it wears under "equipments" (by sequence id).</summary>
-		private static Dictionary<string, object> LentCharacterRow(Player _owner, int _characterId)
+		/// <summary>
+		/// Another player's character with the equipment it wears under "equipments" (by sequence id);
+		/// a seeded player's is built from its level, star and grade, with nothing worn. Null when the
+		/// player has no such character.
+		/// </summary>
+		private static Dictionary<string, object> OtherCharacterRow(Session _session, OtherPlayerInfo _other, int _characterId)
 		{
-			Dictionary<string, object> row = CharacterRows.CharacterRow(_owner, _characterId);
-			IEnumerable<long> worn = _owner.Characters[_characterId].Equipped.Values.SelectMany(slots => slots).Where(id => id != 0);
-			row["equipments"] = CharacterRows.EquipmentRows(_owner, worn);
+			Player owner = _other.Real;
+			if (owner == null) {
+				Dictionary<string, object> seed = _other.Characters.Cast<Dictionary<string, object>>().FirstOrDefault(row => row.GetInt("character_id") == _characterId);
+				CharacterCatalog catalog = CharacterCatalog.Of(_session.World);
+				if (seed == null || catalog.Character(_characterId) == null) {
+					return null;
+				}
+				owner = new Player { PlayerId = _other.PlayerId, Name = _other.Name, Catalog = catalog };
+				owner.AddCharacter(_characterId);
+				CharacterState state = owner.Characters[_characterId];
+				state.Level = Math.Max(1, seed.GetInt("level"));
+				state.Star = Math.Max(state.Star, seed.GetInt("star"));
+				state.Grade = Math.Max(1, seed.GetInt("grade"));
+			}
+			if (!owner.Characters.ContainsKey(_characterId)) {
+				return null;
+			}
+			Dictionary<string, object> row = CharacterRows.CharacterRow(owner, _characterId);
+			IEnumerable<long> worn = owner.Characters[_characterId].Equipped.Values.SelectMany(slots => slots).Where(id => id != 0);
+			row["equipments"] = CharacterRows.EquipmentRows(owner, worn);
 			return row;
-		}
-
-		/// <summary>The public face of another player, as OtherPlayer reads it.</summary>
-		private static Dictionary<string, object> OtherPlayerRow(Player _other)
-		{
-			return new Dictionary<string, object> {
-				{ "player_id", _other.PlayerId },
-				{ "name", _other.Name },
-				{ "comment", _other.Comment },
-				{ "level", _other.Level },
-				{ "icon_id", _other.IconId },
-				{ "icon_frame_id", _other.IconFrameId },
-				{ "last_login_at", 0 },
-				{ "state", new Dictionary<string, object> { { "follow", 0 }, { "follower", 0 }, { "block", 0 } } },
-			};
 		}
 
 		/// <summary>A list of ints in a request (the packer may give any list or number type).</summary>
