@@ -153,5 +153,41 @@ namespace Tests
 				game.WaitFor(SceneManager.SceneId.BLACKSMITH);
 			}
 		}
+	
+		[Fact]
+		public void APieceOfAnotherFormationIsRefusedWithItsRestriction()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(101);
+				game.Player.Call("CharactersViewState.OnPressEquip true");
+				game.Player.RunFor(1f);
+				Saga.Characters.EquipmentCell gearSlot = game.Find<Saga.Characters.EquipmentCell>(_cell => _cell.type == 1 && _cell.releaseGrade == 1);
+				game.Click(gearSlot.transform.Find("iconObject").GetComponent<UnityEngine.UI.Button>());
+				game.Player.RunFor(0.5f);
+				// The oak staff is for the magic formation; Aria stands in front.
+				game.TapIcon(game.EquipmentIconOf(_equipment => _equipment.equipmentId == 500002));
+
+				game.Expect(() => game.ScreenShows("This character cannot equip this.\nMagic"), "the restriction message");
+				game.Player.Call("EquipmentsUIView.OnEquip");
+				game.Player.RunFor(0.5f);
+				Assert.Equal(0, game.ServerPlayer().Equipments[6].EquippedCharacterId);
+			}
+		}
+
+		[Fact]
+		public void EnhancingWithoutManaShowsTheManaRecommendationAndSendsNothing()
+		{
+			using (Game game = new Game(AreaB.WithSeed(_player => { _player["level"] = 10; _player["mana"] = 50; })))
+			{
+				game.OpenCharacter(101);
+				game.Player.Call("EnhanceUIView.OnPointerDown 101");
+				game.Player.RunFor(1f);
+				game.Player.Call("EnhanceUIView.OnPointerUp");
+				game.Expect(() => game.Player.Find<RecommendPopup>() != null, "the mana recommendation");
+				Assert.Equal(1, game.ServerPlayer().Characters[101].Level);
+				Assert.Equal(50, game.ServerPlayer().Mana);
+			}
+		}
 	}
 }
