@@ -63,12 +63,7 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.OpenCharacter(103);
-				game.Player.Call("CharactersViewState.OnPressEquip true");
-				game.Player.RunFor(1f);
-				Saga.Characters.EquipmentCell gearSlot = game.Find<Saga.Characters.EquipmentCell>(_cell => _cell.type == 1 && _cell.releaseGrade == 1);
-				game.Click(gearSlot.transform.Find("iconObject").GetComponent<UnityEngine.UI.Button>());
-				game.Player.RunFor(0.5f);
-				game.TapIcon(game.EquipmentIconOf(_equipment => _equipment.equipmentId == 500002));
+				PickForFirstGearSlot(game, 6);
 				game.Player.Call("EquipmentsUIView.OnEquip");
 
 				long staff = game.ServerPlayer().Equipments.Values.Single(_piece => _piece.EquipmentId == 500002).SequenceId;
@@ -160,13 +155,8 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.OpenCharacter(101);
-				game.Player.Call("CharactersViewState.OnPressEquip true");
-				game.Player.RunFor(1f);
-				Saga.Characters.EquipmentCell gearSlot = game.Find<Saga.Characters.EquipmentCell>(_cell => _cell.type == 1 && _cell.releaseGrade == 1);
-				game.Click(gearSlot.transform.Find("iconObject").GetComponent<UnityEngine.UI.Button>());
-				game.Player.RunFor(0.5f);
-				// The oak staff is for the magic formation; Aria stands in front.
-				game.TapIcon(game.EquipmentIconOf(_equipment => _equipment.equipmentId == 500002));
+				// The oak staff (6) is for the magic formation; Aria stands in front.
+				PickForFirstGearSlot(game, 6);
 
 				game.Expect(() => game.ScreenShows("This character cannot equip this.\nMagic"), "the restriction message");
 				game.Player.Call("EquipmentsUIView.OnEquip");
@@ -187,6 +177,52 @@ namespace Tests
 				game.Expect(() => game.Player.Find<RecommendPopup>() != null, "the mana recommendation");
 				Assert.Equal(1, game.ServerPlayer().Characters[101].Level);
 				Assert.Equal(50, game.ServerPlayer().Mana);
+			}
+		}
+	
+		/// <summary>On the character's equipment panel: taps its first gear slot, then a piece of the list.</summary>
+		private static void PickForFirstGearSlot(Game _game, long _sequenceId)
+		{
+			_game.Player.Call("CharactersViewState.OnPressEquip true");
+			_game.Player.RunFor(1f);
+			Saga.Characters.EquipmentCell gearSlot = _game.Find<Saga.Characters.EquipmentCell>(_cell => _cell.type == 1 && _cell.releaseGrade == 1);
+			_game.Click(gearSlot.transform.Find("iconObject").GetComponent<UnityEngine.UI.Button>());
+			_game.Player.RunFor(0.5f);
+			_game.TapIcon(_game.Find<EquipmentIcon>(_icon => _icon.data != null && _icon.data.id == _sequenceId && _icon.GetComponentInParent<EquipmentsListGeneratorRow>() != null));
+		}
+
+		[Fact]
+		public void TakingAnotherCharactersPieceSwapsTheirPieces()
+		{
+			using (Game game = new Game())
+			{
+				// Bran wears the leather armor (3); Aria wears the first sword (1).
+				game.OpenCharacter(102);
+				PickForFirstGearSlot(game, 1);
+				game.Player.Call("EquipmentsUIView.OnEquip");
+				game.Expect(() => game.ScreenShows("Aria is using this. Move it to this character?"), "the move confirmation");
+				game.Player.Tap("OK");
+
+				game.Expect(() => game.ServerPlayer().Characters[102].Equipped[1][0] == 1, "the sword on Bran");
+				Assert.Equal(3, game.ServerPlayer().Characters[101].Equipped[1][0]);
+				Assert.Equal(101, game.ServerPlayer().Equipments[3].EquippedCharacterId);
+				game.Expect(() => GameManager.Instance.charactersHolder.Get(102).GetGear(0).id == 1 && GameManager.Instance.charactersHolder.Get(101).GetGear(0).id == 3, "the client's slots");
+				game.NoExceptions();
+			}
+		}
+
+		[Fact]
+		public void PickingTheWornPieceTakesItOff()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(102);
+				PickForFirstGearSlot(game, 3);
+				game.Player.Call("EquipmentsUIView.OnEquip");
+
+				game.Expect(() => game.ServerPlayer().Characters[102].Equipped[1][0] == 0, "the slot empty on the server");
+				Assert.Equal(0, game.ServerPlayer().Equipments[3].EquippedCharacterId);
+				game.Expect(() => GameManager.Instance.charactersHolder.Get(102).GetGear(0) == null && GameManager.Instance.equipmentHolder.Get(3).equippedCharacterId == 0, "the client's empty slot");
 			}
 		}
 	}
