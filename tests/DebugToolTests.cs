@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The debug windows and scenes that need no server: the account window (J120), ...</summary>
+	/// <summary>The debug windows and scenes: the account window (J120), the effect test scene (J119), the win-pose test and the server choice (J122)</summary>
 	public class DebugToolTests
 	{
 		[Fact]
@@ -27,6 +27,60 @@ namespace Tests
 				game.Player.Call("AccountDebugWindow.OnAccountClearButton");
 				Assert.True(Account.LoadFromVolatileStorage().isEmpty);
 				Assert.True(Account.LoadFromInvolatileStorage().isEmpty);
+			}
+		}
+	
+		[Fact]
+		public void EffectSceneSetsItsFogAndLoadsItsSpriteSheet()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				game.Player.Call("scene _TestEffectMain");
+				Assert.True(game.Player.RunUntil(() => game.Player.Find("_TestEffectMain") != null));
+				game.Player.RunFor(1f);
+
+				Assert.Equal(UnityEngine.Color.black, ShaderSetting.fogColor);
+				Assert.Equal(60f, ShaderSetting.fogEnd);
+				Assert.True(ResourceManager.Instance.IsCached("additional/images/icon_quest_001"));
+				Assert.False(game.Logged("Exception"));
+				game.Player.Call("_TestEffectMain.ReloadScene");
+				Assert.Equal(UnityEngine.Color.red, ShaderSetting.fogColor);
+			}
+		}
+	
+		[Fact]
+		public void WinPoseTestTriggersTheCharactersAndTheCamera()
+		{
+			using (Game game = new Game())
+			{
+				game.Player.Call("scene _CreateAnimation");
+				Assert.True(game.Player.RunUntil(() => game.Player.Find("_CreateAnimation") != null));
+				game.Player.RunFor(0.1f);
+
+				game.Player.Call("_CreateAnimation.OnWin2");
+
+				UnityEngine.GameObject main = game.Player.Find("_CreateAnimation").gameObject;
+				Assert.True(main.transform.Find("chr101_1").GetComponent<UnityEngine.Animator>().GetCurrentAnimatorStateInfo(0).IsName("onWin"));
+				Assert.True(main.transform.Find("mainCamera").GetComponent<UnityEngine.Animator>().GetCurrentAnimatorStateInfo(0).IsName("onWin2"));
+				Assert.False(game.Logged("Exception"));
+			}
+		}
+	
+		[Fact]
+		public void ServerChoiceReportsThePickedServer()
+		{
+			using (Game game = new Game())
+			{
+				game.Player.RunFor(0.5f);
+				string picked = null;
+				ServerSelectDialog.Show(new System.Collections.Generic.Dictionary<string, string> { { "dev", "ws://127.0.0.1:1" }, { "staging", "ws://127.0.0.1:2" } }, "Server",
+					(_sender, _result) => picked = ((ServerSelectDialog)_sender).serverKey);
+				game.Player.RunFor(0.2f);
+
+				Assert.True(game.Player.Tap("staging"));
+				game.Player.RunFor(0.2f);
+				Assert.Equal("staging", picked);
 			}
 		}
 	}
