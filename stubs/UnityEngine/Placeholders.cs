@@ -166,7 +166,18 @@ namespace UnityEngine.StandIn
 						return null;
 					}
 					Transform child = BlankChild(_owner, _name);
-					return typeof(Transform).IsAssignableFrom(concrete) ? child : child.gameObject.AddComponent(concrete, _depth + 1);
+					if (typeof(Transform).IsAssignableFrom(concrete))
+					{
+						return child;
+					}
+					Component blank = child.gameObject.AddComponent(concrete, _depth + 1);
+					UI.Selectable selectable = blank as UI.Selectable;
+					if (selectable != null && selectable.targetGraphic == null)
+					{
+						// As a button made in the editor: its own image is what it tints.
+						selectable.targetGraphic = child.gameObject.GetComponent<UI.Image>() ?? child.gameObject.AddComponent<UI.Image>();
+					}
+					return blank;
 				}
 				return BlankAsset(_type, _name);
 			}
@@ -185,7 +196,10 @@ namespace UnityEngine.StandIn
 			return null;
 		}
 
-		/// <summary>Sets the component's fields that the prefab's data file names (for an array or list of engine objects, its length).</summary>
+		/// <summary>
+		/// Sets the component's fields that the prefab's data file names (for an array or list of
+		/// engine objects, its length; for a part, "frame" when the part sits in a frame of its own).
+		/// </summary>
 		internal static void ApplyPrefabData(Component _component, Dictionary<string, object> _data)
 		{
 			object values;
@@ -219,12 +233,28 @@ namespace UnityEngine.StandIn
 					}
 					field.SetValue(_component, list);
 				}
+				else if (typeof(Component).IsAssignableFrom(type) && FRAME.Equals(pair.Value))
+				{
+					// The prefab holds this part inside a frame of its own (the code shows and hides
+					// the part's parent): its blank moves into a frame object under the component.
+					Component part = field.GetValue(_component) as Component;
+					if (part != null && part.transform.parent == _component.transform)
+					{
+						GameObject frame = new GameObject(field.Name + "Frame", _component.gameObject.isAsset);
+						frame.isPlaceholder = true;
+						frame.transform.SetParent(_component.transform, false);
+						part.transform.SetParent(frame.transform, false);
+					}
+				}
 				else
 				{
 					field.SetValue(_component, type.IsEnum ? Enum.ToObject(type, pair.Value) : Convert.ChangeType(pair.Value, type, System.Globalization.CultureInfo.InvariantCulture));
 				}
 			}
 		}
+
+		/// <summary>The prefab data value that puts a part field's blank in a frame of its own.</summary>
+		private const string FRAME = "frame";
 
 		/// <summary>A blank engine asset (a sprite, material, clip, ...) of the asked type.</summary>
 		internal static Object BlankAsset(Type _type, string _name)

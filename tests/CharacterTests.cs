@@ -1,0 +1,229 @@
+using System.Linq;
+using Saga;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The character screen: browse (J046), level up (J047), equipment (J048), orbs (J049-J051), evolve and release (J052, J053), to the blacksmith (J054).</summary>
+	public class CharacterTests
+	{
+		[Fact]
+		public void TheCharacterScreenShowsThePickedCharacterAndItsDetails()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(101);
+				Assert.True(game.ScreenShows("Aria"));
+				Assert.True(game.ScreenShows("Lv 1"));
+
+				game.Player.Call("CharacterStatusSummary.ShowCharacterDetail");
+				game.Expect(() => game.ScreenShows("A young knight who left her village to see the world."), "the profile of the detail popup");
+				Assert.True(game.ScreenShows("Human"));
+			}
+		}
+
+		[Fact]
+		public void HoldingEnhanceSpendsManaAndRaisesTheLevel()
+		{
+			using (Game game = new Game(AreaB.WithSeed(_player => _player["level"] = 10)))
+			{
+				game.OpenCharacter(101);
+				game.Player.Call("EnhanceUIView.OnPointerDown 101");
+				game.Player.RunFor(2.5f);
+				game.Player.Call("EnhanceUIView.OnPointerUp");
+				game.Expect(() => game.ServerPlayer().Characters[101].Level > 1, "the server's level up");
+
+				GameServer.CharacterState server = game.ServerPlayer().Characters[101];
+				Assert.Equal(3000 - server.Exp, game.ServerPlayer().Mana);
+				game.Expect(() => GameManager.Instance.charactersHolder.Get(101).level == server.Level, "the client's level");
+				game.Expect(() => game.ScreenShows("Lv " + server.Level), "the level shown");
+				game.NoExceptions();
+			}
+		}
+
+		[Fact]
+		public void EnhanceAtThePlayersLevelShowsTheLimitAndSendsNothing()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(101);
+				game.Player.Call("EnhanceUIView.OnPointerDown 101");
+				game.Player.RunFor(0.5f);
+				game.Player.Call("EnhanceUIView.OnPointerUp");
+				// Which message depends on whether the player can still level up (the player master).
+				game.Expect(() => game.ScreenShows("This character is at the level limit.") || game.ScreenShows("Level the character up first."), "the level limit message");
+				Assert.Equal(1, game.ServerPlayer().Characters[101].Level);
+				Assert.Equal(3000, game.ServerPlayer().Mana);
+			}
+		}
+
+		[Fact]
+		public void EquippingAPieceFromTheListPutsItInTheSlot()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(103);
+				PickForFirstGearSlot(game, 6);
+				game.Player.Call("EquipmentsUIView.OnEquip");
+
+				long staff = game.ServerPlayer().Equipments.Values.Single(_piece => _piece.EquipmentId == 500002).SequenceId;
+				game.Expect(() => game.ServerPlayer().Characters[103].Equipped[1][0] == staff, "the staff in 103's first gear slot on the server");
+				game.Expect(() => GameManager.Instance.charactersHolder.Get(103).GetGear(0) != null && GameManager.Instance.charactersHolder.Get(103).GetGear(0).id == staff, "the staff in the client's slot");
+				game.Expect(() => game.ScreenShows("Oak staff"), "the staff's name in the slot");
+			}
+		}
+
+		[Fact]
+		public void EquippingAnOrbUsesOneAndFillsTheSlot()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(101);
+				game.Player.Call("CharactersViewState.OnPressOrb true");
+				game.Player.RunFor(1f);
+				game.Player.Call("OrbUIView.OnPressOrb 0");
+				game.Player.RunFor(1f);
+				game.Player.Call("ItemWizard.OnPressEquip");
+
+				game.Expect(() => game.ServerPlayer().Characters[101].OrbEquipped[0], "the orb in 101's first slot on the server");
+				Assert.Equal(2, game.ServerPlayer().ItemAmount(610001));
+				game.Expect(() => GameManager.Instance.charactersHolder.Get(101).GetOrbState(0) == Character.OrbState.EQUIPED, "the client's slot filled");
+				game.Expect(() => GameManager.Instance.itemHolder.Get(610001).amount == 2, "the client's orb count");
+				game.NoExceptions();
+			}
+		}
+
+		[Fact]
+		public void WithSixOrbsInAGradeUpSpendsManaAndRaisesTheGrade()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(101);
+				game.Player.Call("CharactersViewState.OnPressOrb true");
+				game.Player.RunFor(1f);
+				for (int slot = 0; slot < 6; slot++)
+				{
+					game.Player.Call("OrbUIView.OnPressOrb " + slot);
+					game.Player.RunFor(1f);
+					game.Player.Call("ItemWizard.OnPressEquip");
+					game.Player.RunFor(3f);
+				}
+				Assert.All(game.ServerPlayer().Characters[101].OrbEquipped, Assert.True);
+
+				game.Player.Call("OrbUIView.OnPressGradeUp");
+				game.Player.RunFor(0.5f);
+				Assert.True(game.ScreenShows("Use mana to grade up?"));
+				game.Player.Call("ConfirmUseResourceUIView.OnOk");
+
+				game.Expect(() => game.ScreenShows("Grade up complete!"), "the grade-up popup");
+				Assert.Equal(2, game.ServerPlayer().Characters[101].Grade);
+				Assert.Equal(3000 - 500, game.ServerPlayer().Mana);
+				Assert.Equal(2, GameManager.Instance.charactersHolder.Get(101).grade);
+				Assert.Equal(3000 - 500, GameManager.GetPlayer().mana);
+				game.NoExceptions();
+			}
+		}
+
+		[Fact]
+		public void AGradeUpWithAnEmptyOrbSlotIsRefusedWithItsMessage()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(101);
+				game.Player.Call("CharactersViewState.OnPressOrb true");
+				game.Player.RunFor(1f);
+				game.Player.Call("OrbUIView.OnPressGradeUp");
+				game.Expect(() => game.ScreenShows("Equip every orb to grade up."), "the equip-all-orbs message");
+				Assert.Equal(1, game.ServerPlayer().Characters[101].Grade);
+			}
+		}
+
+		[Fact]
+		public void TheBlacksmithButtonLeavesForTheBlacksmith()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(101);
+				game.Player.Call("CharactersMain.JumpToBlackSmith");
+				game.WaitFor(SceneManager.SceneId.BLACKSMITH);
+			}
+		}
+	
+		[Fact]
+		public void APieceOfAnotherFormationIsRefusedWithItsRestriction()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(101);
+				// The oak staff (6) is for the magic formation; Aria stands in front.
+				PickForFirstGearSlot(game, 6);
+
+				game.Expect(() => game.ScreenShows("This character cannot equip this.\nMagic"), "the restriction message");
+				game.Player.Call("EquipmentsUIView.OnEquip");
+				game.Player.RunFor(0.5f);
+				Assert.Equal(0, game.ServerPlayer().Equipments[6].EquippedCharacterId);
+			}
+		}
+
+		[Fact]
+		public void EnhancingWithoutManaShowsTheManaRecommendationAndSendsNothing()
+		{
+			using (Game game = new Game(AreaB.WithSeed(_player => { _player["level"] = 10; _player["mana"] = 50; })))
+			{
+				game.OpenCharacter(101);
+				game.Player.Call("EnhanceUIView.OnPointerDown 101");
+				game.Player.RunFor(1f);
+				game.Player.Call("EnhanceUIView.OnPointerUp");
+				game.Expect(() => game.Player.Find<RecommendPopup>() != null, "the mana recommendation");
+				Assert.Equal(1, game.ServerPlayer().Characters[101].Level);
+				Assert.Equal(50, game.ServerPlayer().Mana);
+			}
+		}
+	
+		/// <summary>On the character's equipment panel: taps its first gear slot, then a piece of the list.</summary>
+		private static void PickForFirstGearSlot(Game _game, long _sequenceId)
+		{
+			_game.Player.Call("CharactersViewState.OnPressEquip true");
+			_game.Player.RunFor(1f);
+			Saga.Characters.EquipmentCell gearSlot = _game.Find<Saga.Characters.EquipmentCell>(_cell => _cell.type == 1 && _cell.releaseGrade == 1);
+			_game.Click(gearSlot.transform.Find("iconObject").GetComponent<UnityEngine.UI.Button>());
+			_game.Player.RunFor(0.5f);
+			_game.TapIcon(_game.Find<EquipmentIcon>(_icon => _icon.data != null && _icon.data.id == _sequenceId && _icon.GetComponentInParent<EquipmentsListGeneratorRow>() != null));
+		}
+
+		[Fact]
+		public void TakingAnotherCharactersPieceSwapsTheirPieces()
+		{
+			using (Game game = new Game())
+			{
+				// Bran wears the leather armor (3); Aria wears the first sword (1).
+				game.OpenCharacter(102);
+				PickForFirstGearSlot(game, 1);
+				game.Player.Call("EquipmentsUIView.OnEquip");
+				game.Expect(() => game.ScreenShows("Aria is using this. Move it to this character?"), "the move confirmation");
+				game.Player.Tap("OK");
+
+				game.Expect(() => game.ServerPlayer().Characters[102].Equipped[1][0] == 1, "the sword on Bran");
+				Assert.Equal(3, game.ServerPlayer().Characters[101].Equipped[1][0]);
+				Assert.Equal(101, game.ServerPlayer().Equipments[3].EquippedCharacterId);
+				game.Expect(() => GameManager.Instance.charactersHolder.Get(102).GetGear(0).id == 1 && GameManager.Instance.charactersHolder.Get(101).GetGear(0).id == 3, "the client's slots");
+				game.NoExceptions();
+			}
+		}
+
+		[Fact]
+		public void PickingTheWornPieceTakesItOff()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(102);
+				PickForFirstGearSlot(game, 3);
+				game.Player.Call("EquipmentsUIView.OnEquip");
+
+				game.Expect(() => game.ServerPlayer().Characters[102].Equipped[1][0] == 0, "the slot empty on the server");
+				Assert.Equal(0, game.ServerPlayer().Equipments[3].EquippedCharacterId);
+				game.Expect(() => GameManager.Instance.charactersHolder.Get(102).GetGear(0) == null && GameManager.Instance.equipmentHolder.Get(3).equippedCharacterId == 0, "the client's empty slot");
+			}
+		}
+	}
+}
