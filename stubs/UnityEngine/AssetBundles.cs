@@ -2,6 +2,7 @@
 // HTTP GET; a bundle is the stand-in file server's format (a ZIP whose entries are the assets, named
 // with their extension; the manifest bundle holds an "AssetBundleManifest" entry with one
 // "bundle<TAB>hash<TAB>deps" line per bundle); the cache is a folder under the data folder.
+// A ".prefab" entry that is not empty describes its object (Descriptions.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -366,6 +367,11 @@ namespace UnityEngine
 				return new AssetBundleManifest(Encoding.UTF8.GetString(data)) { name = name };
 			}
 			bool untyped = _type == typeof(Object);
+			if (ext == ".prefab" && data.Length > 0 && (untyped || _type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type)))
+			{
+				GameObject prefab = Descriptions.BuildPrefab(name, data);
+				return untyped || _type == typeof(GameObject) ? prefab : (Object)prefab.GetComponent(_type);
+			}
 			if (_type == typeof(TextAsset) || (untyped && (textExtensions.Contains(ext) || ext.Length == 0)))
 			{
 				return new TextAsset(data) { name = name };

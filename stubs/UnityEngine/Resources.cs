@@ -1,5 +1,6 @@
 // Stand-in for Unity's Resources, TextAsset and ScriptableObject: text assets are read from the
-// folder the host names; prefabs and other art are blank placeholders (DESIGN.md rule 6).
+// folder the host names; prefabs and other art are blank placeholders (DESIGN.md rule 6), except a
+// prefab file that describes its object (Descriptions.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -45,6 +46,12 @@ namespace UnityEngine
 		{
 			string file = FindFile(_path);
 			string name = Path.GetFileName(_path);
+			if (file != null && file.EndsWith(".prefab", StringComparison.Ordinal) && new FileInfo(file).Length > 0
+				&& (_type == typeof(Object) || _type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type)))
+			{
+				GameObject prefab = Descriptions.BuildPrefab(name, File.ReadAllBytes(file));
+				return _type == typeof(Object) || _type == typeof(GameObject) ? prefab : (Object)prefab.GetComponent(_type);
+			}
 			if (file != null && (_type == typeof(Object) || _type == typeof(TextAsset)))
 			{
 				return new TextAsset(File.ReadAllBytes(file)) { name = name };
