@@ -74,7 +74,7 @@ namespace GameServer
 				SpendGems(player, gacha.ContentAmount);
 			}
 
-			GachaGrants grants = new GachaGrants(_session.World, player);
+			GachaGrants grants = new GachaGrants(_session);
 			List<object> result = new List<object>();
 			for (int i = 0; i < gacha.RollingCount; i++) {
 				result.Add(grants.Give(catalog.Draw(gacha.Pool)));
@@ -113,8 +113,8 @@ namespace GameServer
 				{ "remain_time", _category.CloseAt == null ? 0 : Math.Max(0, (int)Math.Ceiling((_category.CloseAt.Value - _now).TotalSeconds)) },
 				{ "full_time_flag", _category.CloseAt == null ? 1 : 0 },
 				{ "appeals", appeals },
-				{ "characters_master", GachaGrants.Masters(_session.World, appeals, GachaCatalog.CONTENT_CHARACTER) },
-				{ "equipments_master", GachaGrants.Masters(_session.World, appeals, GachaCatalog.CONTENT_EQUIPMENT) },
+				{ "characters_master", GachaGrants.Masters(_session.Player, appeals, GachaCatalog.CONTENT_CHARACTER) },
+				{ "equipments_master", GachaGrants.Masters(_session.Player, appeals, GachaCatalog.CONTENT_EQUIPMENT) },
 				{ "display_contents", display["display_contents"] },
 			};
 			List<object> gachas = new List<object>();
