@@ -15,7 +15,9 @@
 //   Payloads the client parses as JSON (player, characters, ...) go in as Json.Serialize(...) strings.
 // * Handlers run one at a time over all ports (one lock), so World needs no locks of its own.
 // * A packet with no handler, or a handler that throws, is answered with state_code 2 and logged.
+// * A test can force a packet's answer to a bare state code (ServerSettings.ForcedStates).
 // * Server-initiated messages: Session.Push; other connections: StandInServers.GetSessions(role).
+// * Maintenance settings (ServerSettings.GameMaintenance...) act before the handler: Maintenance.cs.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -41,6 +43,9 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>The lock handlers run under; other threads that touch the World (the chat server) take it too.</summary>
+		public object Gate { get { return this.gate; } }
+
 		public bool Handles(ServerRole _role, int _packetType)
 		{
 			return this.handlers[_role].ContainsKey(_packetType);
@@ -57,7 +62,14 @@ namespace GameServer
 
 				Dictionary<string, object> reply;
 				MethodInfo method;
-				if (!this.handlers[_session.Role].TryGetValue(packetType, out method)) {
+				int forcedState;
+				if (_session.Settings.ForcedStates.TryGetValue(packetType, out forcedState)) {
+					reply = new Dictionary<string, object> { { "state_code", forcedState } };
+				}
+				else if (Maintenance.Intercept(_session, packetType, out reply)) {
+					// Answered (or the connection dropped) as a test's maintenance setting asks.
+				}
+				else if (!this.handlers[_session.Role].TryGetValue(packetType, out method)) {
 					_session.Servers.LogLine(string.Format("[{0}] no handler for packet {1}", _session.Role, packetType));
 					reply = new Dictionary<string, object> {
 						{ "state_code", 2 },

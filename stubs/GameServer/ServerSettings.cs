@@ -22,6 +22,8 @@ namespace GameServer
 
 		public int ResourcePort { get; set; }
 
+		public int ChatPort { get; set; }
+
 		/// <summary>Folder of source assets by logical path; default: Bundles beside the server's assembly.</summary>
 		public string BundlesPath { get; set; } = Path.Combine(AssemblyDirectory(), "Bundles");
 
@@ -50,8 +52,35 @@ namespace GameServer
 		/// <summary>When set, an account created from now on has the beginner tutorial unfinished.</summary>
 		public bool BeginnerTutorialUnfinished { get; set; }
 
+		/// <summary>
+		/// When set, the game server answers every request but 5 (link session) with state 19
+		/// (maintenance).
+		/// </summary>
+		public bool GameMaintenance { get; set; }
+
+		/// <summary>
+		/// When set, the game server pushes packet 8 with state 24 (maintenance reserved) before its
+		/// next reply on each connection: the client stops at its next scene.
+		/// </summary>
+		public bool MaintenanceReserved { get; set; }
+
+		/// <summary>
+		/// When set, the game server pushes packet 8 {game_addr, game_port} (its own address) before
+		/// its next reply on each connection: the client reconnects there at its next scene.
+		/// </summary>
+		public bool RedirectGame { get; set; }
+
+		/// <summary>A packet id the game server answers by closing the connection (the client's 90002); 0: none.</summary>
+		public int DropConnectionOn { get; set; }
+
 		/// <summary>Where the servers report requests and errors; null: nowhere.</summary>
 		public Action<string> Log { get; set; }
+
+		/// <summary>
+		/// Error answers a test asks for: a packet id here is answered with that state code alone,
+		/// without running its handler (a server failure, a maintenance state, ...).
+		/// </summary>
+		public System.Collections.Concurrent.ConcurrentDictionary<int, int> ForcedStates { get; } = new System.Collections.Concurrent.ConcurrentDictionary<int, int>();
 
 		private static string AssemblyDirectory()
 		{

@@ -1,8 +1,9 @@
 // Stand-in for Unity's WWW, AssetBundle, AssetBundleManifest, Caching and Hash128: WWW does a real
 // HTTP GET; a bundle is the stand-in file server's format (a ZIP whose entries are the assets, named
 // with their extension; the manifest bundle holds an "AssetBundleManifest" entry with one
-// "bundle<TAB>hash<TAB>deps" line per bundle); the cache is a folder under the data folder.
-// A ".prefab" entry that is not empty describes its object (Descriptions.cs).
+// "bundle<TAB>hash<TAB>deps" line per bundle; a ".asset" entry of JSON is a ScriptableObject, see
+// ScriptableAssets; a ".prefab" entry that is not empty is prefab data, as in Resources); the cache
+// is a folder under the data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -366,47 +367,57 @@ namespace UnityEngine
 			{
 				return new AssetBundleManifest(Encoding.UTF8.GetString(data)) { name = name };
 			}
-			bool untyped = _type == typeof(Object);
-			if (ext == ".prefab" && data.Length > 0 && (untyped || _type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type)))
+			if (ext == ".asset")
 			{
-				GameObject prefab = Descriptions.BuildPrefab(name, data);
-				return untyped || _type == typeof(GameObject) ? prefab : (Object)prefab.GetComponent(_type);
+				Object scriptable = ScriptableAssets.FromJson(data, name);
+				if (scriptable != null && _type.IsInstanceOfType(scriptable))
+				{
+					return scriptable;
+				}
 			}
-			if (_type == typeof(TextAsset) || (untyped && (textExtensions.Contains(ext) || ext.Length == 0)))
+			if (ext == ".prefab" && data.Length > 0 && (_type == typeof(Object) || _type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type)))
+			{
+				return Resources.Blank(_type == typeof(Object) ? typeof(GameObject) : _type, name, Resources.ReadPrefabData(data));
+			}
+			if (_type == typeof(TextAsset) || (_type == typeof(Object) && (textExtensions.Contains(ext) || ext.Length == 0)))
 			{
 				return new TextAsset(data) { name = name };
 			}
-			if (untyped)
+			if (_type == typeof(Object))
 			{
-				switch (ext)
-				{
-					case ".png":
-					case ".jpg":
-						_type = typeof(Texture2D);
-						break;
-					case ".mat":
-						_type = typeof(Material);
-						break;
-					case ".wav":
-					case ".mp3":
-					case ".ogg":
-						_type = typeof(AudioClip);
-						break;
-					case ".anim":
-						_type = typeof(AnimationClip);
-						break;
-					case ".controller":
-						_type = typeof(RuntimeAnimatorController);
-						break;
-					case ".ttf":
-						_type = typeof(Font);
-						break;
-					default:
-						_type = typeof(GameObject);
-						break;
-				}
+				_type = TypeOfExtension(ext);
 			}
 			return Resources.Blank(_type, name);
+		}
+
+		/// <summary>The engine type of an art file by its extension; anything else is a prefab (GameObject).</summary>
+		internal static Type TypeOfExtension(string _extension)
+		{
+			switch (_extension.ToLowerInvariant())
+			{
+				case ".png":
+				case ".jpg":
+					return typeof(Texture2D);
+				case ".mat":
+					return typeof(Material);
+				case ".wav":
+				case ".mp3":
+				case ".ogg":
+					return typeof(AudioClip);
+				case ".anim":
+					return typeof(AnimationClip);
+				case ".controller":
+					return typeof(RuntimeAnimatorController);
+				case ".ttf":
+					return typeof(Font);
+				default:
+					return typeof(GameObject);
+			}
+		}
+
+		internal static bool IsTextExtension(string _extension)
+		{
+			return textExtensions.Contains(_extension.ToLowerInvariant());
 		}
 
 		public AssetBundleRequest LoadAssetAsync(string _name)

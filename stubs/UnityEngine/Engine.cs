@@ -30,6 +30,9 @@ namespace UnityEngine.StandIn
 		/// <summary>Set by Application.Quit: the host's loop ends.</summary>
 		public static bool QuitRequested { get; internal set; }
 
+		/// <summary>Whether the player is a development build (Debug.isDebugBuild); Reset makes it a release build.</summary>
+		public static bool DebugBuild { get; set; }
+
 		/// <summary>The folder that stands for a Unity build's Resources folders.</summary>
 		public static string ResourcesPath { get; set; }
 
@@ -81,6 +84,15 @@ namespace UnityEngine.StandIn
 		internal static bool IsKeyDown(KeyCode _key)
 		{
 			return pressedKeys.Contains(_key);
+		}
+
+		/// <summary>
+		/// Loads the scenes asked for now, without running a frame (the player runs its
+		/// after-scene-load methods between a scene's Awake and its first Start).
+		/// </summary>
+		public static void LoadPendingScenes()
+		{
+			SceneManagement.SceneManager.ProcessPendingLoads();
 		}
 
 		/// <summary>Runs one frame that advances the clock by the given seconds.</summary>
@@ -147,6 +159,7 @@ namespace UnityEngine.StandIn
 			queuedKeys.Clear();
 			OpenedUrls.Clear();
 			QuitRequested = false;
+			DebugBuild = false;
 			Application.ClearHandlers();
 			Time.ResetClock();
 			Resources.ClearCache();

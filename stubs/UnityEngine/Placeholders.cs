@@ -78,16 +78,58 @@ namespace UnityEngine.StandIn
 		{
 			foreach (FieldInfo field in SerializedFields(_type))
 			{
-				if (IsEngineType(field.DeclaringType) || field.GetValue(_target) != null)
+				if (IsEngineType(field.DeclaringType))
 				{
 					continue;
 				}
-				object value = Blank(field.FieldType, field.Name, _owner, _depth);
+				object current = field.GetValue(_target);
+				if (current != null)
+				{
+					// A sized array of Unity objects (new Image[5]) gets a blank in each empty slot, as
+					// a scene would have filled every element.
+					Array array = current as Array;
+					if (array != null && array.Rank == 1 && typeof(Object).IsAssignableFrom(field.FieldType.GetElementType()))
+					{
+						for (int i = 0; i < array.Length; i++)
+						{
+							if (array.GetValue(i) == null)
+							{
+								array.SetValue(Blank(field.FieldType.GetElementType(), field.Name + i, _owner, _depth), i);
+							}
+						}
+					}
+					continue;
+				}
+				object value = LinkedAncestor(field.FieldType, _target, _owner) ?? Blank(field.FieldType, field.Name, _owner, _depth);
 				if (value != null)
 				{
 					field.SetValue(_target, value);
 				}
 			}
+		}
+
+		/// <summary>
+		/// A scene wires a view's link to the project component that holds it (a list row's
+		/// generator, a panel's scene main) to that object: an empty field of a project component
+		/// type is linked to the nearest such component on the owner or its parents.
+		/// </summary>
+		private static Component LinkedAncestor(Type _type, object _target, GameObject _owner)
+		{
+			if (_owner == null || !typeof(Component).IsAssignableFrom(_type) || IsEngineType(_type))
+			{
+				return null;
+			}
+			for (Transform t = _owner.transform; t != null; t = t.parent)
+			{
+				foreach (Component c in t.gameObject.ComponentList)
+				{
+					if (!Object.IsNull(c) && c != _target && _type.IsInstanceOfType(c))
+					{
+						return c;
+					}
+				}
+			}
+			return null;
 		}
 
 		private static object Blank(Type _type, string _name, GameObject _owner, int _depth)
@@ -106,7 +148,9 @@ namespace UnityEngine.StandIn
 			}
 			if (typeof(Object).IsAssignableFrom(_type))
 			{
-				if (_depth > MAX_DEPTH || (_owner == null && (_type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type))))
+				// The depth bounds the filling of project components; engine objects are leaves and
+				// get a blank at any depth.
+				if ((_depth > MAX_DEPTH && !IsEngineType(_type)) || (_owner == null && (_type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type))))
 				{
 					return null;
 				}
@@ -139,6 +183,50 @@ namespace UnityEngine.StandIn
 				return value;
 			}
 			return null;
+		}
+
+		/// <summary>Sets the component's fields that the prefab's data file names.</summary>
+		internal static void ApplyPrefabData(Component _component, Dictionary<string, object> _data)
+		{
+			object values;
+			if (_data == null || !_data.TryGetValue(_component.GetType().Name, out values) || !(values is Dictionary<string, object>))
+			{
+				return;
+			}
+			foreach (KeyValuePair<string, object> pair in (Dictionary<string, object>)values)
+			{
+				FieldInfo field = SerializedFields(_component.GetType()).FirstOrDefault(f => f.Name == pair.Key);
+				if (field == null)
+				{
+					continue;
+				}
+				Type type = field.FieldType;
+				if (type.IsArray && typeof(Object).IsAssignableFrom(type.GetElementType()))
+				{
+					// The length, or each element's own data (its components' values).
+					List<object> elements = pair.Value as List<object>;
+					Array array = Array.CreateInstance(type.GetElementType(), elements != null ? elements.Count : Convert.ToInt32(pair.Value));
+					for (int i = 0; i < array.Length; i++)
+					{
+						object element = Blank(type.GetElementType(), field.Name + i, _component.gameObject, 1);
+						GameObject elementObject = element is Component ? ((Component)element).gameObject : element as GameObject;
+						if (elements != null && elementObject != null)
+						{
+							elementObject.prefabData = (Dictionary<string, object>)elements[i];
+							foreach (Component c in elementObject.ComponentList.ToArray())
+							{
+								ApplyPrefabData(c, elementObject.prefabData);
+							}
+						}
+						array.SetValue(element, i);
+					}
+					field.SetValue(_component, array);
+				}
+				else
+				{
+					field.SetValue(_component, type.IsEnum ? Enum.ToObject(type, pair.Value) : Convert.ChangeType(pair.Value, type, System.Globalization.CultureInfo.InvariantCulture));
+				}
+			}
 		}
 
 		/// <summary>A blank engine asset (a sprite, material, clip, ...) of the asked type.</summary>
@@ -261,6 +349,7 @@ namespace UnityEngine.StandIn
 			copy.tag = _source.tag;
 			copy.layer = _source.layer;
 			copy.isPlaceholder = _source.isPlaceholder;
+			copy.prefabData = _source.prefabData;
 			_map[_source] = copy;
 			_map[_source.transform] = copy.transform;
 			Transform t = copy.transform;

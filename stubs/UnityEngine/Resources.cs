@@ -1,6 +1,5 @@
 // Stand-in for Unity's Resources, TextAsset and ScriptableObject: text assets are read from the
-// folder the host names; prefabs and other art are blank placeholders (DESIGN.md rule 6), except a
-// prefab file that describes its object (Descriptions.cs).
+// folder the host names; prefabs and other art are blank placeholders (DESIGN.md rule 6).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,21 +45,70 @@ namespace UnityEngine
 		{
 			string file = FindFile(_path);
 			string name = Path.GetFileName(_path);
-			if (file != null && file.EndsWith(".prefab", StringComparison.Ordinal) && new FileInfo(file).Length > 0
-				&& (_type == typeof(Object) || _type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type)))
+			if (file == null)
 			{
-				GameObject prefab = Descriptions.BuildPrefab(name, File.ReadAllBytes(file));
-				return _type == typeof(Object) || _type == typeof(GameObject) ? prefab : (Object)prefab.GetComponent(_type);
+				return Blank(_type, name);
 			}
-			if (file != null && (_type == typeof(Object) || _type == typeof(TextAsset)))
+			string ext = Path.GetExtension(file);
+			if (ext == PREFAB_EXTENSION)
+			{
+				return Blank(_type, name, new FileInfo(file).Length == 0 ? null : ReadPrefabData(file));
+			}
+			if (_type == typeof(TextAsset) || (_type == typeof(Object) && AssetBundle.IsTextExtension(ext)))
 			{
 				return new TextAsset(File.ReadAllBytes(file)) { name = name };
 			}
-			return Blank(_type, name);
+			return Blank(_type == typeof(Object) ? AssetBundle.TypeOfExtension(ext) : _type, name);
+		}
+
+		/// <summary>
+		/// Text assets and art files (an empty file whose extension gives the engine type) are read
+		/// from the Resources folder. A prefab's data file: JSON { "ComponentClass": { "field": value } } giving the values a
+		/// prefab would hold where a blank is not enough (for a field that is an array of engine
+		/// objects, the value is its length, or a list of each element's own data of the same form).
+		/// A ".prefab" entry of an asset bundle is read the same way.
+		/// </summary>
+		private const string PREFAB_EXTENSION = ".prefab";
+
+		private static Dictionary<string, object> ReadPrefabData(string _file)
+		{
+			return ReadPrefabData(File.ReadAllBytes(_file));
+		}
+
+		internal static Dictionary<string, object> ReadPrefabData(byte[] _json)
+		{
+			using (System.Text.Json.JsonDocument document = System.Text.Json.JsonDocument.Parse(_json))
+			{
+				return PrefabData(document.RootElement);
+			}
+		}
+
+		private static Dictionary<string, object> PrefabData(System.Text.Json.JsonElement _element)
+		{
+			Dictionary<string, object> data = new Dictionary<string, object>();
+			foreach (System.Text.Json.JsonProperty component in _element.EnumerateObject())
+			{
+				Dictionary<string, object> fields = new Dictionary<string, object>();
+				foreach (System.Text.Json.JsonProperty field in component.Value.EnumerateObject())
+				{
+					System.Text.Json.JsonElement v = field.Value;
+					fields[field.Name] = v.ValueKind == System.Text.Json.JsonValueKind.Number ? (object)v.GetDouble()
+						: v.ValueKind == System.Text.Json.JsonValueKind.String ? (object)v.GetString()
+						: v.ValueKind == System.Text.Json.JsonValueKind.Array ? (object)v.EnumerateArray().Select(e => (object)PrefabData(e)).ToList()
+						: (object)(v.ValueKind == System.Text.Json.JsonValueKind.True);
+				}
+				data[component.Name] = fields;
+			}
+			return data;
 		}
 
 		/// <summary>A blank asset of the asked type: a prefab for GameObjects and components (untyped loads are prefabs).</summary>
 		internal static Object Blank(Type _type, string _name)
+		{
+			return Blank(_type, _name, null);
+		}
+
+		internal static Object Blank(Type _type, string _name, Dictionary<string, object> _prefabData)
 		{
 			if (_type == typeof(TextAsset))
 			{
@@ -70,6 +118,7 @@ namespace UnityEngine
 			{
 				GameObject prefab = new GameObject(_name, true);
 				prefab.isPlaceholder = true;
+				prefab.prefabData = _prefabData;
 				if (_type == typeof(Object) || _type == typeof(GameObject))
 				{
 					return prefab;
