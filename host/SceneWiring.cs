@@ -53,10 +53,21 @@ namespace Host
 			row.gameObject.AddComponent<SUAddItemUIView>();
 		}
 
-		/// <summary>The gacha screen: its view sits on the UIRoot object, where the main reaches it (IUIViewGacha).</summary>
+		/// <summary>
+		/// The gacha screen: its view sits on the UIRoot object, where the main reaches it
+		/// (IUIViewGacha); the result cut-scene's shock waves are one particle system per rarity.
+		/// </summary>
 		private static void WireGacha(Component _main)
 		{
-			GameObject.Find("UIRoot").AddComponent<GachaUIView>();
+			GachaUIView view = GameObject.Find("UIRoot").AddComponent<GachaUIView>();
+			List<ParticleSystem> shockWaves = new List<ParticleSystem>();
+			for (int rarity = 1; rarity <= 3; rarity++)
+			{
+				GameObject shockWave = new GameObject("ShockWave" + rarity);
+				shockWave.transform.SetParent(view.transform, false);
+				shockWaves.Add(shockWave.AddComponent<ParticleSystem>());
+			}
+			Set(view, "ShockWaveParticles", shockWaves);
 		}
 
 		/// <summary>The shop screen: the merchant tab list's row, a ShopTabUIView (the engine links it to the list and the screen).</summary>

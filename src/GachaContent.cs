@@ -520,7 +520,7 @@ namespace Saga
                 characterActor.view.gameObject.SetLayerRecursively(LayerMask.NameToLayer("UI"));
             }
 
-            var data = GameManager.Instance.charactersHolder.Get(charaMaster["character_id"].AsInt);
+            var data = GameManager.Instance.charactersHolder.Get(charaMaster["character_id"].AsInt, false);
             if (limitText != null){
                 limitText.text = Skill.GetSkillName(data.ultimeteSkillId);
                 GetSkillIcon(limitIconEmitter, data.ultimeteSkillId);

@@ -87,6 +87,14 @@ namespace UnityEngine
 
 		public Transform GetChild(int _index)
 		{
+			// A blank placeholder answers a blank child where its missing art would have one, as Find does.
+			if (this.gameObject.isPlaceholder && _index >= this.Children.Count)
+			{
+				for (int i = this.Children.Count; i <= _index; i++)
+				{
+					Placeholders.BlankChildAtPath(this, this.name + "_child" + i);
+				}
+			}
 			if (_index < 0 || _index >= this.Children.Count)
 			{
 				throw new UnityException("Transform child out of bounds");
