@@ -126,10 +126,11 @@ namespace UnityEngine.StandIn
 					c.destroyed = true;
 				}
 			}
+			// By reference: the transform is marked destroyed already, and a destroyed object equals no other.
 			Transform parent = _go.transform.parent;
 			if (parent != null)
 			{
-				parent.Children.Remove(_go.transform);
+				parent.Children.RemoveAll(t => ReferenceEquals(t, _go.transform));
 			}
 			foreach (GameObject go in all)
 			{

@@ -1,0 +1,153 @@
+using System;
+using System.Linq;
+using GameServer;
+using Saga;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The gacha screen: its categories (J077), a draw and its errors (J078), the legal notice (J079).</summary>
+	public class GachaTests
+	{
+		[Fact]
+		public void TheGachaScreenShowsTheCategoriesAndGachasOfTheServer()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenGacha();
+
+				Assert.Equal(new[] { 1, 2 }, game.GachaMenus().Keys.Select(m => m.categoryId).OrderBy(id => id));
+				Assert.True(game.ScreenShows("Summon x10"));
+				Assert.True(game.ScreenShows("450"));
+				Assert.True(game.ScreenShows("7 days left"));
+			}
+		}
+
+		[Fact]
+		public void ADrawSpendsTheGemsAndGivesWhatWasDrawn()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenGacha();
+				int characters = game.ServerPlayer().Characters.Count;
+				int souls = game.ServerPlayer().Items.Where(i => i.Key >= 4000000).Sum(i => i.Value);
+
+				game.Tap("Summon x1");
+				game.SkipToResults();
+
+				Assert.Equal(1, ((UnityEngine.Transform)E.Field(game.Player.Find<GachaUIView>(), "gachaInputPanel")).Find("ItemGrid").childCount);
+				Assert.Equal(0, game.ServerGems());
+				Assert.Equal(0, GameManager.GetPlayer().gem);
+				Assert.True(game.ServerPlayer().Characters.Count > characters || game.ServerPlayer().Items.Where(i => i.Key >= 4000000).Sum(i => i.Value) > souls);
+				game.Player.Call("GachaUIView.FinishGachaEffect");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Summon x1")));
+			}
+		}
+	
+		[Fact]
+		public void AFreeRollCostsNothingAndTheRetryPaysTheMana()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenGacha();
+				game.SelectGachaCategory(2);
+				Assert.True(game.ScreenShows("Free!"));
+
+				game.Tap("Summon x1");
+				Assert.True(game.ScreenShows("Use your free summon?"));
+				game.Player.Call("ConfirmUseResourceUIView.OnOk");
+				game.SkipToResults();
+				Assert.Equal(3000, game.ServerPlayer().Mana);
+				int equipment = game.ServerPlayer().Equipments.Count;
+				int items = game.ServerPlayer().Items.Values.Sum();
+
+				game.Player.Call("GachaUIView.RetryGachaEffect");
+				Assert.True(game.ScreenShows("Use mana to summon?"));
+				game.Player.Call("ConfirmUseResourceUIView.OnOk");
+				game.SkipToResults();
+
+				Assert.Equal(2000, game.ServerPlayer().Mana);
+				Assert.Equal(2000, GameManager.GetPlayer().mana);
+				Assert.Equal(equipment + items + 1, game.ServerPlayer().Equipments.Count + game.ServerPlayer().Items.Values.Sum());
+				game.Player.Call("GachaUIView.FinishGachaEffect");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("1,000")));
+			}
+		}
+
+		[Fact]
+		public void ADrawWithoutEnoughGemsOffersTheGemShop()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenGacha();
+
+				game.Tap("Summon x10");
+				Assert.True(game.ScreenShows("Buy"));
+				game.Player.Call("UIRecommend.OnOk");
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<GemShopPopup>() != null));
+
+				Assert.Equal(50, game.ServerGems());
+			}
+		}
+
+		[Fact]
+		public void ADrawOfAnEndedOrClosedGachaSaysSoAndReloadsTheScreen()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenGacha();
+				GachaCatalog catalog = GachaCatalog.Of(game.Servers.World);
+				catalog.FindCategory(1).Gachas[0].GachaId = 1003;
+
+				game.Tap("Summon x1");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("This summon has ended.")));
+				game.Tap("OK");
+				game.WaitFor(SceneManager.SceneId.GACHA);
+
+				game.SelectGachaCategory(2);
+				catalog.FindCategory(2).CloseAt = DateTime.UtcNow.AddSeconds(-1);
+				game.Tap("Summon x1");
+				game.Player.Call("ConfirmUseResourceUIView.OnOk");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("This summon is not open now.")));
+				game.Tap("OK");
+				game.WaitFor(SceneManager.SceneId.GACHA);
+
+				Assert.Equal(new[] { 1 }, game.GachaMenus().Keys.Select(m => m.categoryId));
+				Assert.Equal(3000, game.ServerPlayer().Mana);
+				Assert.Equal(50, game.ServerGems());
+			}
+		}
+
+		[Fact]
+		public void AnEquipmentDrawWithAFullBoxLeadsToTheBlacksmith()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenGacha();
+				game.ServerPlayer().EquipmentMax = game.ServerPlayer().Equipments.Count;
+				game.SelectGachaCategory(2);
+
+				game.Tap("Summon x1");
+				game.Player.Call("ConfirmUseResourceUIView.OnOk");
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<MessageBox>() != null && game.ScreenShows("OK")));
+				game.Tap("OK");
+
+				game.WaitFor(SceneManager.SceneId.BLACKSMITH);
+				Assert.Equal(0, game.ServerPlayer().GachaCounters.Values.Sum(c => c.FreeUsed));
+			}
+		}
+
+		[Fact]
+		public void TheLegalNoticeShows()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenGacha();
+
+				game.Player.Call("GachaMain.ShowTokushoho");
+
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Seller information")));
+			}
+		}
+	}
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using GameServer;
+using Saga;
+
+namespace Tests
+{
+	/// <summary>Helpers of the gacha, shop and gem shop tests.</summary>
+	public static class E
+	{
+		/// <summary>Logs in and opens the gacha screen from the side menu, once its first category shows.</summary>
+		public static void OpenGacha(this Game _game)
+		{
+			_game.LogInToHome();
+			_game.OpenFromMenu("PressToSummon", SceneManager.SceneId.GACHA);
+			_game.Player.RunUntil(() => _game.ScreenShows("Summon x1"));
+		}
+
+		/// <summary>The gacha screen's categories as its view holds them (menu tabs).</summary>
+		public static Dictionary<GachaModel, GachaMenu> GachaMenus(this Game _game)
+		{
+			return (Dictionary<GachaModel, GachaMenu>)Field(_game.Player.Find<GachaUIView>(), "gachaMenusDict");
+		}
+
+		/// <summary>Taps the menu tab of a gacha category and waits for its contents.</summary>
+		public static void SelectGachaCategory(this Game _game, int _categoryId)
+		{
+			GachaMenu menu = _game.GachaMenus().Single(m => m.Key.categoryId == _categoryId).Value;
+			menu.GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+			_game.Player.RunUntil(() => Field(_game.Player.Find<GachaUIView>(), "currentContentInitializeCorutine") == null);
+			_game.Player.RunFor(0.5f);
+		}
+
+		/// <summary>
+		/// Taps the draw's cut-scene until it goes on to the results (as a player taps while it
+		/// waits), and waits until the given number of results show.
+		/// </summary>
+		public static void SkipToResults(this Game _game, int _results = 1)
+		{
+			GachaUIView view = _game.Player.Find<GachaUIView>();
+			UnityEngine.Transform grid = ((UnityEngine.Transform)Field(view, "gachaInputPanel")).Find("ItemGrid");
+			_game.Player.RunUntil(() => Field(view, "currentCutSceneIndex").ToString() == "WAIT");
+			_game.Player.RunUntil(() =>
+			{
+				view.SkipGachaEffect();
+				return Field(view, "currentCutSceneIndex").ToString() != "WAIT";
+			});
+			_game.Player.RunUntil(() => grid.childCount == _results);
+			_game.Player.RunFor(0.5f);
+		}
+
+		/// <summary>The value of a component's field (scene wiring the code keeps private).</summary>
+		public static object Field(object _target, string _name)
+		{
+			for (Type t = _target.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo field = t.GetField(_name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (field != null)
+				{
+					return field.GetValue(_target);
+				}
+			}
+			throw new MissingFieldException(_target.GetType().FullName, _name);
+		}
+
+		/// <summary>The gems the server holds for the player (free and paid).</summary>
+		public static int ServerGems(this Game _game)
+		{
+			GameServer.Player player = _game.ServerPlayer();
+			return player.GemFree + player.GemPaid;
+		}
+	}
+}
