@@ -162,6 +162,7 @@ namespace UnityEngine.StandIn
 			DebugBuild = false;
 			Application.ClearHandlers();
 			Time.ResetClock();
+			QualitySettings.ResetLevel();
 			Resources.ClearCache();
 			SceneManagement.SceneManager.ResetScenes();
 			PlayerPrefs.Load();

@@ -1,4 +1,4 @@
-// Stands in for the game server's HOME screen checks: banners, login bonus, missions, present box,
+// Stands in for the game server's HOME screen checks: banners, login bonus, present box,
 // news, lending and arena notices.
 using System;
 using System.Collections.Generic;
@@ -95,13 +95,6 @@ namespace GameServer
 			return reply;
 		}
 
-		/// <summary>2602 {} -> {clear_achievement_ids: native list}</summary>
-		[Packet(2602)]
-		private static Dictionary<string, object> ClearedMissions(Session _session, Dictionary<string, object> _request)
-		{
-			return new Dictionary<string, object> { { "clear_achievement_ids", new List<object>() } };
-		}
-
 		/// <summary>210 {} -> the free stamina check</summary>
 		[Packet(210)]
 		private static Dictionary<string, object> FreeStamina(Session _session, Dictionary<string, object> _request)
@@ -156,9 +149,9 @@ namespace GameServer
 
 		/// <summary>
 		/// 1502 {inbox_id} -> {received: JSON array of the present, converted: [], player}; the
-		/// present leaves the box and its content is given. State 2 for a present not in the box;
-		/// 209 / 204 (or another area's limit code) when the content would pass a limit (the present
-		/// stays).
+		/// present leaves the box and its content is given. State 2 for a present not in the box or
+		/// a content that cannot be given; 209 (gems), 204 (stamina), 219 (equipment box) when the
+		/// content would pass a limit (the present stays).
 		/// </summary>
 		[Packet(1502)]
 		private static Dictionary<string, object> InboxGet(Session _session, Dictionary<string, object> _request)
