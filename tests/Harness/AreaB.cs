@@ -33,12 +33,6 @@ namespace Tests
 			return settings;
 		}
 
-		/// <summary>The logged-in player as the server holds it.</summary>
-		public static GameServer.Player ServerPlayer(this Game _game)
-		{
-			return _game.Servers.World.Accounts.Single().Player;
-		}
-
 		/// <summary>From HOME through the side menu to a scene, once it is up.</summary>
 		public static void OpenFromMenu(this Game _game, string _menuMethod, SceneManager.SceneId _scene)
 		{

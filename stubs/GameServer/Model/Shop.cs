@@ -184,7 +184,7 @@ namespace GameServer
 		/// <summary>The current line-up of each shop visited, by shop id.</summary>
 		public Dictionary<int, ShopLineup> ShopLineups { get; } = new Dictionary<int, ShopLineup>();
 
-		/// <summary>The medals a new player starts with (friend points, soul medals), through the token model.</summary>
+		/// <summary>The medals a new player starts with (friend points), through the token model.</summary>
 		[NewPlayer]
 		private static void SetUpShopTokens(World _world, Player _player)
 		{
