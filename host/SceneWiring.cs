@@ -1,6 +1,7 @@
-// Stands in for the scene files of the debug scenes: the links between a scene's objects that the
-// code reads and a blank placeholder cannot give (a list of pages, a list row that points back at
-// the scene's main behaviour). Everything else in these scenes is the engine's blank wiring.
+// Stands in for the scene files of the debug scenes and of some game scenes: the links between a
+// scene's objects that the code reads and a blank placeholder cannot give (a list of pages, a list
+// row that points back at the scene's main behaviour, the view the main reaches on a named object).
+// Everything else in these scenes is the engine's blank wiring.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -14,6 +15,8 @@ namespace Host
 		private static readonly Dictionary<string, Action<Component>> wirings = new Dictionary<string, Action<Component>>
 		{
 			{ "SuperUser", WireSuperUser },
+			{ "Gacha", WireGacha },
+			{ "Shop", WireShop },
 			{ "_CreateAnimation", WireCreateAnimation },
 			{ "TestBattle", WireTestBattle },
 		};
@@ -59,6 +62,33 @@ namespace Host
 			// to the screen that holds the list.
 			row.gameObject.SetActive(false);
 			row.gameObject.AddComponent<SUAddItemUIView>();
+		}
+
+		/// <summary>
+		/// The gacha screen: its view sits on the UIRoot object, where the main reaches it
+		/// (IUIViewGacha); the result cut-scene's shock waves are one particle system per rarity.
+		/// </summary>
+		private static void WireGacha(Component _main)
+		{
+			GachaUIView view = GameObject.Find("UIRoot").AddComponent<GachaUIView>();
+			List<ParticleSystem> shockWaves = new List<ParticleSystem>();
+			for (int rarity = 1; rarity <= 3; rarity++)
+			{
+				GameObject shockWave = new GameObject("ShockWave" + rarity);
+				shockWave.transform.SetParent(view.transform, false);
+				shockWaves.Add(shockWave.AddComponent<ParticleSystem>());
+			}
+			Set(view, "ShockWaveParticles", shockWaves);
+		}
+
+		/// <summary>The shop screen: the merchant tab list's row, a ShopTabUIView (the engine links it to the list and the screen).</summary>
+		private static void WireShop(Component _main)
+		{
+			ShopListGenerator generator = (ShopListGenerator)Get(_main, "generator");
+			InfiniteScroll tabList = (InfiniteScroll)Get(generator, "infiniteScroll");
+			RectTransform row = (RectTransform)Get(tabList, "itemPrototype");
+			row.gameObject.SetActive(false);
+			row.gameObject.AddComponent<ShopTabUIView>();
 		}
 
 		/// <summary>

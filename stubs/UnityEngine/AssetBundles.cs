@@ -2,7 +2,8 @@
 // HTTP GET; a bundle is the stand-in file server's format (a ZIP whose entries are the assets, named
 // with their extension; the manifest bundle holds an "AssetBundleManifest" entry with one
 // "bundle<TAB>hash<TAB>deps" line per bundle; a ".asset" entry of JSON is a ScriptableObject, see
-// ScriptableAssets); the cache is a folder under the data folder.
+// ScriptableAssets; a ".prefab" entry that is not empty is prefab data, as in Resources); the cache
+// is a folder under the data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -373,6 +374,10 @@ namespace UnityEngine
 				{
 					return scriptable;
 				}
+			}
+			if (ext == ".prefab" && data.Length > 0 && (_type == typeof(Object) || _type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type)))
+			{
+				return Resources.Blank(_type == typeof(Object) ? typeof(GameObject) : _type, name, Resources.ReadPrefabData(data));
 			}
 			if (_type == typeof(TextAsset) || (_type == typeof(Object) && (textExtensions.Contains(ext) || ext.Length == 0)))
 			{

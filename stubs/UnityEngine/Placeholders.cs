@@ -217,10 +217,22 @@ namespace UnityEngine.StandIn
 				Type type = field.FieldType;
 				if (type.IsArray && typeof(Object).IsAssignableFrom(type.GetElementType()))
 				{
-					Array array = Array.CreateInstance(type.GetElementType(), Convert.ToInt32(pair.Value));
+					// The length, or each element's own data (its components' values).
+					List<object> elements = pair.Value as List<object>;
+					Array array = Array.CreateInstance(type.GetElementType(), elements != null ? elements.Count : Convert.ToInt32(pair.Value));
 					for (int i = 0; i < array.Length; i++)
 					{
-						array.SetValue(Blank(type.GetElementType(), field.Name + i, _component.gameObject, 1), i);
+						object element = Blank(type.GetElementType(), field.Name + i, _component.gameObject, 1);
+						GameObject elementObject = element is Component ? ((Component)element).gameObject : element as GameObject;
+						if (elements != null && elementObject != null)
+						{
+							elementObject.prefabData = (Dictionary<string, object>)elements[i];
+							foreach (Component c in elementObject.ComponentList.ToArray())
+							{
+								ApplyPrefabData(c, elementObject.prefabData);
+							}
+						}
+						array.SetValue(element, i);
 					}
 					field.SetValue(_component, array);
 				}

@@ -65,27 +65,39 @@ namespace UnityEngine
 		/// Text assets and art files (an empty file whose extension gives the engine type) are read
 		/// from the Resources folder. A prefab's data file: JSON { "ComponentClass": { "field": value } } giving the values a
 		/// prefab would hold where a blank is not enough (for a field that is an array of engine
-		/// objects, the value is its length).
+		/// objects, the value is its length, or a list of each element's own data of the same form).
+		/// A ".prefab" entry of an asset bundle is read the same way.
 		/// </summary>
 		private const string PREFAB_EXTENSION = ".prefab";
 
 		private static Dictionary<string, object> ReadPrefabData(string _file)
 		{
-			Dictionary<string, object> data = new Dictionary<string, object>();
-			using (System.Text.Json.JsonDocument document = System.Text.Json.JsonDocument.Parse(File.ReadAllText(_file)))
+			return ReadPrefabData(File.ReadAllBytes(_file));
+		}
+
+		internal static Dictionary<string, object> ReadPrefabData(byte[] _json)
+		{
+			using (System.Text.Json.JsonDocument document = System.Text.Json.JsonDocument.Parse(_json))
 			{
-				foreach (System.Text.Json.JsonProperty component in document.RootElement.EnumerateObject())
+				return PrefabData(document.RootElement);
+			}
+		}
+
+		private static Dictionary<string, object> PrefabData(System.Text.Json.JsonElement _element)
+		{
+			Dictionary<string, object> data = new Dictionary<string, object>();
+			foreach (System.Text.Json.JsonProperty component in _element.EnumerateObject())
+			{
+				Dictionary<string, object> fields = new Dictionary<string, object>();
+				foreach (System.Text.Json.JsonProperty field in component.Value.EnumerateObject())
 				{
-					Dictionary<string, object> fields = new Dictionary<string, object>();
-					foreach (System.Text.Json.JsonProperty field in component.Value.EnumerateObject())
-					{
-						System.Text.Json.JsonElement v = field.Value;
-						fields[field.Name] = v.ValueKind == System.Text.Json.JsonValueKind.Number ? (object)v.GetDouble()
-							: v.ValueKind == System.Text.Json.JsonValueKind.String ? (object)v.GetString()
-							: (object)(v.ValueKind == System.Text.Json.JsonValueKind.True);
-					}
-					data[component.Name] = fields;
+					System.Text.Json.JsonElement v = field.Value;
+					fields[field.Name] = v.ValueKind == System.Text.Json.JsonValueKind.Number ? (object)v.GetDouble()
+						: v.ValueKind == System.Text.Json.JsonValueKind.String ? (object)v.GetString()
+						: v.ValueKind == System.Text.Json.JsonValueKind.Array ? (object)v.EnumerateArray().Select(e => (object)PrefabData(e)).ToList()
+						: (object)(v.ValueKind == System.Text.Json.JsonValueKind.True);
 				}
+				data[component.Name] = fields;
 			}
 			return data;
 		}
@@ -96,7 +108,7 @@ namespace UnityEngine
 			return Blank(_type, _name, null);
 		}
 
-		private static Object Blank(Type _type, string _name, Dictionary<string, object> _prefabData)
+		internal static Object Blank(Type _type, string _name, Dictionary<string, object> _prefabData)
 		{
 			if (_type == typeof(TextAsset))
 			{
