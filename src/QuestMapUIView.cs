@@ -186,14 +186,23 @@ namespace Saga
 				{
 					button = icon.gameObject.AddComponent<Button>();
 				}
-				QuestMap.QuestInformation selected = information;
-				button.onClick.AddListener(() => this.OnTapQuest(selected));
+				int questId = information.questId;
+				button.onClick.AddListener(() => this.OnTapQuest(questId));
 				this.icons.Add(icon);
 			}
 		}
 
-		private void OnTapQuest(QuestMap.QuestInformation _information)
+		/// <summary>
+		/// The icon of quest _questId on this page was tapped.
+		/// </summary>
+		public void OnTapQuest(int _questId)
 		{
+			QuestMap questMap = this.questMaps != null ? this.questMaps.Get(this.chapterId) : null;
+			QuestMap.QuestInformation _information = questMap != null ? questMap.GetQuestInformation(_questId) : null;
+			if (_information == null)
+			{
+				return;
+			}
 			// Quests not reached yet cannot be opened.
 			if (!_information.open && !_information.isClear && !_information.current)
 			{

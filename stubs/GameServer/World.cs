@@ -147,6 +147,9 @@ namespace GameServer
 		public string TimeZone { get; set; }
 
 		public Player Player { get; set; }
+
+		/// <summary>The RC4 key of the account's last login (102): the game server's encrypted payloads use it.</summary>
+		public byte[] SharedKey { get; set; }
 	}
 
 	/// <summary>

@@ -82,12 +82,36 @@ namespace UnityEngine.StandIn
 				{
 					continue;
 				}
-				object value = Blank(field.FieldType, field.Name, _owner, _depth);
+				object value = LinkedAncestor(field.FieldType, _target, _owner) ?? Blank(field.FieldType, field.Name, _owner, _depth);
 				if (value != null)
 				{
 					field.SetValue(_target, value);
 				}
 			}
+		}
+
+		/// <summary>
+		/// A scene wires a view's link to the project component that holds it (a list row's
+		/// generator, a panel's scene main) to that object: an empty field of a project component
+		/// type is linked to the nearest such component on the owner or its parents.
+		/// </summary>
+		private static Component LinkedAncestor(Type _type, object _target, GameObject _owner)
+		{
+			if (_owner == null || !typeof(Component).IsAssignableFrom(_type) || IsEngineType(_type))
+			{
+				return null;
+			}
+			for (Transform t = _owner.transform; t != null; t = t.parent)
+			{
+				foreach (Component c in t.gameObject.ComponentList)
+				{
+					if (!Object.IsNull(c) && c != _target && _type.IsInstanceOfType(c))
+					{
+						return c;
+					}
+				}
+			}
+			return null;
 		}
 
 		private static object Blank(Type _type, string _name, GameObject _owner, int _depth)

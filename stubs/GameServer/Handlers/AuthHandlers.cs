@@ -96,6 +96,7 @@ namespace GameServer
 				account = _session.World.CreateAccount(timeZone, settings.BeginnerTutorialUnfinished);
 			}
 			_session.Account = account;
+			account.SharedKey = _session.SharedKey;
 
 			string encAccountId = Cipher.Rc4EncryptToBase64(_session.SharedKey, account.AccountId);
 			_session.World.AddLinkToken(encAccountId, account);

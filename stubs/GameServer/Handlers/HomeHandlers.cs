@@ -27,13 +27,6 @@ namespace GameServer
 			return new Dictionary<string, object> { { "clear_achievement_ids", new List<object>() } };
 		}
 
-		/// <summary>210 {} -> the free stamina check</summary>
-		[Packet(210)]
-		private static Dictionary<string, object> FreeStamina(Session _session, Dictionary<string, object> _request)
-		{
-			return new Dictionary<string, object>();
-		}
-
 		/// <summary>1307 {} -> {is_notice: 1 when lending rewards wait}</summary>
 		[Packet(1307)]
 		private static Dictionary<string, object> RentalRewardNotice(Session _session, Dictionary<string, object> _request)
