@@ -33,12 +33,12 @@ namespace Saga
 			"Additional/Effects/Battle/UltimateBurst/Prefab/EF_Burst",
 		};
 
+		/// <summary>
+		/// The battle's controller; the scene wires its UI view and world view, which this main
+		/// uses too.
+		/// </summary>
 		[SerializeField]
 		private BattleController battleController;
-		[SerializeField]
-		private BattleUIView uiView;
-		[SerializeField]
-		private BattleWorldView worldView;
 
 		/// <summary>
 		/// The process of the running battle: it talks to the server and decides where the scene
@@ -103,6 +103,9 @@ namespace Saga
 			}
 
 			LoadingManager.Instance.ShowLoading(0f);
+			// The scene leaves the result view to the UI view, which finds and sets it up when the
+			// battle ends.
+			this.battleController.uiView.resultView = null;
 
 			// Without scene data (the scene was opened on its own) the debug battle runs.
 			Dictionary<string, object> sceneData = SceneManager.Instance.LoadSceneData(SceneManager.SceneId.QUEST_BATTLE) as Dictionary<string, object>;
@@ -135,15 +138,13 @@ namespace Saga
 			yield return this.StartCoroutine(this.CreateActors(model));
 
 			// バトルコントローラ
-			this.worldView.model = model;
-			this.uiView.model = model;
+			this.battleController.worldView.model = model;
+			this.battleController.uiView.model = model;
 			this.battleController.model = model;
 			this.battleController.questBattleScene = this;
-			this.battleController.uiView = this.uiView;
-			this.battleController.worldView = this.worldView;
 			this.battleController.cameraController = this.CreateCameraController(model.BattleId);
 			this.battleController.cameraController.Init(model);
-			yield return this.StartCoroutine(this.uiView.Init());
+			yield return this.StartCoroutine(this.battleController.uiView.Init());
 
 			switch (model.BattleId)
 			{
@@ -253,7 +254,7 @@ namespace Saga
 				yield return null;
 			}
 
-			this.worldView.CreateField(stage);
+			this.battleController.worldView.CreateField(stage);
 		}
 
 		/// <summary>
@@ -347,8 +348,21 @@ namespace Saga
 
 			effectPaths.RemoveAll((string _path) => string.IsNullOrEmpty(_path));
 			yield return this.StartCoroutine(Singleton<EffectManager>.Instance.PreloadAssetBundles(effectPaths.ToArray()));
-			Singleton<ResourceManager>.Instance.GetAssetBundle(BattleConst.AILMENT_ICON_PATH, AssetType.SPRITESHEET, false, null);
-			Singleton<ResourceManager>.Instance.GetAssetBundle(BattleConst.ULTIMATE_ICON_PATH, AssetType.SPRITESHEET, false, null);
+
+			// The battle views read these sheets as soon as they are built.
+			isLoaded = false;
+			Singleton<ResourceManager>.Instance.GetAssetBundle(new Dictionary<string, AssetType>
+			{
+				{ BattleConst.AILMENT_ICON_PATH, AssetType.SPRITESHEET },
+				{ BattleConst.ULTIMATE_ICON_PATH, AssetType.SPRITESHEET },
+			}, false, delegate(string[] _paths)
+			{
+				isLoaded = true;
+			});
+			while (!isLoaded)
+			{
+				yield return null;
+			}
 		}
 
 		private void AddSkillEffectPaths(Character _character, List<string> _effectPaths)

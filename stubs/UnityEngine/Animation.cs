@@ -1,5 +1,8 @@
 // Stand-in for Unity's Animator and legacy Animation: they hold parameters and the current state;
-// a state finishes on the next frame (normalizedTime reaches 1), nothing is animated.
+// a state finishes on the next frame (normalizedTime reaches 1), nothing is animated. Where the
+// game's logic rests on an animator controller (its animation events, state behaviours and
+// transitions), the controller is described in the Resources folder (AnimatorStateMachine) and
+// runs on the engine clock.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,6 +30,9 @@ namespace UnityEngine
 	public class RuntimeAnimatorController : Object
 	{
 		public AnimationClip[] animationClips = new AnimationClip[0];
+
+		/// <summary>The states the controller's asset describes; null for a blank controller.</summary>
+		internal StandIn.AnimatorStateMachine stateMachine;
 	}
 
 	public class AnimatorOverrideController : RuntimeAnimatorController
@@ -47,19 +53,22 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		internal string stateName;
+		internal string statePath;
 		internal float time;
+		internal float stateLength;
+		internal bool stateLoop;
 
-		public int fullPathHash { get { return Animator.StringToHash("Base Layer." + this.stateName); } }
+		public int fullPathHash { get { return Animator.StringToHash("Base Layer." + (this.statePath ?? this.stateName)); } }
 		public int shortNameHash { get { return Animator.StringToHash(this.stateName ?? string.Empty); } }
 		public int nameHash { get { return this.fullPathHash; } }
 		public float normalizedTime { get { return this.time; } }
-		public float length { get { return 1f; } }
-		public bool loop { get { return false; } }
+		public float length { get { return this.stateLength > 0f ? this.stateLength : 1f; } }
+		public bool loop { get { return this.stateLoop; } }
 		public float speed { get { return 1f; } }
 
 		public bool IsName(string _name)
 		{
-			return _name == this.stateName || _name == "Base Layer." + this.stateName;
+			return _name == this.stateName || _name == "Base Layer." + this.stateName || (this.statePath != null && (_name == this.statePath || _name == "Base Layer." + this.statePath));
 		}
 
 		public bool IsTag(string _tag)
@@ -139,6 +148,35 @@ namespace UnityEngine
 			return (int)~crc;
 		}
 
+		/// <summary>The running states of a controller with a state machine; null for a blank one.</summary>
+		private StandIn.AnimatorPlayer player;
+
+		internal StandIn.AnimatorPlayer Player
+		{
+			get
+			{
+				StandIn.AnimatorStateMachine machine = this.runtimeAnimatorController != null ? this.runtimeAnimatorController.stateMachine : null;
+				if (machine == null && this.gameObject != null)
+				{
+					// A blank controller: the controller that objects with this object's view use, if one is described.
+					machine = StandIn.AnimatorStateMachine.ForObject(this.gameObject);
+					if (machine != null)
+					{
+						this.runtimeAnimatorController = new RuntimeAnimatorController { name = machine.Name, stateMachine = machine, animationClips = machine.Clips() };
+					}
+				}
+				if (machine == null)
+				{
+					this.player = null;
+				}
+				else if (this.player == null || this.player.Machine != machine)
+				{
+					this.player = new StandIn.AnimatorPlayer(this, machine);
+				}
+				return this.player;
+			}
+		}
+
 		private void Enter(string _state)
 		{
 			this.state = _state;
@@ -147,16 +185,21 @@ namespace UnityEngine
 
 		public void Play(string _stateName)
 		{
-			this.Enter(_stateName);
+			this.Play(_stateName, 0, 0f);
 		}
 
 		public void Play(string _stateName, int _layer)
 		{
-			this.Enter(_stateName);
+			this.Play(_stateName, _layer, 0f);
 		}
 
 		public void Play(string _stateName, int _layer, float _normalizedTime)
 		{
+			if (this.Player != null)
+			{
+				this.Player.Play(_stateName, _normalizedTime);
+				return;
+			}
 			this.Enter(_stateName);
 		}
 
@@ -172,21 +215,31 @@ namespace UnityEngine
 
 		public void CrossFade(string _stateName, float _transitionDuration)
 		{
-			this.Enter(_stateName);
+			this.Play(_stateName);
 		}
 
 		public void CrossFade(string _stateName, float _transitionDuration, int _layer)
 		{
-			this.Enter(_stateName);
+			this.Play(_stateName, _layer);
 		}
 
 		public void Rebind()
 		{
+			if (this.Player != null)
+			{
+				this.Player.Play(this.Player.Machine.DefaultState, 0f);
+				return;
+			}
 			this.Enter("Entry");
 		}
 
+		/// <summary>Advances the controller's states by _deltaTime (the engine does it each frame).</summary>
 		public void Update(float _deltaTime)
 		{
+			if (this.Player != null)
+			{
+				this.Player.Tick(_deltaTime * this.speed);
+			}
 		}
 
 		public void StartPlayback()
@@ -204,6 +257,10 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int _layerIndex)
 		{
+			if (this.Player != null)
+			{
+				return this.Player.StateInfo();
+			}
 			return new AnimatorStateInfo { stateName = this.state, time = Math.Max(0, Time.frameCount - this.stateFrame) };
 		}
 
@@ -214,18 +271,28 @@ namespace UnityEngine
 
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int _layerIndex)
 		{
+			if (this.Player != null)
+			{
+				return new[] { new AnimatorClipInfo { clip = this.Player.CurrentClip() } };
+			}
 			return new[] { new AnimatorClipInfo { clip = new AnimationClip { name = this.state } } };
 		}
 
 		public T GetBehaviour<T>() where T : StateMachineBehaviour
 		{
+			return (T)this.Behaviour(typeof(T));
+		}
+
+		/// <summary>The controller's behaviour of that type: one instance per animator, shared by the states that list it.</summary>
+		internal StateMachineBehaviour Behaviour(Type _type)
+		{
 			StateMachineBehaviour b;
-			if (!this.behaviours.TryGetValue(typeof(T), out b))
+			if (!this.behaviours.TryGetValue(_type, out b))
 			{
-				b = ScriptableObject.CreateInstance<T>();
-				this.behaviours[typeof(T)] = b;
+				b = (StateMachineBehaviour)ScriptableObject.CreateInstance(_type);
+				this.behaviours[_type] = b;
 			}
-			return (T)b;
+			return b;
 		}
 
 		public T[] GetBehaviours<T>() where T : StateMachineBehaviour
@@ -245,11 +312,28 @@ namespace UnityEngine
 			return this.values.TryGetValue(_name, out v) && v is T ? (T)v : default(T);
 		}
 
-		/// <summary>A trigger re-enters a state; the stand-in names it after the trigger.</summary>
+		/// <summary>
+		/// A trigger re-enters a state: the stand-in names it after the trigger, or, with a state
+		/// machine, takes the trigger's transition at the next animation update.
+		/// </summary>
 		public void SetTrigger(string _name)
 		{
 			this.SetParameter(_name, true, AnimatorControllerParameterType.Trigger);
+			if (this.Player != null)
+			{
+				return;
+			}
 			this.Enter(_name);
+		}
+
+		internal bool ConsumeTrigger(string _name)
+		{
+			if (!this.GetParameter<bool>(_name) || !this.kinds.ContainsKey(_name) || this.kinds[_name] != AnimatorControllerParameterType.Trigger)
+			{
+				return false;
+			}
+			this.values[_name] = false;
+			return true;
 		}
 
 		public void SetTrigger(int _id)

@@ -118,6 +118,7 @@ namespace UnityEngine.StandIn
 			}
 			RunInvokes();
 			RunCoroutines(false);
+			RunAnimators();
 			foreach (MonoBehaviour mb in LiveBehaviours())
 			{
 				if (mb.started && mb.isActiveAndEnabled && !Object.IsNull(mb))
@@ -196,6 +197,26 @@ namespace UnityEngine.StandIn
 		internal static IEnumerable<GameObject> RootGameObjects()
 		{
 			return sceneObjects.Where(go => !Object.IsNull(go) && go.transform.parent == null).ToArray();
+		}
+
+		/// <summary>The animation update (after Update and the coroutines, before LateUpdate): animators whose controller has states play them.</summary>
+		private static void RunAnimators()
+		{
+			foreach (GameObject go in sceneObjects.ToArray())
+			{
+				if (Object.IsNull(go) || !go.activeInHierarchy)
+				{
+					continue;
+				}
+				foreach (Component c in go.ComponentList.ToArray())
+				{
+					Animator animator = c as Animator;
+					if (animator != null && animator.enabled && !Object.IsNull(animator) && animator.Player != null)
+					{
+						animator.Update(animator.updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);
+					}
+				}
+			}
 		}
 
 		private static List<MonoBehaviour> LiveBehaviours()

@@ -417,7 +417,28 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		private Material[] rendererMaterials = new Material[] { new Material() };
+		/// <summary>Sub-meshes of a blank (placeholder) model: a model's parts (body, face, ...) each have their material.</summary>
+		private const int PLACEHOLDER_MATERIALS = 4;
+
+		private Material[] assignedMaterials;
+
+		private Material[] rendererMaterials
+		{
+			get
+			{
+				if (this.assignedMaterials == null)
+				{
+					int count = this.gameObject != null && this.gameObject.isPlaceholder ? PLACEHOLDER_MATERIALS : 1;
+					this.assignedMaterials = new Material[count];
+					for (int i = 0; i < count; i++)
+					{
+						this.assignedMaterials[i] = new Material();
+					}
+				}
+				return this.assignedMaterials;
+			}
+			set { this.assignedMaterials = value; }
+		}
 
 		public bool enabled { get; set; } = true;
 		public bool isVisible { get { return this.enabled; } }
@@ -895,10 +916,21 @@ namespace UnityEngine
 		public float height = 2f;
 		public float radius = 0.5f;
 
-		/// <summary>Moves the transform by the motion (no collisions are simulated).</summary>
+		/// <summary>
+		/// Moves the transform by the motion. No collisions are simulated except the ground: the
+		/// blank scenes' floor is the plane y = 0, which a controller at or above it does not pass.
+		/// </summary>
 		public CollisionFlags Move(Vector3 _motion)
 		{
-			this.transform.position += _motion;
+			Vector3 position = this.transform.position;
+			Vector3 next = position + _motion;
+			if (position.y >= 0f && next.y < 0f)
+			{
+				next.y = 0f;
+				this.transform.position = next;
+				return CollisionFlags.Below;
+			}
+			this.transform.position = next;
 			return CollisionFlags.None;
 		}
 	}

@@ -19,6 +19,8 @@ namespace GameServer
 		{
 			return new Dictionary<string, object> {
 				{ "player", PlayerHandlers.PlayerJson(_session.Player) },
+				{ "characters", CharacterRows.CharactersJson(_session.Player, _session.Player.Characters.Keys) },
+				{ "items", CharacterRows.ItemsJson(_session.Player) },
 			};
 		}
 
@@ -54,6 +56,9 @@ namespace GameServer
 				case CONTENT_STAMINA:
 					player.Stamina += reward.Amount;
 					break;
+				case CONTENT_ITEM:
+					player.AddItem(reward.Id, reward.Amount);
+					break;
 				default:
 					throw new InvalidOperationException("reward type " + reward.Type + " is not given by quests");
 				}
@@ -84,7 +89,43 @@ namespace GameServer
 		/// <summary>Whether the player holds the character.</summary>
 		public static bool HasCharacter(Session _session, int _characterId)
 		{
-			return true;
+			return _session.Player.Characters.ContainsKey(_characterId);
+		}
+
+		public static int ItemCount(Session _session, int _itemId)
+		{
+			return _session.Player.ItemAmount(_itemId);
+		}
+
+		public static void TakeItem(Session _session, int _itemId, int _amount)
+		{
+			_session.Player.AddItem(_itemId, -_amount);
+		}
+
+		/// <summary>Gives one of each item id listed (an item at its limit stays at it).</summary>
+		public static void GiveItems(Session _session, IEnumerable<int> _itemIds)
+		{
+			foreach (int itemId in _itemIds) {
+				_session.Player.AddItem(itemId, 1);
+			}
+		}
+
+		/// <summary>
+		/// Adds experience to the held characters of a party; a character's level follows the
+		/// character master's levels and stays at most the player's level.
+		/// </summary>
+		public static void AddCharacterExp(Session _session, IEnumerable<int> _characterIds, int _exp)
+		{
+			List<int> levels = GrowthMasters.Of(_session).CharacterLevels;
+			foreach (int characterId in _characterIds) {
+				CharacterState character;
+				if (_session.Player.Characters.TryGetValue(characterId, out character)) {
+					int maxLevel = Math.Max(character.Level, _session.Player.Level);
+					int capExp = maxLevel < levels.Count ? levels[maxLevel] : int.MaxValue;
+					character.Exp = (int)Math.Min((long)character.Exp + _exp, capExp);
+					character.Level = Math.Max(character.Level, GrowthMasters.LevelOf(levels, character.Exp, maxLevel));
+				}
+			}
 		}
 
 		/// <summary>Rows under _key of a master the client also reads (Additional/Masters/_name), or none.</summary>
