@@ -17,6 +17,7 @@
 // * A packet with no handler, or a handler that throws, is answered with state_code 2 and logged.
 // * A test can force a packet's answer to a bare state code (ServerSettings.ForcedStates).
 // * Server-initiated messages: Session.Push; other connections: StandInServers.GetSessions(role).
+// * Maintenance settings (ServerSettings.GameMaintenance...) act before the handler: Maintenance.cs.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -42,6 +43,9 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>The lock handlers run under; other threads that touch the World (the chat server) take it too.</summary>
+		public object Gate { get { return this.gate; } }
+
 		public bool Handles(ServerRole _role, int _packetType)
 		{
 			return this.handlers[_role].ContainsKey(_packetType);
@@ -61,6 +65,9 @@ namespace GameServer
 				int forcedState;
 				if (_session.Settings.ForcedStates.TryGetValue(packetType, out forcedState)) {
 					reply = new Dictionary<string, object> { { "state_code", forcedState } };
+				}
+				else if (Maintenance.Intercept(_session, packetType, out reply)) {
+					// Answered (or the connection dropped) as a test's maintenance setting asks.
 				}
 				else if (!this.handlers[_session.Role].TryGetValue(packetType, out method)) {
 					_session.Servers.LogLine(string.Format("[{0}] no handler for packet {1}", _session.Role, packetType));

@@ -78,8 +78,26 @@ namespace UnityEngine.StandIn
 		{
 			foreach (FieldInfo field in SerializedFields(_type))
 			{
-				if (IsEngineType(field.DeclaringType) || field.GetValue(_target) != null)
+				if (IsEngineType(field.DeclaringType))
 				{
+					continue;
+				}
+				object current = field.GetValue(_target);
+				if (current != null)
+				{
+					// A sized array of Unity objects (new Image[5]) gets a blank in each empty slot, as
+					// a scene would have filled every element.
+					Array array = current as Array;
+					if (array != null && array.Rank == 1 && typeof(Object).IsAssignableFrom(field.FieldType.GetElementType()))
+					{
+						for (int i = 0; i < array.Length; i++)
+						{
+							if (array.GetValue(i) == null)
+							{
+								array.SetValue(Blank(field.FieldType.GetElementType(), field.Name + i, _owner, _depth), i);
+							}
+						}
+					}
 					continue;
 				}
 				object value = LinkedAncestor(field.FieldType, _target, _owner) ?? Blank(field.FieldType, field.Name, _owner, _depth);
@@ -130,7 +148,9 @@ namespace UnityEngine.StandIn
 			}
 			if (typeof(Object).IsAssignableFrom(_type))
 			{
-				if (_depth > MAX_DEPTH || (_owner == null && (_type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type))))
+				// The depth bounds the filling of project components; engine objects are leaves and
+				// get a blank at any depth.
+				if ((_depth > MAX_DEPTH && !IsEngineType(_type)) || (_owner == null && (_type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type))))
 				{
 					return null;
 				}
@@ -165,7 +185,7 @@ namespace UnityEngine.StandIn
 			return null;
 		}
 
-		/// <summary>Sets the component's fields that the prefab's data file names.</summary>
+		/// <summary>Sets the component's fields that the prefab's data file names (for an array or list of engine objects, its length).</summary>
 		internal static void ApplyPrefabData(Component _component, Dictionary<string, object> _data)
 		{
 			object values;
@@ -189,6 +209,15 @@ namespace UnityEngine.StandIn
 						array.SetValue(Blank(type.GetElementType(), field.Name + i, _component.gameObject, 1), i);
 					}
 					field.SetValue(_component, array);
+				}
+				else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && typeof(Object).IsAssignableFrom(type.GetGenericArguments()[0]))
+				{
+					IList list = (IList)Activator.CreateInstance(type);
+					for (int i = 0; i < Convert.ToInt32(pair.Value); i++)
+					{
+						list.Add(Blank(type.GetGenericArguments()[0], field.Name + i, _component.gameObject, 1));
+					}
+					field.SetValue(_component, list);
 				}
 				else
 				{

@@ -65,9 +65,10 @@ namespace UnityEngine
 
 	public static class Debug
 	{
+		/// <summary>A release build unless the host or a test runs a development build (Engine.DebugBuild).</summary>
 		public static bool isDebugBuild
 		{
-			get { return false; }
+			get { return StandIn.Engine.DebugBuild; }
 		}
 
 		public static void Log(object _message)
@@ -117,7 +118,9 @@ namespace UnityEngine
 
 		public static void LogException(Exception _exception)
 		{
-			Application.RaiseLog(_exception.GetType().Name + ": " + _exception.Message, _exception.StackTrace ?? string.Empty, LogType.Exception);
+			// As Unity's console does, an exception that wraps another shows the inner one too.
+			string inner = _exception.InnerException != null ? _exception.InnerException + "\nRethrow as " + _exception.GetType().Name + "\n" : string.Empty;
+			Application.RaiseLog(_exception.GetType().Name + ": " + _exception.Message, inner + (_exception.StackTrace ?? string.Empty), LogType.Exception);
 		}
 
 		public static void LogException(Exception _exception, Object _context)
@@ -394,6 +397,12 @@ namespace UnityEngine
 		}
 
 		public static string[] names { get { return new[] { "Low", "Medium", "High" }; } }
+
+		/// <summary>A new process starts at the project's default level.</summary>
+		internal static void ResetLevel()
+		{
+			level = 2;
+		}
 	}
 
 	public class UnityException : Exception
