@@ -147,10 +147,10 @@ namespace Saga
 			return new Vector2(0f, this.position);
 		}
 
-		/// <summary>The scroll position that puts the item _offset rows below the top.</summary>
+		/// <summary>The scroll position that puts the item at the top, moved by _offset (in the content's units).</summary>
 		public float GetItemPosition(int _index, int _offset)
 		{
-			return Mathf.Max(0, _index - _offset) * this.itemScale;
+			return Mathf.Max(0f, _index * this.itemScale + _offset);
 		}
 
 		public void ShowLatestItem(int _index, int _offset)

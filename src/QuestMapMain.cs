@@ -131,13 +131,7 @@ namespace Saga
 					chapterId = loadedChapterId;
 				}
 			}
-			this.questMapUIView.Show(this.questMaps, chapterId);
-
-			QuestMap questMap = this.questMaps.Get(chapterId);
-			if (questMap != null)
-			{
-				this.starTreasureUIView.Initialize(questMap);
-			}
+			this.ShowChapter(chapterId);
 
 			if (this.questMaps.IsCharacterQuest())
 			{
@@ -146,6 +140,19 @@ namespace Saga
 			else
 			{
 				this.characterController.GenerateCharacter();
+			}
+		}
+
+		/// <summary>
+		/// Shows the page of a loaded chapter with its star chests.
+		/// </summary>
+		public void ShowChapter(int _chapterId)
+		{
+			this.questMapUIView.Show(this.questMaps, _chapterId);
+			QuestMap questMap = this.questMaps.Get(_chapterId);
+			if (questMap != null)
+			{
+				this.starTreasureUIView.Initialize(questMap);
 			}
 		}
 

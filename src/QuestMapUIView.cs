@@ -111,7 +111,7 @@ namespace Saga
 			}
 			if (this.questMaps.EnableChapter(_chapterId, GameManager.GetPlayer().level))
 			{
-				this.Show(this.questMaps, _chapterId);
+				this.main.ShowChapter(_chapterId);
 			}
 			this.isChangingPage = false;
 		}

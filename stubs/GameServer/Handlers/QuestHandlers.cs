@@ -124,7 +124,7 @@ namespace GameServer
 				int star = Math.Max(1, Math.Min(3, data.GetInt("star")));
 				player.QuestStars[quest.QuestId] = Math.Max(star, player.QuestStar(quest.QuestId));
 				player.AddQuestPlays(quest.QuestId, 1);
-				QuestRewards.AddPlayerExp(_session, quest.ExpPlayer);
+				Contents.AddExp(_session, quest.ExpPlayer);
 				QuestRewards.AddMana(_session, quest.RewardMana);
 				QuestRewards.AddCharacterExp(_session, run.Party, quest.ExpCharacter);
 				QuestRewards.GiveItems(_session, quest.Waves.SelectMany(w => w).SelectMany(e => e.Items));
@@ -144,9 +144,10 @@ namespace GameServer
 
 		/// <summary>
 		/// 605 {quest_id, chapter_id, additional_id, amount} -> {quest: JSON [{exp, mana, items:
-		/// {item_id: amount}}] one per sweep, bonus, player, characters, items}: sweeps a quest
-		/// cleared with three stars, each sweep spending its stamina and a speed ticket and giving
-		/// what a win gives. 202 without the stamina for them all.
+		/// {item_id: amount}}] one per sweep, bonus (mana), player, characters, items}: sweeps a
+		/// quest cleared with three stars, each sweep spending its stamina and a speed ticket and
+		/// giving what a win gives; the whole sweep adds a bonus. 202 without the stamina for them
+		/// all.
 		/// </summary>
 		[Packet(605)]
 		private static Dictionary<string, object> QuestRaid(Session _session, Dictionary<string, object> _request)
@@ -162,7 +163,7 @@ namespace GameServer
 			if (player.Stamina < quest.SpendStamina * amount) {
 				return Error(STATE_STAMINA_NOT_ENOUGH, "not enough stamina");
 			}
-			if (QuestRewards.ItemCount(_session, book.RaidTicketItemId) < amount) {
+			if (player.ItemAmount(book.RaidTicketItemId) < amount) {
 				return Error(2, "not enough speed tickets");
 			}
 			if (characterId != 0 && quest.IsLarge && player.QuestPlayCount(quest.QuestId) + amount > QuestRewards.CommonValue(_session, "QUEST_CHANCES_LEFT_MAX", int.MaxValue)) {
@@ -170,12 +171,12 @@ namespace GameServer
 			}
 
 			player.Stamina -= quest.SpendStamina * amount;
-			QuestRewards.TakeItem(_session, book.RaidTicketItemId, amount);
+			player.AddItem(book.RaidTicketItemId, -amount);
 			player.AddQuestPlays(quest.QuestId, amount);
 			List<object> results = new List<object>();
 			List<int> drops = quest.Waves.SelectMany(w => w).SelectMany(e => e.Items).ToList();
 			for (int i = 0; i < amount; i++) {
-				QuestRewards.AddPlayerExp(_session, quest.ExpPlayer);
+				Contents.AddExp(_session, quest.ExpPlayer);
 				QuestRewards.AddMana(_session, quest.RewardMana);
 				QuestRewards.GiveItems(_session, drops);
 				results.Add(new Dictionary<string, object> {
@@ -184,9 +185,12 @@ namespace GameServer
 					{ "items", drops.GroupBy(id => id).ToDictionary(g => g.Key.ToString(), g => (object)g.Count()) },
 				});
 			}
+			// A finished sweep adds a tenth of its mana (at least 1) as its bonus.
+			int bonus = Math.Max(1, quest.RewardMana * amount / 10);
+			QuestRewards.AddMana(_session, bonus);
 			Dictionary<string, object> reply = QuestRewards.PlayerReply(_session);
 			reply["quest"] = Json.Serialize(results);
-			reply["bonus"] = 0;
+			reply["bonus"] = bonus;
 			return reply;
 		}
 

@@ -339,6 +339,7 @@ namespace GameServer
 				{ "max_grade", 1 },
 				{ "aviation", entry.GetInt("aviation") },
 				{ "gender", entry.GetInt("gender") },
+				{ "race", entry.GetInt("race") },
 				{ "type", entry.GetInt("type") },
 				{ "sort", entry.GetInt("sort") },
 				{ "attack_type", entry.GetInt("attack_type") },

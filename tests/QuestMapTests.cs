@@ -1,0 +1,89 @@
+using System.Linq;
+using Saga;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The quest map: chapters (J028), quest details (J029), sweeps (J031), star chests (J032), character quests (J033), stamina (J034), stories (J035).</summary>
+	public class QuestMapTests
+	{
+		[Fact]
+		public void TheMapOpensTheChapterOfTheCurrentQuestAndPagesBackToClearedOnes()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				Assert.True(game.ScreenShows("Chapter 1: Setting out"));
+				Assert.True(game.ScreenShows("0/9"));
+				Assert.False(game.Player.Find<QuestMapUIView>().transform.Find("nextPageButton").gameObject.activeSelf);
+
+				game.ReopenQuestMap(p => p.Clear(1001001, 1001002, 1001003, 1001004));
+				Assert.True(game.ScreenShows("Chapter 2: The hills"));
+				game.Typed("QuestMapUIView.OnPrevPageButton");
+				game.Await(() => game.ScreenShows("Chapter 1: Setting out"), "chapter 1");
+				Assert.True(game.ScreenShows("9/9"));
+			}
+		}
+
+		[Fact]
+		public void AQuestShowsItsDetailsAndItsEnemiesInformation()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap(p => p.Clear(1001001, 1001002));
+				game.OpenQuest(1001003);
+				Assert.True(game.ScreenShows("The old bridge"));
+				Assert.True(game.ScreenShows("Cross the old bridge and defeat its guard."));
+				Assert.True(game.ScreenShows("8"));
+
+				game.TapCharacterIcon(903);
+				game.Await(() => game.ScreenShows("Bridge troll"), "the enemy's information");
+				Assert.True(game.ScreenShows("Guards the old bridge and takes a toll in blood."));
+			}
+		}
+	
+		[Fact]
+		public void ASweepWithTooLittleStaminaOffersTheRecoveryWhichGemsBuy()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap(p => { p.Clear(1001001); p.AddItem(19001, 5); p.Stamina = 3; p.GemFree = 50; });
+				game.OpenQuest(1001001);
+				game.Typed("QuestDetailUIView.StartRaid");
+				game.Await(() => game.ScreenShows("Not enough stamina."), "the stamina recommendation");
+
+				game.Typed("UIRecommend.OnOk");
+				game.Await(() => game.ScreenShows("Recover 20 stamina?"), "the stamina recovery");
+				Object.FindObjectsOfType<UnityEngine.UI.Button>().Last(b => b.name == "ButtonBuy").onClick.Invoke();
+				game.Await(() => GameManager.GetPlayer().stamina == 23, "the recovered stamina");
+				Assert.Equal(40, game.ServerPlayer().GemFree);
+				Assert.Equal(40, GameManager.GetPlayer().gem);
+			}
+		}
+
+		[Fact]
+		public void ASweepSpendsStaminaAndTicketsAndReturnsEachRunsRewards()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap(p => { p.Clear(1001001); p.AddItem(19001, 5); });
+				game.OpenQuest(1001001);
+				Assert.True(game.ScreenShows("X 5"));
+				game.Typed("QuestDetailUIView.StartRaidSeveralTimes");
+				game.Await(() => game.ScreenShows("Use 3 speed tickets?"), "the sweep confirmation");
+				game.Typed("ConfirmRaidUIView.OnOk");
+				game.Await(() => game.Player.Find<RaidResultPopupUIView>() != null && game.Player.Find<RaidResultPopupUIView>().IsFinishAnimation(), "the sweep results");
+
+				GameServer.Player server = game.ServerPlayer();
+				Assert.Equal(20 - 3 * 5, server.Stamina);
+				Assert.Equal(2, server.ItemAmount(19001));
+				Assert.Equal(3000 + 3 * 100 + 30, server.Mana);
+				Assert.Equal(5 + 3, server.ItemAmount(10001));
+				Assert.Equal(3 + 1, Quest.Instance.GetRaidResult().Count);
+				Assert.Equal(server.Mana, GameManager.GetPlayer().mana);
+				Assert.True(game.ScreenShows("X 2"));
+			}
+		}
+	}
+}
