@@ -85,5 +85,66 @@ namespace Tests
 				Assert.True(game.ScreenShows("X 2"));
 			}
 		}
+	
+		[Fact]
+		public void AChestOpensOnceWhenTheChapterHasItsStars()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap(p => p.Clear(1001001, 1001003, 1001004));
+				Assert.True(game.ScreenShows("9/9"));
+				UnityEngine.UI.Button chest = game.Player.Find<StarTreasureUIView>().transform.Find("treasures1/button").GetComponent<UnityEngine.UI.Button>();
+
+				chest.onClick.Invoke();
+				game.Await(() => GameManager.GetPlayer().gem == 60, "the chest's gems");
+				Assert.Equal(new[] { 6 }, game.ServerPlayer().OpenedStarRewards["0_1"]);
+				Assert.True(game.Player.Find<StarTreasureUIView>().transform.Find("treasures1/openedImage").gameObject.activeSelf);
+
+				game.Player.RunFor(3f);
+				chest.onClick.Invoke();
+				game.Await(() => game.ScreenShows("The item could not be received."), "the refusal of an opened chest");
+				Assert.Equal(60, game.ServerPlayer().GemFree);
+			}
+		}
+	
+		[Fact]
+		public void ACharacterOfTheListOpensItsOwnQuestsWithTheirDailyChances()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				game.Typed("QuestMapMain.ShowCharacterQuestList");
+				game.Await(() => game.ScreenShows("Aria") && !LoadingManager.Instance.IsShowLoading, "the character quest list");
+				Assert.False(game.ScreenShows("Enno"));
+
+				game.Typed("CharacterQuestListPanelUIView.OnTap");
+				game.Await(() => game.ScreenShows("0/3") && !LoadingManager.Instance.IsShowLoading, "Aria's quests");
+				game.OpenQuest(2101001);
+				Assert.True(game.ScreenShows("Aria's first trial"));
+				Assert.True(game.ScreenShows("3/3"));
+
+				game.Typed("QuestMapMain.PressBackButton");
+				game.Typed("QuestMapMain.PressBackButton");
+				game.Await(() => game.ScreenShows("0/9") && !LoadingManager.Instance.IsShowLoading, "the main quests");
+			}
+		}
+	
+		[Fact]
+		public void AStoryQuestPlaysItsScenarioAndOpensTheNextQuest()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap(p => p.Clear(1001001));
+				game.Typed("QuestMapUIView.OnTapQuest 1001002");
+				game.Await(() => game.ScreenShows("Wolves live in these woods. Stay close."), "the story's first line");
+				game.Typed("UIStoryQuestViewControl.OnNextButtonClick");
+				game.Await(() => game.ScreenShows("Then we go through them, and we go fast."), "the story's second line");
+				game.Typed("UIStoryQuestViewControl.OnNextButtonClick");
+
+				game.Await(() => game.ServerPlayer().QuestStar(1001002) > 0 && UIStoryQuest.instance == null && !LoadingManager.Instance.IsShowLoading, "the end of the story");
+				game.OpenQuest(1001003);
+				Assert.True(game.ScreenShows("The old bridge"));
+			}
+		}
 	}
 }
