@@ -103,9 +103,6 @@ namespace Saga
 			}
 
 			LoadingManager.Instance.ShowLoading(0f);
-			// The scene leaves the result view to the UI view, which finds and sets it up when the
-			// battle ends.
-			this.battleController.uiView.resultView = null;
 
 			// Without scene data (the scene was opened on its own) the debug battle runs.
 			Dictionary<string, object> sceneData = SceneManager.Instance.LoadSceneData(SceneManager.SceneId.QUEST_BATTLE) as Dictionary<string, object>;

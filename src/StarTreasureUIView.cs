@@ -13,7 +13,7 @@ public class StarTreasureUIView : MonoBehaviour
     [SerializeField]
     private RectTransform trnTreasureGauge = null;
     [SerializeField]
-    private QuestMapTreasureUIView[] treasures = new QuestMapTreasureUIView[3];
+    private QuestMapTreasureUIView[] treasures;
 
     private QuestMap data;
     private int treasureId;

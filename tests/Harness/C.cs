@@ -72,6 +72,16 @@ namespace Tests
 			_game.Await(() => BattleController.Instance != null && BattleController.Instance.model != null && BattleController.Instance.model.currentPhase == BattleConst.QuestBattlePhase.BATTLE_WAVE, "the first wave");
 		}
 
+		/// <summary>Turns the battle's auto play on with its button (the setting outlives a battle).</summary>
+		public static void TurnOnAuto(this Game _game)
+		{
+			if (!BattleController.Instance.model.autoPlay)
+			{
+				_game.Typed("BattleUIView.OnAutoButton");
+			}
+			Assert.True(BattleController.Instance.model.autoPlay);
+		}
+
 		/// <summary>Waits until the battle's result shows its Next button.</summary>
 		public static BattleResultUIView WaitForResult(this Game _game)
 		{

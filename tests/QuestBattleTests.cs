@@ -1,0 +1,109 @@
+using System.Linq;
+using Saga;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Quest battles: start (J030), fight (J036), results (J037), retire (J038), debug buttons (J042).</summary>
+	public class QuestBattleTests
+	{
+		[Fact]
+		public void AnAutoBattleWinsTheQuestAndItsResultGoesBackToTheMap()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				game.StartQuestBattle(1001001);
+				Assert.Equal(15, game.ServerPlayer().Stamina);
+				game.TurnOnAuto();
+				BattleResultUIView result = game.WaitForResult();
+				Assert.True(result.transform.Find("Win").gameObject.activeSelf);
+
+				GameServer.Player server = game.ServerPlayer();
+				Assert.InRange(server.QuestStar(1001001), 1, 3);
+				Assert.Equal(3000 + 100, server.Mana);
+				Assert.Equal(30, server.Exp);
+				Assert.Equal(5 + 1, server.ItemAmount(10001));
+				Assert.Equal(50, server.Characters[101].Exp);
+				Assert.Equal(server.Mana, GameManager.GetPlayer().mana);
+
+				game.Typed("BattleUIView.OnNextButton");
+				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
+				Assert.True(game.ScreenShows(server.QuestStar(1001001) + "/9"));
+			}
+		}
+
+		[Fact]
+		public void ALostBattleGivesBackTheStaminaBeyondTheFailedCost()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap(p => p.Clear(1001001, 1001002, 1001003));
+				game.StartQuestBattle(1001004);
+				Assert.Equal(20 - 10, game.ServerPlayer().Stamina);
+				game.TurnOnAuto();
+				BattleResultUIView result = game.WaitForResult();
+				Assert.True(result.transform.Find("Failed").gameObject.activeSelf);
+
+				Assert.Equal(20 - 2, game.ServerPlayer().Stamina);
+				Assert.Equal(0, game.ServerPlayer().QuestStar(1001004));
+				Assert.Equal(3000, game.ServerPlayer().Mana);
+			}
+		}
+
+		[Fact]
+		public void RetiringAfterAPauseEndsTheQuestForTheRetireStamina()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				game.StartQuestBattle(1001001);
+				BattleModel model = BattleController.Instance.model;
+				game.Typed("BattleUIView.OnPauseButton");
+				Assert.Equal(BattleConst.QuestBattlePhase.PAUSE, model.currentPhase);
+				float timer = model.waveTimer;
+				game.Player.RunFor(3f);
+				Assert.Equal(timer, model.waveTimer);
+				game.Typed("BattleUIView.OnResumeButton");
+				game.Await(() => model.waveTimer < timer, "the clock to run again");
+
+				game.Typed("BattleUIView.OnRetireButton");
+				Assert.True(game.ScreenShows("1"));
+				Object.FindObjectsOfType<UnityEngine.UI.Button>().Last(b => b.name == "OkButton").onClick.Invoke();
+				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
+				Assert.Equal(20 - 1, game.ServerPlayer().Stamina);
+				Assert.Equal(0, game.ServerPlayer().QuestStar(1001001));
+			}
+		}
+
+		[Fact]
+		public void WithoutAutoTheNextWaveWaitsForItsButtonAndTheDebugButtonDefeatsEachWave()
+		{
+			using (Game game = new Game())
+			{
+				UnityEngine.StandIn.Engine.DebugBuild = true;
+				game.OpenQuestMap();
+				game.StartQuestBattle(1001001);
+				BattleModel model = BattleController.Instance.model;
+				if (model.autoPlay)
+				{
+					game.Typed("BattleUIView.OnAutoButton");
+				}
+				game.Await(() => model.currentWavePhase == BattleConst.QuestBattleWavePhase.BATTLE_WAVE_MAIN, "the first wave's fight");
+				game.Typed("BattleUIView.OnSkillChargeButton");
+				game.Player.RunFor(0.5f);
+				Assert.All(model.partyManager.playerParty, a => Assert.True(((CharacterBaseModel)a.model).skillPoint >= 100f));
+				game.Typed("BattleUIView.OnAllDefeat");
+				game.Await(() => model.currentWavePhase == BattleConst.QuestBattleWavePhase.BATTLE_WAVE_END, "the end of the first wave");
+				game.Player.RunFor(3f);
+				Assert.Equal(1, model.waveCount);
+				game.Typed("BattleUIView.OnNextWave");
+				game.Await(() => model.waveCount == 2 && model.currentWavePhase == BattleConst.QuestBattleWavePhase.BATTLE_WAVE_MAIN, "the second wave's fight");
+				game.Typed("BattleUIView.OnAllDefeat");
+				game.WaitForResult();
+				Assert.InRange(game.ServerPlayer().QuestStar(1001001), 1, 3);
+			}
+		}
+	}
+}
