@@ -33,12 +33,12 @@ namespace Saga
 			"Additional/Effects/Battle/UltimateBurst/Prefab/EF_Burst",
 		};
 
+		/// <summary>
+		/// The battle's controller; the scene wires its UI view and world view, which this main
+		/// uses too.
+		/// </summary>
 		[SerializeField]
 		private BattleController battleController;
-		[SerializeField]
-		private BattleUIView uiView;
-		[SerializeField]
-		private BattleWorldView worldView;
 
 		/// <summary>
 		/// The process of the running battle: it talks to the server and decides where the scene
@@ -135,15 +135,13 @@ namespace Saga
 			yield return this.StartCoroutine(this.CreateActors(model));
 
 			// バトルコントローラ
-			this.worldView.model = model;
-			this.uiView.model = model;
+			this.battleController.worldView.model = model;
+			this.battleController.uiView.model = model;
 			this.battleController.model = model;
 			this.battleController.questBattleScene = this;
-			this.battleController.uiView = this.uiView;
-			this.battleController.worldView = this.worldView;
 			this.battleController.cameraController = this.CreateCameraController(model.BattleId);
 			this.battleController.cameraController.Init(model);
-			yield return this.StartCoroutine(this.uiView.Init());
+			yield return this.StartCoroutine(this.battleController.uiView.Init());
 
 			switch (model.BattleId)
 			{
@@ -253,7 +251,7 @@ namespace Saga
 				yield return null;
 			}
 
-			this.worldView.CreateField(stage);
+			this.battleController.worldView.CreateField(stage);
 		}
 
 		/// <summary>
@@ -347,8 +345,21 @@ namespace Saga
 
 			effectPaths.RemoveAll((string _path) => string.IsNullOrEmpty(_path));
 			yield return this.StartCoroutine(Singleton<EffectManager>.Instance.PreloadAssetBundles(effectPaths.ToArray()));
-			Singleton<ResourceManager>.Instance.GetAssetBundle(BattleConst.AILMENT_ICON_PATH, AssetType.SPRITESHEET, false, null);
-			Singleton<ResourceManager>.Instance.GetAssetBundle(BattleConst.ULTIMATE_ICON_PATH, AssetType.SPRITESHEET, false, null);
+
+			// The battle views read these sheets as soon as they are built.
+			isLoaded = false;
+			Singleton<ResourceManager>.Instance.GetAssetBundle(new Dictionary<string, AssetType>
+			{
+				{ BattleConst.AILMENT_ICON_PATH, AssetType.SPRITESHEET },
+				{ BattleConst.ULTIMATE_ICON_PATH, AssetType.SPRITESHEET },
+			}, false, delegate(string[] _paths)
+			{
+				isLoaded = true;
+			});
+			while (!isLoaded)
+			{
+				yield return null;
+			}
 		}
 
 		private void AddSkillEffectPaths(Character _character, List<string> _effectPaths)
