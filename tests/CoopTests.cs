@@ -102,5 +102,44 @@ namespace Tests
 				Assert.Equal(0, CoopWorld.Of(game.Servers.World).Rooms.Values.Single().SeatsTaken(System.DateTime.UtcNow));
 			}
 		}
+
+		[Fact]
+		public void TheLockedPartyEntersTheRoomAndWaitsForTheStart()
+		{
+			using (Game game = new Game())
+			{
+				game.EnterCoopRoom(101);
+
+				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
+				Assert.Equal(CoopPartyState.IN_BATTLE, room.Find(GameManager.GetPlayer().playerId).PartyState);
+			}
+		}
+
+		[Fact]
+		public void TheMasterStartsAloneAndTheDebugButtonWinsTheBattle()
+		{
+			using (Game game = new Game())
+			{
+				UnityEngine.StandIn.Engine.DebugBuild = true;
+				game.EnterCoopRoom(101);
+
+				game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
+				game.Tap("OK");
+				game.WaitForCoopSequence("BATTLE");
+
+				GameServer.Player server = game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
+				int exp = server.Exp, mana = server.Mana, item = server.ItemAmount(10001);
+				game.Player.Call("ConnectBattleUIView.OnForceWinButton");
+				game.WaitForCoopSequence("RESULT");
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<ConnectBattleUIView>().resultView?.transform.Find("Win/ButtnNext").gameObject.activeInHierarchy == true));
+				Assert.Equal(exp + 60, server.Exp);
+				Assert.Equal(mana + 500, server.Mana);
+				Assert.Equal(item + 2, server.ItemAmount(10001));
+				Assert.Equal(server.Mana, GameManager.GetPlayer().mana);
+
+				game.Player.Call("ConnectBattleUIView.OnHomeButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+			}
+		}
 	}
 }

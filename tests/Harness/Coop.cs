@@ -58,6 +58,21 @@ namespace Tests
 			_game.Player.Call("PartyFormation.OnStartButton");
 		}
 
+		/// <summary>From log-in: the co-op badge, the party of the characters locked, the room entered (INTERVAL).</summary>
+		public static void EnterCoopRoom(this Game _game, params int[] _characterIds)
+		{
+			_game.LogInToHome();
+			if (!_game.Player.RunUntil(() => _game.CoopBadge().activeSelf, 10))
+			{
+				throw new TimeoutException("no co-op badge");
+			}
+			_game.TapCoopBadge();
+			_game.WaitFor(SceneManager.SceneId.PARTY);
+			_game.StartCoopParty(_characterIds);
+			_game.WaitFor(SceneManager.SceneId.CONNECT_BATTLE);
+			_game.WaitForCoopSequence("INTERVAL");
+		}
+
 		public static ConnectBattleMain CoopMain(this Game _game)
 		{
 			return _game.Player.Find<ConnectBattleMain>();
