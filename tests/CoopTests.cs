@@ -141,5 +141,23 @@ namespace Tests
 				game.WaitFor(SceneManager.SceneId.HOME);
 			}
 		}
+	
+
+		[Fact]
+		public void RetiringFromTheRoomLeavesItForHome()
+		{
+			using (Game game = new Game())
+			{
+				game.EnterCoopRoom(101);
+
+				game.Player.Call("ConnectBattleUIView.OnRetireButton");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Leave this co-op battle")));
+				game.TapPopupButton("retirePopup", "OkButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+
+				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
+				Assert.Equal(CoopPartyState.LEFT, room.Find(GameManager.GetPlayer().playerId).PartyState);
+			}
+		}
 	}
 }

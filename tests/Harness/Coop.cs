@@ -73,6 +73,14 @@ namespace Tests
 			_game.WaitForCoopSequence("INTERVAL");
 		}
 
+		/// <summary>Taps a button of a shown popup that has no label (its art shows the caption).</summary>
+		public static void TapPopupButton(this Game _game, string _popup, string _button)
+		{
+			GameObject popup = GameObject.Find(_popup);
+			Button button = popup.GetComponentsInChildren<Button>().First(b => b.name == _button);
+			button.onClick.Invoke();
+		}
+
 		public static ConnectBattleMain CoopMain(this Game _game)
 		{
 			return _game.Player.Find<ConnectBattleMain>();
