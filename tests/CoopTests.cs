@@ -159,5 +159,26 @@ namespace Tests
 				Assert.Equal(CoopPartyState.LEFT, room.Find(GameManager.GetPlayer().playerId).PartyState);
 			}
 		}
+	
+
+		[Fact]
+		public void AnEmoticonReachesTheOtherPlayerOfTheRoom()
+		{
+			using (Game game = new Game())
+			{
+				game.EnterCoopRoom(101);
+				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
+				using (CoopClient other = CoopClient.LogIn(game.Servers))
+				{
+					other.JoinRoom(room.Id);
+
+					game.Player.Call("ConnectBattleUIView.OnEmoticonButton");
+					game.TapEmoticon("Emoticon2");
+					Dictionary<string, object> shown = other.WaitPush(5021);
+					Assert.Equal(GameManager.GetPlayer().playerId, System.Convert.ToInt32(shown["id"]));
+					Assert.Equal("Emoticon2", shown["msg"]);
+				}
+			}
+		}
 	}
 }

@@ -81,6 +81,17 @@ namespace Tests
 			button.onClick.Invoke();
 		}
 
+		/// <summary>Taps one of the co-op UI's emoticon buttons (once the UI has made them).</summary>
+		public static void TapEmoticon(this Game _game, string _name)
+		{
+			EmoticonUIView emoticon = null;
+			if (!_game.Player.RunUntil(() => (emoticon = UnityEngine.Object.FindObjectsOfType<EmoticonUIView>().FirstOrDefault(e => e.name == _name && e.isActiveAndEnabled)) != null, 10))
+			{
+				throw new TimeoutException("no emoticon button " + _name);
+			}
+			emoticon.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+		}
+
 		public static ConnectBattleMain CoopMain(this Game _game)
 		{
 			return _game.Player.Find<ConnectBattleMain>();
