@@ -180,5 +180,25 @@ namespace Tests
 				}
 			}
 		}
+	
+
+		[Fact]
+		public void AfterAPauseThePlayerReconnectsToTheRoom()
+		{
+			using (Game game = new Game())
+			{
+				game.EnterCoopRoom(101);
+				CoopRoomPlayer seat = CoopWorld.Of(game.Servers.World).Rooms.Values.Single().Find(GameManager.GetPlayer().playerId);
+
+				UnityEngine.StandIn.Engine.Pause(true);
+				Assert.True(game.Player.RunUntil(() => seat.PartyState == CoopPartyState.SUSPENDED));
+				UnityEngine.StandIn.Engine.Pause(false);
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The co-op battle session has ended.")));
+				game.Tap("Reconnect");
+
+				Assert.True(game.Player.RunUntil(() => seat.PartyState == CoopPartyState.IN_BATTLE));
+				game.WaitForCoopSequence("INTERVAL");
+			}
+		}
 	}
 }
