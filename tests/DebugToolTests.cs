@@ -59,9 +59,10 @@ namespace Tests
 				game.Player.RunFor(0.1f);
 
 				game.Player.Call("_CreateAnimation.OnWin2");
+				game.Player.RunFor(0.1f);
 
 				UnityEngine.GameObject main = game.Player.Find("_CreateAnimation").gameObject;
-				Assert.True(main.transform.Find("chr101_1").GetComponent<UnityEngine.Animator>().GetCurrentAnimatorStateInfo(0).IsName("onWin"));
+				Assert.True(main.transform.Find("chr101_1").GetComponent<UnityEngine.Animator>().GetCurrentAnimatorStateInfo(0).IsName("win"));
 				Assert.True(main.transform.Find("mainCamera").GetComponent<UnityEngine.Animator>().GetCurrentAnimatorStateInfo(0).IsName("onWin2"));
 				Assert.False(game.Logged("Exception"));
 			}

@@ -14,8 +14,9 @@ namespace GameServer
 	/// <item>A bundle is a ZIP archive whose entries are assets; an entry's name is the asset's file
 	/// name with its extension. Every logical path (a source file's path relative to the folder,
 	/// with '/', without extension) becomes one bundle named
-	/// <c>lowercase(path with '/' replaced by '_') + ".unity3d"</c>; source files that differ only by
-	/// extension share that bundle.</item>
+	/// <c>lowercase(path with '/' replaced by '_') + ".unity3d"</c> (a path whose name is taken, by a path
+	/// that differs only by case, gets <c>_2</c>, <c>_3</c>, ... before the extension); source files that
+	/// differ only by extension share that bundle.</item>
 	/// <item><c>filelist.unity3d</c> holds one entry <c>assets/bundles/filelist.txt</c>: lines
 	/// <c>logical path,bundle name</c>.</item>
 	/// <item><c>Manifest.unity3d</c> holds one entry <c>AssetBundleManifest</c>: lines
@@ -87,6 +88,10 @@ namespace GameServer
 					entries[Path.GetFileName(file)] = File.ReadAllBytes(file);
 				}
 				string bundleName = BundleNameOf(logicalPath);
+				// A path that differs from another only by case gets a bundle name of its own.
+				for (int n = 2; set.hashes.ContainsKey(bundleName); n++) {
+					bundleName = BundleNameOf(logicalPath + "_" + n);
+				}
 				set.Add(bundleName, Zip(entries));
 				fileList.Append(logicalPath).Append(',').Append(bundleName).Append('\n');
 			}
