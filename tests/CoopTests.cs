@@ -200,5 +200,49 @@ namespace Tests
 				game.WaitForCoopSequence("INTERVAL");
 			}
 		}
+	
+
+		[Fact]
+		public void HomeOffersToGoBackToASuspendedCoopBattle()
+		{
+			using (Game game = new Game())
+			{
+				game.EnterCoopRoom(101);
+				CoopRoomPlayer seat = CoopWorld.Of(game.Servers.World).Rooms.Values.Single().Find(GameManager.GetPlayer().playerId);
+				UnityEngine.StandIn.Engine.Pause(true);
+				Assert.True(game.Player.RunUntil(() => seat.PartyState == CoopPartyState.SUSPENDED));
+
+				game.Restart();
+				game.Player.RunFor(0.5f);
+				game.Player.Call("StartMain.OnStartButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("You have an unfinished battle. Go back to it?")));
+				game.Tap("Back");
+
+				game.WaitFor(SceneManager.SceneId.CONNECT_BATTLE);
+				game.WaitForCoopSequence("INTERVAL");
+				Assert.Equal(CoopPartyState.IN_BATTLE, seat.PartyState);
+			}
+		}
+	
+
+		[Fact]
+		public void ARequestOfTheChatsCoopListJoinsItsRoom()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				game.Player.Call("ChatWindow.OnOpenButton");
+				Wiring.Field<UnityEngine.UI.Toggle>(ChatRoot.Instance.ChatWindow, "connectTab").isOn = true;
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Spring festival")));
+
+				ConnectBattleRequestUIView row = game.Player.Find<ConnectBattleRequestUIView>();
+				Wiring.Field<UnityEngine.UI.Button>(row, "entryButton").onClick.Invoke();
+				game.WaitFor(SceneManager.SceneId.PARTY);
+
+				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
+				Assert.Equal(CoopPartyState.RESERVED, room.Find(GameManager.GetPlayer().playerId).PartyState);
+			}
+		}
 	}
 }
