@@ -244,5 +244,28 @@ namespace Tests
 				Assert.Equal(CoopPartyState.RESERVED, room.Find(GameManager.GetPlayer().playerId).PartyState);
 			}
 		}
+	
+
+		[Fact]
+		public void TheHistoryListsAFoughtBattleAndItsDetailShowsThePlayersDamage()
+		{
+			using (Game game = new Game())
+			{
+				game.EnterCoopRoom(101);
+				game.Player.Call("ConnectBattleUIView.OnRetireButton");
+				game.TapPopupButton("retirePopup", "OkButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+
+				game.Player.Call("ChatWindow.OnOpenButton");
+				Wiring.Field<UnityEngine.UI.Toggle>(ChatRoot.Instance.ChatWindow, "connectTab").isOn = true;
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<ConnectBattleRequestListUIView>() != null));
+				Wiring.Field<UnityEngine.UI.Button>(game.Player.Find<ConnectBattleRequestListUIView>(), "battleLogButton").onClick.Invoke();
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<ConnectBattleHistoryUIView>() != null));
+
+				Wiring.Field<UnityEngine.UI.Button>(game.Player.Find<ConnectBattleHistoryUIView>(), "detailButton").onClick.Invoke();
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<ConnectBattlePlayerPopup>() != null && Wiring.Field<UnityEngine.UI.Text>(game.Player.Find<ConnectBattlePlayerPopup>(), "textPlayerName").text == "Player"));
+				Assert.Equal("0", Wiring.Field<UnityEngine.UI.Text>(game.Player.Find<ConnectBattlePlayerPopup>(), "textDamage").text);
+			}
+		}
 	}
 }
