@@ -108,10 +108,13 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.EnterCoopRoom(101);
+				game.EnterCoopRoom(101, 102);
+				game.Player.RunFor(5);
 
 				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
 				Assert.Equal(CoopPartyState.IN_BATTLE, room.Find(GameManager.GetPlayer().playerId).PartyState);
+				Assert.Equal(new[] { 101, 102 }, game.CoopModel().localPlayer.Actors.Select(a => ((CharacterBaseModel)a.model).info.characterId));
+				Assert.False(game.Logged("Exception"));
 			}
 		}
 
