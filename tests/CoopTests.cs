@@ -270,5 +270,34 @@ namespace Tests
 				Assert.Equal("0", Wiring.Field<UnityEngine.UI.Text>(game.Player.Find<ConnectBattlePlayerPopup>(), "textDamage").text);
 			}
 		}
+	
+
+		[Fact]
+		public void WinningWithAPlayerMetForTheFirstTimeGivesTheFirstMeetGems()
+		{
+			using (Game game = new Game())
+			{
+				UnityEngine.StandIn.Engine.DebugBuild = true;
+				game.EnterCoopRoom(101);
+				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
+				using (CoopClient other = CoopClient.LogIn(game.Servers))
+				{
+					other.JoinRoom(room.Id);
+					Assert.True(game.Player.RunUntil(() => game.CoopModel().PlayerCount == 2));
+					game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
+					game.Tap("OK");
+					Assert.True(game.Player.RunUntil(() => game.ScreenShows("Start right away without waiting for others?")));
+					game.Tap("OK");
+					game.WaitForCoopSequence("BATTLE");
+
+					GameServer.Player server = game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
+					int gems = server.GemFree;
+					game.Player.Call("ConnectBattleUIView.OnForceWinButton");
+					Assert.True(game.Player.RunUntil(() => game.Player.Find<ReceiveFirstTimeRewardPopup>() != null));
+					Assert.True(game.ScreenShows("Gems x5"));
+					Assert.Equal(gems + 5, server.GemFree);
+				}
+			}
+		}
 	}
 }
