@@ -299,5 +299,30 @@ namespace Tests
 				}
 			}
 		}
+	
+
+		[Fact]
+		public void TheDebugGaugeButtonsFillTheGaugesInADebugBuildOnly()
+		{
+			using (Game game = new Game())
+			{
+				game.EnterCoopRoom(101);
+				game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
+				game.Tap("OK");
+				game.WaitForCoopSequence("BATTLE");
+				ConnectBattleModel model = game.CoopModel();
+				CharacterBaseModel character = (CharacterBaseModel)model.partyManager.playerParty[0].model;
+
+				game.Player.Call("ConnectBattleUIView.OnMaxSkillGaugeButton");
+				Assert.True(character.skillPoint < 100f);
+
+				UnityEngine.StandIn.Engine.DebugBuild = true;
+				int ultimate = model.ultimatePoint;
+				game.Player.Call("ConnectBattleUIView.OnMaxSkillGaugeButton");
+				game.Player.Call("ConnectBattleUIView.OnMaxUltimateburstGaugeButton");
+				Assert.True(character.skillPoint >= 100f);
+				Assert.True(model.ultimatePoint > ultimate);
+			}
+		}
 	}
 }
