@@ -324,5 +324,29 @@ namespace Tests
 				Assert.True(model.ultimatePoint > ultimate);
 			}
 		}
+	
+
+		[Fact]
+		public void AGuestGetsReadyAndTheMastersStartBeginsTheBattle()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
+				using (CoopClient master = CoopClient.LogIn(game.Servers))
+				{
+					master.JoinRoom(room.Id);
+					game.EnterCoopRoomFromHome(101);
+					Assert.Equal(master.PlayerId, game.CoopModel().MasterClient.PlayerId);
+
+					game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
+					Dictionary<string, object> ready = master.WaitPush(5039, m => System.Convert.ToInt32(m["player_id"]) == GameManager.GetPlayer().playerId);
+					Assert.True((bool)ready["is_ok"]);
+
+					master.Battle(5014, new Dictionary<string, object> { { "room_id", room.Id } });
+					game.WaitForCoopSequence("BATTLE");
+				}
+			}
+		}
 	}
 }

@@ -62,6 +62,12 @@ namespace Tests
 		public static void EnterCoopRoom(this Game _game, params int[] _characterIds)
 		{
 			_game.LogInToHome();
+			_game.EnterCoopRoomFromHome(_characterIds);
+		}
+
+		/// <summary>From HOME: the co-op badge, the party of the characters locked, the room entered (INTERVAL).</summary>
+		public static void EnterCoopRoomFromHome(this Game _game, params int[] _characterIds)
+		{
 			if (!_game.Player.RunUntil(() => _game.CoopBadge().activeSelf, 10))
 			{
 				throw new TimeoutException("no co-op badge");
