@@ -348,5 +348,33 @@ namespace Tests
 				}
 			}
 		}
+	
+
+		[Fact]
+		public void ABattleThatRunsOutOfTimeEndsInATimeOverWithoutRewards()
+		{
+			using (Game game = new Game())
+			{
+				// A short fight against a boss too strong to fall in it.
+				CoopBattle battle = CoopWorld.Of(game.Servers.World).Battles[1];
+				battle.TimeBattle = 3;
+				Dictionary<string, object> boss = (Dictionary<string, object>)((List<object>)((Dictionary<string, object>)battle.Steps[0])["enemies"])[0];
+				((Dictionary<string, object>)boss["base_parameters"])["hp"] = 10000000;
+				CoopActor roomBoss = CoopWorld.Of(game.Servers.World).Rooms.Values.Single().Boss;
+				roomBoss.Hp = roomBoss.MaxHp = 10000000;
+				game.EnterCoopRoom(101);
+				GameServer.Player server = game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
+				int exp = server.Exp;
+				game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
+				game.Tap("OK");
+				game.WaitForCoopSequence("BATTLE");
+
+				game.WaitForCoopSequence("RESULT");
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<ConnectBattleUIView>().resultView?.transform.Find("Failed/ButtnNext").gameObject.activeInHierarchy == true));
+				Assert.True(game.Player.Find<ConnectBattleUIView>().resultView.transform.Find("Failed/Timeover").gameObject.activeSelf);
+				Assert.False(game.Player.Find<ConnectBattleUIView>().resultView.transform.Find("Failed/Failed").gameObject.activeSelf);
+				Assert.Equal(exp, server.Exp);
+			}
+		}
 	}
 }
