@@ -39,6 +39,7 @@ namespace Tests
 				Assert.Equal(0, game.ServerGems());
 				Assert.Equal(0, GameManager.GetPlayer().gem);
 				Assert.True(game.ServerPlayer().Characters.Count > characters || game.ServerPlayer().Items.Where(i => i.Key >= 4000000).Sum(i => i.Value) > souls);
+				Assert.Contains(5, Missions.ClearedIds(game.Servers.World, game.ServerPlayer()));
 				game.Player.Call("GachaUIView.FinishGachaEffect");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Summon x1")));
 			}

@@ -79,6 +79,7 @@ namespace GameServer
 			for (int i = 0; i < gacha.RollingCount; i++) {
 				result.Add(grants.Give(catalog.Draw(gacha.Pool)));
 			}
+			Missions.Progress(_session, "gacha");
 
 			Dictionary<string, object> reply = grants.ChangedModels();
 			reply["result"] = Json.Serialize(result);
