@@ -18,6 +18,15 @@ namespace Tests
 			_game.Player.RunUntil(() => _game.ScreenShows("Summon x1"));
 		}
 
+		/// <summary>Logs in and opens the shop from HOME, once its line-up shows.</summary>
+		public static void OpenShop(this Game _game)
+		{
+			_game.LogInToHome();
+			_game.Player.Call("HomeMain.PressShopButton");
+			_game.WaitFor(SceneManager.SceneId.SHOP);
+			_game.Player.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIShopItem>().Length > 0);
+		}
+
 		/// <summary>The gacha screen's categories as its view holds them (menu tabs).</summary>
 		public static Dictionary<GachaModel, GachaMenu> GachaMenus(this Game _game)
 		{
