@@ -19,8 +19,48 @@ namespace Tests
 				Assert.True(game.ScreenShows("Medal exchange"));
 				ShopLineup lineup = game.ServerPlayer().ShopLineups[1];
 				Assert.Equal(lineup.Articles.Count, UnityEngine.Object.FindObjectsOfType<UIShopItem>().Length);
-				Assert.All(lineup.Articles, a => Assert.True(game.ScreenShows(a.SellContentAmount.ToString("N0"))));
+				Assert.All(lineup.Articles, a => Assert.True(game.ScreenShows(a.SellContentAmount.ToString())));
 			}
 		}
-	}
+	
+		[Fact]
+		public void BuyingAnItemSpendsTheManaAndAddsTheItem()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				UIShopItem row = game.ShopRows().First(r => r.Item.contentType == 3 && r.Item.sellContentType == 1).Row;
+				ShopItem item = (ShopItem)E.Field(row, "shopItem");
+				int mana = game.ServerPlayer().Mana;
+				int held;
+				game.ServerPlayer().Items.TryGetValue(item.contentId, out held);
+
+				row.OnClick();
+				game.Player.Call("ShopMain.OnBuy");
+				game.WaitForText("Thank you!");
+
+				Assert.Equal(mana - item.sellContentAmount, game.ServerPlayer().Mana);
+				Assert.Equal(held + item.contentAmount, game.ServerPlayer().Items[item.contentId]);
+				Assert.Equal(mana - item.sellContentAmount, GameManager.GetPlayer().mana);
+				Assert.True(game.ShopRows().Single(r => r.Item.sort == item.sort).Item.isBought);
+			}
+		}
+
+		[Fact]
+		public void BuyingWithoutEnoughManaOnTheServerOffersTheManaRecommendation()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				game.ServerPlayer().Mana = 100;
+
+				game.ShopRows().First(r => r.Item.sellContentType == 1).Row.OnClick();
+				game.Player.Call("ShopMain.OnBuy");
+
+				game.WaitForText("Not enough mana.");
+				Assert.Equal(100, game.ServerPlayer().Mana);
+				Assert.False(game.ServerPlayer().ShopLineups[1].BoughtSorts.Any());
+			}
+		}
+}
 }

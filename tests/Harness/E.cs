@@ -27,6 +27,12 @@ namespace Tests
 			_game.Player.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIShopItem>().Length > 0);
 		}
 
+		/// <summary>The shop's line-up rows with the article each shows.</summary>
+		public static List<(UIShopItem Row, ShopItem Item)> ShopRows(this Game _game)
+		{
+			return UnityEngine.Object.FindObjectsOfType<UIShopItem>().Select(r => (r, (ShopItem)Field(r, "shopItem"))).ToList();
+		}
+
 		/// <summary>The gacha screen's categories as its view holds them (menu tabs).</summary>
 		public static Dictionary<GachaModel, GachaMenu> GachaMenus(this Game _game)
 		{
