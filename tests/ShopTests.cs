@@ -62,5 +62,42 @@ namespace Tests
 				Assert.False(game.ServerPlayer().ShopLineups[1].BoughtSorts.Any());
 			}
 		}
+
+		[Fact]
+		public void RefreshingTheLineupPaysItsGemsAndShowsNewGoods()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				int dateNo = game.ServerPlayer().ShopLineups[1].DateNo;
+
+				game.Player.Call("ShopMain.ShowRefreshPopup");
+				game.PressPopupButton<ShopRefreshPopup>("OkButton");
+				game.WaitForText("New goods are in!");
+
+				Assert.Equal(dateNo + 1, game.ServerPlayer().ShopLineups[1].DateNo);
+				Assert.Equal(40, game.ServerGems());
+				Assert.Equal(40, GameManager.GetPlayer().gem);
+				Assert.All(game.ShopRows(), r => Assert.Equal(dateNo + 1, r.Item.dateNo));
+			}
+		}
+
+		[Fact]
+		public void RefreshingWithoutEnoughGemsOnTheServerOffersTheGemShop()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				int dateNo = game.ServerPlayer().ShopLineups[1].DateNo;
+				game.ServerPlayer().GemFree = 5;
+
+				game.Player.Call("ShopMain.ShowRefreshPopup");
+				game.PressPopupButton<ShopRefreshPopup>("OkButton");
+				game.WaitForText("Not enough gems. Buy more?");
+
+				Assert.Equal(dateNo, game.ServerPlayer().ShopLineups[1].DateNo);
+				Assert.Equal(5, game.ServerGems());
+			}
+		}
 }
 }

@@ -33,6 +33,13 @@ namespace Tests
 			return UnityEngine.Object.FindObjectsOfType<UIShopItem>().Select(r => (r, (ShopItem)Field(r, "shopItem"))).ToList();
 		}
 
+		/// <summary>Presses a popup's button that shows no label (an icon button), by its object name.</summary>
+		public static void PressPopupButton<T>(this Game _game, string _buttonName) where T : UnityEngine.Component
+		{
+			_game.Player.RunUntil(() => _game.Player.Find<T>() != null);
+			_game.Player.Find<T>().GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == _buttonName).onClick.Invoke();
+		}
+
 		/// <summary>The gacha screen's categories as its view holds them (menu tabs).</summary>
 		public static Dictionary<GachaModel, GachaMenu> GachaMenus(this Game _game)
 		{
