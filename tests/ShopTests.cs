@@ -99,5 +99,26 @@ namespace Tests
 				Assert.Equal(5, game.ServerGems());
 			}
 		}
+
+		[Fact]
+		public void RedeemingTheOfferedItemsSellsThemForMana()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				int mana = game.ServerPlayer().Mana;
+				int worth = GameManager.Instance.itemHolder.GetRedeemItems().Sum(i => i.sellPrice * i.amount);
+				Assert.True(worth > 0);
+				Assert.True(game.ScreenShows(worth.ToString()));
+
+				game.PressPopupButton<ShopRedeemPopup>("OkButton");
+				game.WaitForText("Here you go.");
+
+				Assert.Equal(mana + worth, game.ServerPlayer().Mana);
+				Assert.Equal(mana + worth, GameManager.GetPlayer().mana);
+				Assert.DoesNotContain(game.ServerPlayer().Items, i => i.Key >= 10001 && i.Key <= 10999 && i.Value > 0);
+				Assert.Empty(GameManager.Instance.itemHolder.GetRedeemItems());
+			}
+		}
 }
 }
