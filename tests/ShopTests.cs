@@ -120,5 +120,25 @@ namespace Tests
 				Assert.Empty(GameManager.Instance.itemHolder.GetRedeemItems());
 			}
 		}
-}
+
+		[Fact]
+		public void TheMedalsShowWhatIsHeldAndTheDetailLeadsWhereTheyAreEarned()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				game.ServerPlayer().Tokens[5] = 30;
+				game.OpenShop();
+
+				game.Player.Call("ShopMain.OnPossessionMedal");
+				game.Player.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ShopMedalContentView>().Any(v => (int)E.Field(v, "tokenId") == 5));
+				ShopMedalContentView soulMedals = UnityEngine.Object.FindObjectsOfType<ShopMedalContentView>().Single(v => (int)E.Field(v, "tokenId") == 5);
+				Assert.Equal("30", ((UnityEngine.UI.Text)E.Field(soulMedals, "tokenAmountText")).text);
+
+				((UnityEngine.UI.Button)E.Field(soulMedals, "detailButton")).onClick.Invoke();
+				game.Tap("Go to Items");
+				game.WaitFor(SceneManager.SceneId.INVENTORY);
+			}
+		}
+	}
 }

@@ -18,10 +18,13 @@ namespace Tests
 			_game.Player.RunUntil(() => _game.ScreenShows("Summon x1"));
 		}
 
-		/// <summary>Logs in and opens the shop from HOME, once its line-up shows.</summary>
+		/// <summary>Logs in (unless at HOME already) and opens the shop from HOME, once its line-up shows.</summary>
 		public static void OpenShop(this Game _game)
 		{
-			_game.LogInToHome();
+			if (!_game.IsShowing(SceneManager.SceneId.HOME))
+			{
+				_game.LogInToHome();
+			}
 			_game.Player.Call("HomeMain.PressShopButton");
 			_game.WaitFor(SceneManager.SceneId.SHOP);
 			_game.Player.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIShopItem>().Length > 0);
