@@ -1,6 +1,7 @@
 using System.Linq;
 using GameServer;
 using Saga;
+using VoxelBusters.NativePlugins.StandIn;
 using Xunit;
 
 namespace Tests
@@ -140,5 +141,64 @@ namespace Tests
 				game.WaitFor(SceneManager.SceneId.INVENTORY);
 			}
 		}
-	}
+	
+		[Fact]
+		public void TheGemShopListsTheServerProductsAndAnUnpaidPurchaseGivesNoGems()
+		{
+			using (Game game = new Game())
+			{
+				StandInStore.Reset();
+				StandInStore.Prices["gem_01"] = 120;
+				game.OpenGemShop();
+
+				Assert.True(game.ScreenShows("Small pack") && game.ScreenShows("Large pack") && game.ScreenShows("Gems every day"));
+				Assert.False(game.ScreenShows("Big pack"));
+				Assert.True(game.ScreenShows("JPY 120"));
+
+				game.BuyGems("Small pack");
+
+				Assert.Equal(new[] { "gem_01" }, StandInStore.PurchaseRequests);
+				Assert.Equal(50, game.ServerGems());
+				Assert.Equal(50, GameManager.GetPlayer().gem);
+				Assert.False(game.ScreenShows("Thank you for your purchase."));
+			}
+		}
+
+		[Fact]
+		public void APaidPurchaseGivesTheGemsAfterTheServerValidatesTheReceipt()
+		{
+			using (Game game = new Game())
+			{
+				StandInStore.Reset();
+				StandInStore.CompletePurchases = true;
+				game.OpenGemShop();
+
+				game.BuyGems("Small pack");
+
+				game.WaitForText("Thank you for your purchase.");
+				Assert.Equal(50 + 100 + 100, game.ServerGems());
+				Assert.Equal(50 + 100 + 100, GameManager.GetPlayer().gem);
+				Assert.Contains(StandInStore.Transactions.Single().TransactionIdentifier, game.ServerPlayer().ConsumedOrders);
+				StandInStore.Reset();
+			}
+		}
+
+		[Fact]
+		public void ADebugPurchaseGivesTheProductWithoutTheStore()
+		{
+			using (Game game = new Game())
+			{
+				StandInStore.Reset();
+				game.OpenGemShop();
+				GemShop gemShop = (GemShop)E.Field(game.Player.Find<UIGemShop>(), "gemShop");
+
+				gemShop.DebugPurchase("gem_02");
+				game.Player.RunUntil(() => gemShop.purchaced);
+
+				Assert.Equal(1, gemShop.state);
+				Assert.Equal(50 + 550, game.ServerGems());
+				Assert.Empty(StandInStore.PurchaseRequests);
+			}
+		}
+}
 }

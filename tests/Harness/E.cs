@@ -43,6 +43,26 @@ namespace Tests
 			_game.Player.Find<T>().GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == _buttonName).onClick.Invoke();
 		}
 
+		/// <summary>Opens the gem shop as a player short of gems does: a 10-summon on the gacha screen, then the offer's OK; waits for its products.</summary>
+		public static void OpenGemShop(this Game _game)
+		{
+			_game.OpenGacha();
+			_game.Tap("Summon x10");
+			_game.Player.Call("UIRecommend.OnOk");
+			_game.Player.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIGemShopPanel>().Length > 0 && !LoadingManager.Instance.IsShowLoading);
+		}
+
+		/// <summary>Taps the gem shop's product with that caption and the confirmation's purchase button; waits until the shop is shown again.</summary>
+		public static void BuyGems(this Game _game, string _caption)
+		{
+			UIGemShopPanel panel = UnityEngine.Object.FindObjectsOfType<UIGemShopPanel>().Single(p => ((UnityEngine.UI.Text)Field(p, "captionText")).text == _caption);
+			panel.OnButton();
+			_game.Player.RunUntil(() => _game.Player.Find<PurchaseConfirmUIView>() != null);
+			((UnityEngine.UI.Button)Field(_game.Player.Find<PurchaseConfirmUIView>(), "purchaseButton")).onClick.Invoke();
+			_game.Player.RunFor(0.5f);
+			_game.Player.RunUntil(() => !LoadingManager.Instance.IsShowLoading);
+		}
+
 		/// <summary>The gacha screen's categories as its view holds them (menu tabs).</summary>
 		public static Dictionary<GachaModel, GachaMenu> GachaMenus(this Game _game)
 		{
