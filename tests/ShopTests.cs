@@ -200,5 +200,27 @@ namespace Tests
 				Assert.Empty(StandInStore.PurchaseRequests);
 			}
 		}
+
+		[Fact]
+		public void ARunningMonthlyCardIsNotSoldAgainUntilNearItsEnd()
+		{
+			using (Game game = new Game())
+			{
+				StandInStore.Reset();
+				StandInStore.CompletePurchases = true;
+				game.OpenGemShop();
+				game.BuyGems("Gems every day");
+				game.WaitForText("Thank you for your purchase.");
+				Assert.Equal(50 + 300, game.ServerGems());
+
+				UnityEngine.Object.FindObjectsOfType<UIGemShopPanel>().Single(p => p.isMonthly).OnButton();
+				game.Player.RunUntil(() => game.Player.Find<PurchaseConfirmUIView>() != null);
+				PurchaseConfirmUIView confirm = game.Player.Find<PurchaseConfirmUIView>();
+				Assert.Contains(((UnityEngine.UI.Text)E.Field(confirm, "textMonthlyRemain")).text, new[] { "24 days left", "25 days left" });
+				Assert.False(((UnityEngine.UI.Button)E.Field(confirm, "purchaseButton")).gameObject.activeSelf);
+				Assert.Single(StandInStore.PurchaseRequests);
+				StandInStore.Reset();
+			}
+		}
 }
 }

@@ -35,7 +35,7 @@ namespace GameServer
 				};
 				if (product.IsMonthlyCard) {
 					row["daily_reward_gem"] = product.DailyRewardGem;
-					row["purchaseable_montly_card_second"] = product.ExtendableDays * 86400L;
+					row["purchaseable_montly_card_second"] = player.SecondsUntilBuyable(product, now);
 					row["monthly_card_remain_second"] = player.MonthlyCardRemainSeconds(now);
 				}
 				purchases[product.ProductId] = row;

@@ -105,7 +105,13 @@ namespace GameServer
 		/// <summary>The product can be bought now (a running monthly card only near its end).</summary>
 		public bool CanBuy(GemProduct _product, DateTime _now)
 		{
-			return _product.IsEnable && (!_product.IsMonthlyCard || this.MonthlyCardRemainSeconds(_now) <= _product.ExtendableDays * 86400L);
+			return _product.IsEnable && this.SecondsUntilBuyable(_product, _now) == 0;
+		}
+
+		/// <summary>Seconds until a running monthly card comes near enough to its end to be bought again (0 for anything else).</summary>
+		public long SecondsUntilBuyable(GemProduct _product, DateTime _now)
+		{
+			return _product.IsMonthlyCard ? Math.Max(0, this.MonthlyCardRemainSeconds(_now) - _product.ExtendableDays * 86400L) : 0;
 		}
 
 		/// <summary>Gives what a bought product gives: its paid gems (with the first purchase's bonus), or a monthly card's time.</summary>
