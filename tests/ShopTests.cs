@@ -65,6 +65,27 @@ namespace Tests
 		}
 
 		[Fact]
+		public void BuyingInTheMedalExchangeSpendsTheMedals()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				game.Player.Call("ShopMain.ChangeShop 3");
+				game.Player.RunUntil(() => !LoadingManager.Instance.IsShowLoading && game.ShopRows().Any() && game.ShopRows().All(r => r.Item.sellContentId == 5001));
+				(UIShopItem row, ShopItem item) = game.ShopRows().First();
+				int held = game.ServerPlayer().ItemAmount(item.contentId);
+
+				row.OnClick();
+				game.Player.Call("ShopMain.OnBuy");
+				game.WaitForText("Thank you!");
+
+				Assert.Equal(200 - item.sellContentAmount, game.ServerPlayer().Tokens[5001]);
+				Assert.Equal(200 - item.sellContentAmount, ((Token)E.Field(game.Player.Find<ShopMain>(), "token")).Get(5001));
+				Assert.Equal(held + item.contentAmount, game.ServerPlayer().ItemAmount(item.contentId));
+			}
+		}
+
+		[Fact]
 		public void RefreshingTheLineupPaysItsGemsAndShowsNewGoods()
 		{
 			using (Game game = new Game())
