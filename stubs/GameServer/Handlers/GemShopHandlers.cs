@@ -97,13 +97,13 @@ namespace GameServer
 			return new Dictionary<string, object> { { "player", PlayerHandlers.PlayerJson(player) } };
 		}
 
-		/// <summary>1004 {player_id, product_id} -> {player}: a debug purchase gives the product without the store; 2 for a product that cannot be bought now.</summary>
+		/// <summary>1004 {player_id, product_id} -> {player}: a debug purchase gives the product without the store; 2 for another player or a product that cannot be bought now.</summary>
 		[Packet(1004)]
 		private static Dictionary<string, object> DebugPurchase(Session _session, Dictionary<string, object> _request)
 		{
 			DateTime now = DateTime.UtcNow;
 			GemProduct product = GemCatalog.Of(_session.World).Find(_request.GetString("product_id"));
-			if (product == null || !_session.Player.CanBuy(product, now)) {
+			if (_request.GetString("player_id") != _session.Player.PlayerId.ToString() || product == null || !_session.Player.CanBuy(product, now)) {
 				return Failed("the product cannot be bought now");
 			}
 			_session.Player.GiveProduct(product, now);
