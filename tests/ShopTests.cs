@@ -25,6 +25,25 @@ namespace Tests
 		}
 	
 		[Fact]
+		public void ALockedShopSaysItsLevelAndOpensAtThatLevel()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				game.Player.Call("ShopMain.ChangeShop 5");
+				game.WaitForText("Soul shop opens at player level 10.");
+				Assert.DoesNotContain(game.ShopRows(), r => r.Item.sellContentType == 5);
+
+				game.ServerPlayer().Level = 10;
+				game.Player.Call("ShopMain.PressBackButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				game.OpenShop();
+				game.Player.Call("ShopMain.ChangeShop 5");
+				Assert.True(game.Player.RunUntil(() => !LoadingManager.Instance.IsShowLoading && game.ShopRows().Any() && game.ShopRows().All(r => r.Item.sellContentId == 5)));
+			}
+		}
+
+		[Fact]
 		public void BuyingAnItemSpendsTheManaAndAddsTheItem()
 		{
 			using (Game game = new Game())
