@@ -67,6 +67,27 @@ namespace Tests
 		}
 
 		[Fact]
+		public void BuyingWithLessManaThanThePriceOffersTheManaRecommendationWithoutAskingTheServer()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				game.ServerPlayer().Mana = 100;
+				game.Player.Call("ShopMain.ShowRefreshPopup");
+				game.PressPopupButton<ShopRefreshPopup>("OkButton");
+				game.WaitForText("New goods are in!");
+				Assert.Equal(100, GameManager.GetPlayer().mana);
+
+				game.ShopRows().First(r => r.Item.sellContentType == 1).Row.OnClick();
+				game.Player.Call("ShopMain.OnBuy");
+
+				game.WaitForText("Not enough mana.");
+				Assert.Equal(1, game.Player.Find<ShopMain>().shop.state);
+				Assert.Empty(game.ServerPlayer().ShopLineups[1].BoughtSorts);
+			}
+		}
+
+		[Fact]
 		public void BuyingWithoutEnoughManaOnTheServerOffersTheManaRecommendation()
 		{
 			using (Game game = new Game())
