@@ -25,6 +25,24 @@ namespace Tests
 		}
 	
 		[Fact]
+		public void TheLineupRenewsByItselfAtItsRestockTime()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				ShopLineup lineup = game.ServerPlayer().ShopLineups[1];
+				lineup.NextUpdateAt = System.DateTime.UtcNow.AddSeconds(4);
+				game.Player.Call("ShopMain.ChangeShop 3");
+				game.Player.RunUntil(() => !LoadingManager.Instance.IsShowLoading && game.ShopRows().All(r => r.Item.sellContentId == 5001));
+				game.Player.Call("ShopMain.ChangeShop 1");
+				Assert.True(game.Player.RunUntil(() => game.ShopRows().Any() && game.ShopRows().All(r => r.Item.sellContentId == 0 && r.Item.dateNo == lineup.DateNo)));
+
+				Assert.True(game.Player.RunUntil(() => game.ShopRows().Any() && game.ShopRows().All(r => r.Item.sellContentId == 0 && r.Item.dateNo == lineup.DateNo + 1)));
+				Assert.Equal(lineup.DateNo + 1, game.ServerPlayer().ShopLineups[1].DateNo);
+			}
+		}
+
+		[Fact]
 		public void ALockedShopSaysItsLevelAndOpensAtThatLevel()
 		{
 			using (Game game = new Game())
