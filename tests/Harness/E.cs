@@ -18,6 +18,51 @@ namespace Tests
 			_game.Player.RunUntil(() => _game.ScreenShows("Summon x1"));
 		}
 
+		/// <summary>Logs in (unless at HOME already) and opens the shop from HOME, once its line-up shows.</summary>
+		public static void OpenShop(this Game _game)
+		{
+			if (!_game.IsShowing(SceneManager.SceneId.HOME))
+			{
+				_game.LogInToHome();
+			}
+			_game.Player.Call("HomeMain.PressShopButton");
+			_game.WaitFor(SceneManager.SceneId.SHOP);
+			_game.Player.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIShopItem>().Length > 0);
+		}
+
+		/// <summary>The shop's line-up rows with the article each shows.</summary>
+		public static List<(UIShopItem Row, ShopItem Item)> ShopRows(this Game _game)
+		{
+			return UnityEngine.Object.FindObjectsOfType<UIShopItem>().Select(r => (r, (ShopItem)Field(r, "shopItem"))).ToList();
+		}
+
+		/// <summary>Presses a popup's button that shows no label (an icon button), by its object name.</summary>
+		public static void PressPopupButton<T>(this Game _game, string _buttonName) where T : UnityEngine.Component
+		{
+			_game.Player.RunUntil(() => _game.Player.Find<T>() != null);
+			_game.Player.Find<T>().GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == _buttonName).onClick.Invoke();
+		}
+
+		/// <summary>Opens the gem shop as a player short of gems does: a 10-summon on the gacha screen, then the offer's OK; waits for its products.</summary>
+		public static void OpenGemShop(this Game _game)
+		{
+			_game.OpenGacha();
+			_game.Tap("Summon x10");
+			_game.Player.Call("UIRecommend.OnOk");
+			_game.Player.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIGemShopPanel>().Length > 0 && !LoadingManager.Instance.IsShowLoading);
+		}
+
+		/// <summary>Taps the gem shop's product with that caption and the confirmation's purchase button; waits until the shop is shown again.</summary>
+		public static void BuyGems(this Game _game, string _caption)
+		{
+			UIGemShopPanel panel = UnityEngine.Object.FindObjectsOfType<UIGemShopPanel>().Single(p => ((UnityEngine.UI.Text)Field(p, "captionText")).text == _caption);
+			panel.OnButton();
+			_game.Player.RunUntil(() => _game.Player.Find<PurchaseConfirmUIView>() != null);
+			((UnityEngine.UI.Button)Field(_game.Player.Find<PurchaseConfirmUIView>(), "purchaseButton")).onClick.Invoke();
+			_game.Player.RunFor(0.5f);
+			_game.Player.RunUntil(() => !LoadingManager.Instance.IsShowLoading);
+		}
+
 		/// <summary>The gacha screen's categories as its view holds them (menu tabs).</summary>
 		public static Dictionary<GachaModel, GachaMenu> GachaMenus(this Game _game)
 		{
