@@ -376,5 +376,29 @@ namespace Tests
 				Assert.Equal(exp, server.Exp);
 			}
 		}
+	
+
+		[Fact]
+		public void ARequestFilledMeanwhileIsRefusedAsFull()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				game.Player.Call("ChatWindow.OnOpenButton");
+				Wiring.Field<UnityEngine.UI.Toggle>(ChatRoot.Instance.ChatWindow, "connectTab").isOn = true;
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Spring festival")));
+
+				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
+				room.Battle.MaxPlayers = 1;
+				using (CoopClient other = CoopClient.LogIn(game.Servers))
+				{
+					other.Battle(5003, new Dictionary<string, object> { { "room_id", room.Id } });
+					Wiring.Field<UnityEngine.UI.Button>(game.Player.Find<ConnectBattleRequestUIView>(), "entryButton").onClick.Invoke();
+					Assert.True(game.Player.RunUntil(() => game.ScreenShows("This battle is full.")));
+					Assert.Equal(SceneManager.SceneId.HOME, game.Scene);
+					Assert.False(Network.Instance.ConnectBattleServer.IsConnected());
+				}
+			}
+		}
 	}
 }
