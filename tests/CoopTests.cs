@@ -180,6 +180,10 @@ namespace Tests
 					Dictionary<string, object> shown = other.WaitPush(5021);
 					Assert.Equal(GameManager.GetPlayer().playerId, System.Convert.ToInt32(shown["id"]));
 					Assert.Equal("Emoticon2", shown["msg"]);
+
+					// The other player's emoticon shows in its balloon on the standby screen.
+					other.BattleSend(5015, new Dictionary<string, object> { { "room_id", room.Id }, { "id", other.PlayerId }, { "msg", "Emoticon3" } });
+					Assert.True(game.Player.RunUntil(() => UnityEngine.Object.FindObjectsOfType<EmoticonBalloonUIView>().Any(b => b.GetComponentsInChildren<EmoticonUIView>().Any(e => e.name == "Emoticon3"))));
 				}
 			}
 		}
