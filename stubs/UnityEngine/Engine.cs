@@ -15,6 +15,11 @@ namespace UnityEngine.StandIn
 		private static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
 		private static readonly HashSet<KeyCode> pressedKeys = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> queuedKeys = new HashSet<KeyCode>();
+		private static readonly List<ClickPhase> queuedClicks = new List<ClickPhase>();
+		private static ClickPhase clickThisFrame;
+
+		/// <summary>Where a mouse click (a tap on the screen, not on a button) is in the frames.</summary>
+		private enum ClickPhase { None, Down, Up }
 		private static string dataPath;
 
 		/// <summary>URLs the program asked the device to open (Application.OpenURL).</summary>
@@ -87,6 +92,26 @@ namespace UnityEngine.StandIn
 		}
 
 		/// <summary>
+		/// Clicks the left mouse button on the screen: Input.GetMouseButtonDown(0) sees it on the
+		/// next frame, Input.GetMouseButtonUp(0) on the frame after.
+		/// </summary>
+		public static void ClickMouse()
+		{
+			queuedClicks.Add(ClickPhase.Down);
+			queuedClicks.Add(ClickPhase.Up);
+		}
+
+		internal static bool IsMouseDown(int _button)
+		{
+			return _button == 0 && clickThisFrame == ClickPhase.Down;
+		}
+
+		internal static bool IsMouseUp(int _button)
+		{
+			return _button == 0 && clickThisFrame == ClickPhase.Up;
+		}
+
+		/// <summary>
 		/// Loads the scenes asked for now, without running a frame (the player runs its
 		/// after-scene-load methods between a scene's Awake and its first Start).
 		/// </summary>
@@ -103,6 +128,12 @@ namespace UnityEngine.StandIn
 			pressedKeys.Clear();
 			pressedKeys.UnionWith(queuedKeys);
 			queuedKeys.Clear();
+			clickThisFrame = ClickPhase.None;
+			if (queuedClicks.Count > 0)
+			{
+				clickThisFrame = queuedClicks[0];
+				queuedClicks.RemoveAt(0);
+			}
 
 			foreach (MonoBehaviour mb in LiveBehaviours())
 			{
@@ -158,6 +189,8 @@ namespace UnityEngine.StandIn
 			invokes.Clear();
 			pressedKeys.Clear();
 			queuedKeys.Clear();
+			queuedClicks.Clear();
+			clickThisFrame = ClickPhase.None;
 			OpenedUrls.Clear();
 			QuitRequested = false;
 			DebugBuild = false;

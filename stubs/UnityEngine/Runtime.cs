@@ -305,17 +305,17 @@ namespace UnityEngine
 
 		public static bool GetMouseButtonDown(int _button)
 		{
-			return false;
+			return Engine.IsMouseDown(_button);
 		}
 
 		public static bool GetMouseButtonUp(int _button)
 		{
-			return false;
+			return Engine.IsMouseUp(_button);
 		}
 
 		public static bool GetMouseButton(int _button)
 		{
-			return false;
+			return Engine.IsMouseDown(_button);
 		}
 
 		public static float GetAxis(string _axisName)
