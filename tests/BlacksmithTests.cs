@@ -77,11 +77,11 @@ namespace Tests
 				OpenBlacksmith(game);
 				game.Player.Call("BlacksmithMain.PressEvolutionButton");
 				TapListed(game, 4);
-				game.Player.RunFor(0.5f);
+				game.Expect(() => !((EquipmentRequester)AreaB.FieldValue(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the piece's evolution details");
 				game.Player.Call("BlacksmithMain.PressChooseMaterialsForEvolution");
 				TapListed(game, 5);
 				game.Player.Call("BlacksmithMain.OnDecideButtonForMaterials true");
-				game.Player.RunFor(0.5f);
+				game.Expect(() => !((EquipmentRequester)AreaB.FieldValue(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the evolution's details");
 				game.Player.Call("BlacksmithMain.OnEvolutionButton");
 
 				game.Expect(() => game.ServerPlayer().Equipments[4].Star == 2, "the piece a star up on the server");

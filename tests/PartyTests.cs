@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Party formation: forming and saving a party (J043).</summary>
+	/// <summary>Party formation: forming and saving a party (J043), picking a helper for a quest (J044).</summary>
 	public class PartyTests
 	{
 		[Fact]
@@ -24,6 +24,32 @@ namespace Tests
 
 				game.Expect(() => game.ServerPlayer().Parties.Any(_party => _party.Key != 1 && _party.Value.SequenceEqual(new[] { 103, 101 })), "the party saved in slot order");
 				Assert.Equal(new[] { 101, 102, 103 }, game.ServerPlayer().Parties[1]);
+			}
+		}
+
+		[Fact]
+		public void AHelperPickedForAQuestGoesIntoTheBattle()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				game.OpenQuest(1001001);
+				game.Typed("QuestDetailUIView.QuestStart");
+				game.Expect(() => game.Player.Find<PartyFormation>() != null && game.Player.Find<PartyFormation>().IsInitialized, "the party formation");
+
+				game.Typed("UIScrollUnitContainer.ShowMercenaryArea");
+				game.Player.RunFor(0.2f);
+				// The seeded players lend their first characters: Aria (900001) her 101.
+				CharacterIcon helper = UnityEngine.Object.FindObjectsOfType<CharacterIcon>().Single(_icon => _icon.character != null && _icon.character.ownerPlayerId == 900001);
+				Assert.Equal(101, helper.character.characterId);
+				game.TapIcon(helper);
+				game.Player.Call("PartyFormation.OnStartButton");
+				game.WaitForBattle();
+
+				Assert.Equal(900001, game.ServerPlayer().CurrentQuest.RentalPlayerId);
+				Assert.Equal(101, game.ServerPlayer().CurrentQuest.RentalCharacterId);
+				Assert.Equal(new[] { 101, 102, 103 }, game.ServerPlayer().CurrentQuest.Party);
+				game.NoExceptions();
 			}
 		}
 	}

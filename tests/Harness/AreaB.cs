@@ -68,12 +68,18 @@ namespace Tests
 		/// <summary>A tap on a button that a view holds in a field (a button without a label).</summary>
 		public static void ClickField(this Game _game, UnityEngine.Component _view, string _buttonField)
 		{
+			_game.Click((UnityEngine.UI.Button)FieldValue(_view, _buttonField));
+		}
+
+		/// <summary>The value of a (private) field of a view, e.g. a button or a requester it holds.</summary>
+		public static object FieldValue(object _owner, string _field)
+		{
 			System.Reflection.FieldInfo field = null;
-			for (Type type = _view.GetType(); type != null && field == null; type = type.BaseType)
+			for (Type type = _owner.GetType(); type != null && field == null; type = type.BaseType)
 			{
-				field = type.GetField(_buttonField, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+				field = type.GetField(_field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
 			}
-			_game.Click((UnityEngine.UI.Button)field.GetValue(_view));
+			return field.GetValue(_owner);
 		}
 
 		/// <summary>The active components of a type that match.</summary>
