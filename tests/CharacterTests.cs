@@ -269,6 +269,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void EvolvingWithoutTheSoulStonesIsRefusedAndChangesNothing()
+		{
+			using (Game game = new Game())
+			{
+				// Bran (102) has none of his soul stones.
+				game.OpenCharacter(102);
+				game.Player.Call("EvolutionUIView.Evolution 102");
+				game.Expect(() => game.ScreenShows("A network error occurred. 304-2"), "the refusal");
+				Assert.Equal(3, game.ServerPlayer().Characters[102].Star);
+				Assert.Equal(3000, game.ServerPlayer().Mana);
+				Assert.Equal(3, GameManager.Instance.charactersHolder.Get(102).star);
+			}
+		}
+
+		[Fact]
 		public void ReleasingACharacterNotHeldUsesItsSoulStonesAndShowsItsMessage()
 		{
 			using (Game game = new Game())
