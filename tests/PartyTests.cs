@@ -52,5 +52,30 @@ namespace Tests
 				game.NoExceptions();
 			}
 		}
+
+		[Fact]
+		public void ABlockedPlayerLendsNoHelperAndASecondPickReplacesTheFirst()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				game.ServerPlayer().Blocks.Add(900002);
+				game.OpenQuest(1001001);
+				game.Typed("QuestDetailUIView.QuestStart");
+				game.Expect(() => game.Player.Find<PartyFormation>() != null && game.Player.Find<PartyFormation>().IsInitialized, "the party formation");
+				game.Typed("UIScrollUnitContainer.ShowMercenaryArea");
+				game.Player.RunFor(0.2f);
+
+				CharacterIcon[] helpers = UnityEngine.Object.FindObjectsOfType<CharacterIcon>().Where(_icon => _icon.character != null && _icon.character.ownerPlayerId >= 900000).ToArray();
+				Assert.Equal(new[] { 900001, 900003, 900004, 900005 }, helpers.Select(_icon => _icon.character.ownerPlayerId).OrderBy(_id => _id));
+				game.TapIcon(helpers.Single(_icon => _icon.character.ownerPlayerId == 900001));
+				game.TapIcon(helpers.Single(_icon => _icon.character.ownerPlayerId == 900003));
+				game.Player.Call("PartyFormation.OnStartButton");
+				game.WaitForBattle();
+
+				Assert.Equal(900003, game.ServerPlayer().CurrentQuest.RentalPlayerId);
+				Assert.Equal(102, game.ServerPlayer().CurrentQuest.RentalCharacterId);
+			}
+		}
 	}
 }
