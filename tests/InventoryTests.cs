@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The inventory: its tabs (J055), selling an item (J056), an orb's information (J057).</summary>
+	/// <summary>The inventory: its tabs (J055), selling an item (J056), an orb's information and where to get it (J057).</summary>
 	public class InventoryTests
 	{
 		/// <summary>The item ids that the inventory's list shows.</summary>
@@ -110,6 +110,27 @@ namespace Tests
 				Assert.Equal(1, GameManager.Instance.itemHolder.Get(610006).orbDetail.necessityLevel);
 				Assert.Equal(5, GameManager.Instance.itemHolder.Get(610006).orbDetail.agility);
 				game.NoExceptions();
+			}
+		}
+
+		[Fact]
+		public void AnOrbsWhereToGetListLeadsToItsQuestOnceTheQuestIsReached()
+		{
+			using (Game game = new Game())
+			{
+				// The orb of life (610001) is found in quests 1001001 and 1002001; a new player is at 1001001.
+				game.OpenCharacter(101);
+				game.Player.Call("CharactersViewState.OnPressOrb true");
+				game.Player.RunFor(1f);
+				game.Player.Call("OrbUIView.OnPressOrb 0");
+				game.Expect(() => game.ScreenShows("The road out of town") && game.ScreenShows("Over the hills"), "the quests of the orb");
+				OrbHowToGetObjectParts[] places = UnityEngine.Object.FindObjectsOfType<OrbHowToGetObjectParts>();
+
+				game.Click(places.Single(_place => _place.questId == 1002001).GetComponent<UnityEngine.UI.Button>());
+				Assert.Equal(SceneManager.SceneId.CHARACTER_LIST, SceneManager.Instance.CurrentScene);
+				game.Click(places.Single(_place => _place.questId == 1001001).GetComponent<UnityEngine.UI.Button>());
+				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
+				game.Expect(() => game.ScreenShows("Chapter 1: Setting out"), "the quest's chapter");
 			}
 		}
 	}
