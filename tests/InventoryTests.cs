@@ -74,6 +74,32 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheAmountStaysWithinOneAndTheHeldAmountAndSellingAllTakesTheItemOffTheList()
+		{
+			using (Game game = new Game())
+			{
+				OpenInventory(game);
+				game.Player.Call("InventoryMain.OnItem");
+				game.Player.RunFor(0.5f);
+				game.TapIcon(ListedIcon(10002));
+				game.Player.Call("InventoryDetailPopupUIView.OnMinus");
+				Assert.True(game.ScreenShows("1/3"));
+				for (int i = 0; i < 4; i++)
+				{
+					game.Player.Call("InventoryDetailPopupUIView.OnPlus");
+				}
+				Assert.True(game.ScreenShows("3/3"));
+				game.Player.Call("InventoryDetailPopupUIView.OnSell");
+
+				game.Expect(() => game.ScreenShows("Sold."), "the sold message");
+				Assert.Equal(0, game.ServerPlayer().ItemAmount(10002));
+				game.Player.Call("UIRecommend.OnOk");
+				game.Expect(() => !ListedItems().Contains(10002), "the item off the list");
+				Assert.Contains(10001, ListedItems());
+			}
+		}
+
+		[Fact]
 		public void SellingSoulStonesGivesSoulMedals()
 		{
 			using (Game game = new Game())
