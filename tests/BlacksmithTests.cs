@@ -193,6 +193,30 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheAccessoryTabListsTheRingsAndTheWeaponTabTheRest()
+		{
+			using (Game game = new Game())
+			{
+				OpenBlacksmith(game);
+				game.Player.Call("BlacksmithMain.PressEnhanceButton");
+				game.Player.RunFor(0.5f);
+				Assert.Equal(new long[] { 1, 3, 4, 5, 6, 7, 8 }, Listed());
+				game.Player.Call("BlacksmithMain.OnAccessoryButton");
+				game.Expect(() => Listed().SequenceEqual(new long[] { 2, 9 }), "the rings alone");
+				game.Player.Call("BlacksmithMain.OnWeaponButton");
+				game.Expect(() => Listed().SequenceEqual(new long[] { 1, 3, 4, 5, 6, 7, 8 }), "the weapons and armour again");
+			}
+		}
+
+		/// <summary>The sequence ids the blacksmith's list shows, in id order.</summary>
+		private static long[] Listed()
+		{
+			return UnityEngine.Object.FindObjectsOfType<EquipmentIcon>()
+				.Where(_icon => _icon.data != null && _icon.GetComponentInParent<EquipmentsListGeneratorRow>() != null)
+				.Select(_icon => _icon.data.id).OrderBy(_id => _id).ToArray();
+		}
+
+		[Fact]
 		public void TheShopButtonOpensTheBlacksmithShop()
 		{
 			using (Game game = new Game())
