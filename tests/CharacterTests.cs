@@ -212,6 +212,38 @@ namespace Tests
 		}
 
 		[Fact]
+		public void PickingAPieceTheCharacterWearsInAnotherSlotSwapsTheTwoSlots()
+		{
+			using (Game game = new Game())
+			{
+				// Aria at grade 2 (as if graded up before) has a second gear slot; she wears the sword (1) in the first.
+				game.LogInToHome();
+				game.ServerPlayer().Characters[101].Grade = 2;
+				game.Restart();
+				game.Player.RunFor(0.5f);
+				game.Player.Call("StartMain.OnStartButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				game.OpenFromMenu("PressToCharacterList", SceneManager.SceneId.CHARACTER_LIST);
+				game.Player.Call("HorizonScrollCharacters.OnSelect 101");
+				game.Player.RunFor(0.5f);
+				game.Player.Call("CharactersViewState.OnPressEquip true");
+				game.Player.RunFor(1f);
+				Saga.Characters.EquipmentCell secondSlot = game.Find<Saga.Characters.EquipmentCell>(_cell => _cell.type == 1 && _cell.releaseGrade == 2);
+				game.Click(secondSlot.transform.Find("iconObject").GetComponent<UnityEngine.UI.Button>());
+				game.Player.RunFor(0.5f);
+				game.TapIcon(game.Find<EquipmentIcon>(_icon => _icon.data != null && _icon.data.id == 1 && _icon.GetComponentInParent<EquipmentsListGeneratorRow>() != null));
+				game.Player.Call("EquipmentsUIView.OnEquip");
+				game.Expect(() => game.ScreenShows("Aria is using this. Move it to this character?"), "the move confirmation");
+				game.Player.Tap("OK");
+
+				game.Expect(() => game.ServerPlayer().Characters[101].Equipped[1][1] == 1, "the sword in the second slot on the server");
+				Assert.Equal(0, game.ServerPlayer().Characters[101].Equipped[1][0]);
+				game.Expect(() => GameManager.Instance.charactersHolder.Get(101).GetGear(1) != null && GameManager.Instance.charactersHolder.Get(101).GetGear(1).id == 1 && GameManager.Instance.charactersHolder.Get(101).GetGear(0) == null, "the client's slots");
+				game.NoExceptions();
+			}
+		}
+
+		[Fact]
 		public void PickingTheWornPieceTakesItOff()
 		{
 			using (Game game = new Game())
