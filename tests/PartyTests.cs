@@ -22,7 +22,7 @@ namespace Tests
 				game.TapCharacterIcon(101);
 				game.Player.Call("PartyFormation.OnStartButton");
 
-				game.Expect(() => game.ServerPlayer().Parties.Any(_party => _party.Key != 1 && _party.Value.SequenceEqual(new[] { 103, 101 })), "the party saved in slot order");
+				game.Expect(() => game.Servers.Change(_world => game.ServerPlayer().Parties.Any(_party => _party.Key != 1 && _party.Value.SequenceEqual(new[] { 103, 101 }))), "the party saved in slot order");
 				Assert.Equal(new[] { 101, 102, 103 }, game.ServerPlayer().Parties[1]);
 			}
 		}
@@ -49,6 +49,14 @@ namespace Tests
 				Assert.Equal(900001, game.ServerPlayer().CurrentQuest.RentalPlayerId);
 				Assert.Equal(101, game.ServerPlayer().CurrentQuest.RentalCharacterId);
 				Assert.Equal(new[] { 101, 102, 103 }, game.ServerPlayer().CurrentQuest.Party);
+
+				// The won quest brings the helper's reward in friend points (gold medals, 1305).
+				int gold = game.ServerPlayer().TokenAmount(5001);
+				game.TurnOnAuto();
+				Assert.True(game.WaitForResult().transform.Find("Win").gameObject.activeSelf);
+				game.Expect(() => game.ServerPlayer().TokenAmount(5001) == gold + 10, "the helper's reward in gold medals");
+				game.Player.RunFor(1f);
+				Assert.False(game.ScreenShows("A network error occurred. 1305-2"));
 				game.NoExceptions();
 			}
 		}
