@@ -1,0 +1,305 @@
+using System.Linq;
+using GameServer;
+using Saga;
+using VoxelBusters.NativePlugins.StandIn;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The shop: its tabs and line-up (J080), buying (J081), refreshing (J082), redeeming (J083), medals (J084); the gem shop (J085).</summary>
+	public class ShopTests
+	{
+		[Fact]
+		public void TheShopShowsItsTabsAndTheLineupOfTheServer()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+
+				Assert.True(game.ScreenShows("General store"));
+				Assert.True(game.ScreenShows("Medal exchange"));
+				ShopLineup lineup = game.ServerPlayer().ShopLineups[1];
+				Assert.Equal(lineup.Articles.Count, UnityEngine.Object.FindObjectsOfType<UIShopItem>().Length);
+				Assert.All(lineup.Articles, a => Assert.True(game.ScreenShows(a.SellContentAmount.ToString())));
+			}
+		}
+	
+		[Fact]
+		public void TheLineupRenewsByItselfAtItsRestockTime()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				ShopLineup lineup = game.ServerPlayer().ShopLineups[1];
+				lineup.NextUpdateAt = System.DateTime.UtcNow.AddSeconds(4);
+				game.Player.Call("ShopMain.ChangeShop 3");
+				game.Player.RunUntil(() => !LoadingManager.Instance.IsShowLoading && game.ShopRows().All(r => r.Item.sellContentId == 5001));
+				game.Player.Call("ShopMain.ChangeShop 1");
+				Assert.True(game.Player.RunUntil(() => game.ShopRows().Any() && game.ShopRows().All(r => r.Item.sellContentId == 0 && r.Item.dateNo == lineup.DateNo)));
+
+				Assert.True(game.Player.RunUntil(() => game.ShopRows().Any() && game.ShopRows().All(r => r.Item.sellContentId == 0 && r.Item.dateNo == lineup.DateNo + 1)));
+				Assert.Equal(lineup.DateNo + 1, game.ServerPlayer().ShopLineups[1].DateNo);
+			}
+		}
+
+		[Fact]
+		public void ALockedShopSaysItsLevelAndOpensAtThatLevel()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				game.Player.Call("ShopMain.ChangeShop 5");
+				game.WaitForText("Soul shop opens at player level 10.");
+				Assert.DoesNotContain(game.ShopRows(), r => r.Item.sellContentType == 5);
+
+				game.ServerPlayer().Level = 10;
+				game.Player.Call("ShopMain.PressBackButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				game.OpenShop();
+				game.Player.Call("ShopMain.ChangeShop 5");
+				Assert.True(game.Player.RunUntil(() => !LoadingManager.Instance.IsShowLoading && game.ShopRows().Any() && game.ShopRows().All(r => r.Item.sellContentId == 5)));
+			}
+		}
+
+		[Fact]
+		public void BuyingAnItemSpendsTheManaAndAddsTheItem()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				UIShopItem row = game.ShopRows().First(r => r.Item.contentType == 3 && r.Item.sellContentType == 1).Row;
+				ShopItem item = (ShopItem)E.Field(row, "shopItem");
+				int mana = game.ServerPlayer().Mana;
+				int held;
+				game.ServerPlayer().Items.TryGetValue(item.contentId, out held);
+
+				row.OnClick();
+				game.Player.Call("ShopMain.OnBuy");
+				game.WaitForText("Thank you!");
+
+				Assert.Equal(mana - item.sellContentAmount, game.ServerPlayer().Mana);
+				Assert.Equal(held + item.contentAmount, game.ServerPlayer().Items[item.contentId]);
+				Assert.Equal(mana - item.sellContentAmount, GameManager.GetPlayer().mana);
+				Assert.True(game.ShopRows().Single(r => r.Item.sort == item.sort).Item.isBought);
+			}
+		}
+
+		[Fact]
+		public void BuyingWithLessManaThanThePriceOffersTheManaRecommendationWithoutAskingTheServer()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				game.ServerPlayer().Mana = 100;
+				game.Player.Call("ShopMain.ShowRefreshPopup");
+				game.PressPopupButton<ShopRefreshPopup>("OkButton");
+				game.WaitForText("New goods are in!");
+				Assert.Equal(100, GameManager.GetPlayer().mana);
+
+				game.ShopRows().First(r => r.Item.sellContentType == 1).Row.OnClick();
+				game.Player.Call("ShopMain.OnBuy");
+
+				game.WaitForText("Not enough mana.");
+				Assert.Equal(1, game.Player.Find<ShopMain>().shop.state);
+				Assert.Empty(game.ServerPlayer().ShopLineups[1].BoughtSorts);
+			}
+		}
+
+		[Fact]
+		public void BuyingWithoutEnoughManaOnTheServerOffersTheManaRecommendation()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				game.ServerPlayer().Mana = 100;
+
+				game.ShopRows().First(r => r.Item.sellContentType == 1).Row.OnClick();
+				game.Player.Call("ShopMain.OnBuy");
+
+				game.WaitForText("Not enough mana.");
+				Assert.Equal(100, game.ServerPlayer().Mana);
+				Assert.False(game.ServerPlayer().ShopLineups[1].BoughtSorts.Any());
+			}
+		}
+
+		[Fact]
+		public void BuyingInTheMedalExchangeSpendsTheMedals()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				game.Player.Call("ShopMain.ChangeShop 3");
+				game.Player.RunUntil(() => !LoadingManager.Instance.IsShowLoading && game.ShopRows().Any() && game.ShopRows().All(r => r.Item.sellContentId == 5001));
+				(UIShopItem row, ShopItem item) = game.ShopRows().First();
+				int held = game.ServerPlayer().ItemAmount(item.contentId);
+
+				row.OnClick();
+				game.Player.Call("ShopMain.OnBuy");
+				game.WaitForText("Thank you!");
+
+				Assert.Equal(200 - item.sellContentAmount, game.ServerPlayer().Tokens[5001]);
+				Assert.Equal(200 - item.sellContentAmount, ((Token)E.Field(game.Player.Find<ShopMain>(), "token")).Get(5001));
+				Assert.Equal(held + item.contentAmount, game.ServerPlayer().ItemAmount(item.contentId));
+			}
+		}
+
+		[Fact]
+		public void RefreshingTheLineupPaysItsGemsAndShowsNewGoods()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				int dateNo = game.ServerPlayer().ShopLineups[1].DateNo;
+
+				game.Player.Call("ShopMain.ShowRefreshPopup");
+				game.PressPopupButton<ShopRefreshPopup>("OkButton");
+				game.WaitForText("New goods are in!");
+
+				Assert.Equal(dateNo + 1, game.ServerPlayer().ShopLineups[1].DateNo);
+				Assert.Equal(40, game.ServerGems());
+				Assert.Equal(40, GameManager.GetPlayer().gem);
+				Assert.All(game.ShopRows(), r => Assert.Equal(dateNo + 1, r.Item.dateNo));
+			}
+		}
+
+		[Fact]
+		public void RefreshingWithoutEnoughGemsOnTheServerOffersTheGemShop()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				int dateNo = game.ServerPlayer().ShopLineups[1].DateNo;
+				game.ServerPlayer().GemFree = 5;
+
+				game.Player.Call("ShopMain.ShowRefreshPopup");
+				game.PressPopupButton<ShopRefreshPopup>("OkButton");
+				game.WaitForText("Not enough gems. Buy more?");
+
+				Assert.Equal(dateNo, game.ServerPlayer().ShopLineups[1].DateNo);
+				Assert.Equal(5, game.ServerGems());
+			}
+		}
+
+		[Fact]
+		public void RedeemingTheOfferedItemsSellsThemForMana()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenShop();
+				int mana = game.ServerPlayer().Mana;
+				int worth = GameManager.Instance.itemHolder.GetRedeemItems().Sum(i => i.sellPrice * i.amount);
+				Assert.True(worth > 0);
+				Assert.True(game.ScreenShows(worth.ToString()));
+
+				game.PressPopupButton<ShopRedeemPopup>("OkButton");
+				game.WaitForText("Here you go.");
+
+				Assert.Equal(mana + worth, game.ServerPlayer().Mana);
+				Assert.Equal(mana + worth, GameManager.GetPlayer().mana);
+				Assert.DoesNotContain(game.ServerPlayer().Items, i => i.Key >= 10001 && i.Key <= 10999 && i.Value > 0);
+				Assert.Empty(GameManager.Instance.itemHolder.GetRedeemItems());
+			}
+		}
+
+		[Fact]
+		public void TheMedalsShowWhatIsHeldAndTheDetailLeadsWhereTheyAreEarned()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				game.ServerPlayer().Tokens[5] = 30;
+				game.OpenShop();
+
+				game.Player.Call("ShopMain.OnPossessionMedal");
+				game.Player.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ShopMedalContentView>().Any(v => (int)E.Field(v, "tokenId") == 5));
+				ShopMedalContentView soulMedals = UnityEngine.Object.FindObjectsOfType<ShopMedalContentView>().Single(v => (int)E.Field(v, "tokenId") == 5);
+				Assert.Equal("30", ((UnityEngine.UI.Text)E.Field(soulMedals, "tokenAmountText")).text);
+
+				((UnityEngine.UI.Button)E.Field(soulMedals, "detailButton")).onClick.Invoke();
+				game.Tap("Go to Items");
+				game.WaitFor(SceneManager.SceneId.INVENTORY);
+			}
+		}
+	
+		[Fact]
+		public void TheGemShopListsTheServerProductsAndAnUnpaidPurchaseGivesNoGems()
+		{
+			using (Game game = new Game())
+			{
+				StandInStore.Reset();
+				StandInStore.Prices["gem_01"] = 120;
+				game.OpenGemShop();
+
+				Assert.True(game.ScreenShows("Small pack") && game.ScreenShows("Large pack") && game.ScreenShows("Gems every day"));
+				Assert.False(game.ScreenShows("Big pack"));
+				Assert.True(game.ScreenShows("JPY 120"));
+
+				game.BuyGems("Small pack");
+
+				Assert.Equal(new[] { "gem_01" }, StandInStore.PurchaseRequests);
+				Assert.Equal(50, game.ServerGems());
+				Assert.Equal(50, GameManager.GetPlayer().gem);
+				Assert.False(game.ScreenShows("Thank you for your purchase."));
+			}
+		}
+
+		[Fact]
+		public void APaidPurchaseGivesTheGemsAfterTheServerValidatesTheReceipt()
+		{
+			using (Game game = new Game())
+			{
+				StandInStore.Reset();
+				StandInStore.CompletePurchases = true;
+				game.OpenGemShop();
+
+				game.BuyGems("Small pack");
+
+				game.WaitForText("Thank you for your purchase.");
+				Assert.Equal(50 + 100 + 100, game.ServerGems());
+				Assert.Equal(50 + 100 + 100, GameManager.GetPlayer().gem);
+				Assert.Contains(StandInStore.Transactions.Single().TransactionIdentifier, game.ServerPlayer().ConsumedOrders);
+				StandInStore.Reset();
+			}
+		}
+
+		[Fact]
+		public void ADebugPurchaseGivesTheProductWithoutTheStore()
+		{
+			using (Game game = new Game())
+			{
+				StandInStore.Reset();
+				game.OpenGemShop();
+				GemShop gemShop = (GemShop)E.Field(game.Player.Find<UIGemShop>(), "gemShop");
+
+				gemShop.DebugPurchase("gem_02");
+				game.Player.RunUntil(() => gemShop.purchaced);
+
+				Assert.Equal(1, gemShop.state);
+				Assert.Equal(50 + 550, game.ServerGems());
+				Assert.Empty(StandInStore.PurchaseRequests);
+			}
+		}
+
+		[Fact]
+		public void ARunningMonthlyCardIsNotSoldAgainUntilNearItsEnd()
+		{
+			using (Game game = new Game())
+			{
+				StandInStore.Reset();
+				StandInStore.CompletePurchases = true;
+				game.OpenGemShop();
+				game.BuyGems("Gems every day");
+				game.WaitForText("Thank you for your purchase.");
+				Assert.Equal(50 + 300, game.ServerGems());
+
+				UnityEngine.Object.FindObjectsOfType<UIGemShopPanel>().Single(p => p.isMonthly).OnButton();
+				game.Player.RunUntil(() => game.Player.Find<PurchaseConfirmUIView>() != null);
+				PurchaseConfirmUIView confirm = game.Player.Find<PurchaseConfirmUIView>();
+				Assert.Contains(((UnityEngine.UI.Text)E.Field(confirm, "textMonthlyRemain")).text, new[] { "24 days left", "25 days left" });
+				Assert.False(((UnityEngine.UI.Button)E.Field(confirm, "purchaseButton")).gameObject.activeSelf);
+				Assert.Single(StandInStore.PurchaseRequests);
+				StandInStore.Reset();
+			}
+		}
+}
+}
