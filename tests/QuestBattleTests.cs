@@ -27,6 +27,7 @@ namespace Tests
 				Assert.Equal(5 + 1, server.ItemAmount(10001));
 				Assert.Equal(50, server.Characters[101].Exp);
 				Assert.Equal(server.Mana, GameManager.GetPlayer().mana);
+				Assert.Contains(1, GameServer.Missions.ClearedIds(game.Servers.World, server));
 
 				game.Typed("BattleUIView.OnNextButton");
 				game.WaitFor(SceneManager.SceneId.QUEST_MAP);

@@ -128,6 +128,7 @@ namespace GameServer
 				QuestRewards.AddMana(_session, quest.RewardMana);
 				QuestRewards.AddCharacterExp(_session, run.Party, quest.ExpCharacter);
 				QuestRewards.GiveItems(_session, quest.Waves.SelectMany(w => w).SelectMany(e => e.Items));
+				Missions.Progress(_session, "quest_clear");
 			}
 			else {
 				player.Stamina += Math.Max(0, run.SpentStamina - quest.FailedSpendStamina);
@@ -225,6 +226,32 @@ namespace GameServer
 			player.GemPaid -= book.RecoveryPrice - free;
 			player.Stamina += book.RecoveryStamina;
 			return QuestRewards.PlayerReply(_session);
+		}
+
+		/// <summary>
+		/// 100028 {id, star} -> {}: the admin screen's quest progress. The quests of the main line
+		/// up to quest id are cleared with star stars (3 when not sent; a story counts 1), the
+		/// later ones are not; 2 for an id not in the line.
+		/// </summary>
+		[Packet(100028)]
+		private static Dictionary<string, object> ModifyQuestProgress(Session _session, Dictionary<string, object> _request)
+		{
+			Player player = _session.Player;
+			List<QuestBook.QuestData> quests = QuestBook.Of(_session.World).Line(0).SelectMany(c => c.Quests).ToList();
+			int last = quests.FindIndex(q => q.QuestId == _request.GetInt("id"));
+			if (last < 0) {
+				return Error(2, "unknown quest " + _request.GetInt("id"));
+			}
+			int star = _request.ContainsKey("star") ? Math.Max(1, Math.Min(3, _request.GetInt("star"))) : 3;
+			for (int i = 0; i < quests.Count; i++) {
+				if (i <= last) {
+					player.QuestStars[quests[i].QuestId] = quests[i].IsStory ? 1 : star;
+				}
+				else {
+					player.QuestStars.Remove(quests[i].QuestId);
+				}
+			}
+			return new Dictionary<string, object>();
 		}
 
 		public static Dictionary<string, object> Error(int _state, string _message)
