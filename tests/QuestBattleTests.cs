@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Quest battles: start (J030), fight (J036), results (J037), retire (J038), debug buttons (J042).</summary>
+	/// <summary>Quest battles: start (J030), fight (J036), results (J037), retire (J038), debug buttons (J042), the debug battle (J121).</summary>
 	public class QuestBattleTests
 	{
 		[Fact]
@@ -104,6 +104,26 @@ namespace Tests
 				game.Typed("BattleUIView.OnAllDefeat");
 				game.WaitForResult();
 				Assert.InRange(game.ServerPlayer().QuestStar(1001001), 1, 3);
+			}
+		}
+	
+		[Fact]
+		public void TheBattleSceneOpenedOnItsOwnFightsItsParametersBattleAndGoesHome()
+		{
+			using (Game game = new Game())
+			{
+				UnityEngine.StandIn.Engine.DebugBuild = true;
+				game.LogInToHome();
+				game.Typed("scene QuestBattle");
+				game.WaitForBattle();
+				BattleModel model = BattleController.Instance.model;
+				Assert.Equal(new[] { 101, 102 }, model.PartyUnits.Select(c => c.characterId));
+				Assert.Equal(1, model.WaveMaxCount);
+				Assert.Equal(new[] { 103 }, ((System.Collections.Generic.List<Enemy>)model.battleParam["enemy1"]).Select(e => e.characterId));
+				game.TurnOnAuto();
+				game.WaitForResult();
+				game.Typed("BattleUIView.OnNextButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
 			}
 		}
 	}
