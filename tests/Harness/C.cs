@@ -47,6 +47,16 @@ namespace Tests
 			_game.WaitFor(SceneManager.SceneId.QUEST_MAP);
 		}
 
+		/// <summary>Changes the server's player (as if played on) and starts the app again on the same device, to HOME.</summary>
+		public static void PlayAgainAfter(this Game _game, Action<GameServer.Player> _change)
+		{
+			_change(_game.ServerPlayer());
+			_game.Restart();
+			_game.Player.RunFor(0.5f);
+			_game.Typed("StartMain.OnStartButton");
+			_game.WaitFor(SceneManager.SceneId.HOME);
+		}
+
 		/// <summary>Taps a quest of the shown chapter and waits for its details.</summary>
 		public static QuestDetailUIView OpenQuest(this Game _game, int _questId)
 		{
@@ -93,6 +103,25 @@ namespace Tests
 		private static string winOrFailedNext(this BattleResultUIView _view)
 		{
 			return _view.transform.Find("Win").gameObject.activeSelf ? "Win/ButtnNext" : "Failed/ButtnNext";
+		}
+
+		/// <summary>
+		/// Opens the arena party against a rival of the arena board (as the arena screen, which has
+		/// no main class, would), forms it with the characters and starts the battle.
+		/// </summary>
+		public static void StartArenaBattle(this Game _game, int _rivalId, string _rivalName, int _rivalRanking, params int[] _characterIds)
+		{
+			SceneManager.Instance.LoadScene(SceneManager.SceneId.PARTY, new System.Collections.Generic.Dictionary<string, object> {
+				{ "party_id", CommonConst.PARTY_ID_ARENA }, { "playerId", _rivalId }, { "playerName", _rivalName }, { "ranking", _rivalRanking },
+				{ "iconId", 10101 }, { "frameId", 1 }, { "interval", 600 }, { "own_ranking", 0 }, { "questId", 0 } });
+			_game.WaitFor(SceneManager.SceneId.PARTY);
+			_game.Await(() => _game.Player.Find<PartyFormation>() != null && _game.Player.Find<PartyFormation>().IsInitialized, "the arena party");
+			foreach (int characterId in _characterIds)
+			{
+				_game.TapCharacterIcon(characterId);
+			}
+			_game.Typed("PartyFormation.OnStartButton");
+			_game.Await(() => _game.Scene == SceneManager.SceneId.QUEST_BATTLE, "the battle scene");
 		}
 
 		/// <summary>Marks quests cleared with three stars (as if played before).</summary>
