@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Quest battles: start (J030), fight (J036), results (J037), retire (J038), debug buttons (J042), the debug battle (J121).</summary>
+	/// <summary>Quest battles: start (J030), fight (J036), results (J037), retire (J038), debug buttons (J042), following the helper (J039), the debug battle (J121).</summary>
 	public class QuestBattleTests
 	{
 		[Fact]
@@ -124,6 +124,34 @@ namespace Tests
 				game.WaitForResult();
 				game.Typed("BattleUIView.OnNextButton");
 				game.WaitFor(SceneManager.SceneId.HOME);
+			}
+		}
+	
+		[Fact]
+		public void AfterAWinWithAHelperTheRentalIsCommittedAndTheHelperIsFollowed()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				game.OpenQuest(1001001);
+				game.Typed("QuestDetailUIView.QuestStart");
+				game.Await(() => game.Player.Find<PartyFormation>() != null && game.Player.Find<PartyFormation>().IsInitialized, "the party formation");
+				game.Typed("UIScrollUnitContainer.ShowMercenaryArea");
+				CharacterIcon helper = Object.FindObjectsOfType<CharacterIcon>().First(i => i.character != null && i.character.ownerPlayerId == 900001);
+				UnityEngine.EventSystems.PointerEventData tap = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+				helper.OnPointerDown(tap);
+				helper.OnPointerUp(tap);
+				game.Typed("PartyFormation.OnStartButton");
+				game.WaitForBattle();
+				Assert.Equal(900001, game.ServerPlayer().CurrentQuest.RentalPlayerId);
+				game.TurnOnAuto();
+				game.WaitForResult();
+				game.Await(() => game.ServerPlayer().CurrentQuest == null && game.ServerPlayer().UncommittedRental == null, "the rental's commit");
+
+				game.Await(() => Object.FindObjectsOfType<FollowConfirmPopup>().Length > 0, "the follow question");
+				game.Click<FollowConfirmPopup>("ButtonOK");
+				game.WaitForText("You are now following Aria.");
+				Assert.Contains(900001, game.ServerPlayer().Follows);
 			}
 		}
 	}
