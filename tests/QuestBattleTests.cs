@@ -54,6 +54,28 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheHighSpeedButtonDoublesTheClockAndTheNextBattleKeepsIt()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				game.StartQuestBattle(1001001);
+				Assert.False(BattleController.Instance.model.HighSpeedPlay);
+				game.Typed("BattleUIView.OnHighSpeedButton true");
+				Assert.Equal(2f, Time.timeScale);
+
+				game.Typed("BattleUIView.OnRetireButton");
+				Object.FindObjectsOfType<UnityEngine.UI.Button>().Last(b => b.name == "OkButton").onClick.Invoke();
+				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
+				game.StartQuestBattle(1001001);
+				Assert.True(BattleController.Instance.model.HighSpeedPlay);
+				game.Typed("BattleUIView.OnHighSpeedButton true");
+				Assert.False(BattleController.Instance.model.HighSpeedPlay);
+				Assert.Equal(1f, Time.timeScale);
+			}
+		}
+
+		[Fact]
 		public void RetiringAfterAPauseEndsTheQuestForTheRetireStamina()
 		{
 			using (Game game = new Game())
