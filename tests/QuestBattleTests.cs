@@ -76,6 +76,26 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AChestADefeatedEnemyDropsOpensWhenTappedAndLeavesTheField()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				game.StartQuestBattle(1001001);
+				BattleModel model = BattleController.Instance.model;
+				game.TurnOnAuto();
+				TresureChildView chest = null;
+				game.Await(() => (chest = model.partyManager.tresureBoxs.Select(b => ((TresureView)b.view).childView)
+					.FirstOrDefault(c => c.gameObject.activeInHierarchy && c.animator.GetCurrentAnimatorStateInfo(0).fullPathHash == TresureChildView.WAIT_STATE)) != null, "a chest on the field");
+				int onField = model.UseTresureCount();
+				chest.OnMouseDown();
+				game.Await(() => !chest.gameObject.activeInHierarchy, "the opened chest to leave the field");
+				Assert.Equal(onField - 1, model.UseTresureCount());
+				Assert.False(game.Logged("Exception"));
+			}
+		}
+
+		[Fact]
 		public void RetiringAfterAPauseEndsTheQuestForTheRetireStamina()
 		{
 			using (Game game = new Game())
