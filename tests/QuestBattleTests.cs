@@ -96,6 +96,31 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ALongPressOnACharacterShowsItsSkillsDetailsUntilReleased()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				game.StartQuestBattle(1001001);
+				BattleModel model = BattleController.Instance.model;
+				if (model.autoPlay)
+				{
+					game.Typed("BattleUIView.OnAutoButton");
+				}
+				game.Await(() => model.currentWavePhase == BattleConst.QuestBattleWavePhase.BATTLE_WAVE_MAIN, "the first wave's fight");
+				CharacterUIView icon = Object.FindObjectsOfType<CharacterUIView>().First();
+				icon.OnPointerDown();
+				game.Player.RunFor(1f);
+				SkillDetails details = Object.FindObjectsOfType<SkillDetails>().Single();
+				Assert.True(details.IsOpen);
+				Assert.False(string.IsNullOrEmpty(details.transform.GetComponentsInChildren<UnityEngine.UI.Text>(true).First().text));
+				icon.OnPointerUp();
+				Assert.False(details.IsOpen);
+				Assert.Empty(model.skillUsers);
+			}
+		}
+
+		[Fact]
 		public void RetiringAfterAPauseEndsTheQuestForTheRetireStamina()
 		{
 			using (Game game = new Game())
