@@ -102,5 +102,279 @@ namespace Tests
 				Assert.Equal(0, CoopWorld.Of(game.Servers.World).Rooms.Values.Single().SeatsTaken(System.DateTime.UtcNow));
 			}
 		}
+
+		[Fact]
+		public void TheLockedPartyEntersTheRoomAndWaitsForTheStart()
+		{
+			using (Game game = new Game())
+			{
+				game.EnterCoopRoom(101, 102);
+				game.Player.RunFor(5);
+
+				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
+				Assert.Equal(CoopPartyState.IN_BATTLE, room.Find(GameManager.GetPlayer().playerId).PartyState);
+				Assert.Equal(new[] { 101, 102 }, game.CoopModel().localPlayer.Actors.Select(a => ((CharacterBaseModel)a.model).info.characterId));
+				Assert.False(game.Logged("Exception"));
+			}
+		}
+
+		[Fact]
+		public void TheMasterStartsAloneAndTheDebugButtonWinsTheBattle()
+		{
+			using (Game game = new Game())
+			{
+				UnityEngine.StandIn.Engine.DebugBuild = true;
+				game.EnterCoopRoom(101);
+
+				game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
+				game.Tap("OK");
+				game.WaitForCoopSequence("BATTLE");
+
+				GameServer.Player server = game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
+				int exp = server.Exp, mana = server.Mana, item = server.ItemAmount(10001);
+				game.Player.Call("ConnectBattleUIView.OnForceWinButton");
+				game.WaitForCoopSequence("RESULT");
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<ConnectBattleUIView>().resultView?.transform.Find("Win/ButtnNext").gameObject.activeInHierarchy == true));
+				Assert.Equal(exp + 60, server.Exp);
+				Assert.Equal(mana + 500, server.Mana);
+				Assert.Equal(item + 2, server.ItemAmount(10001));
+				Assert.Equal(server.Mana, GameManager.GetPlayer().mana);
+
+				game.Player.Call("ConnectBattleUIView.OnHomeButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+			}
+		}
+	
+
+		[Fact]
+		public void RetiringFromTheRoomLeavesItForHome()
+		{
+			using (Game game = new Game())
+			{
+				game.EnterCoopRoom(101);
+
+				game.Player.Call("ConnectBattleUIView.OnRetireButton");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Leave this co-op battle")));
+				game.TapPopupButton("retirePopup", "OkButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+
+				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
+				Assert.Equal(CoopPartyState.LEFT, room.Find(GameManager.GetPlayer().playerId).PartyState);
+			}
+		}
+	
+
+		[Fact]
+		public void AnEmoticonReachesTheOtherPlayerOfTheRoom()
+		{
+			using (Game game = new Game())
+			{
+				game.EnterCoopRoom(101);
+				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
+				using (CoopClient other = CoopClient.LogIn(game.Servers))
+				{
+					other.JoinRoom(room.Id);
+
+					game.Player.Call("ConnectBattleUIView.OnEmoticonButton");
+					game.TapEmoticon("Emoticon2");
+					Dictionary<string, object> shown = other.WaitPush(5021);
+					Assert.Equal(GameManager.GetPlayer().playerId, System.Convert.ToInt32(shown["id"]));
+					Assert.Equal("Emoticon2", shown["msg"]);
+				}
+			}
+		}
+	
+
+		[Fact]
+		public void AfterAPauseThePlayerReconnectsToTheRoom()
+		{
+			using (Game game = new Game())
+			{
+				game.EnterCoopRoom(101);
+				CoopRoomPlayer seat = CoopWorld.Of(game.Servers.World).Rooms.Values.Single().Find(GameManager.GetPlayer().playerId);
+
+				UnityEngine.StandIn.Engine.Pause(true);
+				Assert.True(game.Player.RunUntil(() => seat.PartyState == CoopPartyState.SUSPENDED));
+				UnityEngine.StandIn.Engine.Pause(false);
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The co-op battle session has ended.")));
+				game.Tap("Reconnect");
+
+				Assert.True(game.Player.RunUntil(() => seat.PartyState == CoopPartyState.IN_BATTLE));
+				game.WaitForCoopSequence("INTERVAL");
+			}
+		}
+	
+
+		[Fact]
+		public void HomeOffersToGoBackToASuspendedCoopBattle()
+		{
+			using (Game game = new Game())
+			{
+				game.EnterCoopRoom(101);
+				CoopRoomPlayer seat = CoopWorld.Of(game.Servers.World).Rooms.Values.Single().Find(GameManager.GetPlayer().playerId);
+				UnityEngine.StandIn.Engine.Pause(true);
+				Assert.True(game.Player.RunUntil(() => seat.PartyState == CoopPartyState.SUSPENDED));
+
+				game.Restart();
+				game.Player.RunFor(0.5f);
+				game.Player.Call("StartMain.OnStartButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("You have an unfinished battle. Go back to it?")));
+				game.Tap("Back");
+
+				game.WaitFor(SceneManager.SceneId.CONNECT_BATTLE);
+				game.WaitForCoopSequence("INTERVAL");
+				Assert.Equal(CoopPartyState.IN_BATTLE, seat.PartyState);
+			}
+		}
+	
+
+		[Fact]
+		public void ARequestOfTheChatsCoopListJoinsItsRoom()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				game.Player.Call("ChatWindow.OnOpenButton");
+				Wiring.Field<UnityEngine.UI.Toggle>(ChatRoot.Instance.ChatWindow, "connectTab").isOn = true;
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Spring festival")));
+
+				ConnectBattleRequestUIView row = game.Player.Find<ConnectBattleRequestUIView>();
+				Wiring.Field<UnityEngine.UI.Button>(row, "entryButton").onClick.Invoke();
+				game.WaitFor(SceneManager.SceneId.PARTY);
+
+				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
+				Assert.Equal(CoopPartyState.RESERVED, room.Find(GameManager.GetPlayer().playerId).PartyState);
+			}
+		}
+	
+
+		[Fact]
+		public void TheHistoryListsAFoughtBattleAndItsDetailShowsThePlayersDamage()
+		{
+			using (Game game = new Game())
+			{
+				game.EnterCoopRoom(101);
+				game.Player.Call("ConnectBattleUIView.OnRetireButton");
+				game.TapPopupButton("retirePopup", "OkButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+
+				game.Player.Call("ChatWindow.OnOpenButton");
+				Wiring.Field<UnityEngine.UI.Toggle>(ChatRoot.Instance.ChatWindow, "connectTab").isOn = true;
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<ConnectBattleRequestListUIView>() != null));
+				Wiring.Field<UnityEngine.UI.Button>(game.Player.Find<ConnectBattleRequestListUIView>(), "battleLogButton").onClick.Invoke();
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<ConnectBattleHistoryUIView>() != null));
+
+				Wiring.Field<UnityEngine.UI.Button>(game.Player.Find<ConnectBattleHistoryUIView>(), "detailButton").onClick.Invoke();
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<ConnectBattlePlayerPopup>() != null && Wiring.Field<UnityEngine.UI.Text>(game.Player.Find<ConnectBattlePlayerPopup>(), "textPlayerName").text == "Player"));
+				Assert.Equal("0", Wiring.Field<UnityEngine.UI.Text>(game.Player.Find<ConnectBattlePlayerPopup>(), "textDamage").text);
+			}
+		}
+	
+
+		[Fact]
+		public void WinningWithAPlayerMetForTheFirstTimeGivesTheFirstMeetGems()
+		{
+			using (Game game = new Game())
+			{
+				UnityEngine.StandIn.Engine.DebugBuild = true;
+				game.EnterCoopRoom(101);
+				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
+				using (CoopClient other = CoopClient.LogIn(game.Servers))
+				{
+					other.JoinRoom(room.Id);
+					Assert.True(game.Player.RunUntil(() => game.CoopModel().PlayerCount == 2));
+					game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
+					game.Tap("OK");
+					Assert.True(game.Player.RunUntil(() => game.ScreenShows("Start right away without waiting for others?")));
+					game.Tap("OK");
+					game.WaitForCoopSequence("BATTLE");
+
+					GameServer.Player server = game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
+					int gems = server.GemFree;
+					game.Player.Call("ConnectBattleUIView.OnForceWinButton");
+					Assert.True(game.Player.RunUntil(() => game.Player.Find<ReceiveFirstTimeRewardPopup>() != null));
+					Assert.True(game.ScreenShows("Gems x5"));
+					Assert.Equal(gems + 5, server.GemFree);
+				}
+			}
+		}
+	
+
+		[Fact]
+		public void TheDebugGaugeButtonsFillTheGaugesInADebugBuildOnly()
+		{
+			using (Game game = new Game())
+			{
+				game.EnterCoopRoom(101);
+				game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
+				game.Tap("OK");
+				game.WaitForCoopSequence("BATTLE");
+				ConnectBattleModel model = game.CoopModel();
+				CharacterBaseModel character = (CharacterBaseModel)model.partyManager.playerParty[0].model;
+
+				game.Player.Call("ConnectBattleUIView.OnMaxSkillGaugeButton");
+				Assert.True(character.skillPoint < 100f);
+
+				UnityEngine.StandIn.Engine.DebugBuild = true;
+				int ultimate = model.ultimatePoint;
+				game.Player.Call("ConnectBattleUIView.OnMaxSkillGaugeButton");
+				game.Player.Call("ConnectBattleUIView.OnMaxUltimateburstGaugeButton");
+				Assert.True(character.skillPoint >= 100f);
+				Assert.True(model.ultimatePoint > ultimate);
+			}
+		}
+	
+
+		[Fact]
+		public void AGuestGetsReadyAndTheMastersStartBeginsTheBattle()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
+				using (CoopClient master = CoopClient.LogIn(game.Servers))
+				{
+					master.JoinRoom(room.Id);
+					game.EnterCoopRoomFromHome(101);
+					Assert.Equal(master.PlayerId, game.CoopModel().MasterClient.PlayerId);
+
+					game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
+					Dictionary<string, object> ready = master.WaitPush(5039, m => System.Convert.ToInt32(m["player_id"]) == GameManager.GetPlayer().playerId);
+					Assert.True((bool)ready["is_ok"]);
+
+					master.Battle(5014, new Dictionary<string, object> { { "room_id", room.Id } });
+					game.WaitForCoopSequence("BATTLE");
+				}
+			}
+		}
+	
+
+		[Fact]
+		public void ABattleThatRunsOutOfTimeEndsInATimeOverWithoutRewards()
+		{
+			using (Game game = new Game())
+			{
+				// A short fight against a boss too strong to fall in it.
+				CoopBattle battle = CoopWorld.Of(game.Servers.World).Battles[1];
+				battle.TimeBattle = 3;
+				Dictionary<string, object> boss = (Dictionary<string, object>)((List<object>)((Dictionary<string, object>)battle.Steps[0])["enemies"])[0];
+				((Dictionary<string, object>)boss["base_parameters"])["hp"] = 10000000;
+				CoopActor roomBoss = CoopWorld.Of(game.Servers.World).Rooms.Values.Single().Boss;
+				roomBoss.Hp = roomBoss.MaxHp = 10000000;
+				game.EnterCoopRoom(101);
+				GameServer.Player server = game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
+				int exp = server.Exp;
+				game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
+				game.Tap("OK");
+				game.WaitForCoopSequence("BATTLE");
+
+				game.WaitForCoopSequence("RESULT");
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<ConnectBattleUIView>().resultView?.transform.Find("Failed/ButtnNext").gameObject.activeInHierarchy == true));
+				Assert.True(game.Player.Find<ConnectBattleUIView>().resultView.transform.Find("Failed/Timeover").gameObject.activeSelf);
+				Assert.False(game.Player.Find<ConnectBattleUIView>().resultView.transform.Find("Failed/Failed").gameObject.activeSelf);
+				Assert.Equal(exp, server.Exp);
+			}
+		}
 	}
 }

@@ -58,6 +58,46 @@ namespace Tests
 			_game.Player.Call("PartyFormation.OnStartButton");
 		}
 
+		/// <summary>From log-in: the co-op badge, the party of the characters locked, the room entered (INTERVAL).</summary>
+		public static void EnterCoopRoom(this Game _game, params int[] _characterIds)
+		{
+			_game.LogInToHome();
+			_game.EnterCoopRoomFromHome(_characterIds);
+		}
+
+		/// <summary>From HOME: the co-op badge, the party of the characters locked, the room entered (INTERVAL).</summary>
+		public static void EnterCoopRoomFromHome(this Game _game, params int[] _characterIds)
+		{
+			if (!_game.Player.RunUntil(() => _game.CoopBadge().activeSelf, 10))
+			{
+				throw new TimeoutException("no co-op badge");
+			}
+			_game.TapCoopBadge();
+			_game.WaitFor(SceneManager.SceneId.PARTY);
+			_game.StartCoopParty(_characterIds);
+			_game.WaitFor(SceneManager.SceneId.CONNECT_BATTLE);
+			_game.WaitForCoopSequence("INTERVAL");
+		}
+
+		/// <summary>Taps a button of a shown popup that has no label (its art shows the caption).</summary>
+		public static void TapPopupButton(this Game _game, string _popup, string _button)
+		{
+			GameObject popup = GameObject.Find(_popup);
+			Button button = popup.GetComponentsInChildren<Button>().First(b => b.name == _button);
+			button.onClick.Invoke();
+		}
+
+		/// <summary>Taps one of the co-op UI's emoticon buttons (once the UI has made them).</summary>
+		public static void TapEmoticon(this Game _game, string _name)
+		{
+			EmoticonUIView emoticon = null;
+			if (!_game.Player.RunUntil(() => (emoticon = UnityEngine.Object.FindObjectsOfType<EmoticonUIView>().FirstOrDefault(e => e.name == _name && e.isActiveAndEnabled)) != null, 10))
+			{
+				throw new TimeoutException("no emoticon button " + _name);
+			}
+			emoticon.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+		}
+
 		public static ConnectBattleMain CoopMain(this Game _game)
 		{
 			return _game.Player.Find<ConnectBattleMain>();

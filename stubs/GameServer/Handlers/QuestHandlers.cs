@@ -1,5 +1,6 @@
 // Stands in for the game server's quest play packets: battle start (603, 2504, 2803) and end (604)
-// with their RC4 payloads, the wave log (60001), sweeps (605) and stamina recovery (209, 210).
+// with their RC4 payloads, the helper's rental (1305), the wave log (60001), sweeps (605) and stamina
+// recovery (209, 210).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -119,6 +120,7 @@ namespace GameServer
 				return Error(2, "no quest in progress with this clear key");
 			}
 			player.CurrentQuest = null;
+			player.UncommittedRental = run.RentalPlayerId != 0 ? run : null;
 			QuestBook.QuestData quest = run.Quest;
 			if (data.GetInt("cleared_quest") == 1) {
 				int star = Math.Max(1, Math.Min(3, data.GetInt("star")));
@@ -128,11 +130,30 @@ namespace GameServer
 				QuestRewards.AddMana(_session, quest.RewardMana);
 				QuestRewards.AddCharacterExp(_session, run.Party, quest.ExpCharacter);
 				QuestRewards.GiveItems(_session, quest.Waves.SelectMany(w => w).SelectMany(e => e.Items));
+				Missions.Progress(_session, "quest_clear");
 			}
 			else {
 				player.Stamina += Math.Max(0, run.SpentStamina - quest.FailedSpendStamina);
 			}
 			return QuestRewards.PlayerReply(_session);
+		}
+
+		/// <summary>
+		/// 1305 {enc: base64(RC4(JSON {lend_player_id, character_id, sort, cleared_quest}))} -> {}:
+		/// commits the rental of the helper of the quest battle that just ended; 2 when that
+		/// battle had no such helper (or its rental is committed already).
+		/// </summary>
+		[Packet(1305)]
+		private static Dictionary<string, object> RentalCommitRent(Session _session, Dictionary<string, object> _request)
+		{
+			Player player = _session.Player;
+			QuestRun run = player.UncommittedRental;
+			Dictionary<string, object> data = Json.Parse(Cipher.Rc4DecryptFromBase64(_session.Account.SharedKey, _request.GetString("enc", string.Empty))) as Dictionary<string, object>;
+			if (run == null || data == null || data.GetInt("lend_player_id") != run.RentalPlayerId || data.GetInt("character_id") != run.RentalCharacterId) {
+				return Error(2, "no helper of the ended quest to commit");
+			}
+			player.UncommittedRental = null;
+			return new Dictionary<string, object>();
 		}
 
 		/// <summary>60001 {wave log} -> {}: the quest battle's wave log is taken in.</summary>
@@ -225,6 +246,32 @@ namespace GameServer
 			player.GemPaid -= book.RecoveryPrice - free;
 			player.Stamina += book.RecoveryStamina;
 			return QuestRewards.PlayerReply(_session);
+		}
+
+		/// <summary>
+		/// 100028 {id, star} -> {}: the admin screen's quest progress. The quests of the main line
+		/// up to quest id are cleared with star stars (3 when not sent; a story counts 1), the
+		/// later ones are not; 2 for an id not in the line.
+		/// </summary>
+		[Packet(100028)]
+		private static Dictionary<string, object> ModifyQuestProgress(Session _session, Dictionary<string, object> _request)
+		{
+			Player player = _session.Player;
+			List<QuestBook.QuestData> quests = QuestBook.Of(_session.World).Line(0).SelectMany(c => c.Quests).ToList();
+			int last = quests.FindIndex(q => q.QuestId == _request.GetInt("id"));
+			if (last < 0) {
+				return Error(2, "unknown quest " + _request.GetInt("id"));
+			}
+			int star = _request.ContainsKey("star") ? Math.Max(1, Math.Min(3, _request.GetInt("star"))) : 3;
+			for (int i = 0; i < quests.Count; i++) {
+				if (i <= last) {
+					player.QuestStars[quests[i].QuestId] = quests[i].IsStory ? 1 : star;
+				}
+				else {
+					player.QuestStars.Remove(quests[i].QuestId);
+				}
+			}
+			return new Dictionary<string, object>();
 		}
 
 		public static Dictionary<string, object> Error(int _state, string _message)
