@@ -77,11 +77,11 @@ namespace Tests
 				OpenBlacksmith(game);
 				game.Player.Call("BlacksmithMain.PressEvolutionButton");
 				TapListed(game, 4);
-				game.Player.RunFor(0.5f);
+				game.Expect(() => !((EquipmentRequester)AreaB.FieldValue(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the piece's evolution details");
 				game.Player.Call("BlacksmithMain.PressChooseMaterialsForEvolution");
 				TapListed(game, 5);
 				game.Player.Call("BlacksmithMain.OnDecideButtonForMaterials true");
-				game.Player.RunFor(0.5f);
+				game.Expect(() => !((EquipmentRequester)AreaB.FieldValue(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the evolution's details");
 				game.Player.Call("BlacksmithMain.OnEvolutionButton");
 
 				game.Expect(() => game.ServerPlayer().Equipments[4].Star == 2, "the piece a star up on the server");
@@ -190,6 +190,30 @@ namespace Tests
 				Assert.Equal((int)EquipmentsListGenerator.OrderField.RARITY, EncryptedPlayerPrefs.GetInt(EquipmentConst.PREFS_EQUIP_SORT_ORDERFIELD_KEY, -1));
 				Assert.Equal((int)EquipmentsListGenerator.Order.DESC, EncryptedPlayerPrefs.GetInt(EquipmentConst.PREFS_EQUIP_SORT_ORDER_KEY, -1));
 			}
+		}
+
+		[Fact]
+		public void TheAccessoryTabListsTheRingsAndTheWeaponTabTheRest()
+		{
+			using (Game game = new Game())
+			{
+				OpenBlacksmith(game);
+				game.Player.Call("BlacksmithMain.PressEnhanceButton");
+				game.Player.RunFor(0.5f);
+				Assert.Equal(new long[] { 1, 3, 4, 5, 6, 7, 8 }, Listed());
+				game.Player.Call("BlacksmithMain.OnAccessoryButton");
+				game.Expect(() => Listed().SequenceEqual(new long[] { 2, 9 }), "the rings alone");
+				game.Player.Call("BlacksmithMain.OnWeaponButton");
+				game.Expect(() => Listed().SequenceEqual(new long[] { 1, 3, 4, 5, 6, 7, 8 }), "the weapons and armour again");
+			}
+		}
+
+		/// <summary>The sequence ids the blacksmith's list shows, in id order.</summary>
+		private static long[] Listed()
+		{
+			return UnityEngine.Object.FindObjectsOfType<EquipmentIcon>()
+				.Where(_icon => _icon.data != null && _icon.GetComponentInParent<EquipmentsListGeneratorRow>() != null)
+				.Select(_icon => _icon.data.id).OrderBy(_id => _id).ToArray();
 		}
 
 		[Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Party formation: forming and saving a party (J043).</summary>
+	/// <summary>Party formation: forming and saving a party (J043), picking a helper for a quest (J044).</summary>
 	public class PartyTests
 	{
 		[Fact]
@@ -22,8 +22,67 @@ namespace Tests
 				game.TapCharacterIcon(101);
 				game.Player.Call("PartyFormation.OnStartButton");
 
-				game.Expect(() => game.ServerPlayer().Parties.Any(_party => _party.Key != 1 && _party.Value.SequenceEqual(new[] { 103, 101 })), "the party saved in slot order");
+				game.Expect(() => game.Servers.Change(_world => game.ServerPlayer().Parties.Any(_party => _party.Key != 1 && _party.Value.SequenceEqual(new[] { 103, 101 }))), "the party saved in slot order");
 				Assert.Equal(new[] { 101, 102, 103 }, game.ServerPlayer().Parties[1]);
+			}
+		}
+
+		[Fact]
+		public void AHelperPickedForAQuestGoesIntoTheBattle()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				game.OpenQuest(1001001);
+				game.Typed("QuestDetailUIView.QuestStart");
+				game.Expect(() => game.Player.Find<PartyFormation>() != null && game.Player.Find<PartyFormation>().IsInitialized, "the party formation");
+
+				game.Typed("UIScrollUnitContainer.ShowMercenaryArea");
+				game.Player.RunFor(0.2f);
+				// The seeded players lend their first characters: Aria (900001) her 101.
+				CharacterIcon helper = UnityEngine.Object.FindObjectsOfType<CharacterIcon>().Single(_icon => _icon.character != null && _icon.character.ownerPlayerId == 900001);
+				Assert.Equal(101, helper.character.characterId);
+				game.TapIcon(helper);
+				game.Player.Call("PartyFormation.OnStartButton");
+				game.WaitForBattle();
+
+				Assert.Equal(900001, game.ServerPlayer().CurrentQuest.RentalPlayerId);
+				Assert.Equal(101, game.ServerPlayer().CurrentQuest.RentalCharacterId);
+				Assert.Equal(new[] { 101, 102, 103 }, game.ServerPlayer().CurrentQuest.Party);
+
+				// The won quest brings the helper's reward in friend points (gold medals, 1305).
+				int gold = game.ServerPlayer().TokenAmount(5001);
+				game.TurnOnAuto();
+				Assert.True(game.WaitForResult().transform.Find("Win").gameObject.activeSelf);
+				game.Expect(() => game.ServerPlayer().TokenAmount(5001) == gold + 10, "the helper's reward in gold medals");
+				game.Player.RunFor(1f);
+				Assert.False(game.ScreenShows("A network error occurred. 1305-2"));
+				game.NoExceptions();
+			}
+		}
+
+		[Fact]
+		public void ABlockedPlayerLendsNoHelperAndASecondPickReplacesTheFirst()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				game.ServerPlayer().Blocks.Add(900002);
+				game.OpenQuest(1001001);
+				game.Typed("QuestDetailUIView.QuestStart");
+				game.Expect(() => game.Player.Find<PartyFormation>() != null && game.Player.Find<PartyFormation>().IsInitialized, "the party formation");
+				game.Typed("UIScrollUnitContainer.ShowMercenaryArea");
+				game.Player.RunFor(0.2f);
+
+				CharacterIcon[] helpers = UnityEngine.Object.FindObjectsOfType<CharacterIcon>().Where(_icon => _icon.character != null && _icon.character.ownerPlayerId >= 900000).ToArray();
+				Assert.Equal(new[] { 900001, 900003, 900004, 900005 }, helpers.Select(_icon => _icon.character.ownerPlayerId).OrderBy(_id => _id));
+				game.TapIcon(helpers.Single(_icon => _icon.character.ownerPlayerId == 900001));
+				game.TapIcon(helpers.Single(_icon => _icon.character.ownerPlayerId == 900003));
+				game.Player.Call("PartyFormation.OnStartButton");
+				game.WaitForBattle();
+
+				Assert.Equal(900003, game.ServerPlayer().CurrentQuest.RentalPlayerId);
+				Assert.Equal(102, game.ServerPlayer().CurrentQuest.RentalCharacterId);
 			}
 		}
 	}

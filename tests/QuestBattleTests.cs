@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Quest battles: start (J030), fight (J036), results (J037), retire (J038), debug buttons (J042).</summary>
+	/// <summary>Quest battles: start (J030), fight (J036), results (J037), retire (J038), debug buttons (J042), following the helper (J039), the debug battle (J121).</summary>
 	public class QuestBattleTests
 	{
 		[Fact]
@@ -27,6 +27,7 @@ namespace Tests
 				Assert.Equal(5 + 1, server.ItemAmount(10001));
 				Assert.Equal(50, server.Characters[101].Exp);
 				Assert.Equal(server.Mana, GameManager.GetPlayer().mana);
+				Assert.Contains(1, GameServer.Missions.ClearedIds(game.Servers.World, server));
 
 				game.Typed("BattleUIView.OnNextButton");
 				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
@@ -49,6 +50,73 @@ namespace Tests
 				Assert.Equal(20 - 2, game.ServerPlayer().Stamina);
 				Assert.Equal(0, game.ServerPlayer().QuestStar(1001004));
 				Assert.Equal(3000, game.ServerPlayer().Mana);
+			}
+		}
+
+		[Fact]
+		public void TheHighSpeedButtonDoublesTheClockAndTheNextBattleKeepsIt()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				game.StartQuestBattle(1001001);
+				Assert.False(BattleController.Instance.model.HighSpeedPlay);
+				game.Typed("BattleUIView.OnHighSpeedButton true");
+				Assert.Equal(2f, Time.timeScale);
+
+				game.Typed("BattleUIView.OnRetireButton");
+				Object.FindObjectsOfType<UnityEngine.UI.Button>().Last(b => b.name == "OkButton").onClick.Invoke();
+				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
+				game.StartQuestBattle(1001001);
+				Assert.True(BattleController.Instance.model.HighSpeedPlay);
+				game.Typed("BattleUIView.OnHighSpeedButton true");
+				Assert.False(BattleController.Instance.model.HighSpeedPlay);
+				Assert.Equal(1f, Time.timeScale);
+			}
+		}
+
+		[Fact]
+		public void AChestADefeatedEnemyDropsOpensWhenTappedAndLeavesTheField()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				game.StartQuestBattle(1001001);
+				BattleModel model = BattleController.Instance.model;
+				game.TurnOnAuto();
+				TresureChildView chest = null;
+				game.Await(() => (chest = model.partyManager.tresureBoxs.Select(b => ((TresureView)b.view).childView)
+					.FirstOrDefault(c => c.gameObject.activeInHierarchy && c.animator.GetCurrentAnimatorStateInfo(0).fullPathHash == TresureChildView.WAIT_STATE)) != null, "a chest on the field");
+				int onField = model.UseTresureCount();
+				chest.OnMouseDown();
+				game.Await(() => !chest.gameObject.activeInHierarchy, "the opened chest to leave the field");
+				Assert.Equal(onField - 1, model.UseTresureCount());
+				Assert.False(game.Logged("Exception"));
+			}
+		}
+
+		[Fact]
+		public void ALongPressOnACharacterShowsItsSkillsDetailsUntilReleased()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				game.StartQuestBattle(1001001);
+				BattleModel model = BattleController.Instance.model;
+				if (model.autoPlay)
+				{
+					game.Typed("BattleUIView.OnAutoButton");
+				}
+				game.Await(() => model.currentWavePhase == BattleConst.QuestBattleWavePhase.BATTLE_WAVE_MAIN, "the first wave's fight");
+				CharacterUIView icon = Object.FindObjectsOfType<CharacterUIView>().First();
+				icon.OnPointerDown();
+				game.Player.RunFor(1f);
+				SkillDetails details = Object.FindObjectsOfType<SkillDetails>().Single();
+				Assert.True(details.IsOpen);
+				Assert.False(string.IsNullOrEmpty(details.transform.GetComponentsInChildren<UnityEngine.UI.Text>(true).First().text));
+				icon.OnPointerUp();
+				Assert.False(details.IsOpen);
+				Assert.Empty(model.skillUsers);
 			}
 		}
 
@@ -103,6 +171,54 @@ namespace Tests
 				game.Typed("BattleUIView.OnAllDefeat");
 				game.WaitForResult();
 				Assert.InRange(game.ServerPlayer().QuestStar(1001001), 1, 3);
+			}
+		}
+	
+		[Fact]
+		public void TheBattleSceneOpenedOnItsOwnFightsItsParametersBattleAndGoesHome()
+		{
+			using (Game game = new Game())
+			{
+				UnityEngine.StandIn.Engine.DebugBuild = true;
+				game.LogInToHome();
+				game.Typed("scene QuestBattle");
+				game.WaitForBattle();
+				BattleModel model = BattleController.Instance.model;
+				Assert.Equal(new[] { 101, 102 }, model.PartyUnits.Select(c => c.characterId));
+				Assert.Equal(1, model.WaveMaxCount);
+				Assert.Equal(new[] { 103 }, ((System.Collections.Generic.List<Enemy>)model.battleParam["enemy1"]).Select(e => e.characterId));
+				game.TurnOnAuto();
+				game.WaitForResult();
+				game.Typed("BattleUIView.OnNextButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+			}
+		}
+	
+		[Fact]
+		public void AfterAWinWithAHelperTheRentalIsCommittedAndTheHelperIsFollowed()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				game.OpenQuest(1001001);
+				game.Typed("QuestDetailUIView.QuestStart");
+				game.Await(() => game.Player.Find<PartyFormation>() != null && game.Player.Find<PartyFormation>().IsInitialized, "the party formation");
+				game.Typed("UIScrollUnitContainer.ShowMercenaryArea");
+				CharacterIcon helper = Object.FindObjectsOfType<CharacterIcon>().First(i => i.character != null && i.character.ownerPlayerId == 900001);
+				UnityEngine.EventSystems.PointerEventData tap = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+				helper.OnPointerDown(tap);
+				helper.OnPointerUp(tap);
+				game.Typed("PartyFormation.OnStartButton");
+				game.WaitForBattle();
+				Assert.Equal(900001, game.ServerPlayer().CurrentQuest.RentalPlayerId);
+				game.TurnOnAuto();
+				game.WaitForResult();
+				game.Await(() => game.ServerPlayer().CurrentQuest == null && game.ServerPlayer().UncommittedRental == null, "the rental's commit");
+
+				game.Await(() => Object.FindObjectsOfType<FollowConfirmPopup>().Length > 0, "the follow question");
+				game.Click<FollowConfirmPopup>("ButtonOK");
+				game.WaitForText("You are now following Aria.");
+				Assert.Contains(900001, game.ServerPlayer().Follows);
 			}
 		}
 	}
