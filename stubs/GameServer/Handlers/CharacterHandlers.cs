@@ -15,13 +15,13 @@ namespace GameServer
 		private const int MERCENARY_COUNT = 10;
 
 		/// <summary>Friend points (gold medals) a helper brings the player who took it along (the "+n" beside it in the helper list) when the quest is won.</summary>
-		private const int MERCENARY_REWARD = 10;
+		internal const int MERCENARY_REWARD = 10;
 
 		/// <summary>The gold medal (exchange token, friend points) of a helper's reward.</summary>
-		private const int GOLD_TOKEN = 5001;
+		internal const int GOLD_TOKEN = 5001;
 
 		/// <summary>A quest's cleared_quest when it was won.</summary>
-		private const int QUEST_WON = 1;
+		internal const int QUEST_WON = 1;
 
 		/// <summary>
 		/// 301 {} -> {characters: JSON object of every character by id (those not held with player_id 0)};
@@ -152,25 +152,6 @@ namespace GameServer
 				}
 			}
 			return new Dictionary<string, object> { { "json_characters", Json.Serialize(helpers) } };
-		}
-
-		/// <summary>
-		/// 1305 {enc: base64(RC4(JSON {lend_player_id, character_id, sort, cleared_quest}))} -> {}:
-		/// the quest that took another player's character along has ended; a won one gives the
-		/// helper's reward in gold medals. State 2 when that player does not lend that character.
-		/// </summary>
-		[Packet(1305)]
-		private static Dictionary<string, object> CommitRent(Session _session, Dictionary<string, object> _request)
-		{
-			Dictionary<string, object> data = Json.Parse(Cipher.Rc4DecryptFromBase64(_session.Account.SharedKey, _request.GetString("enc", string.Empty))) as Dictionary<string, object>;
-			OtherPlayerInfo lender = data == null ? null : Social.Find(_session.World, data.GetInt("lend_player_id"));
-			if (lender == null || lender.PlayerId == _session.Player.PlayerId || LentCharacterId(lender) != data.GetInt("character_id")) {
-				return Error(2, "no such helper");
-			}
-			if (data.GetInt("cleared_quest") == QUEST_WON) {
-				_session.Player.AddToken(GOLD_TOKEN, MERCENARY_REWARD);
-			}
-			return new Dictionary<string, object>();
 		}
 
 		/// <summary>The character another player lends: a seeded player's first, a real player's main party leader (else its first); 0: none.</summary>

@@ -140,8 +140,9 @@ namespace GameServer
 
 		/// <summary>
 		/// 1305 {enc: base64(RC4(JSON {lend_player_id, character_id, sort, cleared_quest}))} -> {}:
-		/// commits the rental of the helper of the quest battle that just ended; 2 when that
-		/// battle had no such helper (or its rental is committed already).
+		/// commits the rental of the helper of the quest battle that just ended, and a won one gives
+		/// the helper's reward in gold medals; 2 when that battle had no such helper (or its rental
+		/// is committed already).
 		/// </summary>
 		[Packet(1305)]
 		private static Dictionary<string, object> RentalCommitRent(Session _session, Dictionary<string, object> _request)
@@ -153,6 +154,9 @@ namespace GameServer
 				return Error(2, "no helper of the ended quest to commit");
 			}
 			player.UncommittedRental = null;
+			if (data.GetInt("cleared_quest") == CharacterHandlers.QUEST_WON) {
+				player.AddToken(CharacterHandlers.GOLD_TOKEN, CharacterHandlers.MERCENARY_REWARD);
+			}
 			return new Dictionary<string, object>();
 		}
 
