@@ -195,7 +195,7 @@ namespace Tests
 		}
 	
 		[Fact]
-		public void AfterAWinWithAHelperTheRentalIsCommittedAndTheHelperIsFollowed()
+		public void AfterAWinWithAHelperTheFollowQuestionFollowsTheHelper()
 		{
 			using (Game game = new Game())
 			{
@@ -213,7 +213,6 @@ namespace Tests
 				Assert.Equal(900001, game.ServerPlayer().CurrentQuest.RentalPlayerId);
 				game.TurnOnAuto();
 				game.WaitForResult();
-				game.Await(() => game.ServerPlayer().CurrentQuest == null && game.ServerPlayer().UncommittedRental == null, "the rental's commit");
 
 				game.Await(() => Object.FindObjectsOfType<FollowConfirmPopup>().Length > 0, "the follow question");
 				game.Click<FollowConfirmPopup>("ButtonOK");

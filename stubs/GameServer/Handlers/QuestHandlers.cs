@@ -1,6 +1,5 @@
 // Stands in for the game server's quest play packets: battle start (603, 2504, 2803) and end (604)
-// with their RC4 payloads, the helper's rental (1305), the wave log (60001), sweeps (605) and stamina
-// recovery (209, 210).
+// with their RC4 payloads, the wave log (60001), sweeps (605) and stamina recovery (209, 210).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -120,7 +119,6 @@ namespace GameServer
 				return Error(2, "no quest in progress with this clear key");
 			}
 			player.CurrentQuest = null;
-			player.UncommittedRental = run.RentalPlayerId != 0 ? run : null;
 			QuestBook.QuestData quest = run.Quest;
 			if (data.GetInt("cleared_quest") == 1) {
 				int star = Math.Max(1, Math.Min(3, data.GetInt("star")));
@@ -136,24 +134,6 @@ namespace GameServer
 				player.Stamina += Math.Max(0, run.SpentStamina - quest.FailedSpendStamina);
 			}
 			return QuestRewards.PlayerReply(_session);
-		}
-
-		/// <summary>
-		/// 1305 {enc: base64(RC4(JSON {lend_player_id, character_id, sort, cleared_quest}))} -> {}:
-		/// commits the rental of the helper of the quest battle that just ended; 2 when that
-		/// battle had no such helper (or its rental is committed already).
-		/// </summary>
-		[Packet(1305)]
-		private static Dictionary<string, object> RentalCommitRent(Session _session, Dictionary<string, object> _request)
-		{
-			Player player = _session.Player;
-			QuestRun run = player.UncommittedRental;
-			Dictionary<string, object> data = Json.Parse(Cipher.Rc4DecryptFromBase64(_session.Account.SharedKey, _request.GetString("enc", string.Empty))) as Dictionary<string, object>;
-			if (run == null || data == null || data.GetInt("lend_player_id") != run.RentalPlayerId || data.GetInt("character_id") != run.RentalCharacterId) {
-				return Error(2, "no helper of the ended quest to commit");
-			}
-			player.UncommittedRental = null;
-			return new Dictionary<string, object>();
 		}
 
 		/// <summary>60001 {wave log} -> {}: the quest battle's wave log is taken in.</summary>

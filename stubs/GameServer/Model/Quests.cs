@@ -24,9 +24,6 @@ namespace GameServer
 		/// <summary>The quest battle started and not ended yet, or null.</summary>
 		public QuestRun CurrentQuest { get; set; }
 
-		/// <summary>The last ended quest battle with a helper whose rental (1305) is not committed yet, or null.</summary>
-		public QuestRun UncommittedRental { get; set; }
-
 		/// <summary>Plays of a quest today (the counts start again each day).</summary>
 		public int QuestPlayCount(int _questId)
 		{
