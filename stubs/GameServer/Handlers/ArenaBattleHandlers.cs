@@ -10,32 +10,6 @@ using System.Security.Cryptography;
 
 namespace GameServer
 {
-	/// <summary>A player's arena standing (area C: the arena battles; the arena board of Social lists the seeded players).</summary>
-	public sealed partial class Player
-	{
-		/// <summary>The player's arena ranking; 0 before a first win.</summary>
-		public int ArenaRanking { get; set; }
-
-		/// <summary>The best arena ranking so far; 0 before a first win.</summary>
-		public int ArenaBestRanking { get; set; }
-
-		public int ArenaWinningCount { get; set; }
-
-		/// <summary>The arena battle started and not ended yet, or null.</summary>
-		public ArenaRun CurrentArena { get; set; }
-	}
-
-	/// <summary>An arena battle between its start (1803) and its end (1804).</summary>
-	public sealed class ArenaRun
-	{
-		public int RivalId { get; set; }
-
-		public int RivalRanking { get; set; }
-
-		/// <summary>The clear key the client must send back in 1804.</summary>
-		public string Key { get; set; }
-	}
-
 	internal static class ArenaBattleHandlers
 	{
 		private const string DATA_FILE = "arena.json";

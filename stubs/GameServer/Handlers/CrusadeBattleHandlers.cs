@@ -10,16 +10,6 @@ using System.Text;
 
 namespace GameServer
 {
-	/// <summary>A player's crusade progress (area C: the crusade battles).</summary>
-	public sealed partial class Player
-	{
-		/// <summary>The crusade stage to fight next, from 1.</summary>
-		public int CrusadeProgress { get; set; } = 1;
-
-		/// <summary>The clear key of the crusade battle started and not ended yet, or null.</summary>
-		public string CrusadeClearKey { get; set; }
-	}
-
 	internal static class CrusadeBattleHandlers
 	{
 		/// <summary>
