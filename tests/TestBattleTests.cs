@@ -59,5 +59,31 @@ namespace Tests
 				Assert.True(game.Player.RunUntil(() => Shown(game, "selectCharacterName") == "Bran"));
 			}
 		}
+
+		[Fact]
+		public void ABattleOfTheSetUnitsRunsToItsEndAndComesBackToTheBuilder()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				game.OpenScene("TestBattle", SceneManager.SceneId.TEST_BATTLE);
+				foreach (string character in new[] { "101", "103", "104", "105" })
+				{
+					game.Player.Call("TestBattle.OnSelectCharacterButton");
+					game.Player.Tap(character);
+					Assert.True(game.Player.RunUntil(() => Shown(game, "hpText") != "0"));
+					game.Player.Call("TestBattle.OnUnitRightButton");
+				}
+
+				game.Player.Call("TestBattle.OnBattleButton");
+				game.Player.Tap("Yes");
+				game.WaitForBattle();
+				game.TurnOnAuto();
+				game.WaitForResult();
+				game.Typed("BattleUIView.OnNextButton");
+				game.WaitFor(SceneManager.SceneId.TEST_BATTLE);
+				Assert.True(game.Player.RunUntil(() => Shown(game, "selectCharacterName") == "Aria"));
+			}
+		}
 	}
 }
