@@ -19,6 +19,7 @@ namespace Host
 			{ "Shop", WireShop },
 			{ "_CreateAnimation", WireCreateAnimation },
 			{ "TestBattle", WireTestBattle },
+			{ "TestMotion", WireTestMotion },
 		};
 
 		/// <summary>Links the scene's objects to its main behaviour, when the scene needs it.</summary>
@@ -144,6 +145,17 @@ namespace Host
 			{
 				((Component)Get(_main, popup)).gameObject.SetActive(false);
 			}
+		}
+
+		/// <summary>
+		/// The motion viewer: the choices its scene lists in its dropdowns ("id@name" for skills and
+		/// stages, the skill motions by name).
+		/// </summary>
+		private static void WireTestMotion(Component _main)
+		{
+			((UnityEngine.UI.Dropdown)Get(_main, "skills")).AddOptions(new List<string> { "10003@Fire rain" });
+			((UnityEngine.UI.Dropdown)Get(_main, "skillMotions")).AddOptions(new List<string> { "Action", "Auto01", "Auto02" });
+			((UnityEngine.UI.Dropdown)Get(_main, "stages")).AddOptions(new List<string> { "501@Co-op field" });
 		}
 
 		/// <summary>The win-pose test: the character model the scene shows (chr101_1), animated, is the one it poses.</summary>

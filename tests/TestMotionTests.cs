@@ -1,0 +1,45 @@
+using System.Linq;
+using Saga;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The motion viewer TestMotion (J117): its character, star, speed, camera, stage and skill controls, and adding a character.</summary>
+	public class TestMotionTests
+	{
+		[Fact]
+		public void TheViewerShowsAChosenCharacterOnAStageAndAddsOneTheAccountLacks()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				game.OpenScene("TestMotion", SceneManager.SceneId.TEST_MOTION);
+				TestMotion motion = game.Player.Find<TestMotion>();
+				Assert.True(game.Player.RunUntil(() => motion.battleWorldView.transform.childCount > 0));
+				Assert.Equal("field_coop_501", motion.battleWorldView.transform.GetChild(0).name.Replace("(Clone)", string.Empty));
+
+				game.Typed("TestMotion.OnSelectionPanel 0");
+				Assert.True(game.Player.Tap("102"));
+				game.Typed("TestMotion.OnClickRight");
+				Assert.Equal(2, motion.star);
+				motion.sliderSpeed.value = 0.5f;
+				game.Typed("TestMotion.OnChangeSpeed");
+				Assert.Equal("0.5", motion.textSpeed.text);
+				game.Typed("TestMotion.OnChangeCamera");
+				Assert.Equal("カメラ移動\nXZ", GameObject.Find("UIRoot/ButtonMode/Text").GetComponent<UnityEngine.UI.Text>().text);
+				game.Typed("TestMotion.OnSkill");
+				game.Player.RunFor(3);
+				Assert.False(LoadingManager.Instance.IsShowLoading);
+				Assert.Contains(Object.FindObjectsOfType<CharacterBaseView>(), v => v.characterBaseModel != null && v.characterBaseModel.info.characterId == 102);
+
+				Assert.False(game.ServerPlayer().Characters.ContainsKey(105));
+				game.Typed("TestMotion.AddCharacter 105");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("追加しました")));
+				Assert.True(game.ServerPlayer().Characters.ContainsKey(105));
+				Assert.True(game.Player.RunUntil(() => Object.FindObjectsOfType<CharacterBaseView>().Any(v => v.characterBaseModel != null && v.characterBaseModel.info.characterId == 105)));
+				Assert.False(game.Logged("Exception"));
+			}
+		}
+	}
+}
