@@ -28,10 +28,11 @@ namespace Tests
 				Assert.Equal("0.5", motion.textSpeed.text);
 				game.Typed("TestMotion.OnChangeCamera");
 				Assert.Equal("カメラ移動\nXZ", GameObject.Find("UIRoot/ButtonMode/Text").GetComponent<UnityEngine.UI.Text>().text);
+				Assert.True(game.Player.RunUntil(() => Object.FindObjectsOfType<CharacterBaseView>().Any(v => v.characterBaseModel != null && v.characterBaseModel.info.characterId == 102)));
+				Assert.True(game.Player.Tap("攻撃"));
 				game.Typed("TestMotion.OnSkill");
 				game.Player.RunFor(3);
 				Assert.False(LoadingManager.Instance.IsShowLoading);
-				Assert.Contains(Object.FindObjectsOfType<CharacterBaseView>(), v => v.characterBaseModel != null && v.characterBaseModel.info.characterId == 102);
 
 				Assert.False(game.ServerPlayer().Characters.ContainsKey(105));
 				game.Typed("TestMotion.AddCharacter 105");
