@@ -121,6 +121,34 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TappingACharacterWhenTheBurstGaugeIsFullFiresItsBurstOnEveryEnemy()
+		{
+			using (Game game = new Game())
+			{
+				UnityEngine.StandIn.Engine.DebugBuild = true;
+				game.OpenQuestMap();
+				game.StartQuestBattle(1001001);
+				BattleModel model = BattleController.Instance.model;
+				if (model.autoPlay)
+				{
+					game.Typed("BattleUIView.OnAutoButton");
+				}
+				game.Await(() => model.currentWavePhase == BattleConst.QuestBattleWavePhase.BATTLE_WAVE_MAIN, "the first wave's fight");
+				game.Typed("BattleUIView.OnTrinityChargeButton");
+				game.Player.RunFor(0.1f);
+				Assert.Equal(model.MaxUltimatePoint, model.ultimatePoint);
+				game.Typed("BattleUIView.OnCharacterModeChange");
+				CharacterUIView icon = Object.FindObjectsOfType<CharacterUIView>().First();
+				icon.OnPointerDown();
+				icon.OnPointerUp();
+				Assert.Equal(BattleConst.QuestBattlePhase.ULTIMATE_BURST, model.currentPhase);
+				Assert.Equal(0, model.ultimatePoint);
+				game.Await(() => model.currentPhase != BattleConst.QuestBattlePhase.ULTIMATE_BURST, "the burst's end");
+				Assert.All(model.partyManager.enemyParty, e => Assert.True(((CharacterBaseModel)e.model).IsDefeat()));
+			}
+		}
+
+		[Fact]
 		public void RetiringAfterAPauseEndsTheQuestForTheRetireStamina()
 		{
 			using (Game game = new Game())
