@@ -149,6 +149,34 @@ namespace Tests
 		}
 
 		[Fact]
+		public void DraggingTheBattleFieldTurnsTheCameraByTheDragWithinItsLimits()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap();
+				game.StartQuestBattle(1001001);
+				BattleModel model = BattleController.Instance.model;
+				game.Await(() => model.currentWavePhase == BattleConst.QuestBattleWavePhase.BATTLE_WAVE_MAIN, "the first wave's fight");
+				CameraView camera = BattleController.Instance.cameraController.view;
+				game.Typed("mouse 600 300");
+				game.Typed("CameraUIView.OnCustomInitDrag");
+				game.Typed("mouse 600 300");
+				game.Typed("CameraUIView.OnCustomDrag");
+				game.Player.RunFor(0.1f);
+				Vector2 before = camera.Angle;
+				game.Typed("mouse 664 300");
+				game.Typed("CameraUIView.OnCustomDrag");
+				game.Player.RunFor(0.1f);
+				Assert.Equal(before.y + 64 * 150f / Screen.width, camera.Angle.y, 3);
+				game.Typed("mouse 5000 300");
+				game.Typed("CameraUIView.OnCustomDrag");
+				game.Player.RunFor(0.1f);
+				Assert.Equal(25f, camera.Angle.y, 3);
+				game.Typed("CameraUIView.OnCustomEndDrag");
+			}
+		}
+
+		[Fact]
 		public void RetiringAfterAPauseEndsTheQuestForTheRetireStamina()
 		{
 			using (Game game = new Game())

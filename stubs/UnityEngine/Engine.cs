@@ -101,6 +101,9 @@ namespace UnityEngine.StandIn
 			queuedClicks.Add(ClickPhase.Up);
 		}
 
+		/// <summary>Where the pointer (mouse or first finger) is on the screen, in pixels: Input.mousePosition.</summary>
+		public static Vector3 MousePosition { get; set; }
+
 		internal static bool IsMouseDown(int _button)
 		{
 			return _button == 0 && clickThisFrame == ClickPhase.Down;
@@ -129,6 +132,7 @@ namespace UnityEngine.StandIn
 			pressedKeys.UnionWith(queuedKeys);
 			queuedKeys.Clear();
 			clickThisFrame = ClickPhase.None;
+			MousePosition = Vector3.zero;
 			if (queuedClicks.Count > 0)
 			{
 				clickThisFrame = queuedClicks[0];

@@ -279,7 +279,7 @@ namespace UnityEngine
 	{
 		public static bool multiTouchEnabled = true;
 
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static Vector3 mousePosition { get { return Engine.MousePosition; } }
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
 
