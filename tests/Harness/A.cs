@@ -17,9 +17,8 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Closes the login bonus popup, if the login bonus scene is up, and lets HOME's start end:
-		/// HOME waits for the end event of its entry animation, an animation event of the clip
-		/// (art the engine stand-in does not have), which this raises as the clip would.
+		/// Closes the login bonus popup, if the login bonus scene is up, and lets HOME's start end
+		/// (HOME waits for the end event of its entry animation).
 		/// </summary>
 		public static void CloseLoginBonus(this Game _game)
 		{
@@ -29,9 +28,7 @@ namespace Tests
 				_game.Player.Call("key escape");
 				_game.Player.RunUntil(() => !LoginBonusMain.IsLevelWasLoaded);
 			}
-			_game.Player.RunFor(0.5f);
-			_game.Player.Call("HomeUIAnimationController.OnEndAnimation");
-			_game.Player.RunFor(0.5f);
+			_game.Player.RunFor(2f);
 		}
 
 		private static bool LoginBonusPopupShown()
