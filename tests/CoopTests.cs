@@ -174,6 +174,7 @@ namespace Tests
 				using (CoopClient other = CoopClient.LogIn(game.Servers))
 				{
 					other.JoinRoom(room.Id);
+					Assert.True(game.Player.RunUntil(() => Wiring.Field<List<PlayerUIView>>(game.Player.Find<ConnectBattleUIView>(), "playerList").Any(p => p.playerId == other.PlayerId)));
 
 					game.Player.Call("ConnectBattleUIView.OnEmoticonButton");
 					game.TapEmoticon("Emoticon2");
@@ -329,6 +330,65 @@ namespace Tests
 			}
 		}
 	
+
+		[Fact]
+		public void TheDebugCameraCutinAndAutoButtonsSwitchTheSeatTheCutinModeAndAutoPlay()
+		{
+			using (Game game = new Game())
+			{
+				UnityEngine.StandIn.Engine.DebugBuild = true;
+				game.EnterCoopRoom(101);
+				game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
+				game.Tap("OK");
+				game.WaitForCoopSequence("BATTLE");
+				ConnectBattleModel model = game.CoopModel();
+				ConnectBattleUIView ui = game.Player.Find<ConnectBattleUIView>();
+
+				// The camera goes round the seats 0, 1, 3 (2 is skipped).
+				game.Player.Call("ConnectBattleUIView.OnSwitchCameraPlacementButton");
+				Assert.Equal(1, Wiring.Field<int>(game.CoopMain(), "cameraPlacementId"));
+				Assert.Equal(60f, game.Player.Find<CameraView>().Angle.y);
+				game.Player.Call("ConnectBattleUIView.OnSwitchCameraPlacementButton");
+				Assert.Equal(3, Wiring.Field<int>(game.CoopMain(), "cameraPlacementId"));
+				Assert.Equal(-60f, game.Player.Find<CameraView>().Angle.y);
+
+				game.Player.Call("ConnectBattleUIView.OnCutinOffButton");
+				Assert.Equal(BattleConst.CameraType.ACTIVE, QuestBattleSetting.GetCameraType());
+				Assert.False(Wiring.Field<UnityEngine.GameObject>(ui, "cutinOff").activeSelf);
+				Assert.True(Wiring.Field<UnityEngine.GameObject>(ui, "cutinOn").activeSelf);
+				game.Player.Call("ConnectBattleUIView.OnCutinOnButton");
+				Assert.Equal(BattleConst.CameraType.ACTIVE2, QuestBattleSetting.GetCameraType());
+				Assert.True(Wiring.Field<UnityEngine.GameObject>(ui, "cutinOff").activeSelf);
+
+				// A full ultimate gauge waits for a tap; with auto on, the burst starts by itself
+				// and the gauge the server gets drops.
+				CoopRoomPlayer seat = CoopWorld.Of(game.Servers.World).Rooms.Values.Single().Find(GameManager.GetPlayer().playerId);
+				game.Player.Call("ConnectBattleUIView.OnMaxUltimateburstGaugeButton");
+				game.Player.RunFor(2);
+				Assert.Equal(BattleConst.QuestBattlePhase.BATTLE_WAVE, model.currentPhase);
+				Assert.Equal(model.MaxUltimatePoint, seat.UltimatePoint);
+				game.Player.Call("ConnectBattleUIView.OnAutoButton");
+				Assert.True(model.autoPlay);
+				Assert.True(game.Player.RunUntil(() => model.currentPhase == BattleConst.QuestBattlePhase.ULTIMATE_BURST && seat.UltimatePoint == 0, 5));
+				game.Player.Call("ConnectBattleUIView.OnAutoButton");
+				Assert.False(model.autoPlay);
+			}
+		}
+
+		[Fact]
+		public void TheEventBannerShowsTheOpenEventAndItsTapOpensTheEventScene()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				UnityEngine.UI.Button banner = Wiring.Field<UnityEngine.UI.Button>(game.Player.Find<UIEventBanner>(), "bannerButton");
+				Assert.True(game.Player.RunUntil(() => banner.gameObject.activeSelf));
+				Assert.NotNull(banner.GetComponent<UnityEngine.UI.Image>().sprite);
+
+				banner.onClick.Invoke();
+				Assert.True(game.Reaches(SceneManager.SceneId.EVENT));
+			}
+		}
 
 		[Fact]
 		public void AGuestGetsReadyAndTheMastersStartBeginsTheBattle()

@@ -2,6 +2,7 @@
 // news, lending and arena notices.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace GameServer
 {
@@ -215,11 +216,26 @@ namespace GameServer
 			return new Dictionary<string, object> { { "read_time", _session.Player.NewsReadTime } };
 		}
 
-		/// <summary>2201 {} -> {event: native list of {event_id, category, resources_id}}; empty when no event is open</summary>
+		/// <summary>2201 {} -> {event: native list of {event_id, category, resources_id}}: the events of Data/events.json that have started and not ended.</summary>
 		[Packet(2201)]
 		private static Dictionary<string, object> EventTop(Session _session, Dictionary<string, object> _request)
 		{
-			return new Dictionary<string, object> { { "event", new List<object>() } };
+			List<object> events = new List<object>();
+			foreach (Dictionary<string, object> row in OpenEvents(_session.World)) {
+				events.Add(new Dictionary<string, object> {
+					{ "event_id", row.GetInt("event_id") },
+					{ "category", row.GetInt("category") },
+					{ "resources_id", row.GetInt("resources_id") },
+				});
+			}
+			return new Dictionary<string, object> { { "event", events } };
+		}
+
+		/// <summary>The rows of Data/events.json whose start_at..end_at holds now.</summary>
+		public static IEnumerable<Dictionary<string, object>> OpenEvents(World _world)
+		{
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			return PlayerCoreData.Rows(_world, "events.json").Where(row => PlayerCoreData.UnixTime(row.GetString("start_at")) <= now && now <= PlayerCoreData.UnixTime(row.GetString("end_at")));
 		}
 	}
 }

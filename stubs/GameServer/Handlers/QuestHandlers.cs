@@ -96,11 +96,14 @@ namespace GameServer
 			return reply;
 		}
 
-		/// <summary>2803 {quest_id, event_id, difficulty, ...}: no event is open, so 2201.</summary>
+		/// <summary>2803 {quest_id, event_id, difficulty, ...} (603's keys besides): 2201 when the event is not open, else 603's answer.</summary>
 		[Packet(2803)]
 		private static Dictionary<string, object> EventQuestStart(Session _session, Dictionary<string, object> _request)
 		{
-			return Error(STATE_EVENT_NOT_EXISTS, "no event " + _request.GetInt("event_id"));
+			if (!HomeHandlers.OpenEvents(_session.World).Any(row => row.GetInt("event_id") == _request.GetInt("event_id"))) {
+				return Error(STATE_EVENT_NOT_EXISTS, "no event " + _request.GetInt("event_id"));
+			}
+			return QuestStart(_session, _request);
 		}
 
 		/// <summary>
