@@ -35,6 +35,8 @@ namespace Tests
 				TapListed(game, 8);
 				game.Player.Call("BlacksmithMain.OnDecideButtonForMaterials true");
 				game.Expect(() => game.ScreenShows("100"), "the cost of two materials");
+				game.Player.RunFor(0.1f);
+				game.Expect(() => !((EquipmentRequester)AreaB.FieldValue(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the enhancement's details");
 				game.Player.Call("BlacksmithMain.OnEnhanceButton");
 				game.Expect(() => !game.ServerPlayer().Equipments.ContainsKey(7), "the materials used up on the server");
 
