@@ -39,7 +39,7 @@ namespace Tests
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("追加しました")));
 				Assert.True(game.ServerPlayer().Characters.ContainsKey(105));
 				Assert.True(game.Player.RunUntil(() => Object.FindObjectsOfType<CharacterBaseView>().Any(v => v.characterBaseModel != null && v.characterBaseModel.info.characterId == 105)));
-				Assert.False(game.Logged("Exception"));
+				Assert.False(game.Logged("Exception"), string.Join("\n", game.Player.Log));
 			}
 		}
 	}

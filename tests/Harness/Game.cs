@@ -20,6 +20,13 @@ namespace Tests
 		public GamePlayer Player { get; private set; }
 		public string DataPath { get; private set; }
 
+		static Game()
+		{
+			// The servers and the clients of a long run share the thread pool; threads it adds
+			// slowly would hold replies back while the engine clock runs on.
+			System.Threading.ThreadPool.SetMinThreads(64, 64);
+		}
+
 		public Game(ServerSettings _settings = null, string _dataPath = null)
 		{
 			ClearSingletons();
