@@ -114,7 +114,9 @@ namespace UnityEngine
 
 	public sealed class WWW : CustomYieldInstruction, IDisposable
 	{
-		private static readonly HttpClient client = new HttpClient();
+		// Each request on a connection of its own: a kept-alive connection to a server that has
+		// gone could take the request of a new server that got the same port.
+		private static readonly HttpClient client = new HttpClient { DefaultRequestHeaders = { ConnectionClose = true } };
 		private readonly string address;
 		private volatile bool done;
 		private byte[] data;

@@ -87,9 +87,11 @@ namespace Tests
 
 		public void WaitFor(SceneManager.SceneId _scene)
 		{
-			if (!this.Player.RunUntil(() => this.IsShowing(_scene)))
+			// The real-time deadline bounds the wait: a reply held back on a loaded machine must not
+			// run the engine clock out first.
+			if (!this.Player.RunUntil(() => this.IsShowing(_scene), 1000f))
 			{
-				throw new TimeoutException("did not reach " + _scene + " (at " + this.Scene + ")\n" + string.Join("\n", this.Player.Log.TakeLast(20)));
+				throw new TimeoutException("did not reach " + _scene + " (at " + this.Scene + ")\nscreen: " + string.Join(" | ", this.Player.ScreenTexts()) + "\n" + string.Join("\n", this.Player.Log.TakeLast(20)));
 			}
 			this.Player.RunFor(0.5f);
 		}
