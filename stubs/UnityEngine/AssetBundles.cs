@@ -114,9 +114,7 @@ namespace UnityEngine
 
 	public sealed class WWW : CustomYieldInstruction, IDisposable
 	{
-		// Each request on a connection of its own: a kept-alive connection to a server that has
-		// gone could take the request of a new server that got the same port.
-		private static readonly HttpClient client = new HttpClient { DefaultRequestHeaders = { ConnectionClose = true } };
+		private static readonly HttpClient client = new HttpClient();
 		private readonly string address;
 		private volatile bool done;
 		private byte[] data;
