@@ -36,7 +36,7 @@ namespace Tests
 				game.Player.Call("BlacksmithMain.OnDecideButtonForMaterials true");
 				game.Expect(() => game.ScreenShows("100"), "the cost of two materials");
 				game.Player.RunFor(0.1f);
-				game.Expect(() => !((EquipmentRequester)AreaB.FieldValue(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the enhancement's details");
+				game.Expect(() => !((EquipmentRequester)CharacterSteps.FieldValue(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the enhancement's details");
 				game.Player.Call("BlacksmithMain.OnEnhanceButton");
 				game.Expect(() => !game.ServerPlayer().Equipments.ContainsKey(7), "the materials used up on the server");
 
@@ -47,14 +47,13 @@ namespace Tests
 				game.Expect(() => GameManager.Instance.equipmentHolder.Get(4).level == 3, "the client's level");
 				Assert.Null(GameManager.Instance.equipmentHolder.Get(7));
 				Assert.Equal(3000 - 100, GameManager.GetPlayer().mana);
-				game.NoExceptions();
 			}
 		}
 
 		[Fact]
 		public void EnhancingWithTooLittleManaShowsTheManaRecommendation()
 		{
-			using (Game game = new Game(AreaB.WithSeed(_player => _player["mana"] = 60)))
+			using (Game game = new Game(CharacterSteps.WithSeed(_player => _player["mana"] = 60)))
 			{
 				OpenBlacksmith(game);
 				game.Player.Call("BlacksmithMain.PressEnhanceButton");
@@ -79,11 +78,11 @@ namespace Tests
 				OpenBlacksmith(game);
 				game.Player.Call("BlacksmithMain.PressEvolutionButton");
 				TapListed(game, 4);
-				game.Expect(() => !((EquipmentRequester)AreaB.FieldValue(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the piece's evolution details");
+				game.Expect(() => !((EquipmentRequester)CharacterSteps.FieldValue(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the piece's evolution details");
 				game.Player.Call("BlacksmithMain.PressChooseMaterialsForEvolution");
 				TapListed(game, 5);
 				game.Player.Call("BlacksmithMain.OnDecideButtonForMaterials true");
-				game.Expect(() => !((EquipmentRequester)AreaB.FieldValue(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the evolution's details");
+				game.Expect(() => !((EquipmentRequester)CharacterSteps.FieldValue(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the evolution's details");
 				game.Player.Call("BlacksmithMain.OnEvolutionButton");
 
 				game.Expect(() => game.ServerPlayer().Equipments[4].Star == 2, "the piece a star up on the server");
@@ -91,7 +90,6 @@ namespace Tests
 				Assert.Equal(3000 - 500, game.ServerPlayer().Mana);
 				game.Expect(() => GameManager.Instance.equipmentHolder.Get(4).star == 2 && GameManager.Instance.equipmentHolder.Get(5) == null, "the client's piece and materials");
 				Assert.Equal(20, GameManager.Instance.equipmentHolder.Get(4).maxLevel);
-				game.NoExceptions();
 			}
 		}
 
@@ -113,7 +111,6 @@ namespace Tests
 				Assert.Equal(100 + 10 + 10, game.ServerPlayer().TokenAmount(GameServer.BlacksmithHandlers.SMITH_TOKEN));
 				Assert.Equal(new long[] { 1, 2, 3, 4, 5, 8, 9 }, game.ServerPlayer().Equipments.Keys.ToArray());
 				game.Expect(() => game.ScreenShows("7/100"), "the equipment count");
-				game.NoExceptions();
 			}
 		}
 
@@ -135,7 +132,6 @@ namespace Tests
 
 				TapListed(game, 6);
 				Assert.Empty(game.Player.Find<BlacksmithMain>().selectIds);
-				game.NoExceptions();
 			}
 		}
 
@@ -159,7 +155,7 @@ namespace Tests
 		[Fact]
 		public void AtTheTopLimitTheRaiseIsRefusedWithItsMessage()
 		{
-			using (Game game = new Game(AreaB.WithSeed(_player => _player["equipment_max"] = 200)))
+			using (Game game = new Game(CharacterSteps.WithSeed(_player => _player["equipment_max"] = 200)))
 			{
 				OpenBlacksmith(game);
 				game.Player.Call("BlacksmithMain.PressCapacityExpandButton");

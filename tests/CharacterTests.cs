@@ -25,7 +25,7 @@ namespace Tests
 		[Fact]
 		public void HoldingEnhanceSpendsManaAndRaisesTheLevel()
 		{
-			using (Game game = new Game(AreaB.WithSeed(_player => _player["level"] = 10)))
+			using (Game game = new Game(CharacterSteps.WithSeed(_player => _player["level"] = 10)))
 			{
 				game.OpenCharacter(101);
 				game.Player.Call("EnhanceUIView.OnPointerDown 101");
@@ -37,7 +37,6 @@ namespace Tests
 				Assert.Equal(3000 - server.Exp, game.ServerPlayer().Mana);
 				game.Expect(() => GameManager.Instance.charactersHolder.Get(101).level == server.Level, "the client's level");
 				game.Expect(() => game.ScreenShows("Lv " + server.Level), "the level shown");
-				game.NoExceptions();
 			}
 		}
 
@@ -89,7 +88,6 @@ namespace Tests
 				Assert.Equal(2, game.ServerPlayer().ItemAmount(610001));
 				game.Expect(() => GameManager.Instance.charactersHolder.Get(101).GetOrbState(0) == Character.OrbState.EQUIPED, "the client's slot filled");
 				game.Expect(() => GameManager.Instance.itemHolder.Get(610001).amount == 2, "the client's orb count");
-				game.NoExceptions();
 			}
 		}
 
@@ -120,7 +118,6 @@ namespace Tests
 				Assert.Equal(3000 - 500, game.ServerPlayer().Mana);
 				Assert.Equal(2, GameManager.Instance.charactersHolder.Get(101).grade);
 				Assert.Equal(3000 - 500, GameManager.GetPlayer().mana);
-				game.NoExceptions();
 			}
 		}
 
@@ -168,7 +165,7 @@ namespace Tests
 		[Fact]
 		public void EnhancingWithoutManaShowsTheManaRecommendationAndSendsNothing()
 		{
-			using (Game game = new Game(AreaB.WithSeed(_player => { _player["level"] = 10; _player["mana"] = 50; })))
+			using (Game game = new Game(CharacterSteps.WithSeed(_player => { _player["level"] = 10; _player["mana"] = 50; })))
 			{
 				game.OpenCharacter(101);
 				game.Player.Call("EnhanceUIView.OnPointerDown 101");
@@ -207,7 +204,6 @@ namespace Tests
 				Assert.Equal(3, game.ServerPlayer().Characters[101].Equipped[1][0]);
 				Assert.Equal(101, game.ServerPlayer().Equipments[3].EquippedCharacterId);
 				game.Expect(() => GameManager.Instance.charactersHolder.Get(102).GetGear(0).id == 1 && GameManager.Instance.charactersHolder.Get(101).GetGear(0).id == 3, "the client's slots");
-				game.NoExceptions();
 			}
 		}
 
@@ -239,7 +235,6 @@ namespace Tests
 				game.Expect(() => game.ServerPlayer().Characters[101].Equipped[1][1] == 1, "the sword in the second slot on the server");
 				Assert.Equal(0, game.ServerPlayer().Characters[101].Equipped[1][0]);
 				game.Expect(() => GameManager.Instance.charactersHolder.Get(101).GetGear(1) != null && GameManager.Instance.charactersHolder.Get(101).GetGear(1).id == 1 && GameManager.Instance.charactersHolder.Get(101).GetGear(0) == null, "the client's slots");
-				game.NoExceptions();
 			}
 		}
 
@@ -277,7 +272,6 @@ namespace Tests
 				Assert.Equal(12 - 5, game.ServerPlayer().ItemAmount(730006));
 				Assert.Equal(3000 - 100, game.ServerPlayer().Mana);
 				game.Expect(() => GameManager.Instance.itemHolder.Get(610006).amount == 3 && GameManager.Instance.itemHolder.Get(730006).amount == 7, "the client's items");
-				game.NoExceptions();
 			}
 		}
 
@@ -296,7 +290,6 @@ namespace Tests
 				Assert.Equal(3000 - 1000, game.ServerPlayer().Mana);
 				Assert.Equal(3, GameManager.Instance.charactersHolder.Get(101).star);
 				Assert.Equal(5, GameManager.Instance.itemHolder.Get(4000101).amount);
-				game.NoExceptions();
 			}
 		}
 
@@ -327,7 +320,6 @@ namespace Tests
 				Assert.True(game.ServerPlayer().Characters.ContainsKey(104));
 				Assert.Equal(0, game.ServerPlayer().ItemAmount(4000104));
 				Assert.True(GameManager.Instance.charactersHolder.Get(104).Has);
-				game.NoExceptions();
 			}
 		}
 	}

@@ -46,7 +46,6 @@ namespace Tests
 				game.Player.Call("InventoryMain.OnItem");
 				game.Player.RunFor(0.5f);
 				Assert.Equal(new[] { 10001, 10002, 10004, 10005 }, ListedItems());
-				game.NoExceptions();
 			}
 		}
 
@@ -69,7 +68,6 @@ namespace Tests
 				Assert.Equal(3000 + 2 * 10, game.ServerPlayer().Mana);
 				Assert.Equal(3, GameManager.Instance.itemHolder.Get(10001).amount);
 				Assert.Equal(3000 + 2 * 10, GameManager.GetPlayer().mana);
-				game.NoExceptions();
 			}
 		}
 
@@ -135,7 +133,6 @@ namespace Tests
 				Assert.True(game.ScreenShows("Character level needed"));
 				Assert.Equal(1, GameManager.Instance.itemHolder.Get(610006).orbDetail.necessityLevel);
 				Assert.Equal(5, GameManager.Instance.itemHolder.Get(610006).orbDetail.agility);
-				game.NoExceptions();
 			}
 		}
 

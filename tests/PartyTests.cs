@@ -57,7 +57,6 @@ namespace Tests
 				game.Expect(() => game.ServerPlayer().TokenAmount(5001) == gold + 10, "the helper's reward in gold medals");
 				game.Player.RunFor(1f);
 				Assert.False(game.ScreenShows("A network error occurred. 1305-2"));
-				game.NoExceptions();
 			}
 		}
 

@@ -68,7 +68,7 @@ namespace Tests
 			{
 				game.OpenShop();
 				UIShopItem row = game.ShopRows().First(r => r.Item.contentType == 3 && r.Item.sellContentType == 1).Row;
-				ShopItem item = (ShopItem)E.Field(row, "shopItem");
+				ShopItem item = (ShopItem)ShopSteps.Field(row, "shopItem");
 				int mana = game.ServerPlayer().Mana;
 				int held;
 				game.ServerPlayer().Items.TryGetValue(item.contentId, out held);
@@ -138,7 +138,7 @@ namespace Tests
 				game.WaitForText("Thank you!");
 
 				Assert.Equal(200 - item.sellContentAmount, game.ServerPlayer().Tokens[5001]);
-				Assert.Equal(200 - item.sellContentAmount, ((Token)E.Field(game.Player.Find<ShopMain>(), "token")).Get(5001));
+				Assert.Equal(200 - item.sellContentAmount, ((Token)ShopSteps.Field(game.Player.Find<ShopMain>(), "token")).Get(5001));
 				Assert.Equal(held + item.contentAmount, game.ServerPlayer().ItemAmount(item.contentId));
 			}
 		}
@@ -211,11 +211,11 @@ namespace Tests
 				game.OpenShop();
 
 				game.Player.Call("ShopMain.OnPossessionMedal");
-				game.Player.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ShopMedalContentView>().Any(v => (int)E.Field(v, "tokenId") == 5));
-				ShopMedalContentView soulMedals = UnityEngine.Object.FindObjectsOfType<ShopMedalContentView>().Single(v => (int)E.Field(v, "tokenId") == 5);
-				Assert.Equal("30", ((UnityEngine.UI.Text)E.Field(soulMedals, "tokenAmountText")).text);
+				game.Player.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ShopMedalContentView>().Any(v => (int)ShopSteps.Field(v, "tokenId") == 5));
+				ShopMedalContentView soulMedals = UnityEngine.Object.FindObjectsOfType<ShopMedalContentView>().Single(v => (int)ShopSteps.Field(v, "tokenId") == 5);
+				Assert.Equal("30", ((UnityEngine.UI.Text)ShopSteps.Field(soulMedals, "tokenAmountText")).text);
 
-				((UnityEngine.UI.Button)E.Field(soulMedals, "detailButton")).onClick.Invoke();
+				((UnityEngine.UI.Button)ShopSteps.Field(soulMedals, "detailButton")).onClick.Invoke();
 				game.Tap("Go to Items");
 				game.WaitFor(SceneManager.SceneId.INVENTORY);
 			}
@@ -269,7 +269,7 @@ namespace Tests
 			{
 				StandInStore.Reset();
 				game.OpenGemShop();
-				GemShop gemShop = (GemShop)E.Field(game.Player.Find<UIGemShop>(), "gemShop");
+				GemShop gemShop = (GemShop)ShopSteps.Field(game.Player.Find<UIGemShop>(), "gemShop");
 
 				gemShop.DebugPurchase("gem_02");
 				game.Player.RunUntil(() => gemShop.purchaced);
@@ -295,8 +295,8 @@ namespace Tests
 				UnityEngine.Object.FindObjectsOfType<UIGemShopPanel>().Single(p => p.isMonthly).OnButton();
 				game.Player.RunUntil(() => game.Player.Find<PurchaseConfirmUIView>() != null);
 				PurchaseConfirmUIView confirm = game.Player.Find<PurchaseConfirmUIView>();
-				Assert.Contains(((UnityEngine.UI.Text)E.Field(confirm, "textMonthlyRemain")).text, new[] { "24 days left", "25 days left" });
-				Assert.False(((UnityEngine.UI.Button)E.Field(confirm, "purchaseButton")).gameObject.activeSelf);
+				Assert.Contains(((UnityEngine.UI.Text)ShopSteps.Field(confirm, "textMonthlyRemain")).text, new[] { "24 days left", "25 days left" });
+				Assert.False(((UnityEngine.UI.Button)ShopSteps.Field(confirm, "purchaseButton")).gameObject.activeSelf);
 				Assert.Single(StandInStore.PurchaseRequests);
 				StandInStore.Reset();
 			}

@@ -35,11 +35,11 @@ namespace GameServer
 			return found;
 		}
 
-		/// <summary>The folder the seed and the areas' data files are read from.</summary>
+		/// <summary>The folder the seed and the other data files are read from.</summary>
 		public string DataPath { get; set; }
 
 		/// <summary>
-		/// A data file of Data/ (an area's seed or table) as plain values (objects as
+		/// A data file of Data/ (a seed or a table) as plain values (objects as
 		/// Dictionary&lt;string, object&gt;, arrays as List&lt;object&gt;), read once.
 		/// </summary>
 		public object ReadData(string _fileName)
@@ -156,7 +156,7 @@ namespace GameServer
 	}
 
 	/// <summary>
-	/// A player's state. Each area of the game keeps its own part of it in a partial file of its
+	/// A player's state. Each part of the game keeps its own part of it in a partial file of its
 	/// own (Model/*.cs), and sets up a new player in a [NewPlayer] method.
 	/// </summary>
 	public sealed partial class Player
@@ -211,7 +211,7 @@ namespace GameServer
 		public int Phase { get; set; }
 	}
 
-	/// <summary>The contents of Data/seed.json: what every new player starts with (the other areas' parts are in their own data files).</summary>
+	/// <summary>The contents of Data/seed.json: what every new player starts with (the other parts are in their own data files).</summary>
 	public sealed class Seed
 	{
 		[JsonPropertyName("time_zone")]
@@ -291,7 +291,7 @@ namespace GameServer
 	}
 
 	/// <summary>
-	/// Marks a method that sets up each new player's part of an area: <c>[NewPlayer] static void
+	/// Marks a method that sets up each new player's part of the state: <c>[NewPlayer] static void
 	/// Name(World _world, Player _player)</c>; found by reflection, run when an account is made.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Method)]

@@ -17,6 +17,7 @@ namespace Tests
 	public sealed class Game : IDisposable
 	{
 		public readonly StandInServers Servers;
+		private readonly System.Collections.Generic.List<string> expectedExceptions = new System.Collections.Generic.List<string>();
 		public GamePlayer Player { get; private set; }
 		public string DataPath { get; private set; }
 
@@ -42,6 +43,7 @@ namespace Tests
 		/// </summary>
 		public void Restart(bool _newDevice = false)
 		{
+			this.CheckExceptions();
 			ClearSingletons();
 			if (_newDevice)
 			{
@@ -101,10 +103,37 @@ namespace Tests
 			return this.Player.ScreenTexts().Any(t => t.Contains(_text));
 		}
 
+		/// <summary>The test runs an error path on which the game logs an exception whose line holds the text.</summary>
+		public void ExpectException(string _text)
+		{
+			this.expectedExceptions.Add(_text);
+		}
+
+		/// <summary>Fails the test with each exception the game logged that the test does not expect.</summary>
+		private void CheckExceptions()
+		{
+			string[] unexpected;
+			lock (this.Player.Log)
+			{
+				unexpected = this.Player.Log.Where(l => l.StartsWith("Exception") && !this.expectedExceptions.Any(l.Contains)).ToArray();
+			}
+			if (unexpected.Length > 0)
+			{
+				throw new Xunit.Sdk.XunitException("the game logged an exception:\n" + string.Join("\n", unexpected));
+			}
+		}
+
 		public void Dispose()
 		{
-			Engine.Reset();
-			this.Servers.Dispose();
+			try
+			{
+				this.CheckExceptions();
+			}
+			finally
+			{
+				Engine.Reset();
+				this.Servers.Dispose();
+			}
 		}
 
 		/// <summary>

@@ -1,5 +1,5 @@
 // Stands in for the game server's giving of what a gacha drew, through the player's characters,
-// equipment and items (area B's model, Model/Characters.cs), and for the master rows a category
+// equipment and items (Model/Characters.cs), and for the master rows a category
 // shows for its appeals.
 using System.Collections.Generic;
 using System.Linq;

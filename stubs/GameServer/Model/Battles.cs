@@ -1,9 +1,9 @@
-// Stands in for the game server's state of each player's arena and crusade battles (area C): the
+// Stands in for the game server's state of each player's arena and crusade battles: the
 // arena ranking and the battle in progress (Handlers/ArenaBattleHandlers.cs), the crusade progress
 // and its clear key (Handlers/CrusadeBattleHandlers.cs).
 namespace GameServer
 {
-	/// <summary>A player's arena standing (area C: the arena battles; the arena board of Social lists the seeded players).</summary>
+	/// <summary>A player's arena standing (the arena board of Social lists the seeded players).</summary>
 	public sealed partial class Player
 	{
 		/// <summary>The player's arena ranking; 0 before a first win.</summary>
@@ -29,7 +29,7 @@ namespace GameServer
 		public string Key { get; set; }
 	}
 
-	/// <summary>A player's crusade progress (area C: the crusade battles).</summary>
+	/// <summary>A player's crusade progress (the crusade battles).</summary>
 	public sealed partial class Player
 	{
 		/// <summary>The crusade stage to fight next, from 1.</summary>

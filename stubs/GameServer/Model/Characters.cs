@@ -2,7 +2,7 @@
 // parties and tokens, and for the tables behind them (Data/characters.json, items.json,
 // equipment.json, starter.json and the growth masters of the bundle folder).
 //
-// Other areas give a player things through this model:
+// Other handlers give a player things through this model:
 //	_player.AddCharacter(101)          a new character (false when already held: nothing changes)
 //	_player.AddItem(10001, 3)          items, orbs, fragments, soul stones (amount may be negative)
 //	_player.AddEquipment(500001)       one new piece of equipment (its row, with its sequence id)

@@ -1,4 +1,4 @@
-// Stands in for the co-op battle server's look at the players' own data (area B's model): the
+// Stands in for the co-op battle server's look at the players' own data (Model/Characters.cs): the
 // characters a party is formed of, their hp, and the items a win gives.
 using System.Collections.Generic;
 

@@ -136,7 +136,7 @@ namespace GameServer
 
 		/// <summary>
 		/// Counts _amount of an action (a follow, a cleared quest, ...) for the session's player,
-		/// and tells the client (2604) of the missions this cleared. The areas whose packets are
+		/// and tells the client (2604) of the missions this cleared. The handlers whose packets are
 		/// the actions call it.
 		/// </summary>
 		public static void Progress(Session _session, string _action, int _amount = 1)

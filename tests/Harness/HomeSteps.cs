@@ -3,8 +3,8 @@ using UnityEngine;
 
 namespace Tests
 {
-	/// <summary>Helpers of the HOME screen's tests (area A).</summary>
-	public static class A
+	/// <summary>Helpers of the HOME screen's tests .</summary>
+	public static class HomeSteps
 	{
 		/// <summary>
 		/// Logs in, closes the day's login bonus with the back key (its popup's button has no label)

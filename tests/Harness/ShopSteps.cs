@@ -8,7 +8,7 @@ using Saga;
 namespace Tests
 {
 	/// <summary>Helpers of the gacha, shop and gem shop tests.</summary>
-	public static class E
+	public static class ShopSteps
 	{
 		/// <summary>Logs in and opens the gacha screen from the side menu, once its first category shows.</summary>
 		public static void OpenGacha(this Game _game)

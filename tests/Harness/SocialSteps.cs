@@ -6,8 +6,8 @@ using UnityEngine.UI;
 
 namespace Tests
 {
-	/// <summary>Area H's helpers: rows and panels picked by what they show, buttons by their place in a prefab.</summary>
-	public static class SocialHarness
+	/// <summary>Helpers of the ranking, friend and profile tests: rows and panels picked by what they show, buttons by their place in a prefab.</summary>
+	public static class SocialSteps
 	{
 		/// <summary>The active component of type T whose texts show _text (the row or panel a player would tap).</summary>
 		public static T Showing<T>(this Game _game, string _text) where T : Component

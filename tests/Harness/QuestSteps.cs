@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Steps of the quest map and the quest battles (area C), taken as a player takes them.</summary>
+	/// <summary>Steps of the quest map and the quest battles, taken as a player takes them.</summary>
 	public static class QuestSteps
 	{
 		/// <summary>A typed call that must find its target.</summary>

@@ -4,8 +4,8 @@ using Saga;
 
 namespace Tests
 {
-	/// <summary>Helpers of area G (Lua, tutorial, debug tools).</summary>
-	public static class GameG
+	/// <summary>Helpers of the Lua, tutorial and debug tool tests: scenes opened by name, the game's log.</summary>
+	public static class SceneSteps
 	{
 		/// <summary>Opens a scene by name as the editor would (the host's "scene" line) and waits until it is up.</summary>
 		public static void OpenScene(this Game _game, string _name, SceneManager.SceneId _id = SceneManager.SceneId.UNKNOWN)

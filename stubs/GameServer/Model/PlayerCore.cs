@@ -253,7 +253,7 @@ namespace GameServer
 		}
 	}
 
-	/// <summary>The area's data files, and what a new player starts with.</summary>
+	/// <summary>The player core's data files, and what a new player starts with.</summary>
 	internal static class PlayerCoreData
 	{
 		/// <summary>Days a present of the box keeps.</summary>

@@ -197,7 +197,7 @@ namespace Tests
 	}
 
 	/// <summary>What a player reads and taps in the guild and chat tests.</summary>
-	public static class GameF
+	public static class ScreenSteps
 	{
 		/// <summary>Runs until the screen shows the text; a failure tells what it shows instead.</summary>
 		public static void See(this Game _game, string _text)

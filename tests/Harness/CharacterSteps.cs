@@ -9,7 +9,7 @@ using UnityEngine.EventSystems;
 namespace Tests
 {
 	/// <summary>Helpers of the character, party, inventory and blacksmith tests.</summary>
-	public static class AreaB
+	public static class CharacterSteps
 	{
 		/// <summary>
 		/// Server settings whose new players start from a changed seed (a copy of the data folder),
@@ -92,16 +92,6 @@ namespace Tests
 		public static EquipmentIcon EquipmentIconOf(this Game _game, Func<Equipment, bool> _match)
 		{
 			return _game.Find<EquipmentIcon>(_icon => _icon.data != null && _match(_icon.data));
-		}
-
-		/// <summary>Fails the test with the exceptions the game logged, if any.</summary>
-		public static void NoExceptions(this Game _game)
-		{
-			string[] exceptions = _game.Player.Log.Where(_line => _line.StartsWith("Exception")).ToArray();
-			if (exceptions.Length > 0)
-			{
-				throw new Xunit.Sdk.XunitException(string.Join("\n", exceptions));
-			}
 		}
 
 		/// <summary>Runs until the condition holds or fails the test with the game's last log lines.</summary>
