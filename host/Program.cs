@@ -1,6 +1,6 @@
 // Starts the stand-in servers (unless --auth names one) and the game, then reads typed lines:
 // "Class.Method args" calls a method of the running scene, "screen" prints its texts,
-// "key escape" presses back, "quit" (or the end of input) stops.
+// "key escape" presses back, "quit" (or the end of input, or the game's Application.Quit) stops.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -42,6 +42,8 @@ namespace Host
 			{
 				servers = StandInServers.Start(new ServerSettings { Log = _line => Console.Error.WriteLine("[server] " + _line), BeginnerTutorialUnfinished = beginnerTutorial });
 				authUrl = servers.AuthUrl;
+				// A second host joins these servers with --auth.
+				Console.WriteLine("auth " + authUrl);
 			}
 
 			GamePlayer player = new GamePlayer(dataPath, authUrl);
@@ -63,7 +65,7 @@ namespace Host
 			while (!quit && !Engine.QuitRequested)
 			{
 				string line;
-				while (lines.TryTake(out line))
+				while (!Engine.QuitRequested && lines.TryTake(out line))
 				{
 					if (line.Trim() == "quit")
 					{

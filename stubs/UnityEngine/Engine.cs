@@ -17,6 +17,7 @@ namespace UnityEngine.StandIn
 		private static readonly HashSet<KeyCode> queuedKeys = new HashSet<KeyCode>();
 		private static readonly List<ClickPhase> queuedClicks = new List<ClickPhase>();
 		private static ClickPhase clickThisFrame;
+		private static bool mouseHeld;
 
 		/// <summary>Where a mouse click (a tap on the screen, not on a button) is in the frames.</summary>
 		private enum ClickPhase { None, Down, Up }
@@ -97,9 +98,26 @@ namespace UnityEngine.StandIn
 		/// </summary>
 		public static void ClickMouse()
 		{
+			PressMouse();
+			ReleaseMouse();
+		}
+
+		/// <summary>The left mouse button (a finger) goes down on a coming frame and stays down until ReleaseMouse.</summary>
+		public static void PressMouse()
+		{
 			queuedClicks.Add(ClickPhase.Down);
+		}
+
+		public static void ReleaseMouse()
+		{
 			queuedClicks.Add(ClickPhase.Up);
 		}
+
+		/// <summary>
+		/// What the pointer is over: the object a raycast from it hits (EventSystem.RaycastAll, and
+		/// OnMouseDown of a 3-D object's behaviours), or null for the screen itself.
+		/// </summary>
+		public static GameObject PointerTarget { get; set; }
 
 		/// <summary>Where the pointer (mouse or first finger) is on the screen, in pixels: Input.mousePosition.</summary>
 		public static Vector3 MousePosition { get; set; }
@@ -112,6 +130,11 @@ namespace UnityEngine.StandIn
 		internal static bool IsMouseUp(int _button)
 		{
 			return _button == 0 && clickThisFrame == ClickPhase.Up;
+		}
+
+		internal static bool IsMouseHeld(int _button)
+		{
+			return _button == 0 && mouseHeld;
 		}
 
 		/// <summary>
@@ -137,6 +160,8 @@ namespace UnityEngine.StandIn
 			{
 				clickThisFrame = queuedClicks[0];
 				queuedClicks.RemoveAt(0);
+				mouseHeld = clickThisFrame == ClickPhase.Down;
+				SendMouseEvents();
 			}
 
 			foreach (MonoBehaviour mb in LiveBehaviours())
@@ -168,6 +193,25 @@ namespace UnityEngine.StandIn
 			RunDestroys();
 		}
 
+		/// <summary>Unity's mouse messages to the behaviours of the 3-D object under the pointer: OnMouseDown, then OnMouseUp and OnMouseUpAsButton.</summary>
+		private static void SendMouseEvents()
+		{
+			if (PointerTarget == null || !PointerTarget.activeInHierarchy)
+			{
+				return;
+			}
+			foreach (MonoBehaviour mb in PointerTarget.GetComponents<MonoBehaviour>())
+			{
+				if (clickThisFrame == ClickPhase.Down)
+				{
+					Messages.Call(mb, "OnMouseDown");
+					continue;
+				}
+				Messages.Call(mb, "OnMouseUp");
+				Messages.Call(mb, "OnMouseUpAsButton");
+			}
+		}
+
 		/// <summary>Sends OnApplicationPause to every behaviour (the app went to or came from the background).</summary>
 		public static void Pause(bool _paused)
 		{
@@ -195,6 +239,8 @@ namespace UnityEngine.StandIn
 			queuedKeys.Clear();
 			queuedClicks.Clear();
 			clickThisFrame = ClickPhase.None;
+			mouseHeld = false;
+			PointerTarget = null;
 			OpenedUrls.Clear();
 			QuitRequested = false;
 			DebugBuild = false;

@@ -1,5 +1,7 @@
 // Stand-in for Unity's EventSystems: the handler interfaces, event data, ExecuteEvents (calls the
-// components that implement the handler), EventTrigger and the input module base classes.
+// components that implement the handler), EventTrigger, the event system that runs its input module
+// each frame, and the standalone input module (the left button or a finger on what the pointer is
+// over: UnityEngine.StandIn.Engine.PointerTarget).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -240,9 +242,25 @@ namespace UnityEngine.EventSystems
 			return false;
 		}
 
+		/// <summary>The object under the pointer (the stand-in aims the pointer at one object, not at screen points).</summary>
 		public void RaycastAll(PointerEventData _eventData, List<RaycastResult> _raycastResults)
 		{
 			_raycastResults.Clear();
+			GameObject target = UnityEngine.StandIn.Engine.PointerTarget;
+			if (target != null && target.activeInHierarchy)
+			{
+				_raycastResults.Add(new RaycastResult { gameObject = target, screenPosition = _eventData.position });
+			}
+		}
+
+		/// <summary>Each frame the first active input module on this object processes the input.</summary>
+		protected virtual void Update()
+		{
+			BaseInputModule module = this.GetComponents<BaseInputModule>().FirstOrDefault(m => m.ShouldActivateModule() && m.IsModuleSupported());
+			if (module != null)
+			{
+				module.Process();
+			}
 		}
 	}
 
@@ -335,8 +353,45 @@ namespace UnityEngine.EventSystems
 
 	public class StandaloneInputModule : PointerInputModule
 	{
+		/// <summary>
+		/// The left button: on its press, pointer down up the parents of what the pointer is over
+		/// (the click handler is the pressed one if none takes the down); on its release, pointer up
+		/// to the pressed one and a click when it is still the click handler under the pointer.
+		/// </summary>
 		public override void Process()
 		{
+			PointerEventData data;
+			this.GetPointerData(kMouseLeftId, out data, true);
+			data.position = Input.mousePosition;
+			if (Input.GetMouseButtonDown(0))
+			{
+				GameObject over = this.RaycastOver(data);
+				data.eligibleForClick = true;
+				data.pressPosition = data.position;
+				data.pointerPressRaycast = data.pointerCurrentRaycast;
+				data.rawPointerPress = over;
+				data.pointerPress = ExecuteEvents.ExecuteHierarchy(over, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
+			}
+			if (Input.GetMouseButtonUp(0))
+			{
+				GameObject over = this.RaycastOver(data);
+				ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+				if (data.pointerPress != null && data.pointerPress == ExecuteEvents.GetEventHandler<IPointerClickHandler>(over) && data.eligibleForClick)
+				{
+					ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
+				}
+				data.eligibleForClick = false;
+				data.pointerPress = null;
+				data.rawPointerPress = null;
+			}
+		}
+
+		private GameObject RaycastOver(PointerEventData _data)
+		{
+			List<RaycastResult> hits = new List<RaycastResult>();
+			this.eventSystem.RaycastAll(_data, hits);
+			_data.pointerCurrentRaycast = hits.FirstOrDefault();
+			return _data.pointerCurrentRaycast.gameObject;
 		}
 	}
 

@@ -315,7 +315,7 @@ namespace UnityEngine
 
 		public static bool GetMouseButton(int _button)
 		{
-			return Engine.IsMouseDown(_button);
+			return Engine.IsMouseHeld(_button);
 		}
 
 		public static float GetAxis(string _axisName)
