@@ -33,7 +33,10 @@ namespace Tests
 				Assert.Equal(3000 + (101 - 3) * 100, server.Mana);
 				Assert.True(game.ScreenShows("98"));
 				game.Typed("BattleUIView.OnNextButton");
-				Assert.True(game.Reaches(SceneManager.SceneId.ARENA));
+				// The arena (no main class in the code) ends its loading screen and has the side menu.
+				game.WaitFor(SceneManager.SceneId.ARENA);
+				game.Typed("HomeMainMenu.PressToHome");
+				game.WaitFor(SceneManager.SceneId.HOME);
 			}
 		}
 

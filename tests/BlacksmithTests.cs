@@ -8,18 +8,19 @@ namespace Tests
 	public class BlacksmithTests
 	{
 		// The starter's pieces by sequence id: 1 sword (on Aria), 2 ring (on Aria), 3 armor (on Bran),
-		// 4 and 5 swords, 6 staff, 7 armor, 8 shield (2 stars), 9 ring.
+		// 4 and 5 swords, 6 staff, 7 armor, 8 shield (2 stars), 9 ring; the list shows them by their
+		// pictures in that order: 4 is the second sword (icon_equip_500001#2), 7 the second armor.
 
-		private static void OpenBlacksmith(Game _game)
+		/// <summary>Logs in, opens the blacksmith, presses a mode's button (BlacksmithMain's method) and taps pieces of the list.</summary>
+		private static void OpenBlacksmith(Game _game, string _mode, params string[] _pieces)
 		{
 			_game.LogInToHome();
 			_game.OpenFromMenu("PressToBlacksmith", SceneManager.SceneId.BLACKSMITH);
-		}
-
-		/// <summary>Taps a piece in the blacksmith's list.</summary>
-		private static void TapListed(Game _game, long _sequenceId)
-		{
-			_game.TapIcon(_game.Find<EquipmentIcon>(_icon => _icon.data != null && _icon.data.id == _sequenceId && _icon.GetComponentInParent<EquipmentsListGeneratorRow>() != null));
+			_game.Player.Call("BlacksmithMain." + _mode);
+			foreach (string piece in _pieces)
+			{
+				_game.Tap(piece);
+			}
 		}
 
 		[Fact]
@@ -27,16 +28,14 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				OpenBlacksmith(game);
-				game.Player.Call("BlacksmithMain.PressEnhanceButton");
-				TapListed(game, 4);
+				OpenBlacksmith(game, "PressEnhanceButton", "icon_equip_500001#2");
 				game.Player.Call("BlacksmithMain.OnMaterial");
-				TapListed(game, 7);
-				TapListed(game, 8);
+				game.Tap("icon_equip_510001#2");
+				game.Tap("icon_equip_510002");
 				game.Player.Call("BlacksmithMain.OnDecideButtonForMaterials true");
 				game.Expect(() => game.ScreenShows("100"), "the cost of two materials");
 				game.Player.RunFor(0.1f);
-				game.Expect(() => !((EquipmentRequester)CharacterSteps.FieldValue(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the enhancement's details");
+				game.Expect(() => !(Wiring.Field<EquipmentRequester>(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the enhancement's details");
 				game.Player.Call("BlacksmithMain.OnEnhanceButton");
 				game.Expect(() => !game.ServerPlayer().Equipments.ContainsKey(7), "the materials used up on the server");
 
@@ -55,12 +54,10 @@ namespace Tests
 		{
 			using (Game game = new Game(CharacterSteps.WithSeed(_player => _player["mana"] = 60)))
 			{
-				OpenBlacksmith(game);
-				game.Player.Call("BlacksmithMain.PressEnhanceButton");
-				TapListed(game, 4);
+				OpenBlacksmith(game, "PressEnhanceButton", "icon_equip_500001#2");
 				game.Player.Call("BlacksmithMain.OnMaterial");
-				TapListed(game, 7);
-				TapListed(game, 8);
+				game.Tap("icon_equip_510001#2");
+				game.Tap("icon_equip_510002");
 				game.Player.Call("BlacksmithMain.OnDecideButtonForMaterials true");
 				game.Player.RunFor(1f);
 				game.Player.Call("BlacksmithMain.OnEnhanceButton");
@@ -75,14 +72,12 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				OpenBlacksmith(game);
-				game.Player.Call("BlacksmithMain.PressEvolutionButton");
-				TapListed(game, 4);
-				game.Expect(() => !((EquipmentRequester)CharacterSteps.FieldValue(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the piece's evolution details");
+				OpenBlacksmith(game, "PressEvolutionButton", "icon_equip_500001#2");
+				game.Expect(() => !(Wiring.Field<EquipmentRequester>(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the piece's evolution details");
 				game.Player.Call("BlacksmithMain.PressChooseMaterialsForEvolution");
-				TapListed(game, 5);
+				game.Tap("icon_equip_500001#3");
 				game.Player.Call("BlacksmithMain.OnDecideButtonForMaterials true");
-				game.Expect(() => !((EquipmentRequester)CharacterSteps.FieldValue(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the evolution's details");
+				game.Expect(() => !(Wiring.Field<EquipmentRequester>(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the evolution's details");
 				game.Player.Call("BlacksmithMain.OnEvolutionButton");
 
 				game.Expect(() => game.ServerPlayer().Equipments[4].Star == 2, "the piece a star up on the server");
@@ -98,14 +93,9 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				OpenBlacksmith(game);
-				game.Player.Call("BlacksmithMain.PressSellButton");
-				TapListed(game, 6);
-				TapListed(game, 7);
+				OpenBlacksmith(game, "PressSellButton", "icon_equip_500002", "icon_equip_510001#2");
 				game.Player.Call("BlacksmithMain.OnSellButton");
-				game.Player.RunFor(0.5f);
-				EquipmentSellPopup popup = game.Player.Find<EquipmentSellPopup>();
-				game.Click(popup.GetComponentsInChildren<UnityEngine.UI.Button>().Single(_button => _button.name == "ButtonOK"));
+				game.Tap("ButtonOK");
 
 				game.Expect(() => game.ScreenShows("Sold."), "the sold message");
 				Assert.Equal(100 + 10 + 10, game.ServerPlayer().TokenAmount(GameServer.BlacksmithHandlers.SMITH_TOKEN));
@@ -119,18 +109,16 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				OpenBlacksmith(game);
-				game.Player.Call("BlacksmithMain.PressSellButton");
-				EquipmentIcon icon = game.Find<EquipmentIcon>(_icon => _icon.data != null && _icon.data.id == 6 && _icon.GetComponentInParent<EquipmentsListGeneratorRow>() != null);
-				icon.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
-				game.Player.RunFor(1f);
-				game.ClickField(game.Find<EquipmentDetailUIView>(_view => _view.GetComponentInParent<EquipmentDetailPopup>() != null), "buttonFavorite");
+				OpenBlacksmith(game, "PressSellButton");
+				game.Player.RunFor(0.5f);
+				game.Typed("hold icon_equip_500002 1");
+				game.Tap("buttonFavorite");
 				game.Expect(() => game.ServerPlayer().Equipments[6].Favorite, "the favourite mark on the server");
 				game.Expect(() => GameManager.Instance.equipmentHolder.Get(6).favorite, "the client's favourite mark");
-				game.Player.Find<EquipmentDetailPopup>().Close();
+				game.Tap("CloseButton");
 				game.Player.RunFor(0.5f);
 
-				TapListed(game, 6);
+				game.Tap("icon_equip_500002");
 				Assert.Empty(game.Player.Find<BlacksmithMain>().selectIds);
 			}
 		}
@@ -140,8 +128,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				OpenBlacksmith(game);
-				game.Player.Call("BlacksmithMain.PressCapacityExpandButton");
+				OpenBlacksmith(game, "PressCapacityExpandButton");
 				game.Expect(() => game.ScreenShows("Raise the equipment limit by 10?"), "the raise confirmation");
 				game.Player.Call("ConfirmUseResourceUIView.OnOk");
 
@@ -157,8 +144,7 @@ namespace Tests
 		{
 			using (Game game = new Game(CharacterSteps.WithSeed(_player => _player["equipment_max"] = 200)))
 			{
-				OpenBlacksmith(game);
-				game.Player.Call("BlacksmithMain.PressCapacityExpandButton");
+				OpenBlacksmith(game, "PressCapacityExpandButton");
 				game.Expect(() => game.ScreenShows("The limit cannot be raised any more."), "the top limit message");
 				Assert.Equal(100, game.ServerPlayer().TokenAmount(GameServer.BlacksmithHandlers.SMITH_TOKEN));
 			}
@@ -169,12 +155,9 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				OpenBlacksmith(game);
-				game.Player.Call("BlacksmithMain.PressEnhanceButton");
+				OpenBlacksmith(game, "PressEnhanceButton");
 				game.Player.Call("BlacksmithMain.PressSortSetting");
-				game.Player.RunFor(0.5f);
-				UnityEngine.UI.Toggle byLevel = game.Find<UnityEngine.UI.Toggle>(_toggle => _toggle.name == "OrderByRarity");
-				byLevel.isOn = true;
+				game.Tap("OrderByRarity");
 				game.Player.RunFor(0.5f);
 				game.Player.Call("BlacksmithMain.PressChangeDesc");
 				game.Player.RunFor(0.5f);
@@ -195,8 +178,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				OpenBlacksmith(game);
-				game.Player.Call("BlacksmithMain.PressEnhanceButton");
+				OpenBlacksmith(game, "PressEnhanceButton");
 				game.Player.RunFor(0.5f);
 				Assert.Equal(new long[] { 1, 3, 4, 5, 6, 7, 8 }, Listed());
 				game.Player.Call("BlacksmithMain.OnAccessoryButton");
@@ -219,8 +201,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				OpenBlacksmith(game);
-				game.Player.Call("BlacksmithMain.PressShopButton");
+				OpenBlacksmith(game, "PressShopButton");
 				game.Expect(() => game.Scene == SceneManager.SceneId.SHOP, "the shop scene");
 				Assert.Equal((int)ShopMain.TAB.BLACK_SMITH, SceneManager.Instance.LoadSceneData(SceneManager.SceneId.SHOP));
 			}

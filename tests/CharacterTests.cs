@@ -62,7 +62,7 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.OpenCharacter(103);
-				PickForFirstGearSlot(game, 6);
+				PickForFirstGearSlot(game, "icon_equip_500002");
 				game.Player.Call("EquipmentsUIView.OnEquip");
 
 				long staff = game.ServerPlayer().Equipments.Values.Single(_piece => _piece.EquipmentId == 500002).SequenceId;
@@ -153,7 +153,7 @@ namespace Tests
 			{
 				game.OpenCharacter(101);
 				// The oak staff (6) is for the magic formation; Aria stands in front.
-				PickForFirstGearSlot(game, 6);
+				PickForFirstGearSlot(game, "icon_equip_500002");
 
 				game.Expect(() => game.ScreenShows("This character cannot equip this.\nMagic"), "the restriction message");
 				game.Player.Call("EquipmentsUIView.OnEquip");
@@ -177,15 +177,14 @@ namespace Tests
 			}
 		}
 	
-		/// <summary>On the character's equipment panel: taps its first gear slot, then a piece of the list.</summary>
-		private static void PickForFirstGearSlot(Game _game, long _sequenceId)
+		/// <summary>On the character's equipment panel: taps its first gear slot, then a piece of the list (a picture, see the typed "tap").</summary>
+		private static void PickForFirstGearSlot(Game _game, string _piece)
 		{
 			_game.Player.Call("CharactersViewState.OnPressEquip true");
 			_game.Player.RunFor(1f);
-			Saga.Characters.EquipmentCell gearSlot = _game.Find<Saga.Characters.EquipmentCell>(_cell => _cell.type == 1 && _cell.releaseGrade == 1);
-			_game.Click(gearSlot.transform.Find("iconObject").GetComponent<UnityEngine.UI.Button>());
+			_game.Tap("iconObject#1");
 			_game.Player.RunFor(0.5f);
-			_game.TapIcon(_game.Find<EquipmentIcon>(_icon => _icon.data != null && _icon.data.id == _sequenceId && _icon.GetComponentInParent<EquipmentsListGeneratorRow>() != null));
+			_game.Tap(_piece);
 		}
 
 		[Fact]
@@ -195,7 +194,7 @@ namespace Tests
 			{
 				// Bran wears the leather armor (3); Aria wears the first sword (1).
 				game.OpenCharacter(102);
-				PickForFirstGearSlot(game, 1);
+				PickForFirstGearSlot(game, "icon_equip_500001@icon_character_101_1");
 				game.Player.Call("EquipmentsUIView.OnEquip");
 				game.Expect(() => game.ScreenShows("Aria is using this. Move it to this character?"), "the move confirmation");
 				game.Player.Tap("OK");
@@ -225,9 +224,9 @@ namespace Tests
 				game.Player.Call("CharactersViewState.OnPressEquip true");
 				game.Player.RunFor(1f);
 				Saga.Characters.EquipmentCell secondSlot = game.Find<Saga.Characters.EquipmentCell>(_cell => _cell.type == 1 && _cell.releaseGrade == 2);
-				game.Click(secondSlot.transform.Find("iconObject").GetComponent<UnityEngine.UI.Button>());
+				game.Tap("iconObject#" + (secondSlot.transform.GetSiblingIndex() + 1));
 				game.Player.RunFor(0.5f);
-				game.TapIcon(game.Find<EquipmentIcon>(_icon => _icon.data != null && _icon.data.id == 1 && _icon.GetComponentInParent<EquipmentsListGeneratorRow>() != null));
+				game.Tap("icon_equip_500001@icon_character_101_1");
 				game.Player.Call("EquipmentsUIView.OnEquip");
 				game.Expect(() => game.ScreenShows("Aria is using this. Move it to this character?"), "the move confirmation");
 				game.Player.Tap("OK");
@@ -244,7 +243,7 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.OpenCharacter(102);
-				PickForFirstGearSlot(game, 3);
+				PickForFirstGearSlot(game, "icon_equip_510001@icon_character_102_1");
 				game.Player.Call("EquipmentsUIView.OnEquip");
 
 				game.Expect(() => game.ServerPlayer().Characters[102].Equipped[1][0] == 0, "the slot empty on the server");
@@ -264,7 +263,7 @@ namespace Tests
 				game.Player.Call("OrbUIView.OnPressOrb 5");
 				game.Player.RunFor(1f);
 				Saga.Characters.ItemWizard wizard = game.Player.Find<Saga.Characters.ItemWizard>();
-				game.TapIcon(game.Find<ItemIcon>(_icon => _icon.transform.IsChildOf(wizard.transform) && _icon.GetComponentInParent<Saga.Characters.ItemWizard>() == wizard));
+				game.Tap("icon_item_0006");
 				game.Expect(() => wizard.createState == Saga.Characters.ItemWizard.ContentLoadingState.RIGHT_CREATED, "the recipe on the right");
 				game.Player.Call("ItemWizard.OnPressCombine");
 

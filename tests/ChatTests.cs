@@ -31,8 +31,8 @@ namespace Tests
 		/// <summary>Types a line in the open chat window and sends it.</summary>
 		private static void Say(Game _game, string _text)
 		{
-			Wiring.Field<InputField>(Window(), "inputField").text = _text;
-			_game.Player.Call("ChatWindow.OnSendButton");
+			_game.Typed("type ChatWindow(Clone)/inputField " + _text);
+			_game.Tap("sendButton");
 		}
 
 		/// <summary>The second player in the world channel's room and on the chat server.</summary>
@@ -53,7 +53,7 @@ namespace Tests
 				second.Chat.SendRoomMessage("world_1", "Hello all", second.Profile());
 				game.See("Second: Hello all");
 
-				game.Player.Call("ChatWindow.OnOpenButton");
+				game.Tap("openButton");
 				game.See("Hello all");
 				Say(game, "Hi there");
 				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.room == "world_1" && m.body == "Hi there" && m.properties["name"] == "Player")));
@@ -81,8 +81,8 @@ namespace Tests
 
 				second.Chat.SendRoomMessage("guild_1", "Raid tonight?", second.Profile());
 				game.See("Second: Raid tonight?");
-				game.Player.Call("ChatWindow.OnOpenButton");
-				Wiring.Field<Toggle>(Window(), "guildTab").isOn = true;
+				game.Tap("openButton");
+				game.Tap("guildTab");
 				Say(game, "Count me in");
 				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.room == "guild_1" && m.body == "Count me in")));
 			}
@@ -108,9 +108,9 @@ namespace Tests
 		/// <summary>Opens the channel list from the window's channel button; its rows hold two channels each.</summary>
 		private static void OpenChannels(Game _game)
 		{
-			_game.Player.Call("ChatWindow.OnOpenButton");
+			_game.Tap("openButton");
 			// The channel button (its label shows the channel).
-			Wiring.Field<Button>(Wiring.Field<ChatChannelSelector>(Window(), "channelSelector"), "channelSelector").onClick.Invoke();
+			_game.Tap("channelSelector");
 			Assert.True(_game.Player.RunUntil(() => _game.Player.Find<ChatWorldChannels>() != null));
 			Wiring.GiveRows<ChatChannelRow>(Wiring.Field<InfiniteScroll>(_game.Player.Find<ChatWorldChannels>(), "infScroll"), _row => {
 				for (int i = 0; i < 2; i++) {
@@ -160,8 +160,8 @@ namespace Tests
 			using (Game game = LogIn())
 			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
 				second.ChatSignIn();
-				game.Player.Call("ChatWindow.OnOpenButton");
-				Wiring.Field<Toggle>(Window(), "privateTab").isOn = true;
+				game.Tap("openButton");
+				game.Tap("privateTab");
 				game.Player.Call("ChatWindow.OnDirectMessageButton");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<ChatSelectToDirectMessage>() != null));
 				ChatSelectToDirectMessage entry = game.Player.Find<ChatSelectToDirectMessage>();
@@ -191,11 +191,11 @@ namespace Tests
 				second.Chat.SendPrivateMessage(GameManager.GetPlayer().playerId.ToString(), "Join us!", second.Profile("invite_guild:" + guild.Id));
 				game.See("Second: Join us!");
 
-				game.Player.Call("ChatWindow.OnOpenButton");
-				Wiring.Field<Toggle>(Window(), "privateTab").isOn = true;
+				game.Tap("openButton");
+				game.Tap("privateTab");
 				game.Player.Call("ChatWindow.OpenPrivateChat " + second.PlayerId);
 				game.Player.RunFor(0.1f);
-				Wiring.Rows<ChatMessageItem>().Single(r => !(r is ChatListItem) && r.Content.Content == "Join us!").GetComponent<Button>().onClick.Invoke();
+				game.Tap("Join us!");
 				Assert.True(game.Player.RunUntil(() => game.IsShowing(SceneManager.SceneId.OTHER_GUILD)));
 				game.See("Invitation only");
 
@@ -219,13 +219,11 @@ namespace Tests
 			using (SecondClient second = SecondInWorld(game)) {
 				game.Servers.Change(w => GuildWorld.Of(w).Create(second.Player, "Knights"));
 				second.Chat.SendRoomMessage("world_1", "Knights recruiting", second.Profile());
-				game.Player.Call("ChatWindow.OnOpenButton");
+				game.Tap("openButton");
 				Assert.True(game.Player.RunUntil(() => Wiring.Rows<ChatMessageItem>().Any(r => r.Content.Content == "Knights recruiting")));
-				ChatMessageItem row = Wiring.Rows<ChatMessageItem>().First(r => r.Content.Content == "Knights recruiting");
-				Wiring.Field<AvatarIcon>(row, "avatarIcon").GetComponent<Button>().onClick.Invoke();
-				Assert.True(game.Player.RunUntil(() => Wiring.Rows<Button>().Any(b => b.name == "ButtonGuild")));
-
-				Wiring.Rows<Button>().Single(b => b.name == "ButtonGuild").onClick.Invoke();
+				// The sender's avatar beside the message opens the profile.
+				game.Tap("Knights recruiting");
+				game.Tap("ButtonGuild");
 				Assert.True(game.Player.RunUntil(() => game.IsShowing(SceneManager.SceneId.OTHER_GUILD)));
 				game.See("Ask to join");
 				game.See("Knights");
@@ -238,12 +236,12 @@ namespace Tests
 			List<string> log = new List<string>();
 			using (Game game = new Game(new ServerSettings { Log = _line => { lock (log) { log.Add(_line); } } })) {
 				game.LogInToHome();
-				game.Player.Call("ChatWindow.OnOpenButton");
-				Wiring.Field<Toggle>(Window(), "connectTab").isOn = true;
+				game.Tap("openButton");
+				game.Tap("connectTab");
 				Assert.True(game.Player.RunUntil(() => { lock (log) { return log.Contains("[Game] <- 5505"); } }));
 				Assert.NotNull(game.Player.Find<ConnectBattleRequestListUIView>());
 
-				Wiring.Field<Toggle>(Window(), "worldTab").isOn = true;
+				game.Tap("worldTab");
 				game.Player.Call("ChatWindow.CloseConnectChat");
 				game.Player.RunFor(0.1f);
 				Assert.Null(game.Player.Find<ConnectBattleRequestListUIView>());
@@ -258,7 +256,7 @@ namespace Tests
 				game.Player.Call("HomePlayerInfo.ShowPopupPlayerInformation");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<PlayerInformationUIView>() != null));
 				game.Player.Call("PlayerInformationUIView.EditPlayerName");
-				Wiring.Field<InputField>(game.Player.Find<PlayerInformationUIView>(), "inputNameField").text = "Aria";
+				game.Typed("type inputNameField Aria");
 				game.Player.Call("PlayerInformationUIView.ChangePlayerName");
 
 				GameServer.Player me = game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
@@ -290,18 +288,15 @@ namespace Tests
 			using (SecondClient second = SecondInWorld(game)) {
 				GuildRecord guild = MasterOfAGuild(game);
 				second.Chat.SendRoomMessage("world_1", "Anyone recruiting?", second.Profile());
-				game.Player.Call("ChatWindow.OnOpenButton");
+				game.Tap("openButton");
 				Assert.True(game.Player.RunUntil(() => Wiring.Rows<ChatMessageItem>().Any(r => r.Content.Content == "Anyone recruiting?")));
 
 				// The sender's avatar opens the profile; its invite button, the invitation form.
-				ChatMessageItem row = Wiring.Rows<ChatMessageItem>().First(r => r.Content.Content == "Anyone recruiting?");
-				Wiring.Field<AvatarIcon>(row, "avatarIcon").GetComponent<Button>().onClick.Invoke();
-				Assert.True(game.Player.RunUntil(() => Wiring.Rows<Button>().Any(b => b.name == "InviteButton")));
-				Wiring.Rows<Button>().Single(b => b.name == "InviteButton").onClick.Invoke();
+				game.Tap("Anyone recruiting?");
+				game.Tap("InviteButton");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<InviteMessageUIView>() != null));
-				InviteMessageUIView form = game.Player.Find<InviteMessageUIView>();
-				Wiring.Field<InputField>(form, "inputMessage").text = "Join Knights!";
-				form.OnOK();
+				game.Typed("type inputMessage Join Knights!");
+				game.Typed("InviteMessageUIView.OnOK");
 
 				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.type == "chat" && m.body.StartsWith("Join Knights!") && m.properties["link"] == "invite_guild:" + guild.Id)));
 			}
@@ -318,8 +313,8 @@ namespace Tests
 				Assert.True(game.Player.RunUntil(() => GameManager.GetGuild().playerGuild != null && GameManager.GetGuild().playerGuild.members.Count == 2));
 				second.ChatSignIn();
 
-				game.Player.Call("ChatWindow.OnOpenButton");
-				Wiring.Field<Toggle>(Window(), "privateTab").isOn = true;
+				game.Tap("openButton");
+				game.Tap("privateTab");
 				ChatPartnerListUIView partners = OpenPartnerList(game);
 				partners.OnGuildTab(true);
 				Assert.True(game.Player.RunUntil(() => partners.GetFriend(0) != null));

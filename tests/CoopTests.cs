@@ -9,13 +9,24 @@ namespace Tests
 	/// <summary>The co-op lobby (J066 badge, J065 matching and reservation, J067 request list, J068 history) and the co-op battle.</summary>
 	public class CoopTests
 	{
+		/// <summary>Logs in and waits for the co-op badge; with _tap, taps it and waits for the party it reserved a seat for.</summary>
+		private static void LogInToTheBadge(Game _game, bool _tap = false)
+		{
+			_game.LogInToHome();
+			Assert.True(_game.Player.RunUntil(() => _game.CoopBadge().activeSelf, 10));
+			if (_tap)
+			{
+				_game.Tap("connectBadge");
+				_game.WaitFor(SceneManager.SceneId.PARTY);
+			}
+		}
+
 		[Fact]
 		public void TheBadgeShowsWhileACoopRequestHasAFreeSeat()
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHome();
-				Assert.True(game.Player.RunUntil(() => game.CoopBadge().activeSelf, 10));
+				LogInToTheBadge(game);
 
 				// Another player takes the last seat of the only request: the next poll hides the badge.
 				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
@@ -34,11 +45,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHome();
-				Assert.True(game.Player.RunUntil(() => game.CoopBadge().activeSelf, 10));
-
-				game.TapCoopBadge();
-				game.WaitFor(SceneManager.SceneId.PARTY);
+				LogInToTheBadge(game, true);
 
 				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
 				Assert.Equal(CoopPartyState.RESERVED, room.Find(GameManager.GetPlayer().playerId).PartyState);
@@ -51,15 +58,14 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHome();
-				Assert.True(game.Player.RunUntil(() => game.CoopBadge().activeSelf, 10));
+				LogInToTheBadge(game);
 
 				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
 				room.Battle.MaxPlayers = 1;
 				using (CoopClient other = CoopClient.LogIn(game.Servers))
 				{
 					other.Battle(5003, new Dictionary<string, object> { { "room_id", room.Id } });
-					game.TapCoopBadge();
+					game.Tap("connectBadge");
 					Assert.True(game.Player.RunUntil(() => game.ScreenShows("No players were found.")));
 					Assert.Equal(SceneManager.SceneId.HOME, game.Scene);
 				}
@@ -71,10 +77,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHome();
-				Assert.True(game.Player.RunUntil(() => game.CoopBadge().activeSelf, 10));
-				game.TapCoopBadge();
-				game.WaitFor(SceneManager.SceneId.PARTY);
+				LogInToTheBadge(game, true);
 
 				game.Player.Call("PartyMain.PressBackButton");
 				game.WaitFor(SceneManager.SceneId.HOME);
@@ -90,10 +93,7 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				CoopWorld.Of(game.Servers.World).Battles[1].TimeReserve = 2;
-				game.LogInToHome();
-				Assert.True(game.Player.RunUntil(() => game.CoopBadge().activeSelf, 10));
-				game.TapCoopBadge();
-				game.WaitFor(SceneManager.SceneId.PARTY);
+				LogInToTheBadge(game, true);
 
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Time is up.")));
 				game.Player.Tap("OK");
@@ -155,7 +155,7 @@ namespace Tests
 
 				game.Player.Call("ConnectBattleUIView.OnRetireButton");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Leave this co-op battle")));
-				game.TapPopupButton("retirePopup", "OkButton");
+				game.Tap("OkButton");
 				game.WaitFor(SceneManager.SceneId.HOME);
 
 				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
@@ -177,7 +177,7 @@ namespace Tests
 					Assert.True(game.Player.RunUntil(() => Wiring.Field<List<PlayerUIView>>(game.Player.Find<ConnectBattleUIView>(), "playerList").Any(p => p.playerId == other.PlayerId)));
 
 					game.Player.Call("ConnectBattleUIView.OnEmoticonButton");
-					game.TapEmoticon("Emoticon2");
+					game.Tap("Emoticon2");
 					Dictionary<string, object> shown = other.WaitPush(5021);
 					Assert.Equal(GameManager.GetPlayer().playerId, System.Convert.ToInt32(shown["id"]));
 					Assert.Equal("Emoticon2", shown["msg"]);
@@ -198,9 +198,9 @@ namespace Tests
 				game.EnterCoopRoom(101);
 				CoopRoomPlayer seat = CoopWorld.Of(game.Servers.World).Rooms.Values.Single().Find(GameManager.GetPlayer().playerId);
 
-				UnityEngine.StandIn.Engine.Pause(true);
+				game.Player.Call("pause");
 				Assert.True(game.Player.RunUntil(() => seat.PartyState == CoopPartyState.SUSPENDED));
-				UnityEngine.StandIn.Engine.Pause(false);
+				game.Typed("resume");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The co-op battle session has ended.")));
 				game.Tap("Reconnect");
 
@@ -217,7 +217,7 @@ namespace Tests
 			{
 				game.EnterCoopRoom(101);
 				CoopRoomPlayer seat = CoopWorld.Of(game.Servers.World).Rooms.Values.Single().Find(GameManager.GetPlayer().playerId);
-				UnityEngine.StandIn.Engine.Pause(true);
+				game.Player.Call("pause");
 				Assert.True(game.Player.RunUntil(() => seat.PartyState == CoopPartyState.SUSPENDED));
 
 				game.Restart();
@@ -240,12 +240,11 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.LogInToHome();
-				game.Player.Call("ChatWindow.OnOpenButton");
-				Wiring.Field<UnityEngine.UI.Toggle>(ChatRoot.Instance.ChatWindow, "connectTab").isOn = true;
+				game.Tap("openButton");
+				game.Tap("connectTab");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Spring festival")));
 
-				ConnectBattleRequestUIView row = game.Player.Find<ConnectBattleRequestUIView>();
-				Wiring.Field<UnityEngine.UI.Button>(row, "entryButton").onClick.Invoke();
+				game.Tap("entryButton");
 				game.WaitFor(SceneManager.SceneId.PARTY);
 
 				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
@@ -261,16 +260,16 @@ namespace Tests
 			{
 				game.EnterCoopRoom(101);
 				game.Player.Call("ConnectBattleUIView.OnRetireButton");
-				game.TapPopupButton("retirePopup", "OkButton");
+				game.Tap("OkButton");
 				game.WaitFor(SceneManager.SceneId.HOME);
 
-				game.Player.Call("ChatWindow.OnOpenButton");
-				Wiring.Field<UnityEngine.UI.Toggle>(ChatRoot.Instance.ChatWindow, "connectTab").isOn = true;
+				game.Tap("openButton");
+				game.Tap("connectTab");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<ConnectBattleRequestListUIView>() != null));
-				Wiring.Field<UnityEngine.UI.Button>(game.Player.Find<ConnectBattleRequestListUIView>(), "battleLogButton").onClick.Invoke();
+				game.Tap("battleLogButton");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<ConnectBattleHistoryUIView>() != null));
 
-				Wiring.Field<UnityEngine.UI.Button>(game.Player.Find<ConnectBattleHistoryUIView>(), "detailButton").onClick.Invoke();
+				game.Tap("detailButton");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<ConnectBattlePlayerPopup>() != null && Wiring.Field<UnityEngine.UI.Text>(game.Player.Find<ConnectBattlePlayerPopup>(), "textPlayerName").text == "Player"));
 				Assert.Equal("0", Wiring.Field<UnityEngine.UI.Text>(game.Player.Find<ConnectBattlePlayerPopup>(), "textDamage").text);
 			}
@@ -385,7 +384,7 @@ namespace Tests
 				Assert.True(game.Player.RunUntil(() => banner.gameObject.activeSelf));
 				Assert.NotNull(banner.GetComponent<UnityEngine.UI.Image>().sprite);
 
-				banner.onClick.Invoke();
+				game.Tap("bannerButton");
 				Assert.True(game.Reaches(SceneManager.SceneId.EVENT));
 			}
 		}
@@ -448,8 +447,8 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.LogInToHome();
-				game.Player.Call("ChatWindow.OnOpenButton");
-				Wiring.Field<UnityEngine.UI.Toggle>(ChatRoot.Instance.ChatWindow, "connectTab").isOn = true;
+				game.Tap("openButton");
+				game.Tap("connectTab");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Spring festival")));
 
 				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
@@ -457,7 +456,7 @@ namespace Tests
 				using (CoopClient other = CoopClient.LogIn(game.Servers))
 				{
 					other.Battle(5003, new Dictionary<string, object> { { "room_id", room.Id } });
-					Wiring.Field<UnityEngine.UI.Button>(game.Player.Find<ConnectBattleRequestUIView>(), "entryButton").onClick.Invoke();
+					game.Tap("entryButton");
 					Assert.True(game.Player.RunUntil(() => game.ScreenShows("This battle is full.")));
 					Assert.Equal(SceneManager.SceneId.HOME, game.Scene);
 					Assert.False(Network.Instance.ConnectBattleServer.IsConnected());

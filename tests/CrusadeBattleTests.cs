@@ -20,12 +20,12 @@ namespace Tests
 			row["equipments"] = new Dictionary<string, object>();
 			SceneManager.Instance.StoreSceneData(SceneManager.SceneId.QUEST_BATTLE, new Dictionary<string, object> {
 				{ "progress", _progress }, { "stageId", 501 }, { "wave1", new List<Enemy> { Enemy.Create(row) } } });
-			SceneManager.Instance.LoadScene(SceneManager.SceneId.PARTY, new Dictionary<string, object> { { "party_id", CommonConst.PARTY_ID_CRUSADE } });
+			_game.Typed("scene Party party_id=" + CommonConst.PARTY_ID_CRUSADE);
 			_game.WaitFor(SceneManager.SceneId.PARTY);
 			_game.Await(() => _game.Player.Find<PartyFormation>() != null && _game.Player.Find<PartyFormation>().IsInitialized, "the crusade party");
 			foreach (int characterId in _characterIds)
 			{
-				_game.TapCharacterIcon(characterId);
+				_game.Tap("icon_character_" + characterId + "_1");
 			}
 			_game.Typed("PartyFormation.OnStartButton");
 			_game.Await(() => _game.Scene == SceneManager.SceneId.QUEST_BATTLE, "the battle scene");

@@ -1,7 +1,6 @@
 using System.Linq;
 using Saga;
 using UnityEngine;
-using UnityEngine.StandIn;
 using VoxelBusters.NativePlugins;
 using Xunit;
 
@@ -16,17 +15,17 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.LogInToHomeScreen();
-				Engine.Pause(true);
-				Assert.Equal(8, NPBinding.NotificationService.ScheduledNotifications.Count);
+				string[] notices = game.Player.Call("pause").Split('\n');
+				Assert.Equal(8, notices.Length);
 				Assert.All(NPBinding.NotificationService.ScheduledNotifications, n => Assert.Equal(eNotificationRepeatInterval.DAY, n.RepeatInterval));
-				Assert.Equal(5, NPBinding.NotificationService.ScheduledNotifications.Count(n => n.AlertBody == "The shop has new goods."));
-				Engine.Pause(false);
+				Assert.Equal(5, notices.Count(n => n.EndsWith(" The shop has new goods.")));
+				game.Typed("resume");
 
 				// With stamina to recover, one more notice comes when it is full.
 				game.ServerPlayer().Stamina = 10;
 				game.Player.Call("HomePlayerInfo.ShowPopupPlayerInformation");
 				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().stamina == 10));
-				Engine.Pause(true);
+				game.Player.Call("pause");
 				CrossPlatformNotification full = NPBinding.NotificationService.ScheduledNotifications.Single(n => n.AlertBody == "Your stamina is full.");
 				Assert.InRange((full.FireDate - System.DateTime.Now).TotalSeconds, 2900, 3000);
 			}

@@ -9,7 +9,7 @@ namespace Tests
 		private static void OpenProfile(Game _game, string _name, string _comment)
 		{
 			_game.OpenRankings();
-			_game.Showing<RankingPlayerView>(_name).OnClickShowDescription();
+			_game.Typed("RankingPlayerView.OnClickShowDescription@" + _name);
 			_game.WaitForText(_comment);
 		}
 

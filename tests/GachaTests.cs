@@ -51,7 +51,7 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.OpenGacha();
-				game.SelectGachaCategory(2);
+				game.SelectGachaMenu(2);
 				Assert.True(game.ScreenShows("Free!"));
 
 				game.Tap("Summon x1");
@@ -105,7 +105,7 @@ namespace Tests
 				game.Tap("OK");
 				game.WaitFor(SceneManager.SceneId.GACHA);
 
-				game.SelectGachaCategory(2);
+				game.SelectGachaMenu(2);
 				catalog.FindCategory(2).CloseAt = DateTime.UtcNow.AddSeconds(-1);
 				game.Tap("Summon x1");
 				game.Player.Call("ConfirmUseResourceUIView.OnOk");
@@ -126,7 +126,7 @@ namespace Tests
 			{
 				game.OpenGacha();
 				game.ServerPlayer().EquipmentMax = game.ServerPlayer().Equipments.Count;
-				game.SelectGachaCategory(2);
+				game.SelectGachaMenu(2);
 
 				game.Tap("Summon x1");
 				game.Player.Call("ConfirmUseResourceUIView.OnOk");

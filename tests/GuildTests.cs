@@ -31,12 +31,6 @@ namespace Tests
 			return Wiring.Field<T>(_game.Player.Find<GuildMain>(), _field);
 		}
 
-		/// <summary>The row of a player in one of the guild's member lists.</summary>
-		private static GuildMemberUIView MemberRow(int _playerId)
-		{
-			return Wiring.Rows<GuildMemberUIView>().Single(r => r.data != null && r.data.playerId == _playerId);
-		}
-
 		private static GameServer.Player Me(Game _game)
 		{
 			return _game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
@@ -74,7 +68,7 @@ namespace Tests
 				EnterGuild(game);
 				game.Player.Call("GuildMain.ShowGenerate");
 				game.Player.Call("GuildGenerateUIView.EditGuildName");
-				Wiring.Field<InputField>(game.Player.Find<GuildGenerateUIView>(), "inputField").text = "Knights";
+				game.Typed("type guildGenerate/inputField Knights");
 				game.Player.Call("GuildGenerateUIView.ChangeGuildName");
 				game.Player.Call("GuildGenerateUIView.ShowActivityPopup");
 				game.Player.RunFor(0.2f);
@@ -105,7 +99,7 @@ namespace Tests
 				EnterGuild(game);
 				game.Player.Call("GuildMain.ShowGenerate");
 				game.Player.Call("GuildGenerateUIView.EditGuildName");
-				Wiring.Field<InputField>(game.Player.Find<GuildGenerateUIView>(), "inputField").text = "badword club";
+				game.Typed("type guildGenerate/inputField badword club");
 				game.Player.Call("GuildGenerateUIView.ChangeGuildName");
 				game.Player.Call("GuildGenerateUIView.CreateGuild");
 
@@ -127,12 +121,12 @@ namespace Tests
 				Assert.True(game.ScreenShows("Guild Lv 1"));
 				Assert.True(game.ScreenShows("2/30"));
 				Assert.True(game.ScreenShows("Second joined Knights."));
-				Assert.Equal("Second", MemberRow(second.PlayerId).data.name);
+				Assert.Equal("Second", Wiring.Rows<GuildMemberUIView>().Single(r => r.data != null && r.data.playerId == second.PlayerId).data.name);
 
 				// Members sorted by role, the master first.
 				game.Player.Call("GuildInformationUIView.OnButtonSort");
 				game.Player.RunFor(0.2f);
-				Wiring.Rows<Toggle>().Single(t => t.name == "OrderByRole").isOn = true;
+				game.Tap("OrderByRole");
 				game.Player.Call("GuildInformationUIView.PressChangeDesc");
 				game.Player.RunFor(0.2f);
 				GuildMembersListGenerator members = Wiring.Field<GuildMembersListGenerator>(game.Player.Find<GuildInformationUIView>(), "memberListGenerator");
@@ -174,13 +168,13 @@ namespace Tests
 				EnterGuild(game);
 				game.Player.Call("GuildMain.ShowSearch");
 				GuildSearchUIView search = View<GuildSearchUIView>(game, "search");
-				search.OnCheckGuildName();
-				Wiring.Field<InputField>(search, "inputField").text = "knig";
-				search.SearchGuild();
+				game.Typed("GuildSearchUIView.OnCheckGuildName");
+				game.Typed("type search/inputField knig");
+				game.Typed("GuildSearchUIView.SearchGuild");
 				Assert.True(game.Player.RunUntil(() => Wiring.Rows<GuildListUIView>().Any(r => r.data != null && r.data.name == "Knights")));
 				Assert.True(game.ScreenShows("Second"));
 
-				search.OnRecommendGuild();
+				game.Typed("GuildSearchUIView.OnRecommendGuild");
 				GuildsListGenerator recommended = Wiring.Field<GuildsListGenerator>(search, "generatorRecommend");
 				Assert.True(game.Player.RunUntil(() => Wiring.Field<System.Collections.Generic.List<GuildData>>(recommended, "datas") != null && recommended.GetData(0) != null));
 				Assert.Equal("Knights", recommended.GetData(0).name);
@@ -196,8 +190,7 @@ namespace Tests
 				EnterGuild(game);
 
 				// The recommended guild's request button.
-				GuildListUIView recommended = Wiring.Field<GuildListUIView>(View<GuildRecommendUIView>(game, "recommend"), "view");
-				recommended.OnRequest();
+				game.Typed("GuildListUIView.OnRequest@Knights");
 				game.See("Ask to join this guild?");
 				game.Ok();
 				game.See("You asked to join Knights.");
@@ -205,7 +198,7 @@ namespace Tests
 				game.Ok();
 				game.See("Cancel request");
 
-				recommended.OnRequest();
+				game.Typed("GuildListUIView.OnRequest@Knights");
 				game.See("Cancel your join request?");
 				game.Ok();
 				Assert.True(game.Player.RunUntil(() => guild.Enrolls.Count == 0));
@@ -278,13 +271,13 @@ namespace Tests
 				game.Player.Call("GuildInformationUIView.OnButtonManagement");
 				game.Player.Call("GuildManageUIView.OnJoinRequest");
 				Assert.True(game.Player.RunUntil(() => Wiring.Rows<GuildMemberUIView>().Any(r => r.data != null && r.data.playerId == third.PlayerId)));
-				MemberRow(second.PlayerId).OnApprovalAction();
+				game.Typed("GuildMemberUIView.OnApprovalAction@" + second.Player.Name);
 				game.See("Let Second join the guild?");
 				game.Ok();
 				game.See("The player joined the guild.");
 				Assert.Equal(guild.Id, second.Player.GuildId);
 
-				MemberRow(third.PlayerId).OnDenialAction();
+				game.Typed("GuildMemberUIView.OnDenialAction@" + third.Player.Name);
 				game.See("Turn down Third's request?");
 				game.Ok();
 				Assert.True(game.Player.RunUntil(() => guild.Enrolls.Count == 0 && GameManager.GetGuild().enrollNum == 0));
@@ -303,7 +296,7 @@ namespace Tests
 				game.Player.Call("GuildInformationUIView.OnButtonManagement");
 
 				game.Player.Call("GuildManageUIView.EditGuildName");
-				Wiring.Field<InputField>(game.Player.Find<GuildManageUIView>(), "inputFieldForGuildName").text = "Night Knights";
+				game.Typed("type inputFieldForGuildName Night Knights");
 				game.Player.Call("GuildManageUIView.FinishEditGuildName");
 				Assert.True(game.Player.RunUntil(() => guild.Name == "Night Knights"));
 
@@ -381,15 +374,15 @@ namespace Tests
 				Join(second, guild);
 				EnterGuild(game);
 
-				MemberRow(second.PlayerId).OnRoleAction();
+				game.Typed("GuildMemberUIView.OnRoleAction@" + second.Player.Name);
 				game.Player.RunFor(0.2f);
-				RoleRow(GuildConst.ROLE.SUB_MASTER).OnGive();
+				game.Typed("GuildRoleListUIView.OnGive@\"Sub master\"");
 				game.Player.Call("GuildConfirmChangeRoleUIView.OnOK");
 				game.See("The role was given.");
 				Assert.Equal(GuildRoleId.SUB_MASTER, guild.Member(second.PlayerId).Role);
 				game.Ok();
 
-				RoleRow(GuildConst.ROLE.MASTER).OnChange();
+				game.Typed("GuildRoleListUIView.OnChange@Master");
 				game.Player.Call("GuildConfirmChangeRoleUIView.OnOK");
 				game.See("Are you sure?");
 				game.Ok();
@@ -398,11 +391,6 @@ namespace Tests
 				Assert.Equal(GuildRoleId.MEMBER, guild.Member(Me(game).PlayerId).Role);
 				Assert.True(game.Player.RunUntil(() => GameManager.GetGuild().playerRole == GuildConst.ROLE.MEMBER));
 			}
-		}
-
-		private static GuildRoleListUIView RoleRow(GuildConst.ROLE _role)
-		{
-			return Wiring.Rows<GuildRoleListUIView>().Single(r => Wiring.Field<Guild.RoleData>(r, "roleData").role == _role);
 		}
 
 		[Fact]
@@ -414,7 +402,7 @@ namespace Tests
 				Join(second, guild);
 				EnterGuild(game);
 
-				MemberRow(second.PlayerId).OnRoleAction();
+				game.Typed("GuildMemberUIView.OnRoleAction@" + second.Player.Name);
 				game.Player.RunFor(0.2f);
 				game.Player.Call("GuildRoleUIView.OnRemoveMember");
 				game.See("Remove this member from the guild?");
@@ -445,12 +433,12 @@ namespace Tests
 				game.WaitFor(SceneManager.SceneId.HOME);
 				EnterGuild(game);
 
-				MemberRow(second.PlayerId).OnCheerAction();
+				game.Typed("GuildMemberUIView.OnCheerAction@" + second.Player.Name);
 				game.See("4/5");
 				Assert.Equal(15, Me(game).Stamina);
 				Assert.Equal(15, GameManager.GetPlayer().stamina);
 
-				MemberRow(second.PlayerId).OnCheerAction();
+				game.Typed("GuildMemberUIView.OnCheerAction@" + second.Player.Name);
 				game.See("You already cheered this member today.");
 
 				System.Collections.Generic.Dictionary<string, object> cheer = new System.Collections.Generic.Dictionary<string, object> { { "target_player_id", Me(game).PlayerId } };

@@ -15,12 +15,6 @@ namespace Tests
 				.Select(_icon => _icon.item.id).OrderBy(_id => _id).ToArray();
 		}
 
-		private static ItemIcon ListedIcon(int _itemId)
-		{
-			return UnityEngine.Object.FindObjectsOfType<ItemIcon>()
-				.First(_icon => _icon.item != null && _icon.item.id == _itemId && _icon.GetComponentInParent<ItemsListGeneratorRow>() != null);
-		}
-
 		private static void OpenInventory(Game _game)
 		{
 			_game.LogInToHome();
@@ -57,7 +51,7 @@ namespace Tests
 				OpenInventory(game);
 				game.Player.Call("InventoryMain.OnItem");
 				game.Player.RunFor(0.5f);
-				game.TapIcon(ListedIcon(10001));
+				game.Tap("icon_3_10001");
 				Assert.True(game.ScreenShows("Potion"));
 				game.Player.Call("InventoryDetailPopupUIView.OnPlus");
 				Assert.True(game.ScreenShows("2/5"));
@@ -79,7 +73,7 @@ namespace Tests
 				OpenInventory(game);
 				game.Player.Call("InventoryMain.OnItem");
 				game.Player.RunFor(0.5f);
-				game.TapIcon(ListedIcon(10002));
+				game.Tap("icon_3_10002");
 				game.Player.Call("InventoryDetailPopupUIView.OnMinus");
 				Assert.True(game.ScreenShows("1/3"));
 				for (int i = 0; i < 4; i++)
@@ -103,7 +97,7 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				OpenInventory(game);
-				game.TapIcon(ListedIcon(4000104));
+				game.Tap("icon_item_4000104");
 				game.Player.Call("InventoryDetailPopupUIView.OnMax");
 				game.Player.Call("InventoryDetailPopupUIView.OnSell");
 
@@ -123,10 +117,11 @@ namespace Tests
 				OpenInventory(game);
 				game.Player.Call("InventoryMain.OnOrb");
 				game.Player.RunFor(0.5f);
-				game.TapIcon(ListedIcon(610006));
-				ItemIcon popupIcon = game.Find<ItemIcon>(_icon => _icon.item != null && _icon.item.id == 610006 && _icon.GetComponentInParent<InventoryDetailPopupUIView>() != null);
-				popupIcon.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
-				game.Player.RunFor(1f);
+				game.Tap("icon_item_0006");
+				game.Await(() => game.Player.Find<InventoryDetailPopupUIView>() != null, "the orb's details");
+				game.Player.RunFor(0.5f);
+				// The newest picture of the orb: the detail popup's icon.
+				game.Typed("hold icon_item_0006 1");
 
 				game.Expect(() => game.Player.Find<OrbInformationPopup>() != null && game.Player.Find<OrbInformationPopup>().isInitialized, "the orb information");
 				Assert.True(game.ScreenShows("Orb of speed"));
@@ -147,11 +142,9 @@ namespace Tests
 				game.Player.RunFor(1f);
 				game.Player.Call("OrbUIView.OnPressOrb 0");
 				game.Expect(() => game.ScreenShows("The road out of town") && game.ScreenShows("Over the hills"), "the quests of the orb");
-				OrbHowToGetObjectParts[] places = UnityEngine.Object.FindObjectsOfType<OrbHowToGetObjectParts>();
-
-				game.Click(places.Single(_place => _place.questId == 1002001).GetComponent<UnityEngine.UI.Button>());
+				game.Tap("Over the hills");
 				Assert.Equal(SceneManager.SceneId.CHARACTER_LIST, SceneManager.Instance.CurrentScene);
-				game.Click(places.Single(_place => _place.questId == 1001001).GetComponent<UnityEngine.UI.Button>());
+				game.Tap("The road out of town");
 				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
 				game.Expect(() => game.ScreenShows("Chapter 1: Setting out"), "the quest's chapter");
 			}

@@ -23,12 +23,12 @@ namespace Tests
 				Assert.True(game.ScreenShows("1/1"));
 				Assert.True(game.ScreenShows("Clear 1 quest."));
 
-				game.Toggle("Total");
+				game.Tap("Total");
 				game.WaitForText("Clear 3 quests.");
 				Assert.True(game.ScreenShows("0/3"));
 				Assert.True(game.Player.RunUntil(() => !game.ScreenShows("Log in today.")));
 
-				game.Toggle("Limited");
+				game.Tap("Limited");
 				game.WaitForText("Summon once.");
 			}
 		}
@@ -41,14 +41,14 @@ namespace Tests
 				game.LogInToHome();
 				int gems = game.ServerPlayer().GemFree;
 				OpenMissions(game);
-				game.Showing<AchievementContentView>("Log in today.").OnReceive();
+				game.Typed("AchievementContentView.OnReceive@\"Log in today.\"");
 				game.WaitForText("You received:");
 				Assert.True(game.Player.RunUntil(() => !game.ScreenShows("Log in today.")));
 				Assert.Equal(gems + 5, game.ServerPlayer().GemFree);
 				Assert.Equal(gems + 5, GameManager.GetPlayer().gemFree);
 
-				game.Toggle("Total");
-				game.Showing<AchievementContentView>("Follow a player.").OnChallenge();
+				game.Tap("Total");
+				game.Typed("AchievementContentView.OnChallenge@\"Follow a player.\"");
 				Assert.True(game.Player.RunUntil(() => game.Scene == SceneManager.SceneId.FRIEND_LIST));
 			}
 		}
@@ -59,16 +59,16 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.OpenRankings();
-				game.Showing<RankingPlayerView>("Cleo").OnClickShowDescription();
+				game.Typed("RankingPlayerView.OnClickShowDescription@Cleo");
 				game.WaitForText("Follow");
 				game.Player.Tap("Follow");
 				game.WaitForText("Unfollow");
 				game.Player.Call("RankingMain.PressBackButton");
 				game.WaitFor(SceneManager.SceneId.HOME);
 				OpenMissions(game);
-				game.Toggle("Total");
+				game.Tap("Total");
 				game.WaitForText("Follow a player.");
-				game.Showing<AchievementContentView>("Follow a player.").OnReceive();
+				game.Typed("AchievementContentView.OnReceive@\"Follow a player.\"");
 				game.WaitForText("You received:");
 				Assert.Equal(3500, GameManager.GetPlayer().mana);
 			}
@@ -86,7 +86,7 @@ namespace Tests
 				Assert.True(game.Player.RunUntil(() => holder.IsInitializedGetReward()));
 				Assert.Equal(2602, holder.state);
 
-				game.Showing<AchievementContentView>("Log in today.").OnReceive();
+				game.Typed("AchievementContentView.OnReceive@\"Log in today.\"");
 				game.WaitForText("You received:");
 				holder.GetRewardFromServer(3);
 				Assert.True(game.Player.RunUntil(() => holder.IsInitializedGetReward()));

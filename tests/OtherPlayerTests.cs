@@ -7,22 +7,17 @@ namespace Tests
 	/// <summary>Another player's profile and party (J110) and the arena lobby's pieces (J106).</summary>
 	public class OtherPlayerTests
 	{
-		private static Transform UIRoot()
-		{
-			return GameObject.Find("UIRoot").transform;
-		}
-
 		[Fact]
 		public void AProfileOpensTheArenaParty()
 		{
 			using (Game game = new Game())
 			{
 				game.LogInToHome();
-				PlayerInformation.Show(900002, PlayerInformation.InformationType.PLAYER, UIRoot());
+				game.Typed("PlayerInformation.Show 900002 PLAYER UIRoot");
 				game.WaitForText("Looking for a guild.");
 				Assert.True(game.ScreenShows("Bram"));
 
-				game.Click<OtherPlayerInformationPopup>("Buttons/PartyButton");
+				game.Tap("PartyButton");
 				game.WaitForText("29900");
 				Assert.True(game.ScreenShows("Group 1"));
 				Assert.True(game.ScreenShows("2"));
@@ -35,11 +30,11 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.LogInToHome();
-				PlayerInformation.Show(123, PlayerInformation.InformationType.PLAYER, UIRoot());
+				game.Typed("PlayerInformation.Show 123 PLAYER UIRoot");
 				game.WaitForText("A connection error occurred.");
 				game.Tap("OK");
 
-				PlayerInformation.Show(99L, UIRoot());
+				game.Typed("PlayerInformation.Show 99 UIRoot");
 				game.WaitForText("A connection error occurred.");
 			}
 		}
@@ -50,12 +45,12 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.LogInToHome();
-				PlayerInformation.Show(1L, UIRoot());
+				game.Typed("PlayerInformation.Show 1 UIRoot");
 				game.WaitForText("Aria");
 				Assert.True(game.ScreenShows("47800"));
 				Assert.True(game.ScreenShows("Group 1"));
 
-				ArenaRewardInformationPopup.Show(UIRoot());
+				game.Typed("ArenaRewardInformationPopup.Show UIRoot");
 				game.WaitForText("300 gems");
 				Assert.True(game.ScreenShows("Rank 2-10"));
 			}

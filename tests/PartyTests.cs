@@ -14,12 +14,12 @@ namespace Tests
 			{
 				game.LogInToHome();
 				Assert.True(game.Player.RunUntil(() => game.CoopBadge().activeSelf, 10));
-				game.TapCoopBadge();
+				game.Tap("connectBadge");
 				game.WaitFor(SceneManager.SceneId.PARTY);
 				game.Expect(() => game.Player.Find<PartyFormation>().IsInitialized, "the party formation");
 
-				game.TapCharacterIcon(103);
-				game.TapCharacterIcon(101);
+				game.Tap("icon_character_103_1");
+				game.Tap("icon_character_101_1");
 				game.Player.Call("PartyFormation.OnStartButton");
 
 				game.Expect(() => game.Servers.Change(_world => game.ServerPlayer().Parties.Any(_party => _party.Key != 1 && _party.Value.SequenceEqual(new[] { 103, 101 }))), "the party saved in slot order");
@@ -38,11 +38,8 @@ namespace Tests
 				game.Expect(() => game.Player.Find<PartyFormation>() != null && game.Player.Find<PartyFormation>().IsInitialized, "the party formation");
 
 				game.Typed("UIScrollUnitContainer.ShowMercenaryArea");
-				game.Player.RunFor(0.2f);
 				// The seeded players lend their first characters: Aria (900001) her 101.
-				CharacterIcon helper = UnityEngine.Object.FindObjectsOfType<CharacterIcon>().Single(_icon => _icon.character != null && _icon.character.ownerPlayerId == 900001);
-				Assert.Equal(101, helper.character.characterId);
-				game.TapIcon(helper);
+				game.Tap("Aria");
 				game.Player.Call("PartyFormation.OnStartButton");
 				game.WaitForBattle();
 
@@ -75,8 +72,8 @@ namespace Tests
 
 				CharacterIcon[] helpers = UnityEngine.Object.FindObjectsOfType<CharacterIcon>().Where(_icon => _icon.character != null && _icon.character.ownerPlayerId >= 900000).ToArray();
 				Assert.Equal(new[] { 900001, 900003, 900004, 900005 }, helpers.Select(_icon => _icon.character.ownerPlayerId).OrderBy(_id => _id));
-				game.TapIcon(helpers.Single(_icon => _icon.character.ownerPlayerId == 900001));
-				game.TapIcon(helpers.Single(_icon => _icon.character.ownerPlayerId == 900003));
+				game.Tap("Aria");
+				game.Tap("Cleo");
 				game.Player.Call("PartyFormation.OnStartButton");
 				game.WaitForBattle();
 

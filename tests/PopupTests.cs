@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Saga;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Tests
@@ -22,7 +21,7 @@ namespace Tests
 					chosen = _result == MessageBoxConst.MsgBoxResult.OK ? ((ServerSelectDialog)_sender).serverKey : "none";
 				});
 				Assert.True(game.ScreenShows("local"));
-				game.Showing<ScrollItemServer>("staging").OnSelect();
+				game.Typed("ScrollItemServer.OnSelect@staging");
 				Assert.Equal("staging", chosen);
 				Assert.True(game.Player.RunUntil(() => Object.FindObjectOfType<ServerSelectDialog>() == null));
 			}
@@ -46,7 +45,7 @@ namespace Tests
 				bool closed = false;
 				CommonPopup.Show().SetContents("Notice", "Maintenance tonight.", () => closed = true);
 				Assert.True(game.ScreenShows("Maintenance tonight."));
-				game.Click<CommonPopup>("OkButton");
+				game.Tap("OkButton");
 				Assert.True(closed);
 				Assert.True(game.Player.RunUntil(() => !game.ScreenShows("Maintenance tonight.")));
 			}
@@ -60,10 +59,7 @@ namespace Tests
 				game.LogInToHome();
 				Character picked = null;
 				CharacterListPopup.Show(_character => picked = _character, _character => { });
-				Assert.True(game.Player.RunUntil(() => Object.FindObjectsOfType<CharacterIcon>().Any(i => i.character != null && i.character.characterId == 102)));
-				CharacterIcon icon = Object.FindObjectsOfType<CharacterIcon>().First(i => i.character != null && i.character.characterId == 102);
-				icon.OnPointerDown(new PointerEventData(EventSystem.current));
-				icon.OnPointerUp(new PointerEventData(EventSystem.current));
+				game.Tap("icon_character_102_1");
 				Assert.Equal(102, picked.characterId);
 				Assert.True(game.Player.RunUntil(() => Object.FindObjectOfType<CharacterListPopup>() == null));
 			}
@@ -80,7 +76,7 @@ namespace Tests
 				Character lent = null;
 				RentalRegistConfirm.Show(RentalRegistConfirm.Type.SET, GameManager.Instance.charactersHolder.Get(101), _character => lent = _character);
 				Assert.True(game.ScreenShows("Lend this character?"));
-				game.Click<RentalRegistConfirm>("Button/Ok");
+				game.Tap("Ok");
 				Assert.Equal(101, lent.characterId);
 
 				RentalRegistConfirm.Show(RentalRegistConfirm.Type.UNSET, GameManager.Instance.charactersHolder.Get(101), _character => { });
@@ -104,7 +100,7 @@ namespace Tests
 				OtherPlayer dax = new OtherPlayer(SimpleJSON.JSON.Parse(GameServer.Json.Serialize(GameServer.Social.ToJson(world, GameServer.Social.Find(world, 900004), game.ServerPlayer(), false))));
 				FollowConfirmPopup.Show(dax);
 				Assert.True(game.ScreenShows("Just started!"));
-				game.Click<FollowConfirmPopup>("ButtonOK");
+				game.Tap("ButtonOK");
 				game.WaitForText("You are now following Dax.");
 				Assert.True(game.ScreenShows("Following: 1/30"));
 				Assert.Contains(900004, game.ServerPlayer().Follows);

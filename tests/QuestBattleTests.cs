@@ -8,13 +8,29 @@ namespace Tests
 	/// <summary>Quest battles: start (J030), fight (J036), results (J037), retire (J038), debug buttons (J042), following the helper (J039), the debug battle (J121).</summary>
 	public class QuestBattleTests
 	{
+		/// <summary>Logs in and starts the first quest's battle; with _fight, auto play off and its first wave's fight begun.</summary>
+		private static BattleModel StartFirstQuest(Game _game, bool _fight = false)
+		{
+			_game.OpenQuestMap();
+			_game.StartQuestBattle(1001001);
+			BattleModel model = BattleController.Instance.model;
+			if (_fight)
+			{
+				if (model.autoPlay)
+				{
+					_game.Typed("BattleUIView.OnAutoButton");
+				}
+				_game.Await(() => model.currentWavePhase == BattleConst.QuestBattleWavePhase.BATTLE_WAVE_MAIN, "the first wave's fight");
+			}
+			return model;
+		}
+
 		[Fact]
 		public void AnAutoBattleWinsTheQuestAndItsResultGoesBackToTheMap()
 		{
 			using (Game game = new Game())
 			{
-				game.OpenQuestMap();
-				game.StartQuestBattle(1001001);
+				StartFirstQuest(game);
 				Assert.Equal(15, game.ServerPlayer().Stamina);
 				game.TurnOnAuto();
 				BattleResultUIView result = game.WaitForResult();
@@ -58,14 +74,13 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.OpenQuestMap();
-				game.StartQuestBattle(1001001);
+				StartFirstQuest(game);
 				Assert.False(BattleController.Instance.model.HighSpeedPlay);
 				game.Typed("BattleUIView.OnHighSpeedButton true");
 				Assert.Equal(2f, Time.timeScale);
 
 				game.Typed("BattleUIView.OnRetireButton");
-				Object.FindObjectsOfType<UnityEngine.UI.Button>().Last(b => b.name == "OkButton").onClick.Invoke();
+				game.Tap("OkButton");
 				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
 				game.StartQuestBattle(1001001);
 				Assert.True(BattleController.Instance.model.HighSpeedPlay);
@@ -80,15 +95,13 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.OpenQuestMap();
-				game.StartQuestBattle(1001001);
-				BattleModel model = BattleController.Instance.model;
+				BattleModel model = StartFirstQuest(game);
 				game.TurnOnAuto();
 				TresureChildView chest = null;
 				game.Await(() => (chest = model.partyManager.tresureBoxs.Select(b => ((TresureView)b.view).childView)
 					.FirstOrDefault(c => c.gameObject.activeInHierarchy && c.animator.GetCurrentAnimatorStateInfo(0).fullPathHash == TresureChildView.WAIT_STATE)) != null, "a chest on the field");
 				int onField = model.UseTresureCount();
-				chest.OnMouseDown();
+				game.Tap("holybox");
 				game.Await(() => !chest.gameObject.activeInHierarchy, "the opened chest to leave the field");
 				Assert.Equal(onField - 1, model.UseTresureCount());
 				Assert.False(game.Logged("Exception"));
@@ -100,21 +113,13 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.OpenQuestMap();
-				game.StartQuestBattle(1001001);
-				BattleModel model = BattleController.Instance.model;
-				if (model.autoPlay)
-				{
-					game.Typed("BattleUIView.OnAutoButton");
-				}
-				game.Await(() => model.currentWavePhase == BattleConst.QuestBattleWavePhase.BATTLE_WAVE_MAIN, "the first wave's fight");
-				CharacterUIView icon = Object.FindObjectsOfType<CharacterUIView>().First();
-				icon.OnPointerDown();
+				BattleModel model = StartFirstQuest(game, true);
+				game.Typed("CharacterUIView.OnPointerDown");
 				game.Player.RunFor(1f);
 				SkillDetails details = Object.FindObjectsOfType<SkillDetails>().Single();
 				Assert.True(details.IsOpen);
 				Assert.False(string.IsNullOrEmpty(details.transform.GetComponentsInChildren<UnityEngine.UI.Text>(true).First().text));
-				icon.OnPointerUp();
+				game.Typed("CharacterUIView.OnPointerUp");
 				Assert.False(details.IsOpen);
 				Assert.Empty(model.skillUsers);
 			}
@@ -126,21 +131,13 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				UnityEngine.StandIn.Engine.DebugBuild = true;
-				game.OpenQuestMap();
-				game.StartQuestBattle(1001001);
-				BattleModel model = BattleController.Instance.model;
-				if (model.autoPlay)
-				{
-					game.Typed("BattleUIView.OnAutoButton");
-				}
-				game.Await(() => model.currentWavePhase == BattleConst.QuestBattleWavePhase.BATTLE_WAVE_MAIN, "the first wave's fight");
+				BattleModel model = StartFirstQuest(game, true);
 				game.Typed("BattleUIView.OnTrinityChargeButton");
 				game.Player.RunFor(0.1f);
 				Assert.Equal(model.MaxUltimatePoint, model.ultimatePoint);
 				game.Typed("BattleUIView.OnCharacterModeChange");
-				CharacterUIView icon = Object.FindObjectsOfType<CharacterUIView>().First();
-				icon.OnPointerDown();
-				icon.OnPointerUp();
+				game.Typed("CharacterUIView.OnPointerDown");
+				game.Typed("CharacterUIView.OnPointerUp");
 				Assert.Equal(BattleConst.QuestBattlePhase.ULTIMATE_BURST, model.currentPhase);
 				Assert.Equal(0, model.ultimatePoint);
 				game.Await(() => model.currentPhase != BattleConst.QuestBattlePhase.ULTIMATE_BURST, "the burst's end");
@@ -153,10 +150,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.OpenQuestMap();
-				game.StartQuestBattle(1001001);
-				BattleModel model = BattleController.Instance.model;
-				game.Await(() => model.currentWavePhase == BattleConst.QuestBattleWavePhase.BATTLE_WAVE_MAIN, "the first wave's fight");
+				StartFirstQuest(game, true);
 				CameraView camera = BattleController.Instance.cameraController.view;
 				game.Typed("mouse 600 300");
 				game.Typed("CameraUIView.OnCustomInitDrag");
@@ -181,9 +175,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.OpenQuestMap();
-				game.StartQuestBattle(1001001);
-				BattleModel model = BattleController.Instance.model;
+				BattleModel model = StartFirstQuest(game);
 				game.Typed("BattleUIView.OnPauseButton");
 				Assert.Equal(BattleConst.QuestBattlePhase.PAUSE, model.currentPhase);
 				float timer = model.waveTimer;
@@ -194,7 +186,7 @@ namespace Tests
 
 				game.Typed("BattleUIView.OnRetireButton");
 				Assert.True(game.ScreenShows("1"));
-				Object.FindObjectsOfType<UnityEngine.UI.Button>().Last(b => b.name == "OkButton").onClick.Invoke();
+				game.Tap("OkButton");
 				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
 				Assert.Equal(20 - 1, game.ServerPlayer().Stamina);
 				Assert.Equal(0, game.ServerPlayer().QuestStar(1001001));
@@ -207,14 +199,7 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				UnityEngine.StandIn.Engine.DebugBuild = true;
-				game.OpenQuestMap();
-				game.StartQuestBattle(1001001);
-				BattleModel model = BattleController.Instance.model;
-				if (model.autoPlay)
-				{
-					game.Typed("BattleUIView.OnAutoButton");
-				}
-				game.Await(() => model.currentWavePhase == BattleConst.QuestBattleWavePhase.BATTLE_WAVE_MAIN, "the first wave's fight");
+				BattleModel model = StartFirstQuest(game, true);
 				game.Typed("BattleUIView.OnSkillChargeButton");
 				game.Player.RunFor(0.5f);
 				Assert.All(model.partyManager.playerParty, a => Assert.True(((CharacterBaseModel)a.model).skillPoint >= 100f));
@@ -260,10 +245,7 @@ namespace Tests
 				game.Typed("QuestDetailUIView.QuestStart");
 				game.Await(() => game.Player.Find<PartyFormation>() != null && game.Player.Find<PartyFormation>().IsInitialized, "the party formation");
 				game.Typed("UIScrollUnitContainer.ShowMercenaryArea");
-				CharacterIcon helper = Object.FindObjectsOfType<CharacterIcon>().First(i => i.character != null && i.character.ownerPlayerId == 900001);
-				UnityEngine.EventSystems.PointerEventData tap = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
-				helper.OnPointerDown(tap);
-				helper.OnPointerUp(tap);
+				game.Tap("Aria");
 				game.Typed("PartyFormation.OnStartButton");
 				game.WaitForBattle();
 				Assert.Equal(900001, game.ServerPlayer().CurrentQuest.RentalPlayerId);
@@ -271,7 +253,7 @@ namespace Tests
 				game.WaitForResult();
 
 				game.Await(() => Object.FindObjectsOfType<FollowConfirmPopup>().Length > 0, "the follow question");
-				game.Click<FollowConfirmPopup>("ButtonOK");
+				game.Tap("ButtonOK");
 				game.WaitForText("You are now following Aria.");
 				Assert.Contains(900001, game.ServerPlayer().Follows);
 			}

@@ -59,7 +59,8 @@ namespace Tests
 				Assert.True(game.ScreenShows("Cross the old bridge and defeat its guard."));
 				Assert.True(game.ScreenShows("8"));
 
-				game.TapCharacterIcon(903);
+				// The boss's icon (the list's first): enemy icons show no picture in the stand-in.
+				game.Tap("IconChara(Clone)#1");
 				game.Await(() => game.ScreenShows("Bridge troll"), "the enemy's information");
 				Assert.True(game.ScreenShows("Guards the old bridge and takes a toll in blood."));
 			}
@@ -77,7 +78,7 @@ namespace Tests
 
 				game.Typed("UIRecommend.OnOk");
 				game.Await(() => game.ScreenShows("Recover 20 stamina?"), "the stamina recovery");
-				Object.FindObjectsOfType<UnityEngine.UI.Button>().Last(b => b.name == "ButtonBuy").onClick.Invoke();
+				game.Tap("ButtonBuy");
 				game.Await(() => GameManager.GetPlayer().stamina == 23, "the recovered stamina");
 				Assert.Equal(40, game.ServerPlayer().GemFree);
 				Assert.Equal(40, GameManager.GetPlayer().gem);
@@ -115,15 +116,13 @@ namespace Tests
 			{
 				game.OpenQuestMap(p => p.Clear(1001001, 1001003, 1001004));
 				Assert.True(game.ScreenShows("9/9"));
-				UnityEngine.UI.Button chest = game.Player.Find<StarTreasureUIView>().transform.Find("treasures1/button").GetComponent<UnityEngine.UI.Button>();
-
-				chest.onClick.Invoke();
+				game.Tap("treasures1");
 				game.Await(() => GameManager.GetPlayer().gem == 60, "the chest's gems");
 				Assert.Equal(new[] { 6 }, game.ServerPlayer().OpenedStarRewards["0_1"]);
 				Assert.True(game.Player.Find<StarTreasureUIView>().transform.Find("treasures1/openedImage").gameObject.activeSelf);
 
 				game.Player.RunFor(3f);
-				chest.onClick.Invoke();
+				game.Tap("treasures1");
 				game.Await(() => game.ScreenShows("The item could not be received."), "the refusal of an opened chest");
 				Assert.Equal(60, game.ServerPlayer().GemFree);
 			}

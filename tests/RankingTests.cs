@@ -71,7 +71,7 @@ namespace Tests
 				Assert.True(game.ScreenShows("Knights"));
 				Assert.False(game.ScreenShows("You are not in a guild."));
 
-				game.Showing<RankingPlayerView>("Rivals").OnClickShowDescription();
+				game.Typed("RankingPlayerView.OnClickShowDescription@Rivals");
 				game.WaitFor(SceneManager.SceneId.OTHER_GUILD);
 				Assert.True(game.ScreenShows("Rivals"));
 			}
@@ -83,7 +83,7 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.OpenRankings();
-				game.Showing<RankingPlayerView>("Bram").OnClickShowDescription();
+				game.Typed("RankingPlayerView.OnClickShowDescription@Bram");
 				game.WaitForText("Looking for a guild.");
 				Assert.True(game.ScreenShows("120 wins"));
 				Assert.True(game.ScreenShows("Follow"));

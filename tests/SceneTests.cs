@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GameServer;
 using Saga;
-using UnityEngine.StandIn;
 using Xunit;
 using SceneId = Saga.SceneManager.SceneId;
 
@@ -109,8 +108,8 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.LogInToHomeScreen();
-				Engine.Pause(true);
-				Engine.Pause(false);
+				game.Player.Call("pause");
+				game.Typed("resume");
 				game.Servers.Settings.DropConnectionOn = 214;
 				game.Player.Call("HomePlayerInfo.ShowPopupPlayerInformation");
 				Assert.True(game.Player.RunUntil(() => !Network.Instance.GameServer.IsConnected()));

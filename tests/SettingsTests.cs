@@ -3,7 +3,6 @@ using System.Reflection;
 using Saga;
 using UnityEngine;
 using UnityEngine.Audio;
-using UnityEngine.StandIn;
 using VoxelBusters.NativePlugins;
 using Xunit;
 
@@ -23,16 +22,16 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.LogInToHome();
-				GraphicsSettingPopup.Show();
-				game.Click<GraphicsSettingPopup>("MiddleQuality/Button");
+				game.Typed("GraphicsSettingPopup.Show");
+				game.Tap("MiddleQuality");
 				Assert.Equal(2, QualitySettings.GetQualityLevel());
-				game.Click<GraphicsSettingPopup>("Popup/CloseButton");
+				game.Tap("CloseButton");
 				Assert.Equal(1, QualitySettings.GetQualityLevel());
 
 				game.Restart();
 				game.Player.RunFor(0.5f);
 				Assert.Equal(1, QualitySettings.GetQualityLevel());
-				GraphicsSettingPopup.Show();
+				game.Typed("GraphicsSettingPopup.Show");
 				Assert.True(CheckMark("MiddleQuality"));
 				Assert.False(CheckMark("HighQuality"));
 			}
@@ -44,9 +43,9 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.Player.RunFor(0.5f);
-				SoundPlayer.Instance.BackgroundMusicVolume = 0.5f;
-				SoundPlayer.Instance.VoiceVolume = 0f;
-				SoundPlayer.Instance.SaveVolumeSetting();
+				game.Typed("SoundPlayer.BackgroundMusicVolume 0.5");
+				game.Typed("SoundPlayer.VoiceVolume 0");
+				game.Typed("SoundPlayer.SaveVolumeSetting");
 
 				game.Restart();
 				game.Player.RunFor(0.5f);
@@ -66,12 +65,12 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.LogInToHome();
-				PushNotificationSetting.SetPushNotificationSetting(PushNotificationSetting.PushNotificationType.STAMINA, false);
-				PushNotificationSetting.SetPushNotificationSetting(PushNotificationSetting.PushNotificationType.SHOP1, false);
+				game.Typed("PushNotificationSetting.SetPushNotificationSetting STAMINA false");
+				game.Typed("PushNotificationSetting.SetPushNotificationSetting SHOP1 false");
 				Assert.False(PushNotificationSetting.GetPushNotificationSetting(PushNotificationSetting.PushNotificationType.SHOP1));
 				Assert.True(PushNotificationSetting.GetPushNotificationSetting(PushNotificationSetting.PushNotificationType.SHOP2));
 
-				Engine.Pause(true);
+				game.Player.Call("pause");
 				var scheduled = NPBinding.NotificationService.ScheduledNotifications;
 				Assert.Equal(new[] { 9, 12, 18, 21 }, scheduled.Select(n => n.FireDate.Hour).OrderBy(h => h));
 				Assert.DoesNotContain(scheduled, n => n.AlertBody.Contains("stamina"));

@@ -73,7 +73,7 @@ namespace Tests
 				int held;
 				game.ServerPlayer().Items.TryGetValue(item.contentId, out held);
 
-				row.OnClick();
+				game.TapShopRow(row);
 				game.Player.Call("ShopMain.OnBuy");
 				game.WaitForText("Thank you!");
 
@@ -92,11 +92,11 @@ namespace Tests
 				game.OpenShop();
 				game.ServerPlayer().Mana = 100;
 				game.Player.Call("ShopMain.ShowRefreshPopup");
-				game.PressPopupButton<ShopRefreshPopup>("OkButton");
+				game.Tap("OkButton");
 				game.WaitForText("New goods are in!");
 				Assert.Equal(100, GameManager.GetPlayer().mana);
 
-				game.ShopRows().First(r => r.Item.sellContentType == 1).Row.OnClick();
+				game.TapShopRow(game.ShopRows().First(r => r.Item.sellContentType == 1).Row);
 				game.Player.Call("ShopMain.OnBuy");
 
 				game.WaitForText("Not enough mana.");
@@ -113,7 +113,7 @@ namespace Tests
 				game.OpenShop();
 				game.ServerPlayer().Mana = 100;
 
-				game.ShopRows().First(r => r.Item.sellContentType == 1).Row.OnClick();
+				game.TapShopRow(game.ShopRows().First(r => r.Item.sellContentType == 1).Row);
 				game.Player.Call("ShopMain.OnBuy");
 
 				game.WaitForText("Not enough mana.");
@@ -133,7 +133,7 @@ namespace Tests
 				(UIShopItem row, ShopItem item) = game.ShopRows().First();
 				int held = game.ServerPlayer().ItemAmount(item.contentId);
 
-				row.OnClick();
+				game.TapShopRow(row);
 				game.Player.Call("ShopMain.OnBuy");
 				game.WaitForText("Thank you!");
 
@@ -152,7 +152,7 @@ namespace Tests
 				int dateNo = game.ServerPlayer().ShopLineups[1].DateNo;
 
 				game.Player.Call("ShopMain.ShowRefreshPopup");
-				game.PressPopupButton<ShopRefreshPopup>("OkButton");
+				game.Tap("OkButton");
 				game.WaitForText("New goods are in!");
 
 				Assert.Equal(dateNo + 1, game.ServerPlayer().ShopLineups[1].DateNo);
@@ -172,7 +172,7 @@ namespace Tests
 				game.ServerPlayer().GemFree = 5;
 
 				game.Player.Call("ShopMain.ShowRefreshPopup");
-				game.PressPopupButton<ShopRefreshPopup>("OkButton");
+				game.Tap("OkButton");
 				game.WaitForText("Not enough gems. Buy more?");
 
 				Assert.Equal(dateNo, game.ServerPlayer().ShopLineups[1].DateNo);
@@ -191,7 +191,7 @@ namespace Tests
 				Assert.True(worth > 0);
 				Assert.True(game.ScreenShows(worth.ToString()));
 
-				game.PressPopupButton<ShopRedeemPopup>("OkButton");
+				game.Tap("OkButton");
 				game.WaitForText("Here you go.");
 
 				Assert.Equal(mana + worth, game.ServerPlayer().Mana);
@@ -215,7 +215,7 @@ namespace Tests
 				ShopMedalContentView soulMedals = UnityEngine.Object.FindObjectsOfType<ShopMedalContentView>().Single(v => (int)ShopSteps.Field(v, "tokenId") == 5);
 				Assert.Equal("30", ((UnityEngine.UI.Text)ShopSteps.Field(soulMedals, "tokenAmountText")).text);
 
-				((UnityEngine.UI.Button)ShopSteps.Field(soulMedals, "detailButton")).onClick.Invoke();
+				game.Tap("detailButton@30");
 				game.Tap("Go to Items");
 				game.WaitFor(SceneManager.SceneId.INVENTORY);
 			}
@@ -292,7 +292,7 @@ namespace Tests
 				game.WaitForText("Thank you for your purchase.");
 				Assert.Equal(50 + 300, game.ServerGems());
 
-				UnityEngine.Object.FindObjectsOfType<UIGemShopPanel>().Single(p => p.isMonthly).OnButton();
+				game.Typed("UIGemShopPanel.OnButton@\"Gems every day\"");
 				game.Player.RunUntil(() => game.Player.Find<PurchaseConfirmUIView>() != null);
 				PurchaseConfirmUIView confirm = game.Player.Find<PurchaseConfirmUIView>();
 				Assert.Contains(((UnityEngine.UI.Text)ShopSteps.Field(confirm, "textMonthlyRemain")).text, new[] { "24 days left", "25 days left" });

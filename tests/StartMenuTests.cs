@@ -64,13 +64,12 @@ namespace Tests
 				{
 					game.Player.RunFor(0.5f);
 					game.Player.Call("StartMain.OnSupportButton");
-					UnityEngine.UI.Button developer = GameObject.Find("Mask").transform.Find("DeveloperButton").GetComponent<UnityEngine.UI.Button>();
 					for (int i = 0; i < 49; i++)
 					{
-						developer.onClick.Invoke();
+						game.Tap("DeveloperButton");
 					}
 					Assert.False(Authentication.IsDeveloperMode);
-					developer.onClick.Invoke();
+					game.Tap("DeveloperButton");
 					Assert.True(Authentication.IsDeveloperMode);
 
 					game.Tap("News");

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using GameServer;
 using Saga;
-using UnityEngine.EventSystems;
 
 namespace Tests
 {
@@ -49,49 +48,10 @@ namespace Tests
 			_game.Player.RunFor(0.5f);
 		}
 
-		/// <summary>A finger's tap (press and release) on an icon.</summary>
-		public static void TapIcon(this Game _game, UnityEngine.Component _icon)
-		{
-			PointerEventData data = new PointerEventData(EventSystem.current);
-			((IPointerDownHandler)_icon).OnPointerDown(data);
-			((IPointerUpHandler)_icon).OnPointerUp(data);
-			_game.Player.RunFor(0.2f);
-		}
-
-		/// <summary>A tap on a button (found by the test rather than by its label).</summary>
-		public static void Click(this Game _game, UnityEngine.UI.Button _button)
-		{
-			_button.OnPointerClick(new PointerEventData(EventSystem.current));
-			_game.Player.RunFor(0.2f);
-		}
-
-		/// <summary>A tap on a button that a view holds in a field (a button without a label).</summary>
-		public static void ClickField(this Game _game, UnityEngine.Component _view, string _buttonField)
-		{
-			_game.Click((UnityEngine.UI.Button)FieldValue(_view, _buttonField));
-		}
-
-		/// <summary>The value of a (private) field of a view, e.g. a button or a requester it holds.</summary>
-		public static object FieldValue(object _owner, string _field)
-		{
-			System.Reflection.FieldInfo field = null;
-			for (Type type = _owner.GetType(); type != null && field == null; type = type.BaseType)
-			{
-				field = type.GetField(_field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-			}
-			return field.GetValue(_owner);
-		}
-
 		/// <summary>The active components of a type that match.</summary>
 		public static T Find<T>(this Game _game, Func<T, bool> _match) where T : UnityEngine.Component
 		{
 			return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(_match);
-		}
-
-		/// <summary>The active icon of a piece of equipment (in a list or a slot).</summary>
-		public static EquipmentIcon EquipmentIconOf(this Game _game, Func<Equipment, bool> _match)
-		{
-			return _game.Find<EquipmentIcon>(_icon => _icon.data != null && _match(_icon.data));
 		}
 
 		/// <summary>Runs until the condition holds or fails the test with the game's last log lines.</summary>

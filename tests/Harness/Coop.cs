@@ -32,28 +32,12 @@ namespace Tests
 			return (GameObject)typeof(ConnectBattleRequester).GetField("connectBadge", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_game.Requester());
 		}
 
-		/// <summary>Taps the co-op badge (shown when co-op requests wait).</summary>
-		public static void TapCoopBadge(this Game _game)
-		{
-			_game.CoopBadge().GetComponent<Button>().onClick.Invoke();
-		}
-
-		/// <summary>Taps the icon of one of the player's characters (in the party scene's list).</summary>
-		public static void TapCharacterIcon(this Game _game, int _characterId)
-		{
-			CharacterIcon icon = UnityEngine.Object.FindObjectsOfType<CharacterIcon>()
-				.Last(i => i.character != null && i.character.characterId == _characterId);
-			UnityEngine.EventSystems.PointerEventData tap = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
-			icon.OnPointerDown(tap);
-			icon.OnPointerUp(tap);
-		}
-
 		/// <summary>From the co-op party scene: forms the party with the characters and starts (the party is fixed on the co-op server).</summary>
 		public static void StartCoopParty(this Game _game, params int[] _characterIds)
 		{
 			foreach (int characterId in _characterIds)
 			{
-				_game.TapCharacterIcon(characterId);
+				_game.Tap("icon_character_" + characterId + "_1");
 			}
 			_game.Player.Call("PartyFormation.OnStartButton");
 		}
@@ -72,30 +56,11 @@ namespace Tests
 			{
 				throw new TimeoutException("no co-op badge");
 			}
-			_game.TapCoopBadge();
+			_game.Tap("connectBadge");
 			_game.WaitFor(SceneManager.SceneId.PARTY);
 			_game.StartCoopParty(_characterIds);
 			_game.WaitFor(SceneManager.SceneId.CONNECT_BATTLE);
 			_game.WaitForCoopSequence("INTERVAL");
-		}
-
-		/// <summary>Taps a button of a shown popup that has no label (its art shows the caption).</summary>
-		public static void TapPopupButton(this Game _game, string _popup, string _button)
-		{
-			GameObject popup = GameObject.Find(_popup);
-			Button button = popup.GetComponentsInChildren<Button>().First(b => b.name == _button);
-			button.onClick.Invoke();
-		}
-
-		/// <summary>Taps one of the co-op UI's emoticon buttons (once the UI has made them).</summary>
-		public static void TapEmoticon(this Game _game, string _name)
-		{
-			EmoticonUIView emoticon = null;
-			if (!_game.Player.RunUntil(() => (emoticon = UnityEngine.Object.FindObjectsOfType<EmoticonUIView>().FirstOrDefault(e => e.name == _name && e.isActiveAndEnabled)) != null, 10))
-			{
-				throw new TimeoutException("no emoticon button " + _name);
-			}
-			emoticon.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
 		}
 
 		public static ConnectBattleMain CoopMain(this Game _game)

@@ -78,12 +78,12 @@ namespace Tests
 			this.WaitFor(SceneManager.SceneId.HOME);
 		}
 
-		/// <summary>Waits for an active button with that label and taps it.</summary>
+		/// <summary>Waits until something shows the label and taps it (the typed "tap label").</summary>
 		public void Tap(string _label)
 		{
-			if (!this.Player.RunUntil(() => this.Player.Tap(_label), 30f))
+			if (!this.Player.RunUntil(() => this.Player.Call("tap " + _label).Length == 0, 30f))
 			{
-				throw new TimeoutException("no button \"" + _label + "\" on screen: " + string.Join(" | ", this.Player.ScreenTexts()));
+				throw new TimeoutException("nothing to tap shows \"" + _label + "\" on screen: " + string.Join(" | ", this.Player.ScreenTexts()));
 			}
 		}
 

@@ -111,14 +111,13 @@ namespace Tests
 		/// </summary>
 		public static void StartArenaBattle(this Game _game, int _rivalId, string _rivalName, int _rivalRanking, params int[] _characterIds)
 		{
-			SceneManager.Instance.LoadScene(SceneManager.SceneId.PARTY, new System.Collections.Generic.Dictionary<string, object> {
-				{ "party_id", CommonConst.PARTY_ID_ARENA }, { "playerId", _rivalId }, { "playerName", _rivalName }, { "ranking", _rivalRanking },
-				{ "iconId", 10101 }, { "frameId", 1 }, { "interval", 600 }, { "own_ranking", 0 }, { "questId", 0 } });
+			_game.Typed("scene Party party_id=" + CommonConst.PARTY_ID_ARENA + " playerId=" + _rivalId + " playerName=" + _rivalName + " ranking=" + _rivalRanking
+				+ " iconId=10101 frameId=1 interval=600 own_ranking=0 questId=0");
 			_game.WaitFor(SceneManager.SceneId.PARTY);
 			_game.Await(() => _game.Player.Find<PartyFormation>() != null && _game.Player.Find<PartyFormation>().IsInitialized, "the arena party");
 			foreach (int characterId in _characterIds)
 			{
-				_game.TapCharacterIcon(characterId);
+				_game.Tap("icon_character_" + characterId + "_1");
 			}
 			_game.Typed("PartyFormation.OnStartButton");
 			_game.Await(() => _game.Scene == SceneManager.SceneId.QUEST_BATTLE, "the battle scene");

@@ -207,10 +207,12 @@ namespace Tests
 				+ "\n" + string.Join("\n", _game.Player.Log.Where(l => !l.StartsWith("Warning: Master")).TakeLast(10)));
 		}
 
-		/// <summary>OK on the newest confirmation (a RecommendPopup).</summary>
+		/// <summary>OK on the newest confirmation (a RecommendPopup): the typed call on the one that shows its OK label.</summary>
 		public static void Ok(this Game _game)
 		{
-			Wiring.Rows<UIRecommend>().Last().OnOk();
+			UIRecommend popup = null;
+			Xunit.Assert.True(_game.Player.RunUntil(() => (popup = Wiring.Rows<UIRecommend>().LastOrDefault()) != null), "no confirmation");
+			_game.Typed("UIRecommend.OnOk@\"" + Wiring.Field<UnityEngine.UI.Text>(popup, "textOKButton").text + "\"");
 		}
 	}
 

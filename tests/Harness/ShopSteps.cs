@@ -36,11 +36,10 @@ namespace Tests
 			return UnityEngine.Object.FindObjectsOfType<UIShopItem>().Select(r => (r, (ShopItem)Field(r, "shopItem"))).ToList();
 		}
 
-		/// <summary>Presses a popup's button that shows no label (an icon button), by its object name.</summary>
-		public static void PressPopupButton<T>(this Game _game, string _buttonName) where T : UnityEngine.Component
+		/// <summary>Taps a row of the shop's line-up: the typed call on the row that shows its name.</summary>
+		public static void TapShopRow(this Game _game, UIShopItem _row)
 		{
-			_game.Player.RunUntil(() => _game.Player.Find<T>() != null);
-			_game.Player.Find<T>().GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == _buttonName).onClick.Invoke();
+			_game.Typed("UIShopItem.OnClick@\"" + ((UnityEngine.UI.Text)Field(_row, "textName")).text + "\"");
 		}
 
 		/// <summary>Opens the gem shop as a player short of gems does: a 10-summon on the gacha screen, then the offer's OK; waits for its products.</summary>
@@ -55,10 +54,8 @@ namespace Tests
 		/// <summary>Taps the gem shop's product with that caption and the confirmation's purchase button; waits until the shop is shown again.</summary>
 		public static void BuyGems(this Game _game, string _caption)
 		{
-			UIGemShopPanel panel = UnityEngine.Object.FindObjectsOfType<UIGemShopPanel>().Single(p => ((UnityEngine.UI.Text)Field(p, "captionText")).text == _caption);
-			panel.OnButton();
-			_game.Player.RunUntil(() => _game.Player.Find<PurchaseConfirmUIView>() != null);
-			((UnityEngine.UI.Button)Field(_game.Player.Find<PurchaseConfirmUIView>(), "purchaseButton")).onClick.Invoke();
+			_game.Typed("UIGemShopPanel.OnButton@\"" + _caption + "\"");
+			_game.Tap("purchaseButton");
 			_game.Player.RunFor(0.5f);
 			_game.Player.RunUntil(() => !LoadingManager.Instance.IsShowLoading);
 		}
@@ -69,11 +66,10 @@ namespace Tests
 			return (Dictionary<GachaModel, GachaMenu>)Field(_game.Player.Find<GachaUIView>(), "gachaMenusDict");
 		}
 
-		/// <summary>Taps the menu tab of a gacha category and waits for its contents.</summary>
-		public static void SelectGachaCategory(this Game _game, int _categoryId)
+		/// <summary>Taps the gacha screen's menu tab at that place (the tabs show no label) and waits for its contents.</summary>
+		public static void SelectGachaMenu(this Game _game, int _place)
 		{
-			GachaMenu menu = _game.GachaMenus().Single(m => m.Key.categoryId == _categoryId).Value;
-			menu.GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+			_game.Tap("MenuDefault(Clone)#" + _place);
 			_game.Player.RunUntil(() => Field(_game.Player.Find<GachaUIView>(), "currentContentInitializeCorutine") == null);
 			_game.Player.RunFor(0.5f);
 		}
@@ -87,11 +83,7 @@ namespace Tests
 			GachaUIView view = _game.Player.Find<GachaUIView>();
 			UnityEngine.Transform grid = ((UnityEngine.Transform)Field(view, "gachaInputPanel")).Find("ItemGrid");
 			_game.Player.RunUntil(() => Field(view, "currentCutSceneIndex").ToString() == "WAIT");
-			_game.Player.RunUntil(() =>
-			{
-				view.SkipGachaEffect();
-				return Field(view, "currentCutSceneIndex").ToString() != "WAIT";
-			});
+			_game.Player.RunUntil(() => _game.Player.Call("GachaUIView.SkipGachaEffect").Length == 0 && Field(view, "currentCutSceneIndex").ToString() != "WAIT");
 			_game.Player.RunUntil(() => grid.childCount == _results);
 			_game.Player.RunFor(0.5f);
 		}

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace Tests
 {
-	/// <summary>Helpers of the ranking, friend and profile tests: rows and panels picked by what they show, buttons by their place in a prefab.</summary>
+	/// <summary>Helpers of the ranking, friend and profile tests: rows and panels picked by what they show.</summary>
 	public static class SocialSteps
 	{
 		/// <summary>The active component of type T whose texts show _text (the row or panel a player would tap).</summary>
@@ -18,25 +18,6 @@ namespace Tests
 				throw new InvalidOperationException("no active " + typeof(T).Name + " shows " + _text + "\n" + string.Join("\n", _game.Player.ScreenTexts()));
 			}
 			return found;
-		}
-
-		/// <summary>Clicks the button at a path under the newest active component of type T (a button the prefab wires, with no label).</summary>
-		public static void Click<T>(this Game _game, string _path) where T : Component
-		{
-			T owner = UnityEngine.Object.FindObjectsOfType<T>().Last();
-			Transform button = owner.GetComponentsInChildren<Transform>(true).First(t => PathOf(t).EndsWith("/" + _path));
-			button.GetComponent<Button>().onClick.Invoke();
-		}
-
-		private static string PathOf(Transform _transform)
-		{
-			return _transform.parent == null ? _transform.name : PathOf(_transform.parent) + "/" + _transform.name;
-		}
-
-		/// <summary>Turns on the active toggle whose label is the text (a tab).</summary>
-		public static void Toggle(this Game _game, string _label)
-		{
-			_game.Showing<Toggle>(_label).isOn = true;
 		}
 
 		/// <summary>Runs frames until the screen shows the text; fails with what it shows instead.</summary>
