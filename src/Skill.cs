@@ -41,7 +41,14 @@ namespace Saga
 		public int skillId { get; private set; }
 		public int skillLevel { get; private set; }
 		public SkillConst.Type skillType { get; private set; }
-		public string skillName { get; private set; }
+
+		/// <summary>
+		/// Name of the skill, read from its text table when shown (the table may load after the skill is set).
+		/// </summary>
+		public string skillName
+		{
+			get { return (this.skillId == 0) ? string.Empty : GetSkillName(this.skillId); }
+		}
 
 		/// <summary>
 		/// Chance in percent that an auto skill fires: the base rate plus the growth rate for each
@@ -68,7 +75,6 @@ namespace Saga
 
 		public Skill()
 		{
-			this.skillName = string.Empty;
 			this.isReady = true;
 		}
 
@@ -83,7 +89,6 @@ namespace Saga
 			this.skillId = _skillId;
 			this.skillLevel = _skillLevel;
 			this.skillType = _skillType;
-			this.skillName = (_skillId == 0) ? string.Empty : GetSkillName(_skillId);
 
 			if (isSameSkill)
 			{

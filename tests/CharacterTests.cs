@@ -41,6 +41,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheEquipmentPanelRightAfterLogInNamesThePiecesSkills()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(101);
+				game.Player.Call("CharactersViewState.OnPressEquip true");
+				game.Expect(() => game.ScreenShows("Iron sword"), "the equipment panel");
+				Assert.True(game.ScreenShows("Counter"));
+				Assert.False(game.ScreenShows("skill_name_"));
+			}
+		}
+
+		[Fact]
 		public void EnhanceAtThePlayersLevelShowsTheLimitAndSendsNothing()
 		{
 			using (Game game = new Game())
