@@ -44,9 +44,19 @@ namespace Saga
 		/// <summary>Skill points the defender gains, written by the damage calculation.</summary>
 		public float skillPoint;
 
+		/// <summary>
+		/// Sets the attacker; a record given no type yet takes the attacker's own attack type (the
+		/// damage calculation has no case for NONE).
+		/// </summary>
 		public void SetActorId(string _actorId)
 		{
 			this.actorId = _actorId;
+			BattleModel model = Singleton<BattleLogicManager>.Instance.model;
+			Actor actor = (model != null) ? model.FindActor(_actorId) : null;
+			if (this.attackType == BattleConst.AttackType.NONE && actor != null && actor.model is CharacterBaseModel)
+			{
+				this.attackType = (BattleConst.AttackType)((CharacterBaseModel)actor.model).info.actionType;
+			}
 		}
 
 		public void SetAttackType(BattleConst.AttackType _attackType)

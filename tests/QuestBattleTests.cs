@@ -231,6 +231,22 @@ namespace Tests
 		}
 	
 		[Fact]
+		public void TheDebugDefeatAllButtonDefeatsTheDragonAtOnce()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap(p => p.Clear(1001001, 1001002, 1001003));
+				UnityEngine.StandIn.Engine.DebugBuild = true;
+				game.StartQuestBattle(1001004);
+				BattleModel model = BattleController.Instance.model;
+				game.Await(() => model.currentWavePhase == BattleConst.QuestBattleWavePhase.BATTLE_WAVE_MAIN, "the fight");
+				game.Typed("BattleUIView.OnAllDefeat");
+				game.Await(() => model.currentPhase == BattleConst.QuestBattlePhase.BATTLE_WIN || model.currentPhase == BattleConst.QuestBattlePhase.BATTLE_LOSE, "the battle's end");
+				Assert.Equal(BattleConst.QuestBattlePhase.BATTLE_WIN, model.currentPhase);
+			}
+		}
+	
+		[Fact]
 		public void TheBattleSceneOpenedOnItsOwnFightsItsParametersBattleAndGoesHome()
 		{
 			using (Game game = new Game())
