@@ -318,6 +318,27 @@ namespace Tests
 				Assert.Equal(3, game.ServerPlayer().Characters[102].Star);
 				Assert.Equal(3000, game.ServerPlayer().Mana);
 				Assert.Equal(3, GameManager.Instance.charactersHolder.Get(102).star);
+
+				// The back key leaves the screen again once the refusal is closed.
+				game.Player.Tap("OK");
+				game.Player.Call("key escape");
+				game.WaitFor(SceneManager.SceneId.HOME);
+			}
+		}
+
+		[Fact]
+		public void ReleasingWithoutTheSoulStonesIsRefusedAndTheBackKeyStillLeaves()
+		{
+			using (Game game = new Game())
+			{
+				// Nobody holds the soul stones of 105.
+				game.OpenCharacter(101);
+				game.Player.Call("EvolutionUIView.Release 105");
+				game.Expect(() => game.ScreenShows("A network error occurred. 311-2"), "the refusal");
+				game.Player.Tap("OK");
+				game.Player.Call("key escape");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				Assert.False(game.ServerPlayer().Characters.ContainsKey(105));
 			}
 		}
 
@@ -328,6 +349,9 @@ namespace Tests
 			{
 				game.OpenCharacter(101);
 				Assert.Null(GameManager.Instance.charactersHolder.Get(104));
+				// Dara (104) is in the roster, greyed out, and can be picked.
+				game.Click(game.Find<CharacterRawIcon>(_icon => _icon.character != null && _icon.character.characterId == 104 && _icon.GetComponentInParent<Saga.Characters.CharactersListIcon>() != null).GetComponent<UnityEngine.UI.Button>());
+				game.Expect(() => game.ScreenShows("Dara"), "Dara picked");
 				game.Player.Call("EvolutionUIView.Release 104");
 				game.Expect(() => game.ScreenShows("The character was released."), "the release message");
 				Assert.True(game.ServerPlayer().Characters.ContainsKey(104));

@@ -75,7 +75,7 @@ namespace Saga.Characters
 			// Zero means nothing is selected, so there is nothing to unload.
 			if (characterId == 0) { return; }
 
-			Character c = GameManager.Instance.charactersHolder.Get(characterId);
+			Character c = GameManager.Instance.charactersHolder.Get(characterId, false);
 			Character.UnloadStandingImages(c.characterId, c.DisplayLevel);
 		}
 
@@ -89,7 +89,7 @@ namespace Saga.Characters
 			HideImage();
 
 			// キャラ立ち絵更新
-			Character c = GameManager.Instance.charactersHolder.Get(characterId);
+			Character c = GameManager.Instance.charactersHolder.Get(characterId, false);
 			// The callback can run after this object is gone, hence the null check on the image
 			// before it is used.
 			standingImage.material =  Character.CreateStandingMaterial(c.characterId, c.DisplayLevel, () => {
@@ -130,7 +130,7 @@ namespace Saga.Characters
 					break;
 			}
 
-			Character c = GameManager.Instance.charactersHolder.Get(characterId);
+			Character c = GameManager.Instance.charactersHolder.Get(characterId, false);
 			// Owned characters are shown in white at 0.6 alpha and unowned ones as a black
 			// silhouette at the same alpha.
 			if (c.Has == true) {

@@ -33,13 +33,13 @@ namespace Saga.Characters {
 			// Id 0 is what the view model sends on dispose, so it leaves the panel as it is.
 			if (_characterId == 0) { return; }
 
-			var chara = GameManager.Instance.charactersHolder.Get(_characterId);
+			var chara = GameManager.Instance.charactersHolder.Get(_characterId, false);
 			Initialize(chara);
 		}
 
 		public void OnRefresh(int _characterId, CharactersUIViewModel.RefreshOption _option)
 		{
-			var chara = GameManager.Instance.charactersHolder.Get(_characterId);
+			var chara = GameManager.Instance.charactersHolder.Get(_characterId, false);
 			Initialize(chara);
 		}
 

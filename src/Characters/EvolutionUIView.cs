@@ -173,11 +173,10 @@ namespace Saga.Characters
         [PacketDispatch(PacketEventId.CHARACTER_EVOLUTION)]
         public PacketResult ReceiveEvolution(IMessage _msg)
         {
-            // On a failed reply, only the loading screen is hidden here. The back key stays
-            // disabled.
             if ( !_msg.IsStateOK)
             {
                 LoadingManager.Instance.HideLoading();
+                SceneManager.Instance.EnableBackKeyEvent(true);
                 return PacketResult.POPUP_FAILURE;
             }
             
@@ -314,6 +313,7 @@ namespace Saga.Characters
             if ( !_msg.IsStateOK)
             {
                 LoadingManager.Instance.HideLoading();
+                SceneManager.Instance.EnableBackKeyEvent(true);
                 return PacketResult.POPUP_FAILURE;
             }
 

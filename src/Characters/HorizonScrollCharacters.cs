@@ -95,7 +95,7 @@ namespace Saga.Characters
 		{
 			this.main = _mainScript;
 
-			this.characters = new List<Character>(GameManager.Instance.charactersHolder.Gets().Values);
+			this.characters = new List<Character>(GameManager.Instance.charactersHolder.Gets(false).Values);
 			this.characters.Sort(new Comparison<Character>(CharacterSort.Default));
 
 			this.currentCharacterId = _mainScript.currentCharacterId;
