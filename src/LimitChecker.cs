@@ -41,8 +41,9 @@ namespace Saga
 				case CommonConst.CONTENT_TYPE_EQUIPMENT:
 					return IsEquipmentLimit();
 				case CommonConst.CONTENT_TYPE_ITEM:
+					// An item never held has no maximum yet: ItemHolder.Get makes it with 0.
 					Item item = GameManager.Instance.itemHolder.Get(_item.contentId);
-					return item != null && item.amount + _item.contentAmount > item.maxAmount;
+					return item.maxAmount > 0 && item.amount + _item.contentAmount > item.maxAmount;
 			}
 			return false;
 		}

@@ -85,6 +85,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AnItemNeverHeldCanBeBought()
+		{
+			using (Game game = new Game())
+			{
+				// The line-up holds only the speed ticket, which a new player has never held.
+				GameServer.ShopCatalog.Of(game.Servers.World).Find(1).Goods.RemoveAll(g => g.ContentId != 10003);
+				game.OpenShop();
+				game.Player.Call("UIShopItem.OnClick");
+				game.Player.Call("ShopMain.OnBuy");
+				game.WaitForText("Thank you!");
+				Assert.Equal(1, game.ServerPlayer().Items[10003]);
+			}
+		}
+
+		[Fact]
 		public void BuyingWithLessManaThanThePriceOffersTheManaRecommendationWithoutAskingTheServer()
 		{
 			using (Game game = new Game())
