@@ -154,6 +154,10 @@ namespace Saga
 			this.receivedCommands.Clear();
 			this.passiveSkillActors.Clear();
 
+			// A battle entered straight from HOME (a suspended one) passed no party screen that
+			// loads the co-op texts; the scene's Dispose unloads them.
+			I18n.Instance.Load("connectbattle");
+
 			this.model.currentPhase = BattleConst.QuestBattlePhase.BATTLE_WAVE;
 			this.model.nextPhase = BattleConst.QuestBattlePhase.BATTLE_WAVE;
 			this.model.currentWavePhase = BattleConst.QuestBattleWavePhase.BATTLE_WAVE_MAIN;

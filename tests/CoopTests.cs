@@ -230,6 +230,9 @@ namespace Tests
 				game.WaitFor(SceneManager.SceneId.CONNECT_BATTLE);
 				game.WaitForCoopSequence("INTERVAL");
 				Assert.Equal(CoopPartyState.IN_BATTLE, seat.PartyState);
+				// The standby screen reads the co-op text table: its button and countdown.
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Starts in ")));
+				Assert.Contains("Start", game.Player.ScreenTexts());
 			}
 		}
 	
