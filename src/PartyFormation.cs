@@ -288,7 +288,9 @@ namespace Saga
 					return new CrusadeParty();
 				case CommonConst.PARTY_ID_ARENA:
 				case CommonConst.PARTY_ID_ARENA_DEFENCE:
-					return new ArenaParty(this.sceneData);
+					// Data without a rival (a link that names the party id alone) is no match: the
+					// arena party takes it as none.
+					return new ArenaParty(this.sceneData != null && this.sceneData.ContainsKey("playerId") ? this.sceneData : null);
 				default:
 					return new QuestBattleParty();
 			}

@@ -230,6 +230,13 @@ namespace Saga
 				parameters[key] = eq < 0 ? string.Empty : Uri.UnescapeDataString(pair.Substring(eq + 1));
 			}
 			parameters["scene"] = path.Substring(prefix.Length).Trim('/');
+			// The link the app started with comes while HOME is still setting up the game data: it
+			// opens once HOME is up, as its queued popups do.
+			if (!GameManager.Instance.IsInitializedGameData)
+			{
+				PopupManager.Instance.AddWaitForHomeScene(() => { this.LoadSceneByParams(parameters); return null; });
+				return;
+			}
 			this.LoadSceneByParams(parameters);
 		}
 

@@ -38,15 +38,42 @@ namespace Tests
 			AndroidJavaObject.LaunchDataString = SchemeReceiver.SCHEME_CHANGE_SCENE + "gacha";
 			try
 			{
-				using (Game game = new Game())
+				System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
+				using (Game game = new Game(new GameServer.ServerSettings { Log = _line => { lock (log) { log.Add(_line); } } }))
 				{
-					// Known fault, mended with the launch links (HOME is disposed half-built).
-					game.ExpectException("SceneMainBase.Dispose");
 					game.Player.RunFor(0.5f);
 					game.Player.Call("StartMain.OnStartButton");
 					game.Player.RunFor(0.2f);
 					game.Player.Tap("No");
+					// The link opens once HOME is up (after the day's login bonus), with one set-up.
+					game.WaitFor(SceneManager.SceneId.HOME);
+					game.CloseLoginBonus();
 					game.WaitFor(SceneManager.SceneId.GACHA);
+					lock (log)
+					{
+						Assert.Single(log, _line => _line.EndsWith("<- 201"));
+					}
+				}
+			}
+			finally
+			{
+				AndroidJavaObject.LaunchDataString = null;
+			}
+		}
+
+		[Fact]
+		public void ALinkToTheArenaPartyWithoutARivalEndsItsTimeAndGoesHome()
+		{
+			AndroidJavaObject.LaunchDataString = SchemeReceiver.SCHEME_CHANGE_SCENE + "party?party_id=5";
+			try
+			{
+				using (Game game = new Game())
+				{
+					game.LogInToHomeScreen();
+					game.WaitFor(SceneManager.SceneId.PARTY);
+					Assert.True(game.Player.RunUntil(() => game.ScreenShows("Time is up.")));
+					game.Tap("OK");
+					game.WaitFor(SceneManager.SceneId.HOME);
 				}
 			}
 			finally
