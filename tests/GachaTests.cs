@@ -46,6 +46,21 @@ namespace Tests
 		}
 	
 		[Fact]
+		public void ATenDrawRevealsACharacterDrawnAgain()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				game.PlayAgainAfter(p => p.GemFree = 450);
+				game.OpenFromMenu("PressToSummon", SceneManager.SceneId.GACHA);
+
+				game.Tap("Summon x10");
+				game.SkipToResults(10);
+				Assert.Equal(10, ((UnityEngine.Transform)ShopSteps.Field(game.Player.Find<GachaUIView>(), "gachaInputPanel")).Find("ItemGrid").childCount);
+			}
+		}
+
+		[Fact]
 		public void AFreeRollCostsNothingAndTheRetryPaysTheMana()
 		{
 			using (Game game = new Game())

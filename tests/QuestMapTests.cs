@@ -66,6 +66,18 @@ namespace Tests
 		}
 	
 		[Fact]
+		public void AClearedBossQuestShowsItsClearStars()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap(p => p.Clear(1001001, 1001002, 1001003));
+				QuestDetailUIView detail = game.OpenQuest(1001003);
+				Assert.True(game.ScreenShows("The old bridge"));
+				Assert.Equal(3, detail.GetComponentsInChildren<Transform>().Count(t => t.name == "ClearStar"));
+			}
+		}
+
+		[Fact]
 		public void ASweepWithTooLittleStaminaOffersTheRecoveryWhichGemsBuy()
 		{
 			using (Game game = new Game())

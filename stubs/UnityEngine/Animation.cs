@@ -233,6 +233,17 @@ namespace UnityEngine
 			this.Enter("Entry");
 		}
 
+		/// <summary>
+		/// As Unity's animator when its object is deactivated: it drops its state and parameters, and
+		/// starts again from the default state when the object is active again.
+		/// </summary>
+		internal void ResetOnDeactivate()
+		{
+			this.values.Clear();
+			this.player = null;
+			this.Enter("Entry");
+		}
+
 		/// <summary>Advances the controller's states by _deltaTime (the engine does it each frame).</summary>
 		public void Update(float _deltaTime)
 		{

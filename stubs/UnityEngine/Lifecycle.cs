@@ -54,6 +54,10 @@ namespace UnityEngine.StandIn
 				}
 				foreach (Component c in go.ComponentList.ToArray())
 				{
+					if (c is Animator && !_active)
+					{
+						((Animator)c).ResetOnDeactivate();
+					}
 					MonoBehaviour mb = c as MonoBehaviour;
 					if (mb == null || Object.IsNull(mb))
 					{
