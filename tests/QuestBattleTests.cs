@@ -85,10 +85,9 @@ namespace Tests
 				BattleModel model = BattleController.Instance.model;
 				game.TurnOnAuto();
 				TresureChildView chest = null;
-				game.Await(() => (chest = model.partyManager.tresureBoxs.Select(b => ((TresureView)b.view).childView)
-					.FirstOrDefault(c => c.gameObject.activeInHierarchy && c.animator.GetCurrentAnimatorStateInfo(0).fullPathHash == TresureChildView.WAIT_STATE)) != null, "a chest on the field");
+				game.Await(() => (chest = game.Player.Find<TresureChildView>()) != null && chest.animator.GetCurrentAnimatorStateInfo(0).fullPathHash == TresureChildView.WAIT_STATE, "a chest on the field");
 				int onField = model.UseTresureCount();
-				chest.OnMouseDown();
+				game.Typed("TresureChildView.OnMouseDown");
 				game.Await(() => !chest.gameObject.activeInHierarchy, "the opened chest to leave the field");
 				Assert.Equal(onField - 1, model.UseTresureCount());
 				Assert.False(game.Logged("Exception"));

@@ -12,6 +12,7 @@ namespace UnityEngine.StandIn
 		private static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		private static readonly List<PendingDestroy> destroys = new List<PendingDestroy>();
 		private static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
+		private static readonly List<GameObject> blanks = new List<GameObject>();
 		private static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
 		private static readonly HashSet<KeyCode> pressedKeys = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> queuedKeys = new HashSet<KeyCode>();
@@ -165,7 +166,41 @@ namespace UnityEngine.StandIn
 				}
 			}
 			RunCoroutines(true);
+			DropReplacedBlanks();
 			RunDestroys();
+		}
+
+		/// <summary>A blank in the scene that stands for what a field of a component was linked to.</summary>
+		internal static void TrackBlank(GameObject _blank)
+		{
+			if (!_blank.isAsset && _blank.blankOwner != null)
+			{
+				blanks.Add(_blank);
+			}
+		}
+
+		/// <summary>
+		/// A blank stands for the object a scene or prefab linked to a field: once the code has set
+		/// that field to another object, the blank goes, so that no second live object stays beside
+		/// the one the code set.
+		/// </summary>
+		private static void DropReplacedBlanks()
+		{
+			blanks.RemoveAll(_blank =>
+			{
+				if (Object.IsNull(_blank) || Object.IsNull(_blank.blankOwner))
+				{
+					return true;
+				}
+				Object value = _blank.blankField.GetValue(_blank.blankOwner) as Object;
+				GameObject set = Object.IsNull(value) ? null : (value is Component ? ((Component)value).gameObject : value as GameObject);
+				if (set == null || ReferenceEquals(set, _blank))
+				{
+					return false;
+				}
+				Object.Destroy(_blank);
+				return true;
+			});
 		}
 
 		/// <summary>Sends OnApplicationPause to every behaviour (the app went to or came from the background).</summary>
@@ -191,6 +226,7 @@ namespace UnityEngine.StandIn
 			coroutines.Clear();
 			destroys.Clear();
 			invokes.Clear();
+			blanks.Clear();
 			pressedKeys.Clear();
 			queuedKeys.Clear();
 			queuedClicks.Clear();

@@ -17,6 +17,9 @@ namespace UnityEngine
 		internal bool isAsset;
 		/// <summary>A blank placeholder (missing scene wiring or art): lookups on it answer with blanks.</summary>
 		internal bool isPlaceholder;
+		/// <summary>For a blank that stands for what a field of a component was linked to: that component and field.</summary>
+		internal Component blankOwner;
+		internal System.Reflection.FieldInfo blankField;
 		/// <summary>The values of the prefab data file this object (or the prefab it was copied from) was loaded with.</summary>
 		internal Dictionary<string, object> prefabData;
 

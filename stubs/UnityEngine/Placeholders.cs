@@ -100,10 +100,18 @@ namespace UnityEngine.StandIn
 					}
 					continue;
 				}
-				object value = LinkedAncestor(field.FieldType, _target, _owner) ?? Blank(field.FieldType, field.Name, _owner, _depth);
+				Component linked = LinkedAncestor(field.FieldType, _target, _owner);
+				object value = linked ?? Blank(field.FieldType, field.Name, _owner, _depth);
 				if (value != null)
 				{
 					field.SetValue(_target, value);
+					GameObject blank = value is Component ? ((Component)value).gameObject : value as GameObject;
+					if (linked == null && blank != null && _target is Component)
+					{
+						blank.blankOwner = (Component)_target;
+						blank.blankField = field;
+						Engine.TrackBlank(blank);
+					}
 				}
 			}
 		}
@@ -359,6 +367,14 @@ namespace UnityEngine.StandIn
 				{
 					CopyFields(from, (Component)pair.Value, map);
 				}
+				// A copied blank stands for its field in the copied owner (one outside the copy links the original).
+				GameObject blank = pair.Value as GameObject;
+				if (blank != null && blank.blankOwner != null)
+				{
+					Object owner;
+					blank.blankOwner = map.TryGetValue(blank.blankOwner, out owner) ? (Component)owner : null;
+					Engine.TrackBlank(blank);
+				}
 			}
 			if (_parent != null)
 			{
@@ -388,6 +404,8 @@ namespace UnityEngine.StandIn
 			copy.tag = _source.tag;
 			copy.layer = _source.layer;
 			copy.isPlaceholder = _source.isPlaceholder;
+			copy.blankOwner = _source.blankOwner;
+			copy.blankField = _source.blankField;
 			copy.prefabData = _source.prefabData;
 			_map[_source] = copy;
 			_map[_source.transform] = copy.transform;
