@@ -111,17 +111,6 @@ namespace Tests
 			_game.Player.Call("ChatWindow.OnOpenButton");
 			// The channel button (its label shows the channel).
 			Wiring.Field<Button>(Wiring.Field<ChatChannelSelector>(Window(), "channelSelector"), "channelSelector").onClick.Invoke();
-			Assert.True(_game.Player.RunUntil(() => _game.Player.Find<ChatWorldChannels>() != null));
-			Wiring.GiveRows<ChatChannelRow>(Wiring.Field<InfiniteScroll>(_game.Player.Find<ChatWorldChannels>(), "infScroll"), _row => {
-				for (int i = 0; i < 2; i++) {
-					UnityEngine.GameObject slot = new UnityEngine.GameObject("Channel" + i);
-					slot.transform.SetParent(_row.transform, false);
-					slot.AddComponent<Button>();
-					slot.AddComponent<UnityEngine.Animator>();
-					new UnityEngine.GameObject("Label").AddComponent<Text>().transform.SetParent(slot.transform, false);
-					new UnityEngine.GameObject("SelectedFrame").AddComponent<Image>().transform.SetParent(slot.transform, false);
-				}
-			});
 			Assert.True(_game.Player.RunUntil(() => _game.ScreenShows("CH2")));
 		}
 
@@ -163,11 +152,8 @@ namespace Tests
 				game.Player.Call("ChatWindow.OnOpenButton");
 				Wiring.Field<Toggle>(Window(), "privateTab").isOn = true;
 				game.Player.Call("ChatWindow.OnDirectMessageButton");
-				Assert.True(game.Player.RunUntil(() => game.Player.Find<ChatSelectToDirectMessage>() != null));
-				ChatSelectToDirectMessage entry = game.Player.Find<ChatSelectToDirectMessage>();
-				Assert.True(game.Player.RunUntil(() => entry.contents.GetComponentsInChildren<Button>().Length > 0));
-				entry.GetComponentInChildren<InputField>().text = second.PlayerId.ToString();
-				entry.contents.GetComponentsInChildren<Button>()[0].onClick.Invoke();
+				Assert.True(game.Player.RunUntil(() => game.Player.Type("PlayerId", second.PlayerId.ToString())));
+				game.Tap("OK");
 
 				Say(game, "Hello Second");
 				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.type == "chat" && m.body == "Hello Second" && m.sender == GameManager.GetPlayer().playerId.ToString())));

@@ -82,8 +82,8 @@ namespace Tests
 				game.Player.Call("HomeMain.PressStashButton");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 5")));
 
-				long gems = game.ServerPlayer().Presents.First(p => p.Content.Type == 2).Id;
-				game.Player.Call("HomeMain.ReceiveStash " + gems);
+				// The gem present's row, by its caption.
+				game.Tap("Gems x 100");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 4")));
 				Assert.True(game.ScreenShows("x 100"));
 				Assert.Equal(150, GameManager.GetPlayer().gem);

@@ -206,7 +206,8 @@ namespace UnityEngine.StandIn
 
 		/// <summary>
 		/// Sets the component's fields that the prefab's data file names (for an array or list of
-		/// engine objects, its length; for a part, "frame" when the part sits in a frame of its own).
+		/// engine objects, its length; for a part, "frame" when the part sits in a frame of its own,
+		/// or the part's own data).
 		/// </summary>
 		internal static void ApplyPrefabData(Component _component, Dictionary<string, object> _data)
 		{
@@ -234,11 +235,7 @@ namespace UnityEngine.StandIn
 						GameObject elementObject = element is Component ? ((Component)element).gameObject : element as GameObject;
 						if (elements != null && elementObject != null)
 						{
-							elementObject.prefabData = (Dictionary<string, object>)elements[i];
-							foreach (Component c in elementObject.ComponentList.ToArray())
-							{
-								ApplyPrefabData(c, elementObject.prefabData);
-							}
+							ApplyObjectData(elementObject, (Dictionary<string, object>)elements[i]);
 						}
 						array.SetValue(element, i);
 					}
@@ -252,6 +249,15 @@ namespace UnityEngine.StandIn
 						list.Add(Blank(type.GetGenericArguments()[0], field.Name + i, _component.gameObject, 1));
 					}
 					field.SetValue(_component, list);
+				}
+				else if ((typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) && pair.Value is Dictionary<string, object>)
+				{
+					object part = field.GetValue(_component);
+					GameObject partObject = part is Component ? ((Component)part).gameObject : part as GameObject;
+					if (partObject != null)
+					{
+						ApplyObjectData(partObject, (Dictionary<string, object>)pair.Value);
+					}
 				}
 				else if (typeof(Component).IsAssignableFrom(type) && FRAME.Equals(pair.Value))
 				{
@@ -275,6 +281,62 @@ namespace UnityEngine.StandIn
 
 		/// <summary>The prefab data value that puts a part field's blank in a frame of its own.</summary>
 		private const string FRAME = "frame";
+
+		/// <summary>The prefab data key of an object's children: { "child name": the child's own data }.</summary>
+		private const string CHILDREN = "children";
+
+		private static readonly Dictionary<string, Type> componentTypes = new Dictionary<string, Type>();
+
+		/// <summary>
+		/// Gives an object inside a prefab (a part, an element, a child) its own data: its components
+		/// take their values, it carries the components its data names, and its children are made.
+		/// </summary>
+		private static void ApplyObjectData(GameObject _object, Dictionary<string, object> _data)
+		{
+			Component[] existing = _object.ComponentList.ToArray();
+			_object.prefabData = _data;
+			foreach (Component c in existing)
+			{
+				ApplyPrefabData(c, _data);
+			}
+			foreach (string name in _data.Keys)
+			{
+				Type type = ComponentType(name);
+				if (type != null && !_object.ComponentList.Any(c => !Object.IsNull(c) && c.GetType() == type))
+				{
+					_object.AddComponent(type);
+				}
+			}
+			MakeChildren(_object, _data);
+		}
+
+		/// <summary>Makes the children the prefab data names under an object, each from its own data.</summary>
+		internal static void MakeChildren(GameObject _object, Dictionary<string, object> _data)
+		{
+			object children;
+			if (_data != null && _data.TryGetValue(CHILDREN, out children) && children is List<object>)
+			{
+				foreach (Dictionary<string, object> child in (List<object>)children)
+				{
+					ApplyObjectData(BlankChild(_object, (string)child["name"]).gameObject, child);
+				}
+			}
+		}
+
+		/// <summary>The component class a prefab data key names (an engine or project class, by its short name).</summary>
+		private static Type ComponentType(string _name)
+		{
+			Type type;
+			if (!componentTypes.TryGetValue(_name, out type))
+			{
+				type = AppDomain.CurrentDomain.GetAssemblies()
+					.Where(a => a == typeof(Object).Assembly || a.GetReferencedAssemblies().Any(r => r.Name == typeof(Object).Assembly.GetName().Name))
+					.SelectMany(a => a.GetTypes())
+					.FirstOrDefault(t => t.Name == _name && CanAdd(t));
+				componentTypes[_name] = type;
+			}
+			return type;
+		}
 
 		/// <summary>A blank engine asset (a sprite, material, clip, ...) of the asked type.</summary>
 		internal static Object BlankAsset(Type _type, string _name)

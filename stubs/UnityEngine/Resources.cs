@@ -65,7 +65,11 @@ namespace UnityEngine
 		/// Text assets and art files (an empty file whose extension gives the engine type) are read
 		/// from the Resources folder. A prefab's data file: JSON { "ComponentClass": { "field": value } } giving the values a
 		/// prefab would hold where a blank is not enough (for a field that is an array of engine
-		/// objects, the value is its length, or a list of each element's own data of the same form).
+		/// objects, the value is its length, or a list of each element's own data of the same form;
+		/// for a part, its object's own data). "children": [ { "name": "Label", ... } ] lists the
+		/// children an object holds, each with its own data; an object inside the prefab (a part,
+		/// an element, a child) carries the components its data names, the prefab's root those the
+		/// code adds or asks for.
 		/// A ".prefab" entry of an asset bundle is read the same way.
 		/// </summary>
 		private const string PREFAB_EXTENSION = ".prefab";
@@ -88,18 +92,30 @@ namespace UnityEngine
 			Dictionary<string, object> data = new Dictionary<string, object>();
 			foreach (System.Text.Json.JsonProperty component in _element.EnumerateObject())
 			{
+				if (component.Value.ValueKind != System.Text.Json.JsonValueKind.Object)
+				{
+					// A child's "name", an object's "children" (each child's own data).
+					data[component.Name] = PrefabValue(component.Value);
+					continue;
+				}
 				Dictionary<string, object> fields = new Dictionary<string, object>();
 				foreach (System.Text.Json.JsonProperty field in component.Value.EnumerateObject())
 				{
-					System.Text.Json.JsonElement v = field.Value;
-					fields[field.Name] = v.ValueKind == System.Text.Json.JsonValueKind.Number ? (object)v.GetDouble()
-						: v.ValueKind == System.Text.Json.JsonValueKind.String ? (object)v.GetString()
-						: v.ValueKind == System.Text.Json.JsonValueKind.Array ? (object)v.EnumerateArray().Select(e => (object)PrefabData(e)).ToList()
-						: (object)(v.ValueKind == System.Text.Json.JsonValueKind.True);
+					fields[field.Name] = PrefabValue(field.Value);
 				}
 				data[component.Name] = fields;
 			}
 			return data;
+		}
+
+		/// <summary>A value of prefab data: a number, text, truth value, or (in a list or alone) an object's own data.</summary>
+		private static object PrefabValue(System.Text.Json.JsonElement _value)
+		{
+			return _value.ValueKind == System.Text.Json.JsonValueKind.Number ? (object)_value.GetDouble()
+				: _value.ValueKind == System.Text.Json.JsonValueKind.String ? (object)_value.GetString()
+				: _value.ValueKind == System.Text.Json.JsonValueKind.Array ? (object)_value.EnumerateArray().Select(e => (object)PrefabData(e)).ToList()
+				: _value.ValueKind == System.Text.Json.JsonValueKind.Object ? (object)PrefabData(_value)
+				: (object)(_value.ValueKind == System.Text.Json.JsonValueKind.True);
 		}
 
 		/// <summary>A blank asset of the asked type: a prefab for GameObjects and components (untyped loads are prefabs).</summary>
@@ -119,6 +135,7 @@ namespace UnityEngine
 				GameObject prefab = new GameObject(_name, true);
 				prefab.isPlaceholder = true;
 				prefab.prefabData = _prefabData;
+				Placeholders.MakeChildren(prefab, _prefabData);
 				if (_type == typeof(Object) || _type == typeof(GameObject))
 				{
 					return prefab;

@@ -217,23 +217,6 @@ namespace Tests
 	/// <summary>Scene wiring that the tests give the stand-in engine where a scene file would hold it.</summary>
 	public static class Wiring
 	{
-		/// <summary>
-		/// Gives a list the row prototype its scene holds: a hidden row under the list carrying
-		/// TRow, whose links to the views above it the engine makes; _build adds the row's own
-		/// parts first (its slots, say). The list then makes its rows from it.
-		/// </summary>
-		public static void GiveRows<TRow>(InfiniteScroll _scroll, Action<GameObject> _build = null) where TRow : Component
-		{
-			GameObject row = new GameObject(typeof(TRow).Name);
-			row.SetActive(false);
-			row.transform.SetParent(_scroll.transform, false);
-			if (_build != null) {
-				_build(row);
-			}
-			row.AddComponent<TRow>();
-			typeof(InfiniteScroll).GetField("itemPrototype", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_scroll, row.transform);
-		}
-
 		/// <summary>A private field of a component, as a scene's inspector shows it.</summary>
 		public static T Field<T>(object _owner, string _name)
 		{
