@@ -173,6 +173,7 @@ namespace Tests
 				MakeGuild(game, second.Player, "Knights");
 				EnterGuild(game);
 				game.Player.Call("GuildMain.ShowSearch");
+				game.Player.RunFor(0.5f);
 				GuildSearchUIView search = View<GuildSearchUIView>(game, "search");
 				search.OnCheckGuildName();
 				Wiring.Field<InputField>(search, "inputField").text = "knig";

@@ -73,22 +73,18 @@ namespace Tests
 			{
 				game.LogInToHome();
 				game.OpenScene("SuperUser");
-				UnityEngine.GameObject root = new UnityEngine.GameObject("AddCharacter");
-				new UnityEngine.GameObject("Button").AddComponent<UnityEngine.UI.Button>().transform.SetParent(root.transform, false);
-				AdminSocketButton button = root.AddComponent<AdminSocketButton>();
-				UnityEngine.UI.InputField id = new UnityEngine.GameObject("id").AddComponent<UnityEngine.UI.InputField>();
-				button.param.Add(id);
-				button.packet = 100011;
 
-				button.onClick();
+				game.Tap("PK_DEBUG_PLAYER_MODIFY_ICON_FRAME");
 				Assert.True(game.ScreenShows("数字を入力してください"));
-				id.text = "0";
-				button.onClick();
+				game.Tap("OK");
+				game.Player.Call("type id 0");
+				game.Tap("PK_DEBUG_PLAYER_MODIFY_ICON_FRAME");
 				Assert.True(game.ScreenShows("IDを入力してください"));
-				id.text = "105";
-				button.onClick();
-				Assert.True(game.Player.RunUntil(() => game.ScreenShows("PacketType:PK_DEBUG_CHARACTER_ADD_CHARACTER")));
-				Assert.True(game.Servers.World.Accounts.Single().Player.Characters.ContainsKey(105));
+				game.Tap("OK");
+				game.Player.Call("type id 2");
+				game.Tap("PK_DEBUG_PLAYER_MODIFY_ICON_FRAME");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("PacketType:PK_DEBUG_PLAYER_MODIFY_ICON_FRAME")));
+				Assert.Equal(2, game.Servers.World.Accounts.Single().Player.IconFrameId);
 			}
 		}
 	
@@ -126,14 +122,14 @@ namespace Tests
 
 				game.Player.Call("SuperUser.OnMaxMana");
 				game.Player.Call("SuperUser.OnMaxGem");
-				string mana = UnityEngine.GameObject.Find("SuperUserMain/maxManaButtonRow/num").GetComponent<UnityEngine.UI.InputField>().text;
-				string gems = UnityEngine.GameObject.Find("SuperUserMain/maxGemButtonRow/num").GetComponent<UnityEngine.UI.InputField>().text;
+				string mana = UnityEngine.GameObject.Find("SuperUserMain/Page0/PK_DEBUG_PLAYER_MODIFY_MANA/num").GetComponent<UnityEngine.UI.InputField>().text;
+				string gems = UnityEngine.GameObject.Find("SuperUserMain/Page0/PK_DEBUG_PLAYER_MODIFY_GEM_FREE/num").GetComponent<UnityEngine.UI.InputField>().text;
 				Assert.Equal(limits.MANA_LIMIT.ToString(), mana);
 				Assert.Equal((limits.GEM_LIMIT - GameManager.GetPlayer().gemFree).ToString(), gems);
 
-				game.Player.Call("SuperUser.OnSendPacket 100007 num=" + mana);
+				game.Tap("PK_DEBUG_PLAYER_MODIFY_MANA");
 				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().mana == limits.MANA_LIMIT));
-				game.Player.Call("SuperUser.OnSendPacket 100008 num=" + gems);
+				game.Tap("PK_DEBUG_PLAYER_MODIFY_GEM_FREE");
 				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().gemFree + GameManager.GetPlayer().gemPaid == limits.GEM_LIMIT));
 			}
 		}
