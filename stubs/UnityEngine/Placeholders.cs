@@ -207,7 +207,7 @@ namespace UnityEngine.StandIn
 		/// <summary>
 		/// Sets the component's fields that the prefab's data file names (for an array or list of
 		/// engine objects, its length; for a part, "frame" when the part sits in a frame of its own,
-		/// or the part's own data).
+		/// the field name of the part it sits in, or the part's own data).
 		/// </summary>
 		internal static void ApplyPrefabData(Component _component, Dictionary<string, object> _data)
 		{
@@ -259,17 +259,28 @@ namespace UnityEngine.StandIn
 						ApplyObjectData(partObject, (Dictionary<string, object>)pair.Value);
 					}
 				}
-				else if (typeof(Component).IsAssignableFrom(type) && FRAME.Equals(pair.Value))
+				else if (typeof(Component).IsAssignableFrom(type) && pair.Value is string)
 				{
-					// The prefab holds this part inside a frame of its own (the code shows and hides
-					// the part's parent): its blank moves into a frame object under the component.
+					// The prefab holds this part inside a frame of its own ("frame": the code shows and
+					// hides the part's parent), or inside another part (that part's field name): its
+					// blank moves into that frame or part.
 					Component part = field.GetValue(_component) as Component;
 					if (part != null && part.transform.parent == _component.transform)
 					{
-						GameObject frame = new GameObject(field.Name + "Frame", _component.gameObject.isAsset);
-						frame.isPlaceholder = true;
-						frame.transform.SetParent(_component.transform, false);
-						part.transform.SetParent(frame.transform, false);
+						Transform holder;
+						if (FRAME.Equals(pair.Value))
+						{
+							GameObject frame = new GameObject(field.Name + "Frame", _component.gameObject.isAsset);
+							frame.isPlaceholder = true;
+							frame.transform.SetParent(_component.transform, false);
+							holder = frame.transform;
+						}
+						else
+						{
+							object other = SerializedFields(_component.GetType()).First(f => f.Name == (string)pair.Value).GetValue(_component);
+							holder = other is Component ? ((Component)other).transform : ((GameObject)other).transform;
+						}
+						part.transform.SetParent(holder, false);
 					}
 				}
 				else
