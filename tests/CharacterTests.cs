@@ -50,7 +50,7 @@ namespace Tests
 				game.Player.RunFor(0.5f);
 				game.Player.Call("EnhanceUIView.OnPointerUp");
 				// Which message depends on whether the player can still level up (the player master).
-				game.Expect(() => game.ScreenShows("This character is at the level limit.") || game.ScreenShows("Level the character up first."), "the level limit message");
+				game.Expect(() => game.ScreenShows("This character is at the level limit.") || game.ScreenShows("A character cannot pass your player level. Raise your level first."), "the level limit message");
 				Assert.Equal(1, game.ServerPlayer().Characters[101].Level);
 				Assert.Equal(3000, game.ServerPlayer().Mana);
 			}
