@@ -154,7 +154,7 @@ namespace Tests
 				game.EnterCoopRoom(101);
 
 				game.Player.Call("ConnectBattleUIView.OnRetireButton");
-				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Leave this co-op battle")));
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Leave the co-op battle you joined?")));
 				game.TapPopupButton("retirePopup", "OkButton");
 				game.WaitFor(SceneManager.SceneId.HOME);
 
