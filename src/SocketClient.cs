@@ -64,9 +64,6 @@ namespace Saga
 		{
 			this.socket = new WebSocket(_url);
 			this.socket.Log.Output = (data, file) => { };
-			// Opened runs after the socket has finished opening: a reply that arrives while it
-			// opens would otherwise be queued to a path that .NET does not support.
-			this.socket.OnOpen += (sender, e) => ThreadPool.QueueUserWorkItem(_ => this.Raise(this.Opened));
 			this.socket.OnMessage += this.OnSocketMessage;
 			this.socket.OnClose += (sender, e) => {
 				if (!this.closing && !this.IsBackgroundPaused)
@@ -93,7 +90,16 @@ namespace Saga
 		public void Connect()
 		{
 			this.closing = false;
-			System.Threading.Tasks.Task.Run(() => this.socket.Connect());
+			// Opened is raised once Connect has returned, when the socket has finished opening: a
+			// reply that arrived while it opened would be handed to a path that .NET does not
+			// support (a delegate's BeginInvoke), and the socket would deliver no message after it.
+			System.Threading.Tasks.Task.Run(() => {
+				this.socket.Connect();
+				if (this.socket.ReadyState == WebSocketState.Open)
+				{
+					this.Raise(this.Opened);
+				}
+			});
 		}
 
 		public void Close()
