@@ -293,7 +293,7 @@ namespace UnityEngine.StandIn
 		/// <summary>The prefab data value that puts a part field's blank in a frame of its own.</summary>
 		private const string FRAME = "frame";
 
-		/// <summary>The prefab data key of an object's children: { "child name": the child's own data }.</summary>
+		/// <summary>The prefab data key of the children an object holds: a list of each child's own data, with its "name".</summary>
 		private const string CHILDREN = "children";
 
 		private static readonly Dictionary<string, Type> componentTypes = new Dictionary<string, Type>();
