@@ -41,6 +41,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheEquipmentPanelRightAfterLogInNamesThePiecesSkills()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(101);
+				game.Player.Call("CharactersViewState.OnPressEquip true");
+				game.Expect(() => game.ScreenShows("Iron sword"), "the equipment panel");
+				Assert.True(game.ScreenShows("Counter"));
+				Assert.False(game.ScreenShows("skill_name_"));
+			}
+		}
+
+		[Fact]
 		public void EnhanceAtThePlayersLevelShowsTheLimitAndSendsNothing()
 		{
 			using (Game game = new Game())
@@ -50,7 +63,7 @@ namespace Tests
 				game.Player.RunFor(0.5f);
 				game.Player.Call("EnhanceUIView.OnPointerUp");
 				// Which message depends on whether the player can still level up (the player master).
-				game.Expect(() => game.ScreenShows("This character is at the level limit.") || game.ScreenShows("Level the character up first."), "the level limit message");
+				game.Expect(() => game.ScreenShows("This character is at the level limit.") || game.ScreenShows("A character cannot pass your player level. Raise your level first."), "the level limit message");
 				Assert.Equal(1, game.ServerPlayer().Characters[101].Level);
 				Assert.Equal(3000, game.ServerPlayer().Mana);
 			}
@@ -304,6 +317,27 @@ namespace Tests
 				Assert.Equal(3, game.ServerPlayer().Characters[102].Star);
 				Assert.Equal(3000, game.ServerPlayer().Mana);
 				Assert.Equal(3, GameManager.Instance.charactersHolder.Get(102).star);
+
+				// The back key leaves the screen again once the refusal is closed.
+				game.Player.Tap("OK");
+				game.Player.Call("key escape");
+				game.WaitFor(SceneManager.SceneId.HOME);
+			}
+		}
+
+		[Fact]
+		public void ReleasingWithoutTheSoulStonesIsRefusedAndTheBackKeyStillLeaves()
+		{
+			using (Game game = new Game())
+			{
+				// Nobody holds the soul stones of 105.
+				game.OpenCharacter(101);
+				game.Player.Call("EvolutionUIView.Release 105");
+				game.Expect(() => game.ScreenShows("A network error occurred. 311-2"), "the refusal");
+				game.Player.Tap("OK");
+				game.Player.Call("key escape");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				Assert.False(game.ServerPlayer().Characters.ContainsKey(105));
 			}
 		}
 
@@ -314,6 +348,9 @@ namespace Tests
 			{
 				game.OpenCharacter(101);
 				Assert.Null(GameManager.Instance.charactersHolder.Get(104));
+				// Dara (104) is in the roster, greyed out, and can be picked.
+				game.Tap("icon_character_104_1");
+				game.Expect(() => game.ScreenShows("Dara"), "Dara picked");
 				game.Player.Call("EvolutionUIView.Release 104");
 				game.Expect(() => game.ScreenShows("The character was released."), "the release message");
 				Assert.True(game.ServerPlayer().Characters.ContainsKey(104));

@@ -111,17 +111,6 @@ namespace Tests
 			_game.Tap("openButton");
 			// The channel button (its label shows the channel).
 			_game.Tap("channelSelector");
-			Assert.True(_game.Player.RunUntil(() => _game.Player.Find<ChatWorldChannels>() != null));
-			Wiring.GiveRows<ChatChannelRow>(Wiring.Field<InfiniteScroll>(_game.Player.Find<ChatWorldChannels>(), "infScroll"), _row => {
-				for (int i = 0; i < 2; i++) {
-					UnityEngine.GameObject slot = new UnityEngine.GameObject("Channel" + i);
-					slot.transform.SetParent(_row.transform, false);
-					slot.AddComponent<Button>();
-					slot.AddComponent<UnityEngine.Animator>();
-					new UnityEngine.GameObject("Label").AddComponent<Text>().transform.SetParent(slot.transform, false);
-					new UnityEngine.GameObject("SelectedFrame").AddComponent<Image>().transform.SetParent(slot.transform, false);
-				}
-			});
 			Assert.True(_game.Player.RunUntil(() => _game.ScreenShows("CH2")));
 		}
 
@@ -162,12 +151,9 @@ namespace Tests
 				second.ChatSignIn();
 				game.Tap("openButton");
 				game.Tap("privateTab");
-				game.Player.Call("ChatWindow.OnDirectMessageButton");
-				Assert.True(game.Player.RunUntil(() => game.Player.Find<ChatSelectToDirectMessage>() != null));
-				ChatSelectToDirectMessage entry = game.Player.Find<ChatSelectToDirectMessage>();
-				Assert.True(game.Player.RunUntil(() => entry.contents.GetComponentsInChildren<Button>().Length > 0));
-				entry.GetComponentInChildren<InputField>().text = second.PlayerId.ToString();
-				entry.contents.GetComponentsInChildren<Button>()[0].onClick.Invoke();
+				game.Tap("directMessageButton");
+				Assert.True(game.Player.RunUntil(() => game.Player.Call("type PlayerId " + second.PlayerId).Length == 0));
+				game.Tap("OK");
 
 				Say(game, "Hello Second");
 				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.type == "chat" && m.body == "Hello Second" && m.sender == GameManager.GetPlayer().playerId.ToString())));
@@ -204,9 +190,11 @@ namespace Tests
 				game.See("You joined Knights.");
 				Assert.Equal(guild.Id, game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId).GuildId);
 
-				// The chat's guild button goes to the own guild.
+				// The chat's guild tab has a button that goes to the own guild.
 				Assert.True(game.Player.RunUntil(() => game.Servers.Chat.Occupants("guild_" + guild.Id).Contains(GameManager.GetPlayer().playerId.ToString())));
-				game.Player.Call("ChatWindow.OnGuildButton");
+				game.Tap("openButton");
+				game.Tap("guildTab");
+				game.Tap("guildButton");
 				game.WaitFor(SceneManager.SceneId.GUILD);
 				game.See("Player joined Knights.");
 			}
@@ -325,7 +313,7 @@ namespace Tests
 				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.type == "chat" && m.body == "See you at the raid")));
 
 				// The history tab lists the partners chatted with.
-				game.Player.Call("ChatWindow.OnBackButton");
+				game.Tap("backButton");
 				partners = OpenPartnerList(game);
 				partners.OnHistoryTab(true);
 				Assert.True(game.Player.RunUntil(() => partners.GetFriend(0) != null));
@@ -339,7 +327,7 @@ namespace Tests
 		/// </summary>
 		private static ChatPartnerListUIView OpenPartnerList(Game _game)
 		{
-			_game.Player.Call("ChatWindow.OnPartnerListButton");
+			_game.Tap("partnerListButton");
 			ChatOpenPopup popup = Wiring.Rows<ChatOpenPopup>().Last();
 			ChatPartnerListUIView list = popup.contents.transform.GetChild(0).gameObject.AddComponent<ChatPartnerListUIView>();
 			// The friend tab opens first.

@@ -167,6 +167,7 @@ namespace Tests
 				MakeGuild(game, second.Player, "Knights");
 				EnterGuild(game);
 				game.Player.Call("GuildMain.ShowSearch");
+				game.Player.RunFor(0.5f);
 				GuildSearchUIView search = View<GuildSearchUIView>(game, "search");
 				game.Typed("GuildSearchUIView.OnCheckGuildName");
 				game.Typed("type search/inputField knig");

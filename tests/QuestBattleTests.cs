@@ -98,8 +98,7 @@ namespace Tests
 				BattleModel model = StartFirstQuest(game);
 				game.TurnOnAuto();
 				TresureChildView chest = null;
-				game.Await(() => (chest = model.partyManager.tresureBoxs.Select(b => ((TresureView)b.view).childView)
-					.FirstOrDefault(c => c.gameObject.activeInHierarchy && c.animator.GetCurrentAnimatorStateInfo(0).fullPathHash == TresureChildView.WAIT_STATE)) != null, "a chest on the field");
+				game.Await(() => (chest = game.Player.Find<TresureChildView>()) != null && chest.animator.GetCurrentAnimatorStateInfo(0).fullPathHash == TresureChildView.WAIT_STATE, "a chest on the field");
 				int onField = model.UseTresureCount();
 				game.Tap("holybox");
 				game.Await(() => !chest.gameObject.activeInHierarchy, "the opened chest to leave the field");
@@ -212,6 +211,22 @@ namespace Tests
 				game.Typed("BattleUIView.OnAllDefeat");
 				game.WaitForResult();
 				Assert.InRange(game.ServerPlayer().QuestStar(1001001), 1, 3);
+			}
+		}
+	
+		[Fact]
+		public void TheDebugDefeatAllButtonDefeatsTheDragonAtOnce()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap(p => p.Clear(1001001, 1001002, 1001003));
+				UnityEngine.StandIn.Engine.DebugBuild = true;
+				game.StartQuestBattle(1001004);
+				BattleModel model = BattleController.Instance.model;
+				game.Await(() => model.currentWavePhase == BattleConst.QuestBattleWavePhase.BATTLE_WAVE_MAIN, "the fight");
+				game.Typed("BattleUIView.OnAllDefeat");
+				game.Await(() => model.currentPhase == BattleConst.QuestBattlePhase.BATTLE_WIN || model.currentPhase == BattleConst.QuestBattlePhase.BATTLE_LOSE, "the battle's end");
+				Assert.Equal(BattleConst.QuestBattlePhase.BATTLE_WIN, model.currentPhase);
 			}
 		}
 	

@@ -100,10 +100,18 @@ namespace UnityEngine.StandIn
 					}
 					continue;
 				}
-				object value = LinkedAncestor(field.FieldType, _target, _owner) ?? Blank(field.FieldType, field.Name, _owner, _depth);
+				Component linked = LinkedAncestor(field.FieldType, _target, _owner);
+				object value = linked ?? Blank(field.FieldType, field.Name, _owner, _depth);
 				if (value != null)
 				{
 					field.SetValue(_target, value);
+					GameObject blank = value is Component ? ((Component)value).gameObject : value as GameObject;
+					if (linked == null && blank != null && _target is Component)
+					{
+						blank.blankOwner = (Component)_target;
+						blank.blankField = field;
+						Engine.TrackBlank(blank);
+					}
 				}
 			}
 		}
@@ -198,7 +206,8 @@ namespace UnityEngine.StandIn
 
 		/// <summary>
 		/// Sets the component's fields that the prefab's data file names (for an array or list of
-		/// engine objects, its length; for a part, "frame" when the part sits in a frame of its own).
+		/// engine objects, its length; for a part, "frame" when the part sits in a frame of its own,
+		/// the field name of the part it sits in, or the part's own data).
 		/// </summary>
 		internal static void ApplyPrefabData(Component _component, Dictionary<string, object> _data)
 		{
@@ -226,11 +235,7 @@ namespace UnityEngine.StandIn
 						GameObject elementObject = element is Component ? ((Component)element).gameObject : element as GameObject;
 						if (elements != null && elementObject != null)
 						{
-							elementObject.prefabData = (Dictionary<string, object>)elements[i];
-							foreach (Component c in elementObject.ComponentList.ToArray())
-							{
-								ApplyPrefabData(c, elementObject.prefabData);
-							}
+							ApplyObjectData(elementObject, (Dictionary<string, object>)elements[i]);
 						}
 						array.SetValue(element, i);
 					}
@@ -245,17 +250,37 @@ namespace UnityEngine.StandIn
 					}
 					field.SetValue(_component, list);
 				}
-				else if (typeof(Component).IsAssignableFrom(type) && FRAME.Equals(pair.Value))
+				else if ((typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) && pair.Value is Dictionary<string, object>)
 				{
-					// The prefab holds this part inside a frame of its own (the code shows and hides
-					// the part's parent): its blank moves into a frame object under the component.
+					object part = field.GetValue(_component);
+					GameObject partObject = part is Component ? ((Component)part).gameObject : part as GameObject;
+					if (partObject != null)
+					{
+						ApplyObjectData(partObject, (Dictionary<string, object>)pair.Value);
+					}
+				}
+				else if (typeof(Component).IsAssignableFrom(type) && pair.Value is string)
+				{
+					// The prefab holds this part inside a frame of its own ("frame": the code shows and
+					// hides the part's parent), or inside another part (that part's field name): its
+					// blank moves into that frame or part.
 					Component part = field.GetValue(_component) as Component;
 					if (part != null && part.transform.parent == _component.transform)
 					{
-						GameObject frame = new GameObject(field.Name + "Frame", _component.gameObject.isAsset);
-						frame.isPlaceholder = true;
-						frame.transform.SetParent(_component.transform, false);
-						part.transform.SetParent(frame.transform, false);
+						Transform holder;
+						if (FRAME.Equals(pair.Value))
+						{
+							GameObject frame = new GameObject(field.Name + "Frame", _component.gameObject.isAsset);
+							frame.isPlaceholder = true;
+							frame.transform.SetParent(_component.transform, false);
+							holder = frame.transform;
+						}
+						else
+						{
+							object other = SerializedFields(_component.GetType()).First(f => f.Name == (string)pair.Value).GetValue(_component);
+							holder = other is Component ? ((Component)other).transform : ((GameObject)other).transform;
+						}
+						part.transform.SetParent(holder, false);
 					}
 				}
 				else
@@ -267,6 +292,62 @@ namespace UnityEngine.StandIn
 
 		/// <summary>The prefab data value that puts a part field's blank in a frame of its own.</summary>
 		private const string FRAME = "frame";
+
+		/// <summary>The prefab data key of the children an object holds: a list of each child's own data, with its "name".</summary>
+		private const string CHILDREN = "children";
+
+		private static readonly Dictionary<string, Type> componentTypes = new Dictionary<string, Type>();
+
+		/// <summary>
+		/// Gives an object inside a prefab (a part, an element, a child) its own data: its components
+		/// take their values, it carries the components its data names, and its children are made.
+		/// </summary>
+		private static void ApplyObjectData(GameObject _object, Dictionary<string, object> _data)
+		{
+			Component[] existing = _object.ComponentList.ToArray();
+			_object.prefabData = _data;
+			foreach (Component c in existing)
+			{
+				ApplyPrefabData(c, _data);
+			}
+			foreach (string name in _data.Keys)
+			{
+				Type type = ComponentType(name);
+				if (type != null && !_object.ComponentList.Any(c => !Object.IsNull(c) && c.GetType() == type))
+				{
+					_object.AddComponent(type);
+				}
+			}
+			MakeChildren(_object, _data);
+		}
+
+		/// <summary>Makes the children the prefab data names under an object, each from its own data.</summary>
+		internal static void MakeChildren(GameObject _object, Dictionary<string, object> _data)
+		{
+			object children;
+			if (_data != null && _data.TryGetValue(CHILDREN, out children) && children is List<object>)
+			{
+				foreach (Dictionary<string, object> child in (List<object>)children)
+				{
+					ApplyObjectData(BlankChild(_object, (string)child["name"]).gameObject, child);
+				}
+			}
+		}
+
+		/// <summary>The component class a prefab data key names (an engine or project class, by its short name).</summary>
+		private static Type ComponentType(string _name)
+		{
+			Type type;
+			if (!componentTypes.TryGetValue(_name, out type))
+			{
+				type = AppDomain.CurrentDomain.GetAssemblies()
+					.Where(a => a == typeof(Object).Assembly || a.GetReferencedAssemblies().Any(r => r.Name == typeof(Object).Assembly.GetName().Name))
+					.SelectMany(a => a.GetTypes())
+					.FirstOrDefault(t => t.Name == _name && CanAdd(t));
+				componentTypes[_name] = type;
+			}
+			return type;
+		}
 
 		/// <summary>A blank engine asset (a sprite, material, clip, ...) of the asked type.</summary>
 		internal static Object BlankAsset(Type _type, string _name)
@@ -359,6 +440,14 @@ namespace UnityEngine.StandIn
 				{
 					CopyFields(from, (Component)pair.Value, map);
 				}
+				// A copied blank stands for its field in the copied owner (one outside the copy links the original).
+				GameObject blank = pair.Value as GameObject;
+				if (blank != null && blank.blankOwner != null)
+				{
+					Object owner;
+					blank.blankOwner = map.TryGetValue(blank.blankOwner, out owner) ? (Component)owner : null;
+					Engine.TrackBlank(blank);
+				}
 			}
 			if (_parent != null)
 			{
@@ -388,6 +477,8 @@ namespace UnityEngine.StandIn
 			copy.tag = _source.tag;
 			copy.layer = _source.layer;
 			copy.isPlaceholder = _source.isPlaceholder;
+			copy.blankOwner = _source.blankOwner;
+			copy.blankField = _source.blankField;
 			copy.prefabData = _source.prefabData;
 			_map[_source] = copy;
 			_map[_source.transform] = copy.transform;
