@@ -202,7 +202,7 @@ namespace UnityEngine.StandIn
 			{
 				return;
 			}
-			foreach (MonoBehaviour mb in PointerTarget.GetComponents<MonoBehaviour>())
+			foreach (MonoBehaviour mb in PointerTarget.ComponentList.OfType<MonoBehaviour>().ToArray())
 			{
 				if (clickThisFrame == ClickPhase.Down)
 				{
