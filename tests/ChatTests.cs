@@ -15,9 +15,9 @@ namespace Tests
 	public class ChatTests
 	{
 		/// <summary>Logs in to HOME and waits until the chat window sits in its world channel's room.</summary>
-		private static Game LogIn()
+		private static Game LogIn(ServerSettings _settings = null)
 		{
-			Game game = new Game();
+			Game game = new Game(_settings);
 			game.LogInToHome();
 			Assert.True(game.Player.RunUntil(() => game.Servers.Chat.Occupants("world_1").Contains(GameManager.GetPlayer().playerId.ToString())));
 			return game;
@@ -117,7 +117,9 @@ namespace Tests
 		[Fact]
 		public void ChangingTheChannelMovesToItsRoom()
 		{
-			using (Game game = LogIn()) {
+			List<string> log = new List<string>();
+			using (Game game = LogIn(new ServerSettings { Log = _line => { lock (log) { log.Add(_line); } } })) {
+				// With the login bonus still up, its scene's event system is a second one: a tap is one tap all the same.
 				OpenChannels(game);
 				Assert.True(game.Player.Tap("CH2"));
 				string me = GameManager.GetPlayer().playerId.ToString();
@@ -125,6 +127,10 @@ namespace Tests
 				Assert.DoesNotContain(me, game.Servers.Chat.Occupants("world_1"));
 				Assert.Equal(2, game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId).WorldChannel);
 				game.See("You joined channel 2.");
+				lock (log)
+				{
+					Assert.Single(log, "[Game] <- 1602");
+				}
 			}
 		}
 
@@ -281,7 +287,7 @@ namespace Tests
 
 				// The sender's avatar opens the profile; its invite button, the invitation form.
 				game.Tap("Anyone recruiting?");
-				game.Tap("InviteButton");
+				game.Tap("Invite");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<InviteMessageUIView>() != null));
 				game.Typed("type inputMessage Join Knights!");
 				game.Typed("InviteMessageUIView.OnOK");

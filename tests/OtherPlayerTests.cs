@@ -17,7 +17,7 @@ namespace Tests
 				game.WaitForText("Looking for a guild.");
 				Assert.True(game.ScreenShows("Bram"));
 
-				game.Tap("PartyButton");
+				game.Tap("Party");
 				game.WaitForText("29900");
 				Assert.True(game.ScreenShows("Group 1"));
 				Assert.True(game.ScreenShows("2"));

@@ -172,21 +172,27 @@ namespace UnityEngine.EventSystems
 
 	public class EventSystem : UIBehaviour
 	{
-		private static EventSystem currentSystem;
+		/// <summary>The enabled event systems, in the order they were enabled.</summary>
+		private static readonly List<EventSystem> systems = new List<EventSystem>();
 		private GameObject selected;
 
+		/// <summary>The first enabled event system (one that has an input module first); a new one when there is none.</summary>
 		public static EventSystem current
 		{
 			get
 			{
-				if (currentSystem == null)
+				systems.RemoveAll(s => s == null);
+				if (systems.Count == 0)
 				{
-					GameObject go = new GameObject("EventSystem");
-					currentSystem = go.AddComponent<EventSystem>();
+					new GameObject("EventSystem").AddComponent<EventSystem>();
 				}
-				return currentSystem;
+				return systems.FirstOrDefault(s => s.GetComponents<BaseInputModule>().Length > 0) ?? systems[0];
 			}
-			set { currentSystem = value; }
+			set
+			{
+				systems.Remove(value);
+				systems.Insert(0, value);
+			}
 		}
 
 		public int pixelDragThreshold = 5;
@@ -208,10 +214,12 @@ namespace UnityEngine.EventSystems
 
 		protected override void OnEnable()
 		{
-			if (currentSystem == null)
-			{
-				currentSystem = this;
-			}
+			systems.Add(this);
+		}
+
+		protected override void OnDisable()
+		{
+			systems.Remove(this);
 		}
 
 		public void SetSelectedGameObject(GameObject _selected)
@@ -253,9 +261,13 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		/// <summary>Each frame the first active input module on this object processes the input.</summary>
+		/// <summary>Each frame the first active input module of the current event system processes the input (a second event system stays idle).</summary>
 		protected virtual void Update()
 		{
+			if (current != this)
+			{
+				return;
+			}
 			BaseInputModule module = this.GetComponents<BaseInputModule>().FirstOrDefault(m => m.ShouldActivateModule() && m.IsModuleSupported());
 			if (module != null)
 			{
