@@ -109,6 +109,7 @@ namespace UnityEngine.StandIn
 			queuedClicks.Add(ClickPhase.Down);
 		}
 
+		/// <summary>The left mouse button goes up on a coming frame (after what is queued before it).</summary>
 		public static void ReleaseMouse()
 		{
 			queuedClicks.Add(ClickPhase.Up);
