@@ -221,7 +221,8 @@ namespace Tests
 			{
 				OpenBlacksmith(game);
 				game.Player.Call("BlacksmithMain.PressShopButton");
-				game.Expect(() => game.Scene == SceneManager.SceneId.SHOP, "the shop scene");
+				game.WaitFor(SceneManager.SceneId.SHOP);
+				Assert.True(game.Player.RunUntil(() => game.ShopRows().Any() && game.ShopRows().All(r => r.Item.sellContentId == 5002)));
 				Assert.Equal((int)ShopMain.TAB.BLACK_SMITH, SceneManager.Instance.LoadSceneData(SceneManager.SceneId.SHOP));
 			}
 		}

@@ -506,7 +506,8 @@ namespace Tests
 			using (Game game = LogIn()) {
 				EnterGuild(game);
 				game.Player.Call("GuildMain.PressShopButton");
-				Assert.True(game.Player.RunUntil(() => game.Scene == SceneManager.SceneId.SHOP));
+				game.WaitFor(SceneManager.SceneId.SHOP);
+				Assert.True(game.Player.RunUntil(() => game.ShopRows().Any() && game.ShopRows().All(r => r.Item.sellContentId == 2)));
 				Assert.Equal(7, SceneManager.Instance.LoadSceneData(SceneManager.SceneId.SHOP));
 			}
 		}
