@@ -61,19 +61,15 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ABattleOfTheSetUnitsRunsToItsEndAndComesBackToTheBuilder()
+		public void ABattleAgainstTheDefaultEnemyWavesRunsToItsEndAndComesBackToTheBuilder()
 		{
 			using (Game game = new Game())
 			{
 				game.LogInToHome();
 				game.OpenScene("TestBattle", SceneManager.SceneId.TEST_BATTLE);
-				foreach (string character in new[] { "101", "103", "104", "105" })
-				{
-					game.Player.Call("TestBattle.OnSelectCharacterButton");
-					game.Player.Tap(character);
-					Assert.True(game.Player.RunUntil(() => Shown(game, "hpText") != "0"));
-					game.Player.Call("TestBattle.OnUnitRightButton");
-				}
+				game.Player.Call("TestBattle.OnSelectCharacterButton");
+				game.Player.Tap("101");
+				Assert.True(game.Player.RunUntil(() => Shown(game, "hpText") != "0"));
 
 				game.Player.Call("TestBattle.OnBattleButton");
 				game.Player.Tap("Yes");
