@@ -30,6 +30,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AProfileShowsThePlayersGuild()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				GameServer.Account other = game.Servers.World.CreateAccount(null, false);
+				GameServer.GuildWorld.Of(game.Servers.World).Create(other.Player, "Wayfarers").Level = 3;
+
+				PlayerInformation.Show(other.Player.PlayerId, PlayerInformation.InformationType.PLAYER, UIRoot());
+				game.WaitForText("Wayfarers");
+				Assert.True(game.ScreenShows("Guild Lv 3"));
+			}
+		}
+
+		[Fact]
 		public void AnUnknownPlayerOrArenaBattleShowsTheConnectionError()
 		{
 			using (Game game = new Game())

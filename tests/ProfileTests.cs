@@ -22,6 +22,7 @@ namespace Tests
 				OpenProfile(game);
 				Assert.True(game.ScreenShows(game.ServerPlayer().PlayerId.ToString()));
 				Assert.True(game.ScreenShows("100 EXP to next level"));
+				Assert.True(game.ScreenShows(GameServer.Social.TotalPower(game.ServerPlayer()).ToString()));
 			}
 		}
 

@@ -56,13 +56,18 @@ namespace GameServer
 		public const int COMMENT_INVALID_CHAR = 2034;
 
 		/// <summary>
-		/// 214 {} -> {player}: the profile. Its total power and arena records are kept by other
-		/// areas; while they are not, the keys are left out and the client shows "-".
+		/// 214 {} -> {player, total_power (as the power ranking computes it), arena_highest_ranking,
+		/// arena_win_count}: the profile (an arena record of 0 shows "-").
 		/// </summary>
 		[Packet(214)]
 		private static Dictionary<string, object> Profile(Session _session, Dictionary<string, object> _request)
 		{
-			return new Dictionary<string, object> { { "player", PlayerJson(_session.Player) } };
+			return new Dictionary<string, object> {
+				{ "player", PlayerJson(_session.Player) },
+				{ "total_power", Social.TotalPower(_session.Player) },
+				{ "arena_highest_ranking", _session.Player.ArenaBestRanking },
+				{ "arena_win_count", _session.Player.ArenaWinningCount },
+			};
 		}
 
 		/// <summary>

@@ -172,8 +172,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The other player's JSON object as seen by _viewer: profile, relation state and, when
-		/// _withParty, the arena party keyed by its party id.
+		/// The other player's JSON object as seen by _viewer: profile, guild, relation state and,
+		/// when _withParty, the arena party keyed by its party id.
 		/// </summary>
 		public static Dictionary<string, object> ToJson(World _world, OtherPlayerInfo _other, Player _viewer, bool _withParty)
 		{
@@ -200,6 +200,13 @@ namespace GameServer
 					{ "follower_count", followerCount },
 				} },
 			};
+			GuildRecord guild = GuildWorld.Of(_world).Find(_other.GuildId);
+			if (guild != null) {
+				json["guild_name"] = guild.Name;
+				json["guild_level"] = guild.Level;
+				json["guild_emblem_equipment_id"] = guild.EmblemEquipmentId;
+				json["guild_emblem_skill_id"] = guild.EmblemSkillId;
+			}
 			if (_withParty && _other.Arena != null) {
 				json["parties"] = new Dictionary<string, object> {
 					{ ARENA_PARTY_ID.ToString(), ArenaParty(_other) },
