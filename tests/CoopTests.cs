@@ -300,7 +300,8 @@ namespace Tests
 					game.Player.Call("ConnectBattleUIView.OnForceWinButton");
 					Assert.True(game.Player.RunUntil(() => game.Player.Find<ReceiveFirstTimeRewardPopup>() != null));
 					Assert.True(game.ScreenShows("Gems x5"));
-					Assert.Equal(gems + 5, server.GemFree);
+					Assert.Equal(gems, server.GemFree);
+					Assert.Contains(server.Presents, p => p.Content.Type == Content.GEM && p.Content.Amount == 5);
 				}
 			}
 		}

@@ -57,6 +57,33 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ALendingRewardAndTheArenaDailyRewardWaitInThePresentBoxWithTheirNotices()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHomeScreen();
+				Assert.False(GameManager.GetGameAnnounce().EnableOperationRentalReward);
+				game.ServerPlayer().ArenaRanking = 5;
+				using (SecondClient borrower = SecondClient.LogIn(game.Servers))
+				{
+					string rent = GameServer.Json.Serialize(new Dictionary<string, object> { { "lend_player_id", game.ServerPlayer().PlayerId }, { "character_id", 101 }, { "sort", 1 }, { "cleared_quest", 1 } });
+					borrower.Send(1305, new Dictionary<string, object> { { "enc", GameServer.Cipher.Rc4EncryptToBase64(borrower.Key, rent) } });
+				}
+
+				game.Player.Call("HomeMain.PressHomeButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				Assert.True(GameManager.GetGameAnnounce().EnableOperationRentalReward);
+				Assert.Contains(game.ServerPlayer().Presents, p => p.Content.Type == 5 && p.Content.Id == 4 && p.Content.Amount == 10);
+				Assert.Contains(game.ServerPlayer().Presents, p => p.Content.Type == 2 && p.Content.Amount == 200);
+
+				game.Player.Call("HomeMain.PressHomeButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				Assert.True(GameManager.GetGameAnnounce().EnableOperationArenaReward);
+				Assert.Single(game.ServerPlayer().Presents, p => p.Content.Type == 2 && p.Content.Amount == 200);
+			}
+		}
+
+		[Fact]
 		public void UnreadNewsOpensByItselfOnceAndIsMarkedRead()
 		{
 			using (Game game = new Game())

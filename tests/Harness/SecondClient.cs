@@ -33,6 +33,9 @@ namespace Tests
 
 		public string Hashcode { get; private set; }
 
+		/// <summary>The RC4 key of its log-in, which the encrypted payloads of its packets use.</summary>
+		public byte[] Key { get; private set; }
+
 		public GameServer.Player Player { get { return this.servers.World.FindPlayer(this.PlayerId); } }
 
 		/// <summary>The chat connection, once ChatSignIn has run.</summary>
@@ -61,6 +64,7 @@ namespace Tests
 				Dictionary<string, object> reply = Request(auth, 103, new Dictionary<string, object> { { "__enc__", Cipher.Rc4EncryptToBase64(key, information) } });
 				client.PlayerId = reply.GetInt("player_id");
 				client.Hashcode = Cipher.Rc4DecryptFromBase64(key, (string)reply["hashcode"]);
+				client.Key = key;
 				client.game.ConnectAsync(new Uri(string.Format("ws://{0}:{1}", reply["server_addr"], reply["server_port"])), CancellationToken.None).Wait(WAIT);
 				new Thread(client.Receive) { IsBackground = true }.Start();
 				client.Send(5, new Dictionary<string, object> { { "account_id", reply["account_id"] } });

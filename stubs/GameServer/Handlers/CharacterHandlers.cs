@@ -20,6 +20,9 @@ namespace GameServer
 		/// <summary>The gold medal (exchange token, friend points) of a helper's reward.</summary>
 		private const int GOLD_TOKEN = 5001;
 
+		/// <summary>The rental medal a lender earns when others use its character.</summary>
+		private const int RENTAL_TOKEN = 4;
+
 		/// <summary>A quest's cleared_quest when it was won.</summary>
 		private const int QUEST_WON = 1;
 
@@ -157,7 +160,8 @@ namespace GameServer
 		/// <summary>
 		/// 1305 {enc: base64(RC4(JSON {lend_player_id, character_id, sort, cleared_quest}))} -> {}:
 		/// the quest that took another player's character along has ended; a won one gives the
-		/// helper's reward in gold medals. State 2 when that player does not lend that character.
+		/// helper's reward in gold medals, and a real lender a present of rental medals (the notice
+		/// of 1307). State 2 when that player does not lend that character.
 		/// </summary>
 		[Packet(1305)]
 		private static Dictionary<string, object> CommitRent(Session _session, Dictionary<string, object> _request)
@@ -169,6 +173,9 @@ namespace GameServer
 			}
 			if (data.GetInt("cleared_quest") == QUEST_WON) {
 				_session.Player.AddToken(GOLD_TOKEN, MERCENARY_REWARD);
+				if (lender.Real != null) {
+					lender.Real.AddPresent(new Content { Type = Content.TOKEN, Id = RENTAL_TOKEN, Amount = MERCENARY_REWARD }, HomeHandlers.COMMENT_RENTAL_REWARD, null, DateTimeOffset.UtcNow.AddDays(PlayerCoreData.PRESENT_DAYS).ToUnixTimeSeconds());
+				}
 			}
 			return new Dictionary<string, object>();
 		}

@@ -533,8 +533,8 @@ namespace GameServer
 		/// <summary>
 		/// 5504 {room_id, room_created_at} -> {rewards: {level, reward_exp, mvp_actor_id, reward_items:
 		/// [{content_type, item_id, amount, reward_flag}], remain_first_meet: {is_valid, remains}},
-		/// player}. A win gives the battle's exp, mana and items, and the first-meet gems for each
-		/// player met for the first time; a defeat or a time-out gives nothing. Given once; state 2
+		/// player}. A win gives the battle's exp, mana and items, and a present of the first-meet gems
+		/// when it met a player for the first time; a defeat or a time-out gives nothing. Given once; state 2
 		/// while the party's battle is not over.
 		/// </summary>
 		[Packet(5504, ServerRole.Battle)]
@@ -578,7 +578,7 @@ namespace GameServer
 					}
 					if (met > 0 && FirstMeetRemains(player) > 0) {
 						player.CoopFirstMeetsReceived++;
-						player.GemFree += room.Battle.FirstMeetGem;
+						player.AddPresent(new Content { Type = Content.GEM, Amount = room.Battle.FirstMeetGem }, HomeHandlers.COMMENT_FIRST_MEET, null, DateTimeOffset.UtcNow.AddDays(PlayerCoreData.PRESENT_DAYS).ToUnixTimeSeconds());
 						items.Add(RewardItem(2, 0, room.Battle.FirstMeetGem, 3));
 						firstMeet["is_valid"] = true;
 						firstMeet["remains"] = FirstMeetRemains(player);

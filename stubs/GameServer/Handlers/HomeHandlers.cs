@@ -14,6 +14,11 @@ namespace GameServer
 		/// <summary>Comment of the stash table that a login bonus present carries ("Login bonus.").</summary>
 		public const int COMMENT_LOGIN_BONUS = 2;
 
+		/// <summary>Comments of the presents of a co-op first meeting, of lending a character and of the arena's daily reward.</summary>
+		public const int COMMENT_FIRST_MEET = 4;
+		public const int COMMENT_RENTAL_REWARD = 5;
+		public const int COMMENT_ARENA_REWARD = 6;
+
 		/// <summary>
 		/// 2401 {} -> {banner: native list of {resources_id, sort, end_at (Unix seconds), url_scheme}}:
 		/// the banners of Data/banners.json that have started and not ended.
@@ -96,24 +101,36 @@ namespace GameServer
 			return reply;
 		}
 
-		/// <summary>1307 {} -> {is_notice: 1 when lending rewards wait}</summary>
+		/// <summary>1307 {} -> {is_notice: 1 while a lending reward (1305 gives it to the lender) waits in the present box}</summary>
 		[Packet(1307)]
 		private static Dictionary<string, object> RentalRewardNotice(Session _session, Dictionary<string, object> _request)
 		{
-			return new Dictionary<string, object> { { "is_notice", 0 } };
+			return new Dictionary<string, object> { { "is_notice", _session.Player.Presents.Any(p => p.CommentId == COMMENT_RENTAL_REWARD) ? 1 : 0 } };
 		}
 
-		/// <summary>1811 {} -> state 204 (no content) when no arena reward waits, else {notice}</summary>
+		/// <summary>1811 {} -> {notice: the arena rewards waiting in the present box}; state 204 (no content) when none waits.</summary>
 		[Packet(1811)]
 		private static Dictionary<string, object> ArenaNotice(Session _session, Dictionary<string, object> _request)
 		{
-			return new Dictionary<string, object> { { "state_code", 204 } };
+			int notice = _session.Player.Presents.Count(p => p.CommentId == COMMENT_ARENA_REWARD);
+			return notice == 0 ? new Dictionary<string, object> { { "state_code", 204 } } : new Dictionary<string, object> { { "notice", notice } };
 		}
 
-		/// <summary>1813 {} -> the arena's daily reward rank</summary>
+		/// <summary>
+		/// 1813 {} -> {}: the first request of a day (the account's time zone) by a player with an
+		/// arena ranking puts the day's reward of that ranking (Data/arena.json daily_rewards: the
+		/// first row whose ranking_to it reaches) in the present box.
+		/// </summary>
 		[Packet(1813)]
 		private static Dictionary<string, object> ArenaDailyRank(Session _session, Dictionary<string, object> _request)
 		{
+			Player player = _session.Player;
+			string today = PlayerCoreData.LocalDate(_session.Account);
+			Dictionary<string, object> reward = PlayerCoreData.Rows(_session.World, "arena.json", "daily_rewards").FirstOrDefault(r => player.ArenaRanking <= r.GetInt("ranking_to"));
+			if (player.ArenaRanking > 0 && player.ArenaRewardDate != today && reward != null) {
+				player.ArenaRewardDate = today;
+				player.AddPresent(Content.FromRow(reward), COMMENT_ARENA_REWARD, null, DateTimeOffset.UtcNow.AddDays(PlayerCoreData.PRESENT_DAYS).ToUnixTimeSeconds());
+			}
 			return new Dictionary<string, object>();
 		}
 

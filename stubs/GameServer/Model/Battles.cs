@@ -14,6 +14,9 @@ namespace GameServer
 
 		public int ArenaWinningCount { get; set; }
 
+		/// <summary>The local date (yyyy-MM-dd) of the last daily arena reward; null: never.</summary>
+		public string ArenaRewardDate { get; set; }
+
 		/// <summary>The arena battle started and not ended yet, or null.</summary>
 		public ArenaRun CurrentArena { get; set; }
 	}
