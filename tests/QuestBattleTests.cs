@@ -43,6 +43,9 @@ namespace Tests
 				game.OpenQuestMap(p => p.Clear(1001001, 1001002, 1001003));
 				game.StartQuestBattle(1001004);
 				Assert.Equal(20 - 10, game.ServerPlayer().Stamina);
+				// The quest's data: a 60 s wave and the big monster's boss camera.
+				Assert.InRange(BattleController.Instance.model.waveTimer, 1f, 60f);
+				Assert.Equal(1, Singleton<Quest>.Instance.cameraId);
 				game.TurnOnAuto();
 				BattleResultUIView result = game.WaitForResult();
 				Assert.True(result.transform.Find("Failed").gameObject.activeSelf);

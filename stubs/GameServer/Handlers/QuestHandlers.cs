@@ -22,7 +22,8 @@ namespace GameServer
 		/// 603 {quest_id, chapter_id, additional_id, party: {own, rental_player_id,
 		/// rental_character_id}} (2504 for a character quest, additional_id = the character) ->
 		/// {enc: base64(RC4(JSON {items: {wave: {enemy_id: [enemy]}}, qk, quest: {exp_player,
-		/// exp_character, reward_mana, stage_id, failed_spend_stamina, wave_time_1..}})), player}.
+		/// exp_character, reward_mana, stage_id, failed_spend_stamina, camera_id, wave_time_1.. (the
+		/// quest's data)}})), player}.
 		/// The quest's stamina is spent now; 202 without it, 601 when a character quest's plays
 		/// for today are used up.
 		/// </summary>
@@ -81,10 +82,10 @@ namespace GameServer
 				{ "reward_mana", quest.RewardMana },
 				{ "stage_id", quest.StageId },
 				{ "failed_spend_stamina", quest.FailedSpendStamina },
-				{ "camera_id", 0 },
+				{ "camera_id", quest.CameraId },
 			};
-			for (int i = 0; i < quest.Waves.Count; i++) {
-				questTable["wave_time_" + (i + 1)] = 90;
+			for (int i = 0; i < quest.WaveTimes.Count; i++) {
+				questTable["wave_time_" + (i + 1)] = quest.WaveTimes[i];
 			}
 			string payload = Json.Serialize(new Dictionary<string, object> {
 				{ "items", waves },

@@ -107,6 +107,10 @@ namespace GameServer
 			public int RewardMana;
 			public List<int> Items = new List<int>();
 			public List<List<EnemyEntry>> Waves = new List<List<EnemyEntry>>();
+			/// <summary>Seconds of each wave.</summary>
+			public List<int> WaveTimes = new List<int>();
+			/// <summary>The boss camera work (the client's BattleConst.QuestBattleBossCameraId); 0: none.</summary>
+			public int CameraId;
 			public ChapterData Chapter;
 
 			/// <summary>A story quest plays a scenario and has no battle.</summary>
@@ -194,6 +198,8 @@ namespace GameServer
 					ExpCharacter = q.GetInt("exp_character"),
 					RewardMana = q.GetInt("reward_mana"),
 					Items = ((List<object>)q["items"]).Select(Convert.ToInt32).ToList(),
+					WaveTimes = ((List<object>)q["wave_times"]).Select(Convert.ToInt32).ToList(),
+					CameraId = q.GetInt("camera_id"),
 					Chapter = chapter,
 				};
 				foreach (List<object> wave in ((List<object>)q["waves"]).Cast<List<object>>()) {
