@@ -128,6 +128,8 @@ namespace Tests
 				Assert.True(game.ScreenShows("2/30"));
 				Assert.True(game.ScreenShows("Second joined Knights."));
 				Assert.Equal("Second", MemberRow(second.PlayerId).data.name);
+				Assert.Equal(Social.TotalPower(second.Player), MemberRow(second.PlayerId).data.totalPower);
+				Assert.True(MemberRow(second.PlayerId).data.totalPower > 0);
 
 				// Members sorted by role, the master first.
 				game.Player.Call("GuildInformationUIView.OnButtonSort");

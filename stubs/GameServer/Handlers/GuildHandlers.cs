@@ -562,7 +562,7 @@ namespace GameServer
 			return map;
 		}
 
-		/// <summary>A player as GuildMember reads it (a member, or a player asking to join).</summary>
+		/// <summary>A player as GuildMember reads it (a member, or a player asking to join); its power as the power ranking computes it.</summary>
 		private static Dictionary<string, object> PlayerMap(GuildWorld _guilds, Player _player)
 		{
 			GuildRecord guild = _guilds.GuildOf(_player);
@@ -573,7 +573,7 @@ namespace GameServer
 				{ "level", _player.Level },
 				{ "icon_id", _player.IconId },
 				{ "icon_frame_id", _player.IconFrameId },
-				{ "total_parameter", 0 },
+				{ "total_parameter", Social.TotalPower(_player) },
 				{ "last_login_at", new DateTimeOffset(_player.GuildLastSeen).ToUnixTimeSeconds() },
 				{ "guild_id", guild != null ? guild.Id : 0 },
 				{ "guild_name", guild != null ? guild.Name : string.Empty },
