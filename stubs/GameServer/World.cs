@@ -52,6 +52,20 @@ namespace GameServer
 			return data;
 		}
 
+		/// <summary>
+		/// A data file of Data/ read once into the world's own T (a catalog that a test may change):
+		/// _read makes it from the file's plain values.
+		/// </summary>
+		public T ReadData<T>(string _fileName, Func<Dictionary<string, object>, T> _read)
+		{
+			object data;
+			if (!this.dataFiles.TryGetValue(typeof(T).FullName, out data)) {
+				data = _read((Dictionary<string, object>)this.ReadData(_fileName));
+				this.dataFiles[typeof(T).FullName] = data;
+			}
+			return (T)data;
+		}
+
 		public World(Seed _seed, IDictionary<string, int> _tutorialVersions)
 		{
 			this.Seed = _seed;

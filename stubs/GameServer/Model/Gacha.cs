@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 
 namespace GameServer
 {
@@ -88,8 +87,6 @@ namespace GameServer
 		public const int CONTENT_CHARACTER = 4;
 		public const int CONTENT_EQUIPMENT = 8;
 
-		private static readonly ConditionalWeakTable<World, GachaCatalog> catalogs = new ConditionalWeakTable<World, GachaCatalog>();
-
 		public List<GachaCategory> Categories { get; } = new List<GachaCategory>();
 
 		/// <summary>The draws' random numbers; a test may replace it to fix what is drawn.</summary>
@@ -97,7 +94,7 @@ namespace GameServer
 
 		public static GachaCatalog Of(World _world)
 		{
-			return catalogs.GetValue(_world, Load);
+			return _world.ReadData("gacha.json", Load);
 		}
 
 		public GachaCategory FindCategory(int _categoryId)
@@ -118,11 +115,10 @@ namespace GameServer
 			return _pool[_pool.Count - 1];
 		}
 
-		private static GachaCatalog Load(World _world)
+		private static GachaCatalog Load(Dictionary<string, object> _data)
 		{
-			Dictionary<string, object> data = (Dictionary<string, object>)_world.ReadData("gacha.json");
 			Dictionary<string, List<GachaPoolEntry>> pools = new Dictionary<string, List<GachaPoolEntry>>();
-			foreach (KeyValuePair<string, object> pool in (Dictionary<string, object>)data["pools"]) {
+			foreach (KeyValuePair<string, object> pool in (Dictionary<string, object>)_data["pools"]) {
 				pools[pool.Key] = ((List<object>)pool.Value).Cast<Dictionary<string, object>>().Select(e => new GachaPoolEntry {
 					ContentType = e.GetInt("content_type"),
 					ContentId = e.GetInt("content_id"),
@@ -133,7 +129,7 @@ namespace GameServer
 
 			GachaCatalog catalog = new GachaCatalog();
 			DateTime now = DateTime.UtcNow;
-			foreach (Dictionary<string, object> node in ((List<object>)data["categories"]).Cast<Dictionary<string, object>>()) {
+			foreach (Dictionary<string, object> node in ((List<object>)_data["categories"]).Cast<Dictionary<string, object>>()) {
 				int openSeconds = node.GetInt("open_seconds");
 				GachaCategory category = new GachaCategory {
 					CategoryId = node.GetInt("gacha_category_id"),

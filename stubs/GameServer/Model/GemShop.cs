@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 
 namespace GameServer
 {
@@ -44,8 +43,6 @@ namespace GameServer
 		/// <summary>The mark the stand-in store signs its receipts with (it holds no store key).</summary>
 		public const string STAND_IN_STORE_SIGNATURE = "unsigned-stand-in-store";
 
-		private static readonly ConditionalWeakTable<World, GemCatalog> catalogs = new ConditionalWeakTable<World, GemCatalog>();
-
 		/// <summary>The app's package name, which a receipt must name.</summary>
 		public string PackageName { get; set; }
 
@@ -53,7 +50,7 @@ namespace GameServer
 
 		public static GemCatalog Of(World _world)
 		{
-			return catalogs.GetValue(_world, Load);
+			return _world.ReadData("gem_products.json", Load);
 		}
 
 		public GemProduct Find(string _productId)
@@ -61,11 +58,10 @@ namespace GameServer
 			return this.Products.FirstOrDefault(p => p.ProductId == _productId);
 		}
 
-		private static GemCatalog Load(World _world)
+		private static GemCatalog Load(Dictionary<string, object> _data)
 		{
-			Dictionary<string, object> data = (Dictionary<string, object>)_world.ReadData("gem_products.json");
-			GemCatalog catalog = new GemCatalog { PackageName = data.GetString("package_name") };
-			foreach (Dictionary<string, object> row in ((List<object>)data["products"]).Cast<Dictionary<string, object>>()) {
+			GemCatalog catalog = new GemCatalog { PackageName = _data.GetString("package_name") };
+			foreach (Dictionary<string, object> row in ((List<object>)_data["products"]).Cast<Dictionary<string, object>>()) {
 				catalog.Products.Add(new GemProduct {
 					ProductId = row.GetString("product_id"),
 					SortNo = row.GetInt("sort_no"),

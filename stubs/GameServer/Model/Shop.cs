@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 
 namespace GameServer
 {
@@ -85,8 +84,6 @@ namespace GameServer
 	/// <summary>The world's shops (Data/shops.json), read once per world; a test may change them.</summary>
 	public sealed class ShopCatalog
 	{
-		private static readonly ConditionalWeakTable<World, ShopCatalog> catalogs = new ConditionalWeakTable<World, ShopCatalog>();
-
 		public List<ShopDefinition> Shops { get; } = new List<ShopDefinition>();
 
 		/// <summary>Local hours (of the account's time zone) at which restocking shops renew.</summary>
@@ -99,7 +96,7 @@ namespace GameServer
 
 		public static ShopCatalog Of(World _world)
 		{
-			return catalogs.GetValue(_world, Load);
+			return _world.ReadData("shops.json", Load);
 		}
 
 		public ShopDefinition Find(int _shopId)
@@ -141,16 +138,15 @@ namespace GameServer
 			};
 		}
 
-		private static ShopCatalog Load(World _world)
+		private static ShopCatalog Load(Dictionary<string, object> _data)
 		{
-			Dictionary<string, object> data = (Dictionary<string, object>)_world.ReadData("shops.json");
 			ShopCatalog catalog = new ShopCatalog();
-			catalog.RestockHours.AddRange(((List<object>)data["restock_hours"]).Select(h => Convert.ToInt32(h)));
-			foreach (KeyValuePair<string, object> token in (Dictionary<string, object>)data["new_player_tokens"]) {
+			catalog.RestockHours.AddRange(((List<object>)_data["restock_hours"]).Select(h => Convert.ToInt32(h)));
+			foreach (KeyValuePair<string, object> token in (Dictionary<string, object>)_data["new_player_tokens"]) {
 				catalog.NewPlayerTokens[int.Parse(token.Key)] = Convert.ToInt32(token.Value);
 			}
 			DateTime now = DateTime.UtcNow;
-			foreach (Dictionary<string, object> node in ((List<object>)data["shops"]).Cast<Dictionary<string, object>>()) {
+			foreach (Dictionary<string, object> node in ((List<object>)_data["shops"]).Cast<Dictionary<string, object>>()) {
 				int openSeconds = node.GetInt("open_seconds");
 				catalog.Shops.Add(new ShopDefinition {
 					ShopId = node.GetInt("shop_id"),
