@@ -246,7 +246,7 @@ namespace Tests
 		[Fact]
 		public void APaidPurchaseGivesTheGemsAfterTheServerValidatesTheReceipt()
 		{
-			using (Game game = new Game())
+			using (Game game = new Game(new ServerSettings { StorePublicKey = StandInStore.PublicKey }))
 			{
 				StandInStore.Reset();
 				StandInStore.CompletePurchases = true;
@@ -263,14 +263,19 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ADebugPurchaseGivesTheProductWithoutTheStore()
+		public void ADebugPurchaseIsDeniedUnlessTheServerAllowsIt()
 		{
 			using (Game game = new Game())
 			{
 				StandInStore.Reset();
 				game.OpenGemShop();
 				GemShop gemShop = (GemShop)ShopSteps.Field(game.Player.Find<UIGemShop>(), "gemShop");
+				gemShop.DebugPurchase("gem_02");
+				game.Player.RunUntil(() => gemShop.purchaced);
+				Assert.Equal(4, gemShop.state);
+				Assert.Equal(50, game.ServerGems());
 
+				game.Servers.Settings.AllowDebugPurchases = true;
 				gemShop.DebugPurchase("gem_02");
 				game.Player.RunUntil(() => gemShop.purchaced);
 
@@ -281,9 +286,26 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AReceiptTheStoreDidNotSignGivesNoGems()
+		{
+			System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
+			using (Game game = new Game(new ServerSettings { StorePublicKey = StandInStore.PublicKey, Log = _line => { lock (log) { log.Add(_line); } } }))
+			{
+				game.LogInToHome();
+				game.OpenScene("SuperUser");
+				game.Player.Call("SuperUser.OnSendPacket 1002 store_type=1 product_id=gem_01");
+				game.Player.Call("SuperUser.OnSendPacket 1003 store_type=1 signature=unsigned-stand-in-store receipt={\"orderId\":\"X1\",\"packageName\":\"com.example.game\",\"productId\":\"gem_01\",\"purchaseState\":0,\"purchaseToken\":\"X1\"}");
+				Assert.True(game.Player.RunUntil(() => { lock (log) { return log.Contains("[Game] -> 1003 state 2"); } }));
+
+				Assert.Equal(0, game.ServerPlayer().GemPaid);
+				Assert.Empty(game.ServerPlayer().ConsumedOrders);
+			}
+		}
+
+		[Fact]
 		public void ARunningMonthlyCardIsNotSoldAgainUntilNearItsEnd()
 		{
-			using (Game game = new Game())
+			using (Game game = new Game(new ServerSettings { StorePublicKey = StandInStore.PublicKey }))
 			{
 				StandInStore.Reset();
 				StandInStore.CompletePurchases = true;

@@ -67,6 +67,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void PaidGemsAreDeniedUnlessTheServerAllowsThem()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHome();
+				game.OpenScene("SuperUser");
+
+				game.Player.Call("SuperUser.OnSendPacket 100009 num=200");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("アクセス権がありません")));
+				Assert.Equal(0, game.Servers.World.Accounts.Single().Player.GemPaid);
+			}
+		}
+
+		[Fact]
 		public void AnAdminButtonSendsItsFieldsAndRefusesAnEmptyOneOrANoughtId()
 		{
 			using (Game game = new Game())

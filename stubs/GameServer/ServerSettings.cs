@@ -70,6 +70,15 @@ namespace GameServer
 		/// </summary>
 		public bool RedirectGame { get; set; }
 
+		/// <summary>
+		/// The public key (PEM) of the store whose receipts 1003 accepts: a test gives the store
+		/// stand-in's (StandInStore.PublicKey). Null: no receipt is valid.
+		/// </summary>
+		public string StorePublicKey { get; set; }
+
+		/// <summary>When a test sets it, 1004 (debug purchase) and admin 100009 (paid gems) are answered; else they are denied (4).</summary>
+		public bool AllowDebugPurchases { get; set; }
+
 		/// <summary>A packet id the game server answers by closing the connection (the client's 90002); 0: none.</summary>
 		public int DropConnectionOn { get; set; }
 

@@ -216,7 +216,7 @@ namespace VoxelBusters.NativePlugins
 		/// <summary>The purchase data the game sends to its server as "receipt".</summary>
 		public string RawPurchaseData { get; private set; }
 
-		/// <summary>The store's signature of RawPurchaseData; the stand-in store does not sign.</summary>
+		/// <summary>The store's signature of RawPurchaseData (StandInStore.Sign).</summary>
 		public string TransactionReceipt { get; private set; }
 
 		internal static BillingTransaction Failed(string _productIdentifier)
@@ -238,7 +238,7 @@ namespace VoxelBusters.NativePlugins
 			transaction.RawPurchaseData = string.Format(CultureInfo.InvariantCulture,
 				"{{\"orderId\":\"{0}\",\"packageName\":\"{1}\",\"productId\":\"{2}\",\"purchaseTime\":{3},\"purchaseState\":0,\"purchaseToken\":\"{0}\"}}",
 				transaction.TransactionIdentifier, UnityEngine.Application.identifier, _productIdentifier, time);
-			transaction.TransactionReceipt = StandInStore.Signature;
+			transaction.TransactionReceipt = StandInStore.Sign(transaction.RawPurchaseData);
 			return transaction;
 		}
 

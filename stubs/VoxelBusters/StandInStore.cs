@@ -1,13 +1,23 @@
 // The billing stand-in's own settings and records (not a VoxelBusters type): the store answers
-// unpaid unless a test sets CompletePurchases, and it records what the game asked for.
+// unpaid unless a test sets CompletePurchases, signs the receipts of completed purchases with a key
+// of the running process, and records what the game asked for.
+using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace VoxelBusters.NativePlugins.StandIn
 {
 	public static class StandInStore
 	{
-		/// <summary>The TransactionReceipt of a completed purchase: the stand-in store does not sign.</summary>
-		public const string Signature = "unsigned-stand-in-store";
+		/// <summary>The store's signing key: made anew by each process, never written anywhere.</summary>
+		private static readonly RSA key = RSA.Create(2048);
+
+		/// <summary>The public half of the store's key (PEM): a game server given it accepts the store's receipts.</summary>
+		public static string PublicKey
+		{
+			get { return key.ExportSubjectPublicKeyInfoPem(); }
+		}
 
 		/// <summary>Off by default: BuyProduct reports a failed (cancelled) transaction. A test may set it to complete purchases.</summary>
 		public static bool CompletePurchases;
@@ -26,6 +36,12 @@ namespace VoxelBusters.NativePlugins.StandIn
 
 		/// <summary>Every transaction the store reported for BuyProduct (failed or purchased), in order.</summary>
 		public static readonly List<BillingTransaction> Transactions = new List<BillingTransaction>();
+
+		/// <summary>The store's signature of a receipt (RSA, SHA-256), in base64.</summary>
+		internal static string Sign(string _receipt)
+		{
+			return Convert.ToBase64String(key.SignData(Encoding.UTF8.GetBytes(_receipt), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+		}
 
 		/// <summary>Back to the first state: purchases off, nothing asked or bought.</summary>
 		public static void Reset()

@@ -88,10 +88,13 @@ namespace GameServer
 			return PlayerReply(player);
 		}
 
-		/// <summary>100009 {num} -> {player}: adds paid gems, keeping all gems within GEM_LIMIT.</summary>
+		/// <summary>100009 {num} -> {player}: adds paid gems, keeping all gems within GEM_LIMIT; 4 (denied) unless ServerSettings.AllowDebugPurchases.</summary>
 		[Packet(100009)]
 		private static Dictionary<string, object> ModifyGemPaid(Session _session, Dictionary<string, object> _request)
 		{
+			if (!_session.Settings.AllowDebugPurchases) {
+				return new Dictionary<string, object> { { "state_code", GemShopHandlers.STATE_DENIED }, { "error", "paid gems come only from the store" } };
+			}
 			Player player = _session.Player;
 			player.GemPaid = Clamp((long)player.GemPaid + _request.GetInt("num"), 0, Math.Max(0, Limit(_session, "GEM_LIMIT") - player.GemFree));
 			return PlayerReply(player);

@@ -4,6 +4,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json;
 
 namespace GameServer
@@ -12,6 +14,9 @@ namespace GameServer
 	{
 		/// <summary>A product that is unknown or cannot be bought now, or a receipt that is not valid.</summary>
 		public const int STATE_FAILED = 2;
+
+		/// <summary>A request this server does not allow (the client's PacketConst.Responseerror.DENIED).</summary>
+		public const int STATE_DENIED = 4;
 
 		/// <summary>1001 {store_type} -> {purchases: native map by product id of the product rows}</summary>
 		[Packet(1001)]
@@ -56,16 +61,17 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// 1003 {store_type, receipt, signature} -> {player}: the receipt is valid when the stand-in
-		/// store signed it, it is the purchased state of an order not taken before, of this app,
-		/// and of a product the player started to buy; then the product gives its gems. 2 otherwise.
+		/// 1003 {store_type, receipt, signature} -> {player}: the receipt is valid when the signature
+		/// is the store's (ServerSettings.StorePublicKey verifies it), it is the purchased state of an
+		/// order not taken before, of this app, and of a product the player started to buy; then the
+		/// product gives its gems. 2 otherwise.
 		/// </summary>
 		[Packet(1003)]
 		private static Dictionary<string, object> PurchaseValidate(Session _session, Dictionary<string, object> _request)
 		{
 			Player player = _session.Player;
 			GemCatalog catalog = GemCatalog.Of(_session.World);
-			if (_request.GetString("signature") != GemCatalog.STAND_IN_STORE_SIGNATURE) {
+			if (!IsSignedByStore(_session.Settings.StorePublicKey, _request.GetString("receipt") ?? string.Empty, _request.GetString("signature") ?? string.Empty)) {
 				return Failed("the receipt is not signed by the store");
 			}
 			string orderId;
@@ -97,10 +103,17 @@ namespace GameServer
 			return new Dictionary<string, object> { { "player", PlayerHandlers.PlayerJson(player) } };
 		}
 
-		/// <summary>1004 {player_id, product_id} -> {player}: a debug purchase gives the product without the store; 2 for another player or a product that cannot be bought now.</summary>
+		/// <summary>
+		/// 1004 {player_id, product_id} -> {player}: a debug purchase gives the product without the
+		/// store; 4 (denied) unless ServerSettings.AllowDebugPurchases, 2 for another player or a
+		/// product that cannot be bought now.
+		/// </summary>
 		[Packet(1004)]
 		private static Dictionary<string, object> DebugPurchase(Session _session, Dictionary<string, object> _request)
 		{
+			if (!_session.Settings.AllowDebugPurchases) {
+				return new Dictionary<string, object> { { "state_code", STATE_DENIED }, { "error", "debug purchases are not allowed" } };
+			}
 			DateTime now = DateTime.UtcNow;
 			GemProduct product = GemCatalog.Of(_session.World).Find(_request.GetString("product_id"));
 			if (_request.GetString("player_id") != _session.Player.PlayerId.ToString() || product == null || !_session.Player.CanBuy(product, now)) {
@@ -108,6 +121,23 @@ namespace GameServer
 			}
 			_session.Player.GiveProduct(product, now);
 			return new Dictionary<string, object> { { "player", PlayerHandlers.PlayerJson(_session.Player) } };
+		}
+
+		/// <summary>The signature is the store's of the receipt (RSA, SHA-256, base64); never without the store's key.</summary>
+		private static bool IsSignedByStore(string _publicKey, string _receipt, string _signature)
+		{
+			if (string.IsNullOrEmpty(_publicKey)) {
+				return false;
+			}
+			using (RSA store = RSA.Create()) {
+				store.ImportFromPem(_publicKey);
+				try {
+					return store.VerifyData(Encoding.UTF8.GetBytes(_receipt), Convert.FromBase64String(_signature), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+				}
+				catch (FormatException) {
+					return false;
+				}
+			}
 		}
 
 		private static Dictionary<string, object> Failed(string _error)

@@ -40,9 +40,6 @@ namespace GameServer
 	/// <summary>The world's products (Data/gem_products.json), read once per world; a test may change them.</summary>
 	public sealed class GemCatalog
 	{
-		/// <summary>The mark the stand-in store signs its receipts with (it holds no store key).</summary>
-		public const string STAND_IN_STORE_SIGNATURE = "unsigned-stand-in-store";
-
 		/// <summary>The app's package name, which a receipt must name.</summary>
 		public string PackageName { get; set; }
 
