@@ -40,7 +40,7 @@ namespace Host
 			StandInServers servers = null;
 			if (authUrl == null)
 			{
-				servers = StandInServers.Start(new ServerSettings { Log = _line => Console.Error.WriteLine("[server] " + _line), BeginnerTutorialUnfinished = beginnerTutorial });
+				servers = StandInServers.Start(new ServerSettings { Log = _line => Console.Error.WriteLine("[server] " + _line), BeginnerTutorialUnfinished = beginnerTutorial, WorldPath = Path.Combine(dataPath, "server") });
 				authUrl = servers.AuthUrl;
 			}
 

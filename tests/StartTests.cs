@@ -65,6 +65,40 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheServersKeepTheirWorldInTheirFolderAndRefuseAnAccountTheyDoNotKnow()
+		{
+			ServerSettings settings = new ServerSettings { WorldPath = Path.Combine(Path.GetTempPath(), "saga-world-" + System.Guid.NewGuid().ToString("N")) };
+			string device;
+			using (Game game = new Game(settings))
+			{
+				game.LogInToHomeScreen();
+				game.Player.Call("HomePlayerInfo.ShowPopupPlayerInformation");
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<PlayerInformationUIView>() != null));
+				game.Player.Call("PlayerInformationUIView.EditComment");
+				game.Player.Call("type inputCommentField Kept by the servers");
+				game.Player.Call("PlayerInformationUIView.ChangeComment");
+				Assert.True(game.Player.RunUntil(() => game.ServerPlayer().Comment == "Kept by the servers"));
+				device = game.DataPath;
+			}
+
+			using (Game game = new Game(new ServerSettings { WorldPath = settings.WorldPath }, device))
+			{
+				game.Player.RunFor(0.5f);
+				game.Player.Call("StartMain.OnStartButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				Assert.Equal("Kept by the servers", GameManager.GetPlayer().comment);
+			}
+
+			using (Game game = new Game(null, device))
+			{
+				game.Player.RunFor(0.5f);
+				game.Player.Call("StartMain.OnStartButton");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("A connection error occurred.")));
+				Assert.Empty(game.Servers.World.Accounts);
+			}
+		}
+
+		[Fact]
 		public void ABanAnswerShowsItsMessageAndStaysOnStart()
 		{
 			using (Game game = new Game(new ServerSettings { AuthStateCode = 111 }))

@@ -13,7 +13,8 @@
 //   the handler set one. A null return (or void) sends no reply.
 // * Reply values: native maps and lists (IDictionary, IEnumerable), strings, numbers, bools.
 //   Payloads the client parses as JSON (player, characters, ...) go in as Json.Serialize(...) strings.
-// * Handlers run one at a time over all ports (one lock), so World needs no locks of its own.
+// * Handlers run one at a time over all ports (one lock), so World needs no locks of its own; a
+//   world kept in a folder (ServerSettings.WorldPath) is written after each request.
 // * A packet with no handler, or a handler that throws, is answered with state_code 2 and logged.
 // * A test can force a packet's answer to a bare state code (ServerSettings.ForcedStates).
 // * Server-initiated messages: Session.Push; other connections: StandInServers.GetSessions(role).
@@ -92,6 +93,9 @@ namespace GameServer
 							{ "error", inner.Message },
 						};
 					}
+				}
+				if (_session.Settings.WorldPath != null) {
+					_session.World.Save(_session.Settings.WorldPath);
 				}
 				if (reply == null) {
 					return;

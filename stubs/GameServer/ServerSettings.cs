@@ -49,6 +49,12 @@ namespace GameServer
 		/// <summary>Resource hashes listed by 4 (ver_master_res_hash); null: the current bundle set's hash.</summary>
 		public List<string> AcceptedResHashes { get; set; }
 
+		/// <summary>
+		/// The folder where the servers keep their world (accounts with their players, guilds) across
+		/// runs: read at Start, written after each request. Null: the world lives in memory only.
+		/// </summary>
+		public string WorldPath { get; set; }
+
 		/// <summary>When set, an account created from now on has the beginner tutorial unfinished.</summary>
 		public bool BeginnerTutorialUnfinished { get; set; }
 

@@ -150,6 +150,9 @@ namespace GameServer
 		{
 			this.bundles = BundleSet.Build(this.Settings.BundlesPath);
 			this.World = World.Load(this.Settings.SeedPath, ReadTutorialVersions(this.bundles));
+			if (this.Settings.WorldPath != null) {
+				this.World.Restore(this.Settings.WorldPath);
+			}
 
 			this.ResourcePort = PickPort(this.Settings.ResourcePort);
 			this.resources = new ResourceServer(this.ResourcePort, () => this.bundles, this.LogLine);

@@ -1,4 +1,5 @@
-// Stands in for the game servers' database: accounts and players in memory, seeded from Data/seed.json.
+// Stands in for the game servers' database: accounts and players in memory, seeded from Data/seed.json,
+// and kept in a folder across runs when a setting names one.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,6 +20,12 @@ namespace GameServer
 		private readonly Dictionary<string, Account> linkTokens = new Dictionary<string, Account>();
 		private int nextPlayerId;
 		private readonly Dictionary<string, object> dataFiles = new Dictionary<string, object>();
+
+		/// <summary>The world file of a folder that keeps the world across runs.</summary>
+		private const string WORLD_FILE = "world.json";
+
+		/// <summary>Collections a property only gets (a player's presents, ...) are filled in place when read back.</summary>
+		private static readonly JsonSerializerOptions savedOptions = new JsonSerializerOptions { PreferredObjectCreationHandling = JsonObjectCreationHandling.Populate };
 
 		private static readonly List<System.Reflection.MethodInfo> newPlayerInits = FindNewPlayerInits();
 
@@ -120,6 +127,38 @@ namespace GameServer
 			return account;
 		}
 
+		/// <summary>Writes the accounts with their players and the guilds to the folder's world file (a new file replaces the old one whole).</summary>
+		public void Save(string _folder)
+		{
+			GuildWorld guilds = GuildWorld.Of(this);
+			SavedWorld saved = new SavedWorld { NextPlayerId = this.nextPlayerId, Accounts = new List<Account>(this.accounts.Values), NextGuildId = guilds.NextGuildId, Guilds = new List<GuildRecord>(guilds.Guilds.Values) };
+			string path = Path.Combine(_folder, WORLD_FILE);
+			Directory.CreateDirectory(_folder);
+			File.WriteAllText(path + ".new", JsonSerializer.Serialize(saved, savedOptions));
+			File.Move(path + ".new", path, true);
+		}
+
+		/// <summary>Takes back what Save wrote to the folder, when it holds a world file.</summary>
+		public void Restore(string _folder)
+		{
+			string path = Path.Combine(_folder, WORLD_FILE);
+			if (!File.Exists(path)) {
+				return;
+			}
+			SavedWorld saved = JsonSerializer.Deserialize<SavedWorld>(File.ReadAllText(path), savedOptions);
+			this.nextPlayerId = saved.NextPlayerId;
+			foreach (Account account in saved.Accounts) {
+				account.Player.Catalog = CharacterCatalog.Of(this);
+				this.accounts[account.AccountId] = account;
+				this.players[account.Player.PlayerId] = account.Player;
+			}
+			GuildWorld guilds = GuildWorld.Of(this);
+			guilds.NextGuildId = saved.NextGuildId;
+			foreach (GuildRecord guild in saved.Guilds) {
+				guilds.Guilds[guild.Id] = guild;
+			}
+		}
+
 		public Account FindAccount(string _accountId)
 		{
 			Account account;
@@ -154,6 +193,18 @@ namespace GameServer
 		}
 	}
 
+	/// <summary>What a world keeps across runs.</summary>
+	internal sealed class SavedWorld
+	{
+		public int NextPlayerId { get; set; }
+
+		public List<Account> Accounts { get; set; }
+
+		public int NextGuildId { get; set; }
+
+		public List<GuildRecord> Guilds { get; set; }
+	}
+
 	public sealed partial class Account
 	{
 		public string AccountId { get; set; }
@@ -166,6 +217,7 @@ namespace GameServer
 		public Player Player { get; set; }
 
 		/// <summary>The RC4 key of the account's last login (102): the game server's encrypted payloads use it.</summary>
+		[System.Text.Json.Serialization.JsonIgnore]
 		public byte[] SharedKey { get; set; }
 	}
 

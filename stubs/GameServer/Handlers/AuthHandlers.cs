@@ -61,8 +61,8 @@ namespace GameServer
 		/// 103 {__enc__: base64(RC4(K, JSON of account_id, hashcode, player_id, time_zone, device...))}
 		/// -> {account_id, hashcode (both base64(RC4(K, value)), named in __enc__), player_id, time_zone,
 		/// server_addr, server_port}. A known account id with its hashcode logs that account in; the
-		/// empty id, or an id this server does not know, gets a new account; a known id with a wrong
-		/// hashcode is refused (state 2). The encrypted account id is what the client stores as
+		/// empty id gets a new account; an id this server does not know, or a known id with a wrong
+		/// hashcode, is refused (state 2: the client's log-in failure). The encrypted account id is what the client stores as
 		/// enc_account_id and sends in packet 5, so it becomes the account's link token.
 		/// </summary>
 		[Packet(103, ServerRole.Auth)]
@@ -88,7 +88,11 @@ namespace GameServer
 				timeZone = _session.TimeZone;
 			}
 
-			Account account = accountId == EMPTY_ACCOUNT_ID ? null : _session.World.FindAccount(accountId);
+			bool isNew = accountId == EMPTY_ACCOUNT_ID || accountId.Length == 0;
+			Account account = isNew ? null : _session.World.FindAccount(accountId);
+			if (!isNew && account == null) {
+				return new Dictionary<string, object> { { "state_code", 2 }, { "error", "unknown account" } };
+			}
 			if (account != null && account.Hashcode != param.GetString("hashcode", string.Empty)) {
 				return new Dictionary<string, object> { { "state_code", 2 }, { "error", "wrong hashcode for this account" } };
 			}

@@ -84,6 +84,7 @@ namespace GameServer
 		public long NextEquipmentSequenceId { get; set; } = 1;
 
 		/// <summary>The tables this player's things are made from (set up with the player).</summary>
+		[System.Text.Json.Serialization.JsonIgnore]
 		public CharacterCatalog Catalog { get; set; }
 
 		/// <summary>

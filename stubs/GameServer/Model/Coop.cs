@@ -11,6 +11,7 @@ namespace GameServer
 	public sealed partial class Player
 	{
 		/// <summary>The co-op battles the player took part in, newest first.</summary>
+		[System.Text.Json.Serialization.JsonIgnore]
 		public List<CoopHistory> CoopHistories { get; } = new List<CoopHistory>();
 
 		/// <summary>Players this player has fought beside; a first meeting earns the first-meet bonus.</summary>

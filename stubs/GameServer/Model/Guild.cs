@@ -135,6 +135,7 @@ namespace GameServer
 		public List<GuildTopic> Topics { get; } = new List<GuildTopic>();
 
 		/// <summary>The guild's room on the chat server.</summary>
+		[System.Text.Json.Serialization.JsonIgnore]
 		public string ChatRoomName { get { return "guild_" + this.Id; } }
 
 		public GuildMembership Member(int _playerId)
@@ -142,6 +143,7 @@ namespace GameServer
 			return this.Members.Find(m => m.PlayerId == _playerId);
 		}
 
+		[System.Text.Json.Serialization.JsonIgnore]
 		public GuildMembership Master
 		{
 			get { return this.Members.Find(m => m.Role == GuildRoleId.MASTER); }
@@ -156,7 +158,7 @@ namespace GameServer
 		private static readonly ConditionalWeakTable<World, GuildWorld> worlds = new ConditionalWeakTable<World, GuildWorld>();
 
 		private readonly World world;
-		private int nextGuildId = 1;
+		public int NextGuildId { get; set; } = 1;
 
 		private GuildWorld(World _world)
 		{
@@ -252,7 +254,7 @@ namespace GameServer
 
 		public GuildRecord Create(Player _master, string _name)
 		{
-			GuildRecord guild = new GuildRecord { Id = this.nextGuildId++, Name = _name };
+			GuildRecord guild = new GuildRecord { Id = this.NextGuildId++, Name = _name };
 			this.Guilds[guild.Id] = guild;
 			this.CancelEnrolls(_master);
 			this.Join(guild, _master, GuildRoleId.MASTER);

@@ -22,6 +22,7 @@ namespace GameServer
 		public Dictionary<string, List<int>> OpenedStarRewards { get; set; } = new Dictionary<string, List<int>>();
 
 		/// <summary>The quest battle started and not ended yet, or null.</summary>
+		[System.Text.Json.Serialization.JsonIgnore]
 		public QuestRun CurrentQuest { get; set; }
 
 		/// <summary>Plays of a quest today (the counts start again each day).</summary>
