@@ -42,6 +42,7 @@ namespace Host
 			{
 				servers = StandInServers.Start(new ServerSettings { Log = _line => Console.Error.WriteLine("[server] " + _line), BeginnerTutorialUnfinished = beginnerTutorial, WorldPath = Path.Combine(dataPath, "server") });
 				authUrl = servers.AuthUrl;
+				VoxelBusters.NativePlugins.WebView.SignInSite = servers.SignInPage;
 			}
 
 			GamePlayer player = new GamePlayer(dataPath, authUrl);

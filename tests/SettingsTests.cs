@@ -89,10 +89,10 @@ namespace Tests
 				Assert.True(game.Player.RunUntil(() => state != 0));
 				Assert.Equal(2104, state);
 
-				string code = game.Servers.World.SignIn.IssueCode("member-7");
-				Assert.True(AteamidManager.Instance.RunProcessByScheme("ateamid/?code=" + code));
+				game.Player.Call("HomeMain.PressInfoButton");
+				game.Player.Call("InformationPopup.LoadRequestTransfer");
 				game.WaitForText("The data transfer is done.");
-				Assert.Equal("member-7", game.Servers.World.Accounts.Single().MemberId);
+				Assert.Equal("member", game.Servers.World.Accounts.Single().MemberId);
 
 				state = 0;
 				AteamidManager.Instance.CheckToken((_sender, _state) => state = _state);

@@ -19,17 +19,14 @@ namespace Tests
 				game.LogInToHome();
 				int playerId = GameManager.GetPlayer().playerId;
 				game.Servers.World.Accounts.Single().MemberId = "member-1";
+				game.Servers.Settings.SignInMember = "member-1";
 
 				game.Restart(true);
 				game.Player.RunFor(0.5f);
 				game.Player.Call("StartMain.OnStartButton");
 				game.Tap("Yes");
-				game.Player.RunFor(0.5f);
-				Assert.Contains(WebView.RequestedUrls, u => u.Contains("/oauth/authorize"));
-
-				string code = game.Servers.World.SignIn.IssueCode("member-1");
-				Object.FindObjectOfType<WebView>().LoadRequest("examplescheme://ateamid/?code=" + code);
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The data was transferred.")));
+				Assert.Contains(WebView.RequestedUrls, u => u.Contains("/oauth/authorize"));
 				game.Tap("OK");
 				game.WaitFor(SceneManager.SceneId.HOME);
 
@@ -44,11 +41,9 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.Player.RunFor(0.5f);
+				game.Servers.Settings.SignInMember = "member-without-account";
 				game.Player.Call("StartMain.OnStartButton");
 				game.Tap("Yes");
-				game.Player.RunFor(0.5f);
-				string code = game.Servers.World.SignIn.IssueCode("member-without-account");
-				Object.FindObjectOfType<WebView>().LoadRequest("examplescheme://ateamid/?code=" + code);
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("No transfer account was found.")));
 				Assert.Equal(SceneManager.SceneId.START, game.Scene);
 				Assert.Empty(game.Servers.World.Accounts);

@@ -55,6 +55,12 @@ namespace GameServer
 		/// </summary>
 		public string WorldPath { get; set; }
 
+		/// <summary>
+		/// The member who is signed in on the stand-in sign-in page (StandInServers.SignInPage): its
+		/// authorize URL redirects with a code for this member. Null: nobody signs in, the page stays.
+		/// </summary>
+		public string SignInMember { get; set; } = "member";
+
 		/// <summary>When set, an account created from now on has the beginner tutorial unfinished.</summary>
 		public bool BeginnerTutorialUnfinished { get; set; }
 

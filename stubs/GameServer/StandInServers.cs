@@ -84,6 +84,12 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>The member sign-in site's page at a URL: where it redirects the member of ServerSettings.SignInMember (null: not its page, or nobody signs in).</summary>
+		public string SignInPage(string _url)
+		{
+			return this.World.SignIn.Authorize(_url, this.Settings.SignInMember);
+		}
+
 		/// <summary>Rebuilds the bundle set from the bundle folder (for example after a test changed a file).</summary>
 		public void RebuildBundles()
 		{

@@ -1,7 +1,8 @@
 // Stand-in for VoxelBusters Cross Platform Native Plugins' WebView: a native web view over the game.
 // Nothing is fetched or drawn: LoadRequest records the URL (RequestedUrls) and raises the start-load
 // event on the next frame and the finish-load event on the frame after; a URL whose scheme was added
-// with AddNewURLSchemeName is not loaded but raised as a message, as a tapped link would be.
+// with AddNewURLSchemeName is not loaded but raised as a message, as a tapped link would be. A page
+// of the member sign-in site (SignInSite) then redirects where that site sends the signed-in member.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,6 +17,12 @@ namespace VoxelBusters.NativePlugins
 	{
 		/// <summary>Every URL LoadRequest was called with, by any web view, in order.</summary>
 		public static readonly List<string> RequestedUrls = new List<string>();
+
+		/// <summary>
+		/// The member sign-in site's stand-in, set by the host or a test: for a URL the view loads, the
+		/// URL its page redirects to (its redirect_uri with a code for the signed-in member), or null.
+		/// </summary>
+		public static Func<string, string> SignInSite;
 
 		private readonly List<string> schemeNames = new List<string>();
 		private int load;
@@ -76,7 +83,7 @@ namespace VoxelBusters.NativePlugins
 					{
 						return;
 					}
-					this.load++;
+					int loaded = ++this.load;
 					if (this.AutoShowOnLoadFinish)
 					{
 						this.IsShowing = true;
@@ -85,6 +92,17 @@ namespace VoxelBusters.NativePlugins
 					if (finished != null)
 					{
 						finished(this);
+					}
+					string redirect = SignInSite != null ? SignInSite(_url) : null;
+					if (redirect != null)
+					{
+						NPBinding.Post(() =>
+						{
+							if (this != null && loaded == this.load)
+							{
+								this.LoadRequest(redirect);
+							}
+						});
 					}
 				});
 			});

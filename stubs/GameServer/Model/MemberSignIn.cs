@@ -1,9 +1,10 @@
-// Stands in for the member sign-in service (the account-id site the client opens for OAuth): it
-// is not rebuilt; a test plays the member who signs in on its page and gets the one-time code that
-// the page hands back to the app.
+// Stands in for the member sign-in service (the account-id site the client opens for OAuth): its
+// authorize page answers as a member who signs in would, sending the browser back to the app with a
+// one-time code for that member; the game and auth servers redeem the code.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
+using System.Web;
 
 namespace GameServer
 {
@@ -20,6 +21,25 @@ namespace GameServer
 				this.codes[code] = _memberId;
 			}
 			return code;
+		}
+
+		/// <summary>
+		/// The authorize page (.../oauth/authorize?...&amp;redirect_uri=...&amp;state=...) once _memberId
+		/// signs in: the URL it redirects to, redirect_uri with a new code for the member and the
+		/// state. Null for another page, or when nobody signs in (_memberId null).
+		/// </summary>
+		public string Authorize(string _url, string _memberId)
+		{
+			Uri uri;
+			if (_memberId == null || !Uri.TryCreate(_url, UriKind.Absolute, out uri) || !uri.AbsolutePath.EndsWith("/oauth/authorize", StringComparison.Ordinal)) {
+				return null;
+			}
+			System.Collections.Specialized.NameValueCollection query = HttpUtility.ParseQueryString(uri.Query);
+			string redirect = query["redirect_uri"];
+			if (string.IsNullOrEmpty(redirect)) {
+				return null;
+			}
+			return redirect + (redirect.Contains('?') ? "&" : "?") + "code=" + this.IssueCode(_memberId) + "&state=" + Uri.EscapeDataString(query["state"] ?? string.Empty);
 		}
 
 		/// <summary>The member of a code, once; null for an unknown or used code.</summary>
