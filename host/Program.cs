@@ -40,10 +40,11 @@ namespace Host
 			StandInServers servers = null;
 			if (authUrl == null)
 			{
-				servers = StandInServers.Start(new ServerSettings { Log = _line => Console.Error.WriteLine("[server] " + _line), BeginnerTutorialUnfinished = beginnerTutorial });
+				servers = StandInServers.Start(new ServerSettings { Log = _line => Console.Error.WriteLine("[server] " + _line), BeginnerTutorialUnfinished = beginnerTutorial, WorldPath = Path.Combine(dataPath, "server") });
 				authUrl = servers.AuthUrl;
 				// A second host joins these servers with --auth.
 				Console.WriteLine("auth " + authUrl);
+				VoxelBusters.NativePlugins.WebView.SignInSite = servers.SignInPage;
 			}
 
 			GamePlayer player = new GamePlayer(dataPath, authUrl);

@@ -31,6 +31,12 @@ namespace Tests
 			return Wiring.Field<T>(_game.Player.Find<GuildMain>(), _field);
 		}
 
+		/// <summary>The row of a player in one of the guild's member lists.</summary>
+		private static GuildMemberUIView MemberRow(int _playerId)
+		{
+			return Wiring.Rows<GuildMemberUIView>().Single(r => r.data != null && r.data.playerId == _playerId);
+		}
+
 		private static GameServer.Player Me(Game _game)
 		{
 			return _game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
@@ -121,7 +127,9 @@ namespace Tests
 				Assert.True(game.ScreenShows("Guild Lv 1"));
 				Assert.True(game.ScreenShows("2/30"));
 				Assert.True(game.ScreenShows("Second joined Knights."));
-				Assert.Equal("Second", Wiring.Rows<GuildMemberUIView>().Single(r => r.data != null && r.data.playerId == second.PlayerId).data.name);
+				Assert.Equal("Second", MemberRow(second.PlayerId).data.name);
+				Assert.Equal(Social.TotalPower(second.Player), MemberRow(second.PlayerId).data.totalPower);
+				Assert.True(MemberRow(second.PlayerId).data.totalPower > 0);
 
 				// Members sorted by role, the master first.
 				game.Player.Call("GuildInformationUIView.OnButtonSort");
@@ -495,7 +503,8 @@ namespace Tests
 			using (Game game = LogIn()) {
 				EnterGuild(game);
 				game.Player.Call("GuildMain.PressShopButton");
-				Assert.True(game.Player.RunUntil(() => game.Scene == SceneManager.SceneId.SHOP));
+				game.WaitFor(SceneManager.SceneId.SHOP);
+				Assert.True(game.Player.RunUntil(() => game.ShopRows().Any() && game.ShopRows().All(r => r.Item.sellContentId == 2)));
 				Assert.Equal(7, SceneManager.Instance.LoadSceneData(SceneManager.SceneId.SHOP));
 			}
 		}

@@ -49,6 +49,18 @@ namespace GameServer
 		/// <summary>Resource hashes listed by 4 (ver_master_res_hash); null: the current bundle set's hash.</summary>
 		public List<string> AcceptedResHashes { get; set; }
 
+		/// <summary>
+		/// The folder where the servers keep their world (accounts with their players, guilds) across
+		/// runs: read at Start, written after each request. Null: the world lives in memory only.
+		/// </summary>
+		public string WorldPath { get; set; }
+
+		/// <summary>
+		/// The member who is signed in on the stand-in sign-in page (StandInServers.SignInPage): its
+		/// authorize URL redirects with a code for this member. Null: nobody signs in, the page stays.
+		/// </summary>
+		public string SignInMember { get; set; } = "member";
+
 		/// <summary>When set, an account created from now on has the beginner tutorial unfinished.</summary>
 		public bool BeginnerTutorialUnfinished { get; set; }
 
@@ -69,6 +81,15 @@ namespace GameServer
 		/// its next reply on each connection: the client reconnects there at its next scene.
 		/// </summary>
 		public bool RedirectGame { get; set; }
+
+		/// <summary>
+		/// The public key (PEM) of the store whose receipts 1003 accepts: a test gives the store
+		/// stand-in's (StandInStore.PublicKey). Null: no receipt is valid.
+		/// </summary>
+		public string StorePublicKey { get; set; }
+
+		/// <summary>When a test sets it, 1004 (debug purchase) and admin 100009 (paid gems) are answered; else they are denied (4).</summary>
+		public bool AllowDebugPurchases { get; set; }
 
 		/// <summary>A packet id the game server answers by closing the connection (the client's 90002); 0: none.</summary>
 		public int DropConnectionOn { get; set; }
