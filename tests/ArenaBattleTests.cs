@@ -48,7 +48,7 @@ namespace Tests
 				game.LogInToHome();
 				game.StartArenaBattle(900001, "Aria", 2, 101);
 				game.Await(() => game.ScreenShows(I18n.Instance.t("error_connection", "error")), "the refusal of a rival no longer at that ranking");
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				Assert.True(game.Reaches(SceneManager.SceneId.ARENA));
 
 				game.StartArenaBattle(900001, "Aria", 1);

@@ -210,12 +210,13 @@ namespace Tests
 				PickForFirstGearSlot(game, "icon_equip_500001@icon_character_101_1");
 				game.Player.Call("EquipmentsUIView.OnEquip");
 				game.Expect(() => game.ScreenShows("Aria is using this. Move it to this character?"), "the move confirmation");
-				game.Player.Tap("OK");
+				game.Tap("OK");
 
-				game.Expect(() => game.ServerPlayer().Characters[102].Equipped[1][0] == 1, "the sword on Bran");
+				// The reply (the client's slots) comes once the server has made the whole swap.
+				game.Expect(() => GameManager.Instance.charactersHolder.Get(102).GetGear(0).id == 1 && GameManager.Instance.charactersHolder.Get(101).GetGear(0).id == 3, "the client's slots");
+				Assert.Equal(1, game.ServerPlayer().Characters[102].Equipped[1][0]);
 				Assert.Equal(3, game.ServerPlayer().Characters[101].Equipped[1][0]);
 				Assert.Equal(101, game.ServerPlayer().Equipments[3].EquippedCharacterId);
-				game.Expect(() => GameManager.Instance.charactersHolder.Get(102).GetGear(0).id == 1 && GameManager.Instance.charactersHolder.Get(101).GetGear(0).id == 3, "the client's slots");
 			}
 		}
 
@@ -242,7 +243,7 @@ namespace Tests
 				game.Tap("icon_equip_500001@icon_character_101_1");
 				game.Player.Call("EquipmentsUIView.OnEquip");
 				game.Expect(() => game.ScreenShows("Aria is using this. Move it to this character?"), "the move confirmation");
-				game.Player.Tap("OK");
+				game.Tap("OK");
 
 				game.Expect(() => game.ServerPlayer().Characters[101].Equipped[1][1] == 1, "the sword in the second slot on the server");
 				Assert.Equal(0, game.ServerPlayer().Characters[101].Equipped[1][0]);
@@ -319,7 +320,7 @@ namespace Tests
 				Assert.Equal(3, GameManager.Instance.charactersHolder.Get(102).star);
 
 				// The back key leaves the screen again once the refusal is closed.
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				game.Player.Call("key escape");
 				game.WaitFor(SceneManager.SceneId.HOME);
 			}
@@ -334,7 +335,7 @@ namespace Tests
 				game.OpenCharacter(101);
 				game.Player.Call("EvolutionUIView.Release 105");
 				game.Expect(() => game.ScreenShows("A network error occurred. 311-2"), "the refusal");
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				game.Player.Call("key escape");
 				game.WaitFor(SceneManager.SceneId.HOME);
 				Assert.False(game.ServerPlayer().Characters.ContainsKey(105));

@@ -121,7 +121,7 @@ namespace Tests
 			using (Game game = LogIn(new ServerSettings { Log = _line => { lock (log) { log.Add(_line); } } })) {
 				// With the login bonus still up, its scene's event system is a second one: a tap is one tap all the same.
 				OpenChannels(game);
-				Assert.True(game.Player.Tap("CH2"));
+				game.Tap("CH2");
 				string me = GameManager.GetPlayer().playerId.ToString();
 				Assert.True(game.Player.RunUntil(() => game.Servers.Chat.Occupants("world_2").Contains(me)));
 				Assert.DoesNotContain(me, game.Servers.Chat.Occupants("world_1"));
@@ -142,7 +142,7 @@ namespace Tests
 				Assert.Equal(3, second.Send(1602, new Dictionary<string, object> { { "channel_id", 3 } }).GetInt("world_room_id"));
 				game.Servers.Change(w => ChatWorld.Of(w).ChannelCapacity = 1);
 				OpenChannels(game);
-				Assert.True(game.Player.Tap("CH3"));
+				game.Tap("CH3");
 				game.See("Capacity");
 				Assert.Equal(1, game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId).WorldChannel);
 				Assert.Contains(GameManager.GetPlayer().playerId.ToString(), game.Servers.Chat.Occupants("world_1"));

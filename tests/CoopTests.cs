@@ -96,7 +96,7 @@ namespace Tests
 				LogInToTheBadge(game, true);
 
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Time is up.")));
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				game.WaitFor(SceneManager.SceneId.HOME);
 				Assert.False(Network.Instance.ConnectBattleServer.IsConnected());
 				Assert.Equal(0, CoopWorld.Of(game.Servers.World).Rooms.Values.Single().SeatsTaken(System.DateTime.UtcNow));

@@ -79,7 +79,7 @@ namespace Tests
 					(_sender, _result) => picked = ((ServerSelectDialog)_sender).serverKey);
 				game.Player.RunFor(0.2f);
 
-				Assert.True(game.Player.Tap("staging"));
+				game.Tap("staging");
 				game.Player.RunFor(0.2f);
 				Assert.Equal("staging", picked);
 			}

@@ -43,7 +43,7 @@ namespace Tests
 					game.Player.RunFor(0.5f);
 					game.Player.Call("StartMain.OnStartButton");
 					game.Player.RunFor(0.2f);
-					game.Player.Tap("No");
+					game.Tap("No");
 					// The link opens once HOME is up (after the day's login bonus), with one set-up.
 					game.WaitFor(SceneManager.SceneId.HOME);
 					game.CloseLoginBonus();

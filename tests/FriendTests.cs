@@ -19,28 +19,28 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				OpenProfile(game, "Aria", "Arena every day.");
-				game.Player.Tap("Follow");
+				game.Tap("Follow");
 				game.WaitForText("Unfollow");
 				Assert.Contains(900001, game.ServerPlayer().Follows);
 				Assert.Equal(1, GameManager.GetPlayer().followNum);
 				Assert.True(game.Showing<RankingPlayerView>("Aria").transform.Find("followIcon").gameObject.activeSelf);
 
-				game.Player.Tap("Unfollow");
+				game.Tap("Unfollow");
 				game.WaitForText("Stop following this player?");
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				Assert.True(game.Player.RunUntil(() => game.ServerPlayer().Follows.Count == 0 && !game.ScreenShows("Unfollow")));
-				game.Player.Tap("Follow");
+				game.Tap("Follow");
 				game.WaitForText("Unfollow");
 
-				game.Player.Tap("Block");
+				game.Tap("Block");
 				game.WaitForText("Block Aria?");
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				game.WaitForText("Unblock");
 				Assert.Contains(900001, game.ServerPlayer().Blocks);
 				Assert.Empty(game.ServerPlayer().Follows);
 				Assert.True(game.ScreenShows("Follow"));
 
-				game.Player.Tap("Unblock");
+				game.Tap("Unblock");
 				game.WaitForText("Block");
 				Assert.Empty(game.ServerPlayer().Blocks);
 			}
@@ -53,7 +53,7 @@ namespace Tests
 			{
 				OpenProfile(game, "Bram", "Looking for a guild.");
 				game.ServerPlayer().FollowLimit = 0;
-				game.Player.Tap("Follow");
+				game.Tap("Follow");
 				game.WaitForText("A network error occurred. 1206-1206");
 				Assert.Empty(game.ServerPlayer().Follows);
 				Assert.False(game.ScreenShows("Unfollow"));

@@ -78,7 +78,7 @@ namespace Tests
 				game.Player.Call("GuildGenerateUIView.ChangeGuildName");
 				game.Player.Call("GuildGenerateUIView.ShowActivityPopup");
 				game.Player.RunFor(0.2f);
-				Assert.True(game.Player.Tap("Every day"));
+				game.Tap("Every day");
 				// The emblem editor offers the server's emblem parts.
 				game.Player.Call("GuildGenerateUIView.ShowEmblemPopup");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<EmblemEditorUIView>() != null));
@@ -162,7 +162,7 @@ namespace Tests
 				game.Servers.Change(w => { GuildWorld.Of(w).BreakUp(guild); return 0; });
 				game.Player.Call("GuildMain.ShowOtherInformation " + guild.Id);
 				game.See("This guild has been broken up.");
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				game.WaitFor(SceneManager.SceneId.HOME);
 			}
 		}
@@ -311,7 +311,7 @@ namespace Tests
 
 				game.Player.Call("GuildManageUIView.ShowActivityPopup");
 				game.Player.RunFor(0.2f);
-				Assert.True(game.Player.Tap("Often"));
+				game.Tap("Often");
 				Assert.True(game.Player.RunUntil(() => guild.CfgActivity == (int)GuildConst.ACTIVITY.SOSO));
 				game.Player.RunFor(0.5f);
 				Assert.Equal("Night Knights", GameManager.GetGuild().playerGuild.name);
@@ -320,7 +320,7 @@ namespace Tests
 				// A new join rule turns the waiting players away.
 				game.Player.Call("GuildManageUIView.ShowJoinRulePopup");
 				game.Player.RunFor(0.2f);
-				Assert.True(game.Player.Tap("Anyone can join"));
+				game.Tap("Anyone can join");
 				game.See("Remove this player from the waiting list?");
 				game.Ok();
 				Assert.True(game.Player.RunUntil(() => guild.CfgJoinRule == GuildJoinRule.AUTO));

@@ -61,7 +61,7 @@ namespace Tests
 				game.OpenRankings();
 				game.Typed("RankingPlayerView.OnClickShowDescription@Cleo");
 				game.WaitForText("Follow");
-				game.Player.Tap("Follow");
+				game.Tap("Follow");
 				game.WaitForText("Unfollow");
 				game.Player.Call("RankingMain.PressBackButton");
 				game.WaitFor(SceneManager.SceneId.HOME);

@@ -36,7 +36,7 @@ namespace Tests
 				game.Player.Call("type inputNameField Alexandrina Victoria");
 				game.Player.Call("PlayerInformationUIView.ChangePlayerName");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Please use 10 characters or fewer.")));
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				Assert.Equal("Player", game.ServerPlayer().Name);
 
 				game.Player.Call("PlayerInformationUIView.EditPlayerName");
@@ -58,7 +58,7 @@ namespace Tests
 				game.Player.Call("type inputNameField Cheater");
 				game.Player.Call("PlayerInformationUIView.ChangePlayerName");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The text has words that cannot be used.")));
-				game.Player.Tap("OK");
+				game.Tap("OK");
 
 				game.Player.Call("PlayerInformationUIView.EditPlayerName");
 				game.Player.Type("inputNameField", "   ");
@@ -107,7 +107,7 @@ namespace Tests
 				game.Player.Call("PlayerInformationUIView.CopyPlayerId");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Copied.")));
 				Assert.Equal(game.ServerPlayer().PlayerId.ToString(), GUIUtility.systemCopyBuffer);
-				game.Player.Tap("OK");
+				game.Tap("OK");
 
 				game.Player.Call("PlayerInformationUIView.EditGuild");
 				Assert.True(game.Reaches(SceneManager.SceneId.GUILD));

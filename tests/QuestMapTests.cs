@@ -35,13 +35,13 @@ namespace Tests
 				game.OpenScene("SuperUser");
 				game.Typed("SuperUser.OnSendPacket 100028 id=1999999");
 				game.Await(() => game.ScreenShows("更新失敗しました"), "the refusal of an unknown quest");
-				game.Player.Tap("OK");
+				game.Tap("OK");
 
 				game.Typed("SuperUser.OnSendPacket 100028 id=1001004 star=2");
 				game.Await(() => game.ScreenShows("PacketType:PK_DEBUG_QUEST_MODIFY_PROGRESS"), "the admin answer");
 				Assert.Equal(2, game.ServerPlayer().QuestStar(1001004));
 				Assert.Equal(0, game.ServerPlayer().QuestStar(1002001));
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				game.Typed("scene QuestMap");
 				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
 				Assert.True(game.ScreenShows("Chapter 2: The hills"));

@@ -35,7 +35,7 @@ namespace Tests
 				game.Servers.Settings.AcceptedResHashes = new List<string> { "0" };
 				game.Player.Call("HomeMain.PressHomeButton");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("New data is available.\nReturning to the title screen.")));
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				Assert.True(game.Reaches(SceneId.START));
 			}
 		}
@@ -49,7 +49,7 @@ namespace Tests
 				game.Servers.Settings.GameMaintenance = true;
 				game.Player.Call("HomeMain.PressHomeButton");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The server is under maintenance.\nReturning to the title screen.")));
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				Assert.True(game.Reaches(SceneId.START));
 			}
 		}
@@ -66,7 +66,7 @@ namespace Tests
 
 				game.Player.Call("HomeMain.PressHomeButton");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The server is under maintenance.\nReturning to the title screen.")));
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				Assert.True(game.Reaches(SceneId.START));
 			}
 		}
@@ -97,7 +97,7 @@ namespace Tests
 				game.Servers.Settings.DropConnectionOn = 214;
 				game.Player.Call("HomePlayerInfo.ShowPopupPlayerInformation");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("A connection error occurred.\nReturning to the title screen.")));
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				Assert.True(game.Reaches(SceneId.START));
 			}
 		}

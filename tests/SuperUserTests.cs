@@ -16,7 +16,7 @@ namespace Tests
 				game.OpenScene("SuperUser");
 
 				game.Player.Call("SuperUser.OnSelectCharacterId");
-				Assert.True(game.Player.Tap("104"));
+				game.Tap("104");
 
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("PacketType:PK_DEBUG_CHARACTER_ADD_CHARACTER")));
 				Assert.True(game.Servers.World.Accounts.Single().Player.Characters.ContainsKey(104));
@@ -57,7 +57,7 @@ namespace Tests
 				game.Player.Call("SuperUser.OnSendPacket 100007 num=5000");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("PacketType:PK_DEBUG_PLAYER_MODIFY_MANA")));
 				Assert.Equal(mana + 5000, GameManager.GetPlayer().mana);
-				game.Player.Tap("OK");
+				game.Tap("OK");
 
 				game.Servers.Settings.ForcedStates[100007] = 4;
 				game.Player.Call("SuperUser.OnSendPacket 100007 num=5000");

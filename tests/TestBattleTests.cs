@@ -21,14 +21,14 @@ namespace Tests
 				game.OpenScene("TestBattle", SceneManager.SceneId.TEST_BATTLE);
 
 				game.Player.Call("TestBattle.OnSelectCharacterButton");
-				Assert.True(game.Player.Tap("101"));
+				game.Tap("101");
 				Assert.True(game.Player.RunUntil(() => Shown(game, "hpText") != "0"));
 				Assert.Equal("Aria", Shown(game, "selectCharacterName"));
 				int hp = int.Parse(Shown(game, "hpText"));
 				int power = int.Parse(Shown(game, "totalPowerText"));
 
-				Assert.True(game.Player.Tap("武器防具選択"));
-				Assert.True(game.Player.Tap("500001"));
+				game.Tap("武器防具選択");
+				game.Tap("500001");
 				Assert.True(game.Player.RunUntil(() => int.Parse(Shown(game, "totalPowerText")) > power));
 				Assert.True(game.ScreenShows("Iron sword"));
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Counter")));
@@ -44,18 +44,18 @@ namespace Tests
 				game.LogInToHome();
 				game.OpenScene("TestBattle", SceneManager.SceneId.TEST_BATTLE);
 				game.Player.Call("TestBattle.OnSelectCharacterButton");
-				game.Player.Tap("102");
+				game.Tap("102");
 				Assert.True(game.Player.RunUntil(() => Shown(game, "selectCharacterName") == "Bran"));
 
 				game.Player.Call("TestBattle.OnSaveButton");
-				game.Player.Tap("1");
+				game.Tap("1");
 				game.Player.Call("TestBattleSavePopup.OnSaveButton");
-				game.Player.Tap("Yes");
+				game.Tap("Yes");
 				game.Player.Call("TestBattle.OnUnsetCharacterButton");
 				Assert.Equal("未選択", Shown(game, "selectCharacterName"));
 
 				game.Player.Call("TestBattleSavePopup.OnLoadButton");
-				game.Player.Tap("Yes");
+				game.Tap("Yes");
 				Assert.True(game.Player.RunUntil(() => Shown(game, "selectCharacterName") == "Bran"));
 			}
 		}
@@ -68,11 +68,11 @@ namespace Tests
 				game.LogInToHome();
 				game.OpenScene("TestBattle", SceneManager.SceneId.TEST_BATTLE);
 				game.Player.Call("TestBattle.OnSelectCharacterButton");
-				game.Player.Tap("101");
+				game.Tap("101");
 				Assert.True(game.Player.RunUntil(() => Shown(game, "hpText") != "0"));
 
 				game.Player.Call("TestBattle.OnBattleButton");
-				game.Player.Tap("Yes");
+				game.Tap("Yes");
 				game.WaitForBattle();
 				game.TurnOnAuto();
 				game.WaitForResult();

@@ -20,7 +20,7 @@ namespace Tests
 				Assert.Equal("field_coop_501", motion.battleWorldView.transform.GetChild(0).name.Replace("(Clone)", string.Empty));
 
 				game.Typed("TestMotion.OnSelectionPanel 0");
-				Assert.True(game.Player.Tap("102"));
+				game.Tap("102");
 				game.Typed("TestMotion.OnClickRight");
 				Assert.Equal(2, motion.star);
 				motion.sliderSpeed.value = 0.5f;
@@ -29,7 +29,7 @@ namespace Tests
 				game.Typed("TestMotion.OnChangeCamera");
 				Assert.Equal("カメラ移動\nXZ", GameObject.Find("UIRoot/ButtonMode/Text").GetComponent<UnityEngine.UI.Text>().text);
 				Assert.True(game.Player.RunUntil(() => Object.FindObjectsOfType<CharacterBaseView>().Any(v => v.characterBaseModel != null && v.characterBaseModel.info.characterId == 102)));
-				Assert.True(game.Player.Tap("攻撃"));
+				game.Tap("攻撃");
 				game.Typed("TestMotion.OnSkill");
 				game.Player.RunFor(3);
 				Assert.False(LoadingManager.Instance.IsShowLoading);

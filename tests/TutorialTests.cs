@@ -16,21 +16,21 @@ namespace Tests
 				game.Player.RunFor(0.5f);
 				game.Player.Call("StartMain.OnStartButton");
 				game.Player.RunFor(0.2f);
-				game.Player.Tap("No");
+				game.Tap("No");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The download is done.")));
-				game.Player.Tap("OK");
+				game.Tap("OK");
 
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Welcome! This is your home")));
 				Assert.Equal(SceneManager.SceneId.HOME, game.Scene);
 				TutorialProgress saved = game.Servers.World.Accounts.Single().Player.Tutorials[TutorialProgress.BEGINNER];
 				Assert.Equal(1000, saved.Phase);
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The beginner tutorial is over")));
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				Assert.True(game.Player.RunUntil(() => game.Scene == SceneManager.SceneId.QUEST_MAP));
 
 				saved = game.Servers.World.Accounts.Single().Player.Tutorials[TutorialProgress.BEGINNER];
-				Assert.Equal(TutorialProgress.PHASE_FINISHED, saved.Phase);
+				Assert.True(game.Player.RunUntil(() => (saved = game.Servers.World.Accounts.Single().Player.Tutorials[TutorialProgress.BEGINNER]).Phase == TutorialProgress.PHASE_FINISHED), "phase " + saved.Phase);
 				Assert.Equal(1, saved.Step);
 				Assert.Equal("Nice to meet you!", game.Servers.World.Accounts.Single().Player.Comment);
 				Assert.False(Saga.Tutorials.Tutorial.isAvailable);
@@ -46,15 +46,15 @@ namespace Tests
 				game.Player.RunFor(0.5f);
 				game.Player.Call("StartMain.OnStartButton");
 				game.Player.RunFor(0.2f);
-				game.Player.Tap("No");
+				game.Tap("No");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The download is done.")));
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("[DEBUG]")));
-				game.Player.Tap("OK");
+				game.Tap("OK");
 
 				Assert.True(game.Player.RunUntil(() => game.Scene == SceneManager.SceneId.QUEST_MAP));
 				TutorialProgress saved = game.Servers.World.Accounts.Single().Player.Tutorials[TutorialProgress.BEGINNER];
-				Assert.Equal(TutorialProgress.PHASE_FINISHED, saved.Phase);
+				Assert.True(game.Player.RunUntil(() => (saved = game.Servers.World.Accounts.Single().Player.Tutorials[TutorialProgress.BEGINNER]).Phase == TutorialProgress.PHASE_FINISHED), "phase " + saved.Phase);
 				Assert.Equal(1, saved.Step);
 			}
 		}
@@ -72,7 +72,7 @@ namespace Tests
 				game.Player.RunFor(0.5f);
 				game.Player.Call("StartMain.OnStartButton");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("From home you can reach every part of the game.")));
-				game.Player.Tap("OK");
+				game.Tap("OK");
 				game.WaitFor(SceneManager.SceneId.HOME);
 
 				Assert.Equal(TutorialProgress.PHASE_FINISHED, player.Tutorials["home"].Phase);
