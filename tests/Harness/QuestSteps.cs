@@ -38,11 +38,7 @@ namespace Tests
 		/// <summary>Changes the server's player (as if played on), starts the app again on the same device and opens the quest map.</summary>
 		public static void ReopenQuestMap(this Game _game, Action<GameServer.Player> _change)
 		{
-			_change(_game.ServerPlayer());
-			_game.Restart();
-			_game.Player.RunFor(0.5f);
-			_game.Typed("StartMain.OnStartButton");
-			_game.WaitFor(SceneManager.SceneId.HOME);
+			_game.PlayAgainAfter(_change);
 			_game.Typed("HomeMain.PressQuestButton");
 			_game.WaitFor(SceneManager.SceneId.QUEST_MAP);
 		}
