@@ -35,7 +35,7 @@ namespace Tests
 				game.Tap("Summon x1");
 				game.SkipToResults();
 
-				Assert.Equal(1, ((UnityEngine.Transform)ShopSteps.Field(game.Player.Find<GachaUIView>(), "gachaInputPanel")).Find("ItemGrid").childCount);
+				Assert.Equal(1, Wiring.Field<UnityEngine.Transform>(game.Player.Find<GachaUIView>(), "gachaInputPanel").Find("ItemGrid").childCount);
 				Assert.Equal(0, game.ServerGems());
 				Assert.Equal(0, GameManager.GetPlayer().gem);
 				Assert.True(game.ServerPlayer().Characters.Count > characters || game.ServerPlayer().Items.Where(i => i.Key >= 4000000).Sum(i => i.Value) > souls);
@@ -56,7 +56,7 @@ namespace Tests
 
 				game.Tap("Summon x10");
 				game.SkipToResults(10);
-				Assert.Equal(10, ((UnityEngine.Transform)ShopSteps.Field(game.Player.Find<GachaUIView>(), "gachaInputPanel")).Find("ItemGrid").childCount);
+				Assert.Equal(10, Wiring.Field<UnityEngine.Transform>(game.Player.Find<GachaUIView>(), "gachaInputPanel").Find("ItemGrid").childCount);
 			}
 		}
 

@@ -68,7 +68,7 @@ namespace Tests
 			{
 				game.OpenShop();
 				UIShopItem row = game.ShopRows().First(r => r.Item.contentType == 3 && r.Item.sellContentType == 1).Row;
-				ShopItem item = (ShopItem)ShopSteps.Field(row, "shopItem");
+				ShopItem item = Wiring.Field<ShopItem>(row, "shopItem");
 				int mana = game.ServerPlayer().Mana;
 				int held;
 				game.ServerPlayer().Items.TryGetValue(item.contentId, out held);
@@ -153,7 +153,7 @@ namespace Tests
 				game.WaitForText("Thank you!");
 
 				Assert.Equal(200 - item.sellContentAmount, game.ServerPlayer().Tokens[5001]);
-				Assert.Equal(200 - item.sellContentAmount, ((Token)ShopSteps.Field(game.Player.Find<ShopMain>(), "token")).Get(5001));
+				Assert.Equal(200 - item.sellContentAmount, Wiring.Field<Token>(game.Player.Find<ShopMain>(), "token").Get(5001));
 				Assert.Equal(held + item.contentAmount, game.ServerPlayer().ItemAmount(item.contentId));
 			}
 		}
@@ -226,9 +226,9 @@ namespace Tests
 				game.OpenShop();
 
 				game.Player.Call("ShopMain.OnPossessionMedal");
-				game.Player.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ShopMedalContentView>().Any(v => (int)ShopSteps.Field(v, "tokenId") == 5));
-				ShopMedalContentView soulMedals = UnityEngine.Object.FindObjectsOfType<ShopMedalContentView>().Single(v => (int)ShopSteps.Field(v, "tokenId") == 5);
-				Assert.Equal("30", ((UnityEngine.UI.Text)ShopSteps.Field(soulMedals, "tokenAmountText")).text);
+				game.Player.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ShopMedalContentView>().Any(v => Wiring.Field<int>(v, "tokenId") == 5));
+				ShopMedalContentView soulMedals = UnityEngine.Object.FindObjectsOfType<ShopMedalContentView>().Single(v => Wiring.Field<int>(v, "tokenId") == 5);
+				Assert.Equal("30", Wiring.Field<UnityEngine.UI.Text>(soulMedals, "tokenAmountText").text);
 
 				game.Tap("detailButton@30");
 				game.Tap("Go to Items");
@@ -284,7 +284,7 @@ namespace Tests
 			{
 				StandInStore.Reset();
 				game.OpenGemShop();
-				GemShop gemShop = (GemShop)ShopSteps.Field(game.Player.Find<UIGemShop>(), "gemShop");
+				GemShop gemShop = Wiring.Field<GemShop>(game.Player.Find<UIGemShop>(), "gemShop");
 				gemShop.DebugPurchase("gem_02");
 				game.Player.RunUntil(() => gemShop.purchaced);
 				Assert.Equal(4, gemShop.state);
@@ -332,8 +332,8 @@ namespace Tests
 				game.Typed("UIGemShopPanel.OnButton@\"Gems every day\"");
 				game.Player.RunUntil(() => game.Player.Find<PurchaseConfirmUIView>() != null);
 				PurchaseConfirmUIView confirm = game.Player.Find<PurchaseConfirmUIView>();
-				Assert.Contains(((UnityEngine.UI.Text)ShopSteps.Field(confirm, "textMonthlyRemain")).text, new[] { "24 days left", "25 days left" });
-				Assert.False(((UnityEngine.UI.Button)ShopSteps.Field(confirm, "purchaseButton")).gameObject.activeSelf);
+				Assert.Contains(Wiring.Field<UnityEngine.UI.Text>(confirm, "textMonthlyRemain").text, new[] { "24 days left", "25 days left" });
+				Assert.False(Wiring.Field<UnityEngine.UI.Button>(confirm, "purchaseButton").gameObject.activeSelf);
 				Assert.Single(StandInStore.PurchaseRequests);
 				StandInStore.Reset();
 			}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using GameServer;
 using Saga;
 
@@ -33,13 +32,13 @@ namespace Tests
 		/// <summary>The shop's line-up rows with the article each shows.</summary>
 		public static List<(UIShopItem Row, ShopItem Item)> ShopRows(this Game _game)
 		{
-			return UnityEngine.Object.FindObjectsOfType<UIShopItem>().Select(r => (r, (ShopItem)Field(r, "shopItem"))).ToList();
+			return UnityEngine.Object.FindObjectsOfType<UIShopItem>().Select(r => (r, Wiring.Field<ShopItem>(r, "shopItem"))).ToList();
 		}
 
 		/// <summary>Taps a row of the shop's line-up: the typed call on the row that shows its name.</summary>
 		public static void TapShopRow(this Game _game, UIShopItem _row)
 		{
-			_game.Typed("UIShopItem.OnClick@\"" + ((UnityEngine.UI.Text)Field(_row, "textName")).text + "\"");
+			_game.Typed("UIShopItem.OnClick@\"" + Wiring.Field<UnityEngine.UI.Text>(_row, "textName").text + "\"");
 		}
 
 		/// <summary>Opens the gem shop as a player short of gems does: a 10-summon on the gacha screen, then the offer's OK; waits for its products.</summary>
@@ -63,14 +62,14 @@ namespace Tests
 		/// <summary>The gacha screen's categories as its view holds them (menu tabs).</summary>
 		public static Dictionary<GachaModel, GachaMenu> GachaMenus(this Game _game)
 		{
-			return (Dictionary<GachaModel, GachaMenu>)Field(_game.Player.Find<GachaUIView>(), "gachaMenusDict");
+			return Wiring.Field<Dictionary<GachaModel, GachaMenu>>(_game.Player.Find<GachaUIView>(), "gachaMenusDict");
 		}
 
 		/// <summary>Taps the gacha screen's menu tab at that place (the tabs show no label) and waits for its contents.</summary>
 		public static void SelectGachaMenu(this Game _game, int _place)
 		{
 			_game.Tap("MenuDefault(Clone)#" + _place);
-			_game.Player.RunUntil(() => Field(_game.Player.Find<GachaUIView>(), "currentContentInitializeCorutine") == null);
+			_game.Player.RunUntil(() => Wiring.Field<object>(_game.Player.Find<GachaUIView>(), "currentContentInitializeCorutine") == null);
 			_game.Player.RunFor(0.5f);
 		}
 
@@ -81,25 +80,11 @@ namespace Tests
 		public static void SkipToResults(this Game _game, int _results = 1)
 		{
 			GachaUIView view = _game.Player.Find<GachaUIView>();
-			UnityEngine.Transform grid = ((UnityEngine.Transform)Field(view, "gachaInputPanel")).Find("ItemGrid");
-			_game.Player.RunUntil(() => Field(view, "currentCutSceneIndex").ToString() == "WAIT");
-			_game.Player.RunUntil(() => _game.Player.Call("GachaUIView.SkipGachaEffect").Length == 0 && Field(view, "currentCutSceneIndex").ToString() != "WAIT");
+			UnityEngine.Transform grid = Wiring.Field<UnityEngine.Transform>(view, "gachaInputPanel").Find("ItemGrid");
+			_game.Player.RunUntil(() => Wiring.Field<object>(view, "currentCutSceneIndex").ToString() == "WAIT");
+			_game.Player.RunUntil(() => _game.Player.Call("GachaUIView.SkipGachaEffect").Length == 0 && Wiring.Field<object>(view, "currentCutSceneIndex").ToString() != "WAIT");
 			_game.Player.RunUntil(() => grid.childCount == _results);
 			_game.Player.RunFor(0.5f);
-		}
-
-		/// <summary>The value of a component's field (scene wiring the code keeps private).</summary>
-		public static object Field(object _target, string _name)
-		{
-			for (Type t = _target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo field = t.GetField(_name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (field != null)
-				{
-					return field.GetValue(_target);
-				}
-			}
-			throw new MissingFieldException(_target.GetType().FullName, _name);
 		}
 
 		/// <summary>The gems the server holds for the player (free and paid).</summary>
