@@ -78,32 +78,6 @@ namespace Saga
 			}
 		}
 
-		/// <summary>
-		/// Picks the face with that icon id from the list, as a tap on its panel does (the panel is
-		/// looked up in the list's rows; without one, only the preview changes).
-		/// </summary>
-		public void SelectFace(int _iconId)
-		{
-			if (this.avatarListGenerator == null || this.avatarListGenerator.GetColumnCount() <= 0)
-			{
-				return;
-			}
-			for (int row = 0; ; row++)
-			{
-				List<AvatarListGenerator.AvatarFaceData> datas = this.avatarListGenerator.GetsData(row);
-				if (datas.Count == 0)
-				{
-					return;
-				}
-				AvatarListGenerator.AvatarFaceData data = datas.Find(x => x.uniqueId == _iconId);
-				if (data != null)
-				{
-					this.OnSelectFace(this.avatarListGenerator.GetListItemByData(data), data);
-					return;
-				}
-			}
-		}
-
 		/// <summary>Sends the chosen face, or just closes when nothing changed.</summary>
 		public void Decide()
 		{

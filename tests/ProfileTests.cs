@@ -90,8 +90,10 @@ namespace Tests
 				OpenProfile(game);
 				game.Player.Call("PlayerInformationUIView.ShowAvatorEditor");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<AvatarEditorUIView>() != null));
-				game.Player.Call("AvatarEditorUIView.SelectFace 10201");
-				game.Player.Call("AvatarEditorUIView.Decide");
+				// The owned faces show; the second look of a character still at its first can't be picked.
+				game.Tap("icon_character_102_1");
+				game.Tap("icon_character_102_2");
+				game.Tap("buttonDecide");
 				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().iconId == 10201));
 				Assert.Equal(10201, game.ServerPlayer().IconId);
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<AvatarEditorUIView>() == null));

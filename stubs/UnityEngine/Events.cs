@@ -13,6 +13,10 @@ namespace UnityEngine.Events
 	{
 		protected readonly List<Delegate> listeners = new List<Delegate>();
 
+		/// <summary>The call a prefab wires in the inspector: a method (no arguments) of a component, run before the listeners; a copy keeps it.</summary>
+		internal Object persistentTarget;
+		internal string persistentMethod;
+
 		public void RemoveAllListeners()
 		{
 			this.listeners.Clear();
@@ -47,6 +51,10 @@ namespace UnityEngine.Events
 
 		public void Invoke()
 		{
+			if (this.persistentTarget != null)
+			{
+				this.persistentTarget.GetType().GetMethod(this.persistentMethod).Invoke(this.persistentTarget, null);
+			}
 			foreach (Delegate d in this.listeners.ToArray())
 			{
 				((UnityAction)d)();

@@ -207,7 +207,7 @@ namespace UnityEngine.StandIn
 		/// <summary>
 		/// Sets the component's fields that the prefab's data file names (for an array or list of
 		/// engine objects, its length; for a part, "frame" when the part sits in a frame of its own,
-		/// the field name of the part it sits in, or the part's own data).
+		/// the field name of the part it sits in, or the part's own data; for an event, "Class.Method").
 		/// </summary>
 		internal static void ApplyPrefabData(Component _component, Dictionary<string, object> _data)
 		{
@@ -282,6 +282,14 @@ namespace UnityEngine.StandIn
 						}
 						part.transform.SetParent(holder, false);
 					}
+				}
+				else if (typeof(UnityEventBase).IsAssignableFrom(type) && pair.Value is string)
+				{
+					// A call wired in the inspector, "Class.Method": a method of that component on the object or above it.
+					string[] call = ((string)pair.Value).Split('.');
+					UnityEventBase unityEvent = (UnityEventBase)field.GetValue(_component);
+					unityEvent.persistentTarget = LinkedAncestor(ComponentType(call[0]), null, _component.gameObject);
+					unityEvent.persistentMethod = call[1];
 				}
 				else
 				{
@@ -543,9 +551,13 @@ namespace UnityEngine.StandIn
 				Object mapped;
 				return _map.TryGetValue(obj, out mapped) ? mapped : obj;
 			}
-			if (_value is UnityEventBase)
+			UnityEventBase unityEvent = _value as UnityEventBase;
+			if (unityEvent != null)
 			{
-				return Activator.CreateInstance(_value.GetType());
+				UnityEventBase copy = (UnityEventBase)Activator.CreateInstance(_value.GetType());
+				copy.persistentTarget = (Object)MapValue(unityEvent.persistentTarget, _map);
+				copy.persistentMethod = unityEvent.persistentMethod;
+				return copy;
 			}
 			Array array = _value as Array;
 			if (array != null)

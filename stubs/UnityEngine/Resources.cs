@@ -67,7 +67,8 @@ namespace UnityEngine
 		/// prefab would hold where a blank is not enough (for a field that is an array of engine
 		/// objects, the value is its length, or a list of each element's own data of the same form;
 		/// for a part, "frame" when it sits in a frame of its own, the field name of the part it sits
-		/// in, or its object's own data). "children": [ { "name": "Label", ... } ] lists the
+		/// in, or its object's own data; for an event such as a button's "m_OnClick", the
+		/// "Class.Method" the inspector wires it to). "children": [ { "name": "Label", ... } ] lists the
 		/// children an object holds, each with its own data; an object inside the prefab (a part,
 		/// an element, a child) carries the components its data names, the prefab's root those the
 		/// code adds or asks for.
