@@ -20,6 +20,28 @@ namespace Tests
 				Assert.True(game.ScreenShows("Summon x10"));
 				Assert.True(game.ScreenShows("450"));
 				Assert.True(game.ScreenShows("7 days left"));
+
+				// The hero banner features a character with its skills; the gear banner, a piece without them.
+				Assert.True(game.ScreenShows("Enno") || game.ScreenShows("Cael"));
+				game.SelectGachaMenu(2);
+				Assert.True(game.ScreenShows("Iron sword"));
+				Assert.DoesNotContain(game.Player.ScreenTexts(), t => t == "Enno" || t == "Cael" || t == "Guard" || t == "Power strike");
+			}
+		}
+
+		[Fact]
+		public void TheLineUpShowsEveryCharacterOfTheCategory()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenGacha();
+				game.Tap("showDetailButton");
+
+				// The faces the line-up shows, row by row.
+				string[] faces = null;
+				game.Expect(() => (faces = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Image>().Where(i => i.GetComponentInParent<GachaDisplay>() != null
+					&& i.sprite != null && i.sprite.name.StartsWith("icon_character_")).Select(i => i.sprite.name).ToArray()).Length == 5, "the line-up's faces");
+				Assert.Equal(new[] { "icon_character_103_1", "icon_character_105_1", "icon_character_101_1", "icon_character_102_1", "icon_character_104_1" }, faces);
 			}
 		}
 

@@ -129,10 +129,18 @@ namespace UnityEngine
 	public class ResourceRequest : AsyncOperation
 	{
 		private readonly Object loaded;
+		private readonly int frame;
 
+		/// <summary>As in Unity, the load is done on a later frame, never within the call that asks for it.</summary>
 		internal ResourceRequest(Object _asset) : base(true)
 		{
 			this.loaded = _asset;
+			this.frame = Time.frameCount;
+		}
+
+		public override bool isDone
+		{
+			get { return Time.frameCount > this.frame; }
 		}
 
 		public Object asset

@@ -206,8 +206,9 @@ namespace UnityEngine.StandIn
 
 		/// <summary>
 		/// Sets the component's fields that the prefab's data file names (for an array or list of
-		/// engine objects, its length; for a part, "frame" when the part sits in a frame of its own,
-		/// the field name of the part it sits in, or the part's own data; for an event, "Class.Method").
+		/// engine objects, its length, or for a list the parts it holds by field name; for a part,
+		/// "frame" when the part sits in a frame of its own, the field name of the part it sits in,
+		/// or the part's own data; for an event, "Class.Method").
 		/// </summary>
 		internal static void ApplyPrefabData(Component _component, Dictionary<string, object> _data)
 		{
@@ -243,10 +244,14 @@ namespace UnityEngine.StandIn
 				}
 				else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && typeof(Object).IsAssignableFrom(type.GetGenericArguments()[0]))
 				{
+					// The length, or the parts (by field name) it lists.
 					IList list = (IList)Activator.CreateInstance(type);
-					for (int i = 0; i < Convert.ToInt32(pair.Value); i++)
+					List<object> parts = pair.Value as List<object>;
+					for (int i = 0; i < (parts != null ? parts.Count : Convert.ToInt32(pair.Value)); i++)
 					{
-						list.Add(Blank(type.GetGenericArguments()[0], field.Name + i, _component.gameObject, 1));
+						Type element = type.GetGenericArguments()[0];
+						list.Add(parts == null ? Blank(element, field.Name + i, _component.gameObject, 1)
+							: element == typeof(GameObject) ? PartObject(_component, (string)parts[i]) : PartObject(_component, (string)parts[i]).GetComponent(element));
 					}
 					field.SetValue(_component, list);
 				}
@@ -277,8 +282,7 @@ namespace UnityEngine.StandIn
 						}
 						else
 						{
-							object other = SerializedFields(_component.GetType()).First(f => f.Name == (string)pair.Value).GetValue(_component);
-							holder = other is Component ? ((Component)other).transform : ((GameObject)other).transform;
+							holder = PartObject(_component, (string)pair.Value).transform;
 						}
 						part.transform.SetParent(holder, false);
 					}
@@ -296,6 +300,13 @@ namespace UnityEngine.StandIn
 					field.SetValue(_component, type.IsEnum ? Enum.ToObject(type, pair.Value) : Convert.ChangeType(pair.Value, type, System.Globalization.CultureInfo.InvariantCulture));
 				}
 			}
+		}
+
+		/// <summary>The object of the component's part that the field of that name holds.</summary>
+		private static GameObject PartObject(Component _component, string _field)
+		{
+			object part = SerializedFields(_component.GetType()).First(f => f.Name == _field).GetValue(_component);
+			return part is Component ? ((Component)part).gameObject : (GameObject)part;
 		}
 
 		/// <summary>The prefab data value that puts a part field's blank in a frame of its own.</summary>

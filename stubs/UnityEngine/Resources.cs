@@ -65,7 +65,8 @@ namespace UnityEngine
 		/// Text assets and art files (an empty file whose extension gives the engine type) are read
 		/// from the Resources folder. A prefab's data file: JSON { "ComponentClass": { "field": value } } giving the values a
 		/// prefab would hold where a blank is not enough (for a field that is an array of engine
-		/// objects, the value is its length, or a list of each element's own data of the same form;
+		/// objects, the value is its length, or a list of each element's own data of the same form,
+		/// or for a list, of the field names of the parts it holds;
 		/// for a part, "frame" when it sits in a frame of its own, the field name of the part it sits
 		/// in, or its object's own data; for an event such as a button's "m_OnClick", the
 		/// "Class.Method" the inspector wires it to). "children": [ { "name": "Label", ... } ] lists the
@@ -115,7 +116,7 @@ namespace UnityEngine
 		{
 			return _value.ValueKind == System.Text.Json.JsonValueKind.Number ? (object)_value.GetDouble()
 				: _value.ValueKind == System.Text.Json.JsonValueKind.String ? (object)_value.GetString()
-				: _value.ValueKind == System.Text.Json.JsonValueKind.Array ? (object)_value.EnumerateArray().Select(e => (object)PrefabData(e)).ToList()
+				: _value.ValueKind == System.Text.Json.JsonValueKind.Array ? (object)_value.EnumerateArray().Select(PrefabValue).ToList()
 				: _value.ValueKind == System.Text.Json.JsonValueKind.Object ? (object)PrefabData(_value)
 				: (object)(_value.ValueKind == System.Text.Json.JsonValueKind.True);
 		}

@@ -26,12 +26,11 @@ namespace GameServer
 			return _player.Equipments.Count;
 		}
 
-		/// <summary>The master rows of the appeals of one content type (characters or equipment) that exist.</summary>
-		public static List<object> Masters(Player _player, List<object> _appeals, int _contentType)
+		/// <summary>The master rows of the contents (appeals and line-up) of one content type (characters or equipment) that exist, once each.</summary>
+		public static List<object> Masters(Player _player, IEnumerable<object> _contents, int _contentType)
 		{
 			List<object> rows = new List<object>();
-			foreach (Dictionary<string, object> appeal in _appeals.Cast<Dictionary<string, object>>().Where(a => a.GetInt("content_type") == _contentType)) {
-				int id = appeal.GetInt("content_id");
+			foreach (int id in _contents.Cast<Dictionary<string, object>>().Where(a => a.GetInt("content_type") == _contentType).Select(a => a.GetInt("content_id")).Distinct()) {
 				if (_contentType == GachaCatalog.CONTENT_CHARACTER && _player.Catalog.Character(id) != null) {
 					rows.Add(CharacterRows.CharacterRow(_player, id));
 				}

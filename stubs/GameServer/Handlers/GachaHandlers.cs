@@ -104,6 +104,8 @@ namespace GameServer
 		{
 			Dictionary<string, object> display = _category.Display;
 			List<object> appeals = (List<object>)display["appeals"];
+			// The masters of what the banner features and of what the line-up lists.
+			IEnumerable<object> shown = appeals.Concat((List<object>)display["display_contents"]);
 			Dictionary<string, object> json = new Dictionary<string, object> {
 				{ "gacha_category_id", _category.CategoryId },
 				{ "layout_number", display.GetInt("layout_number") },
@@ -114,8 +116,8 @@ namespace GameServer
 				{ "remain_time", _category.CloseAt == null ? 0 : Math.Max(0, (int)Math.Ceiling((_category.CloseAt.Value - _now).TotalSeconds)) },
 				{ "full_time_flag", _category.CloseAt == null ? 1 : 0 },
 				{ "appeals", appeals },
-				{ "characters_master", GachaGrants.Masters(_session.Player, appeals, GachaCatalog.CONTENT_CHARACTER) },
-				{ "equipments_master", GachaGrants.Masters(_session.Player, appeals, GachaCatalog.CONTENT_EQUIPMENT) },
+				{ "characters_master", GachaGrants.Masters(_session.Player, shown, GachaCatalog.CONTENT_CHARACTER) },
+				{ "equipments_master", GachaGrants.Masters(_session.Player, shown, GachaCatalog.CONTENT_EQUIPMENT) },
 				{ "display_contents", display["display_contents"] },
 			};
 			List<object> gachas = new List<object>();
