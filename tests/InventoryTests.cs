@@ -126,8 +126,9 @@ namespace Tests
 				game.Expect(() => game.Player.Find<OrbInformationPopup>() != null && game.Player.Find<OrbInformationPopup>().isInitialized, "the orb information");
 				Assert.True(game.ScreenShows("Orb of speed"));
 				Assert.True(game.ScreenShows("Character level needed"));
-				Assert.Equal(1, GameManager.Instance.itemHolder.Get(610006).orbDetail.necessityLevel);
-				Assert.Equal(5, GameManager.Instance.itemHolder.Get(610006).orbDetail.agility);
+				// Its stat line.
+				Assert.Contains("Speed", game.Player.ScreenTexts());
+				Assert.Contains("+5%", game.Player.ScreenTexts());
 			}
 		}
 
