@@ -242,7 +242,6 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				StandInStore.Reset();
-				StandInStore.Prices["gem_01"] = 120;
 				game.OpenGemShop();
 
 				Assert.True(game.ScreenShows("Small pack") && game.ScreenShows("Large pack") && game.ScreenShows("Gems every day"));

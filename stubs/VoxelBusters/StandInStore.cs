@@ -1,6 +1,6 @@
-// The billing stand-in's own settings and records (not a VoxelBusters type): the store answers
-// unpaid unless a test sets CompletePurchases, signs the receipts of completed purchases with a key
-// of the running process, and records what the game asked for.
+// The billing stand-in's own settings and records (not a VoxelBusters type): the store prices the
+// game's products from its own list, answers unpaid unless a test sets CompletePurchases, signs the
+// receipts of completed purchases with a key of the running process, and records what the game asked for.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -25,8 +25,14 @@ namespace VoxelBusters.NativePlugins.StandIn
 		/// <summary>The currency of every price.</summary>
 		public static string CurrencyCode = "JPY";
 
-		/// <summary>Prices by product id (a product not listed costs 0).</summary>
-		public static readonly Dictionary<string, float> Prices = new Dictionary<string, float>();
+		/// <summary>The store's own price list: the game's products as the store sells them.</summary>
+		private static readonly Dictionary<string, float> listPrices = new Dictionary<string, float>
+		{
+			{ "monthly_01", 480 }, { "gem_01", 120 }, { "gem_02", 600 }, { "gem_03", 1200 },
+		};
+
+		/// <summary>Prices by product id (a product not listed costs 0): the list prices unless a test sets others.</summary>
+		public static readonly Dictionary<string, float> Prices = new Dictionary<string, float>(listPrices);
 
 		/// <summary>The products the game asked the store about, by id.</summary>
 		public static readonly Dictionary<string, BillingProduct> Products = new Dictionary<string, BillingProduct>();
@@ -43,12 +49,16 @@ namespace VoxelBusters.NativePlugins.StandIn
 			return Convert.ToBase64String(key.SignData(Encoding.UTF8.GetBytes(_receipt), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
 		}
 
-		/// <summary>Back to the first state: purchases off, nothing asked or bought.</summary>
+		/// <summary>Back to the first state: purchases off, the list prices, nothing asked or bought.</summary>
 		public static void Reset()
 		{
 			CompletePurchases = false;
 			CurrencyCode = "JPY";
 			Prices.Clear();
+			foreach (KeyValuePair<string, float> price in listPrices)
+			{
+				Prices[price.Key] = price.Value;
+			}
 			Products.Clear();
 			PurchaseRequests.Clear();
 			Transactions.Clear();
