@@ -285,17 +285,20 @@ namespace GameServer
 				string to = (string)_stanza.Attribute("to");
 				int playerId;
 				Player player = null;
+				OtherPlayerInfo seeded = null;
 				if (int.TryParse(to != null ? LocalPart(to) : _connection.user, out playerId)) {
 					lock (this.servers.Dispatcher.Gate) {
 						player = this.servers.World.FindPlayer(playerId);
+						seeded = player == null ? Social.Find(this.servers.World, playerId) : null;
 					}
 				}
-				if (player == null) {
+				if (player == null && seeded == null) {
 					this.WriteError(_connection, _stanza, "cancel", "item-not-found");
 					return;
 				}
 				XElement card = new XElement(XName.Get("vCard", NS_VCARD));
-				ChatCard chatCard = player.ChatCard;
+				// A seeded player's card is its name and "icon,frame", as the client publishes its own.
+				ChatCard chatCard = player != null ? player.ChatCard : new ChatCard { Nickname = seeded.Name, Description = seeded.IconId + "," + seeded.IconFrameId };
 				if (chatCard != null) {
 					card.Add(new XElement(XName.Get("NICKNAME", NS_VCARD), chatCard.Nickname ?? string.Empty),
 						new XElement(XName.Get("DESC", NS_VCARD), chatCard.Description ?? string.Empty));
