@@ -19,6 +19,12 @@ namespace GameServer
 		/// <summary>The comment of the presents the admin screen sends.</summary>
 		private const string DEBUG_PRESENT_TEXT = "Debug";
 
+		/// <summary>
+		/// Days the admin screen's presents keep: they have no time limit, and the client counts a
+		/// present's time left from its expiry (0 would show as none left).
+		/// </summary>
+		private const int NO_LIMIT_DAYS = 3650;
+
 		/// <summary>The item type of orbs (items.json).</summary>
 		private const int ITEM_TYPE_ORB = 6;
 
@@ -314,7 +320,7 @@ namespace GameServer
 			if (type < Content.MANA || Content.EQUIPMENT < type) {
 				return Failure("unknown content type " + type);
 			}
-			_session.Player.AddPresent(new Content { Type = type, Id = _request.GetInt("id"), Amount = Math.Max(1, _request.GetInt("num", 1)) }, 0, DEBUG_PRESENT_TEXT, 0);
+			_session.Player.AddPresent(new Content { Type = type, Id = _request.GetInt("id"), Amount = Math.Max(1, _request.GetInt("num", 1)) }, 0, DEBUG_PRESENT_TEXT, DateTimeOffset.UtcNow.AddDays(NO_LIMIT_DAYS).ToUnixTimeSeconds());
 			return new Dictionary<string, object>();
 		}
 
@@ -326,7 +332,7 @@ namespace GameServer
 			int amount = Math.Max(1, _request.GetInt("num", 1));
 			foreach (Dictionary<string, object> row in ((List<object>)((Dictionary<string, object>)_session.World.ReadData("items.json"))["items"]).Cast<Dictionary<string, object>>()) {
 				if (CharacterCatalog.Int(row, "item_type") == ITEM_TYPE_ORB) {
-					player.AddPresent(new Content { Type = Content.ITEM, Id = CharacterCatalog.Int(row, "item_id"), Amount = amount }, 0, DEBUG_PRESENT_TEXT, 0);
+					player.AddPresent(new Content { Type = Content.ITEM, Id = CharacterCatalog.Int(row, "item_id"), Amount = amount }, 0, DEBUG_PRESENT_TEXT, DateTimeOffset.UtcNow.AddDays(NO_LIMIT_DAYS).ToUnixTimeSeconds());
 				}
 			}
 			return new Dictionary<string, object>();
