@@ -36,8 +36,12 @@ namespace Tests
 				game.Expect(() => game.ScreenShows("100"), "the cost of two materials");
 				game.Player.RunFor(0.1f);
 				game.Expect(() => !(Wiring.Field<EquipmentRequester>(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the enhancement's details");
+				// The sword of the same skill gives the skill a chance of 25 %, which the server rolls (here low enough).
+				Assert.True(game.ScreenShows("25%"));
+				GameServer.CharacterCatalog.Of(game.Servers.World).Random = new LowRolls();
 				game.Player.Call("BlacksmithMain.OnEnhanceButton");
 				game.Expect(() => !game.ServerPlayer().Equipments.ContainsKey(7), "the materials used up on the server");
+				Assert.Equal(2, game.ServerPlayer().Equipments[4].SkillLevel);
 
 				// A 1-star and a 2-star material give 100 + 200 exp: level 3.
 				Assert.Equal(3, game.ServerPlayer().Equipments[4].Level);
@@ -46,6 +50,16 @@ namespace Tests
 				game.Expect(() => GameManager.Instance.equipmentHolder.Get(4).level == 3, "the client's level");
 				Assert.Null(GameManager.Instance.equipmentHolder.Get(7));
 				Assert.Equal(3000 - 100, GameManager.GetPlayer().mana);
+				Assert.Equal(2, GameManager.Instance.equipmentHolder.Get(4).skillLevel);
+			}
+		}
+
+		/// <summary>Random numbers that are always the lowest (a roll of 0 of 100).</summary>
+		private sealed class LowRolls : System.Random
+		{
+			protected override double Sample()
+			{
+				return 0;
 			}
 		}
 

@@ -21,7 +21,7 @@ namespace GameServer
 		private const int BONUS_NORMAL = 1;
 		private const int BONUS_HYPER = 2;
 
-		/// <summary>Chance in percent that each material of the piece's own skill adds to a skill level-up; at 100 the skill goes up.</summary>
+		/// <summary>Chance in percent that each material of the piece's own skill adds to a skill level-up (rolled at the enhancement).</summary>
 		private const int SKILL_RATE_PER_MATERIAL = 25;
 
 		/// <summary>
@@ -44,8 +44,8 @@ namespace GameServer
 		/// <summary>
 		/// 1703 {sequence_id, material_sequence_ids} -> {equipments, player, success_type, success_rate}:
 		/// the materials are used up for exp (half again when they are all the same piece), the mana is
-		/// the material count times the piece's level cost. 203 short of mana, 2 when a material
-		/// can't be used.
+		/// the material count times the piece's level cost; the skill goes up on a roll of the
+		/// preview's skill_level_up_rate. 203 short of mana, 2 when a material can't be used.
 		/// </summary>
 		[Packet(1703)]
 		private static Dictionary<string, object> Enhance(Session _session, Dictionary<string, object> _request)
@@ -63,6 +63,9 @@ namespace GameServer
 			enhancement.Target.Level = enhancement.Result.Level;
 			enhancement.Target.Exp = enhancement.Result.Exp;
 			enhancement.Target.SkillLevel = enhancement.Result.SkillLevel;
+			if (enhancement.SkillRate < 100 && player.Catalog.Random.Next(100) < enhancement.SkillRate) {
+				enhancement.Target.SkillLevel++;
+			}
 			Dictionary<string, object> reply = CharacterGrowthHandlers.Reply(player, null, null, new[] { enhancement.Target.SequenceId }, true);
 			reply["success_type"] = enhancement.Bonus;
 			reply["success_rate"] = 100;
@@ -262,6 +265,7 @@ namespace GameServer
 				enhancement.Result.Star = target.Star;
 				enhancement.Result.Exp = Math.Min(target.Exp + exp, levels[maxLevel]);
 				enhancement.Result.Level = GrowthMasters.LevelOf(levels, enhancement.Result.Exp, maxLevel);
+				// A sure skill-up shows in the preview; a lesser chance is rolled at the enhancement.
 				if (enhancement.SkillRate >= 100) {
 					enhancement.Result.SkillLevel++;
 				}

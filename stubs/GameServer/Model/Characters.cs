@@ -279,6 +279,9 @@ namespace GameServer
 			return catalogs.GetValue(_world, w => new CharacterCatalog(w));
 		}
 
+		/// <summary>The equipment skill-up rolls' random numbers; a test may replace it.</summary>
+		public Random Random { get; set; } = new Random();
+
 		/// <summary>Orb ids of the six slots, by grade - 1 (the last set serves the grades after it).</summary>
 		public List<int[]> OrbSets { get; }
 
