@@ -21,13 +21,15 @@ namespace Tests
 				Assert.Equal(5, notices.Count(n => n.EndsWith(" The shop has new goods.")));
 				game.Typed("resume");
 
-				// With stamina to recover, one more notice comes when it is full.
+				// With stamina to recover, one more notice comes when it is full: 10 points
+				// spent 11 minutes ago have come back 2 (one each 5 minutes) and 8 are missing.
 				game.ServerPlayer().Stamina = 10;
+				game.ServerPlayer().StaminaChangedAt = System.DateTime.UtcNow.AddMinutes(-11);
 				game.Player.Call("HomePlayerInfo.ShowPopupPlayerInformation");
-				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().stamina == 10));
+				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().stamina == 12));
 				game.Player.Call("pause");
 				CrossPlatformNotification full = NPBinding.NotificationService.ScheduledNotifications.Single(n => n.AlertBody == "Your stamina is full.");
-				Assert.InRange((full.FireDate - System.DateTime.Now).TotalSeconds, 2900, 3000);
+				Assert.InRange((full.FireDate - System.DateTime.Now).TotalSeconds, 2240, 2340);
 			}
 		}
 

@@ -19,7 +19,23 @@ namespace Tests
 				Assert.Equal(new[] { 1, 2 }, game.GachaMenus().Keys.Select(m => m.categoryId).OrderBy(id => id));
 				Assert.True(game.ScreenShows("Summon x10"));
 				Assert.True(game.ScreenShows("450"));
-				Assert.True(game.ScreenShows("7 days left"));
+			}
+		}
+
+		[Fact]
+		public void ALimitedGachaKeepsItsPeriodWhenTheServersStartAgain()
+		{
+			ServerSettings settings = new ServerSettings { WorldPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "saga-world-" + Guid.NewGuid().ToString("N")) };
+			using (Game game = new Game(settings))
+			{
+				// The servers' world was opened two and a half days ago.
+				game.Servers.World.OpenedAt = game.Servers.World.OpenedAt.AddHours(-60);
+				game.Servers.World.Save(settings.WorldPath);
+			}
+			using (Game game = new Game(new ServerSettings { WorldPath = settings.WorldPath }))
+			{
+				game.OpenGacha();
+				Assert.True(game.ScreenShows("4 days left"));
 			}
 		}
 

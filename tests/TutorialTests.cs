@@ -33,6 +33,13 @@ namespace Tests
 				Assert.True(game.Player.RunUntil(() => (saved = game.Servers.World.Accounts.Single().Player.Tutorials[TutorialProgress.BEGINNER]).Phase == TutorialProgress.PHASE_FINISHED), "phase " + saved.Phase);
 				Assert.Equal(1, saved.Step);
 				Assert.Equal("Nice to meet you!", game.Servers.World.Accounts.Single().Player.Comment);
+
+				// The new account's scene tutorials are unfinished too: HOME's runs after the beginner one.
+				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
+				game.Typed("HomeMainMenu.PressToHome");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("From home you can reach every part of the game.")));
+				game.Tap("OK");
+				Assert.True(game.Player.RunUntil(() => game.Servers.World.Accounts.Single().Player.Tutorials["home"].Phase == TutorialProgress.PHASE_FINISHED));
 				Assert.False(Saga.Tutorials.Tutorial.isAvailable);
 			}
 		}

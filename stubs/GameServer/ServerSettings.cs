@@ -61,7 +61,7 @@ namespace GameServer
 		/// </summary>
 		public string SignInMember { get; set; } = "member";
 
-		/// <summary>When set, an account created from now on has the beginner tutorial unfinished.</summary>
+		/// <summary>When set, an account created from now on has the beginner tutorial and the scene tutorials unfinished.</summary>
 		public bool BeginnerTutorialUnfinished { get; set; }
 
 		/// <summary>

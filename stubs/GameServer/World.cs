@@ -90,6 +90,9 @@ namespace GameServer
 
 		public IEnumerable<Account> Accounts { get { return this.accounts.Values; } }
 
+		/// <summary>When the world was first opened (UTC): limited gachas' and shops' periods count from it.</summary>
+		public DateTime OpenedAt { get; set; } = DateTime.UtcNow;
+
 		public static World Load(string _seedPath, IDictionary<string, int> _tutorialVersions)
 		{
 			Seed seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(_seedPath));
@@ -108,11 +111,10 @@ namespace GameServer
 				init.Invoke(null, new object[] { this, player });
 			}
 			foreach (KeyValuePair<string, int> tutorial in this.TutorialVersions) {
-				bool unfinished = _beginnerTutorialUnfinished && tutorial.Key == TutorialProgress.BEGINNER;
 				player.Tutorials[tutorial.Key] = new TutorialProgress {
 					Version = tutorial.Value,
 					Step = 0,
-					Phase = unfinished ? 0 : TutorialProgress.PHASE_FINISHED,
+					Phase = _beginnerTutorialUnfinished ? 0 : TutorialProgress.PHASE_FINISHED,
 				};
 			}
 
@@ -127,11 +129,11 @@ namespace GameServer
 			return account;
 		}
 
-		/// <summary>Writes the accounts with their players and the guilds to the folder's world file (a new file replaces the old one whole).</summary>
+		/// <summary>Writes the accounts with their players, the guilds and the opening time to the folder's world file (a new file replaces the old one whole).</summary>
 		public void Save(string _folder)
 		{
 			GuildWorld guilds = GuildWorld.Of(this);
-			SavedWorld saved = new SavedWorld { NextPlayerId = this.nextPlayerId, Accounts = new List<Account>(this.accounts.Values), NextGuildId = guilds.NextGuildId, Guilds = new List<GuildRecord>(guilds.Guilds.Values) };
+			SavedWorld saved = new SavedWorld { OpenedAt = this.OpenedAt, NextPlayerId = this.nextPlayerId, Accounts = new List<Account>(this.accounts.Values), NextGuildId = guilds.NextGuildId, Guilds = new List<GuildRecord>(guilds.Guilds.Values) };
 			string path = Path.Combine(_folder, WORLD_FILE);
 			Directory.CreateDirectory(_folder);
 			File.WriteAllText(path + ".new", JsonSerializer.Serialize(saved, savedOptions));
@@ -146,6 +148,7 @@ namespace GameServer
 				return;
 			}
 			SavedWorld saved = JsonSerializer.Deserialize<SavedWorld>(File.ReadAllText(path), savedOptions);
+			this.OpenedAt = saved.OpenedAt;
 			this.nextPlayerId = saved.NextPlayerId;
 			foreach (Account account in saved.Accounts) {
 				account.Player.Catalog = CharacterCatalog.Of(this);
@@ -196,6 +199,9 @@ namespace GameServer
 	/// <summary>What a world keeps across runs.</summary>
 	internal sealed class SavedWorld
 	{
+		/// <summary>A world file written before it was kept counts the periods from now.</summary>
+		public DateTime OpenedAt { get; set; } = DateTime.UtcNow;
+
 		public int NextPlayerId { get; set; }
 
 		public List<Account> Accounts { get; set; }
@@ -244,12 +250,38 @@ namespace GameServer
 
 		public int GemPaid { get; set; }
 
-		public int Stamina { get; set; }
+		/// <summary>
+		/// Stamina as of now: the points of its last change and one more for each
+		/// StaminaRecoverInterval since, up to StaminaMax. Setting it is a change.
+		/// </summary>
+		[JsonIgnore]
+		public int Stamina
+		{
+			get { return this.StaminaPoints >= this.StaminaMax ? this.StaminaPoints : (int)Math.Min(this.StaminaMax, this.StaminaPoints + this.SecondsSinceStaminaChange() / this.StaminaRecoverInterval); }
+			set { this.StaminaPoints = value; this.StaminaChangedAt = DateTime.UtcNow; }
+		}
+
+		/// <summary>Stamina at its last change.</summary>
+		public int StaminaPoints { get; set; }
+
+		/// <summary>When the stamina last changed (UTC).</summary>
+		public DateTime StaminaChangedAt { get; set; }
 
 		public int StaminaMax { get; set; }
 
 		/// <summary>Seconds for one point of stamina to come back.</summary>
 		public int StaminaRecoverInterval { get; set; }
+
+		/// <summary>Seconds until the stamina is full (0 when it is): the client counts them down, and the next point from them.</summary>
+		public long StaminaRecoverRemainTime()
+		{
+			return Math.Max(0, (long)(this.StaminaMax - this.StaminaPoints) * this.StaminaRecoverInterval - this.SecondsSinceStaminaChange());
+		}
+
+		private long SecondsSinceStaminaChange()
+		{
+			return (long)(DateTime.UtcNow - this.StaminaChangedAt).TotalSeconds;
+		}
 
 		public int EquipmentMax { get; set; }
 

@@ -23,7 +23,7 @@ namespace GameServer
 				{ "stamina", _player.Stamina },
 				{ "stamina_max", _player.StaminaMax },
 				{ "stamina_recover_interval", _player.StaminaRecoverInterval },
-				{ "stamina_recover_remain_time", Math.Max(0, _player.StaminaMax - _player.Stamina) * _player.StaminaRecoverInterval },
+				{ "stamina_recover_remain_time", _player.StaminaRecoverRemainTime() },
 				{ "equipment_max", _player.EquipmentMax },
 				{ "follow_limit", _player.FollowLimit },
 				{ "follow_num", _player.Follows.Count },

@@ -94,7 +94,7 @@ namespace GameServer
 
 		public static GachaCatalog Of(World _world)
 		{
-			return _world.ReadData("gacha.json", Load);
+			return _world.ReadData("gacha.json", _data => Load(_data, _world.OpenedAt));
 		}
 
 		public GachaCategory FindCategory(int _categoryId)
@@ -115,7 +115,7 @@ namespace GameServer
 			return _pool[_pool.Count - 1];
 		}
 
-		private static GachaCatalog Load(Dictionary<string, object> _data)
+		private static GachaCatalog Load(Dictionary<string, object> _data, DateTime _openedAt)
 		{
 			Dictionary<string, List<GachaPoolEntry>> pools = new Dictionary<string, List<GachaPoolEntry>>();
 			foreach (KeyValuePair<string, object> pool in (Dictionary<string, object>)_data["pools"]) {
@@ -128,13 +128,12 @@ namespace GameServer
 			}
 
 			GachaCatalog catalog = new GachaCatalog();
-			DateTime now = DateTime.UtcNow;
 			foreach (Dictionary<string, object> node in ((List<object>)_data["categories"]).Cast<Dictionary<string, object>>()) {
 				int openSeconds = node.GetInt("open_seconds");
 				GachaCategory category = new GachaCategory {
 					CategoryId = node.GetInt("gacha_category_id"),
 					Display = node,
-					CloseAt = openSeconds > 0 ? now.AddSeconds(openSeconds) : (DateTime?)null,
+					CloseAt = openSeconds > 0 ? _openedAt.AddSeconds(openSeconds) : (DateTime?)null,
 				};
 				foreach (Dictionary<string, object> gacha in ((List<object>)node["gachas"]).Cast<Dictionary<string, object>>()) {
 					category.Gachas.Add(new GachaDefinition {

@@ -96,7 +96,7 @@ namespace GameServer
 
 		public static ShopCatalog Of(World _world)
 		{
-			return _world.ReadData("shops.json", Load);
+			return _world.ReadData("shops.json", _data => Load(_data, _world.OpenedAt));
 		}
 
 		public ShopDefinition Find(int _shopId)
@@ -138,14 +138,13 @@ namespace GameServer
 			};
 		}
 
-		private static ShopCatalog Load(Dictionary<string, object> _data)
+		private static ShopCatalog Load(Dictionary<string, object> _data, DateTime _openedAt)
 		{
 			ShopCatalog catalog = new ShopCatalog();
 			catalog.RestockHours.AddRange(((List<object>)_data["restock_hours"]).Select(h => Convert.ToInt32(h)));
 			foreach (KeyValuePair<string, object> token in (Dictionary<string, object>)_data["new_player_tokens"]) {
 				catalog.NewPlayerTokens[int.Parse(token.Key)] = Convert.ToInt32(token.Value);
 			}
-			DateTime now = DateTime.UtcNow;
 			foreach (Dictionary<string, object> node in ((List<object>)_data["shops"]).Cast<Dictionary<string, object>>()) {
 				int openSeconds = node.GetInt("open_seconds");
 				catalog.Shops.Add(new ShopDefinition {
@@ -154,7 +153,7 @@ namespace GameServer
 					PlayerLevelLimitations = node.GetInt("player_level_limitations"),
 					AlwaysLocked = node.ContainsKey("always_locked") && (bool)node["always_locked"],
 					Restocks = node.ContainsKey("restocks") && (bool)node["restocks"],
-					CloseAt = openSeconds > 0 ? now.AddSeconds(openSeconds) : (DateTime?)null,
+					CloseAt = openSeconds > 0 ? _openedAt.AddSeconds(openSeconds) : (DateTime?)null,
 					ResetContentType = node.GetInt("reset_content_type"),
 					ResetContentId = node.GetInt("reset_content_id"),
 					ResetContentAmount = node.GetInt("reset_content_amount"),
