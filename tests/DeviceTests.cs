@@ -21,8 +21,8 @@ namespace Tests
 				Assert.Equal(5, notices.Count(n => n.EndsWith(" The shop has new goods.")));
 				game.Typed("resume");
 
-				// With stamina to recover, one more notice comes when it is full: 10 points
-				// spent 11 minutes ago have come back 2 (one each 5 minutes) and 8 are missing.
+				// With stamina to recover, one more notice comes when it is full: stamina left at 10
+				// eleven minutes ago is 12 now (a point each 5 minutes), full in 8 x 5 - 1 minutes.
 				game.ServerPlayer().Stamina = 10;
 				game.ServerPlayer().StaminaChangedAt = System.DateTime.UtcNow.AddMinutes(-11);
 				game.Player.Call("HomePlayerInfo.ShowPopupPlayerInformation");
