@@ -19,8 +19,6 @@ namespace Tests
 				Assert.Equal(new[] { 1, 2 }, game.GachaMenus().Keys.Select(m => m.categoryId).OrderBy(id => id));
 				Assert.True(game.ScreenShows("Summon x10"));
 				Assert.True(game.ScreenShows("450"));
-				Assert.True(game.ScreenShows("7 days left"));
-
 				// The hero banner features a character with its skills; the gear banner, a piece without them.
 				Assert.True(game.ScreenShows("Enno") || game.ScreenShows("Cael"));
 				game.SelectGachaMenu(2);
@@ -42,6 +40,23 @@ namespace Tests
 				game.Expect(() => (faces = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Image>().Where(i => i.GetComponentInParent<GachaDisplay>() != null
 					&& i.sprite != null && i.sprite.name.StartsWith("icon_character_")).Select(i => i.sprite.name).ToArray()).Length == 5, "the line-up's faces");
 				Assert.Equal(new[] { "icon_character_103_1", "icon_character_105_1", "icon_character_101_1", "icon_character_102_1", "icon_character_104_1" }, faces);
+			}
+		}
+
+		[Fact]
+		public void ALimitedGachaKeepsItsPeriodWhenTheServersStartAgain()
+		{
+			ServerSettings settings = new ServerSettings { WorldPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "saga-world-" + Guid.NewGuid().ToString("N")) };
+			using (Game game = new Game(settings))
+			{
+				// The servers' world was opened two and a half days ago.
+				game.Servers.World.OpenedAt = game.Servers.World.OpenedAt.AddHours(-60);
+				game.Servers.World.Save(settings.WorldPath);
+			}
+			using (Game game = new Game(new ServerSettings { WorldPath = settings.WorldPath }))
+			{
+				game.OpenGacha();
+				Assert.True(game.ScreenShows("4 days left"));
 			}
 		}
 
