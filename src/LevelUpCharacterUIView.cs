@@ -66,7 +66,7 @@ namespace Saga
 			{
 				return result;
 			}
-			Character character = GameManager.Instance.charactersHolder.Get(_characterId);
+			Character character = GameManager.Instance.charactersHolder.Get(_characterId, false);
 			return (character != null) ? new CharacterParameterBeforeLevelUp(character) : new CharacterParameterBeforeLevelUp();
 		}
 

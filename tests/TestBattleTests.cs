@@ -67,15 +67,21 @@ namespace Tests
 			{
 				game.LogInToHome();
 				game.OpenScene("TestBattle", SceneManager.SceneId.TEST_BATTLE);
-				game.Player.Call("TestBattle.OnSelectCharacterButton");
-				game.Tap("101");
-				Assert.True(game.Player.RunUntil(() => Shown(game, "hpText") != "0"));
+				// 101-104 at their strongest, 104 not held by the account: they win.
+				for (int unit = 0; unit < 4; unit++)
+				{
+					game.Player.Call("TestBattle.OnUnitButton " + unit);
+					game.Player.Call("TestBattle.OnSelectCharacterButton");
+					game.Tap("10" + (unit + 1));
+					Assert.True(game.Player.RunUntil(() => Shown(game, "hpText") != "0"));
+					game.Player.Call("TestBattle.OnStrongestButton");
+				}
 
 				game.Player.Call("TestBattle.OnBattleButton");
 				game.Tap("Yes");
 				game.WaitForBattle();
 				game.TurnOnAuto();
-				game.WaitForResult();
+				Assert.True(game.WaitForResult().transform.Find("Win").gameObject.activeSelf);
 				game.Typed("BattleUIView.OnNextButton");
 				game.WaitFor(SceneManager.SceneId.TEST_BATTLE);
 				Assert.True(game.Player.RunUntil(() => Shown(game, "selectCharacterName") == "Aria"));
