@@ -23,6 +23,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AGreyedCharactersDetailsShowItsProfile()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(101);
+				game.Tap("icon_character_105_1");
+				game.Expect(() => game.ScreenShows("Enno"), "Enno picked");
+				game.Player.Call("CharacterStatusSummary.ShowCharacterDetail");
+				game.Expect(() => game.ScreenShows("A traveling healer with a kind heart."), "the profile of the detail popup");
+			}
+		}
+
+		[Fact]
 		public void HoldingEnhanceSpendsManaAndRaisesTheLevel()
 		{
 			using (Game game = new Game(CharacterSteps.WithSeed(_player => _player["level"] = 10)))

@@ -269,7 +269,7 @@ namespace Saga.Characters {
 		
 		public void ShowCharacterDetail()
 		{
-			var chara = GameManager.Instance.charactersHolder.Get(currentCharacterId);
+			var chara = GameManager.Instance.charactersHolder.Get(currentCharacterId, false);
 			CharacterDetailPopup.Show (chara, GameObject.Find("UIRoot").transform);
 			SoundPlayer.Instance.PlayButtonOK();
 		}
