@@ -87,7 +87,10 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.OpenCharacter(103);
+				// Picked with Bran's panel open, Cael (magic) takes the oak staff.
+				game.OpenCharacter(102);
+				game.Player.Call("CharactersViewState.OnPressEquip true");
+				game.Tap("icon_character_103_1");
 				PickForFirstGearSlot(game, "icon_equip_500002");
 				game.Player.Call("EquipmentsUIView.OnEquip");
 
@@ -103,8 +106,11 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.OpenCharacter(101);
+				// Picked with Bran's panel open, Aria gets the orb.
+				game.OpenCharacter(102);
 				game.Player.Call("CharactersViewState.OnPressOrb true");
+				game.Player.RunFor(1f);
+				game.Tap("icon_character_101_1");
 				game.Player.RunFor(1f);
 				game.Player.Call("OrbUIView.OnPressOrb 0");
 				game.Player.RunFor(1f);

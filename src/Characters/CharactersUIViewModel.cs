@@ -28,6 +28,7 @@ namespace Saga.Characters
 
 		public void OnSelect(int _characterId)
 		{
+			viewState.OnSelect(_characterId);
 			NotifyChange(_characterId);
 		}
 

@@ -92,6 +92,22 @@ namespace Saga.Characters
 		}
 
 		/// <summary>
+		/// Runs before the other listeners when a character is picked: an open panel follows it.
+		/// </summary>
+		public void OnSelect(int _characterId)
+		{
+			switch (this.viewState)
+			{
+				case ViewState.ORB:
+					this.orbView.Open(_characterId);
+					break;
+				case ViewState.EQUIPMENT:
+					this.equipmentsView.Open(_characterId);
+					break;
+			}
+		}
+
+		/// <summary>
 		/// Runs before the other listeners when a character changes: an open panel is rebuilt for
 		/// the character shown.
 		/// </summary>
