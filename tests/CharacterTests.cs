@@ -304,6 +304,15 @@ namespace Tests
 				Assert.Equal(12 - 5, game.ServerPlayer().ItemAmount(730006));
 				Assert.Equal(3000 - 100, game.ServerPlayer().Mana);
 				game.Expect(() => GameManager.Instance.itemHolder.Get(610006).amount == 3 && GameManager.Instance.itemHolder.Get(730006).amount == 7, "the client's items");
+
+				// Once more leaves 2 fragments; a third is refused, and the refusal shows once.
+				game.Expect(() => wizard.createState == Saga.Characters.ItemWizard.ContentLoadingState.RIGHT_CREATED, "the recipe again");
+				game.Player.Call("ItemWizard.OnPressCombine");
+				game.Expect(() => GameManager.Instance.itemHolder.Get(730006).amount == 2 && wizard.createState == Saga.Characters.ItemWizard.ContentLoadingState.RIGHT_CREATED, "the second combine");
+				game.Player.Call("ItemWizard.OnPressCombine");
+				game.Expect(() => game.ScreenShows("A network error occurred. 502-2"), "the refusal");
+				game.Player.RunFor(1f);
+				Assert.Single(game.Player.ScreenTexts(), _text => _text.Contains("502-2"));
 			}
 		}
 

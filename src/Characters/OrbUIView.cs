@@ -615,9 +615,10 @@ namespace Saga.Characters
         [PacketDispatch(502)]
         public PacketResult ReceiveCombine(IMessage _msg)
         {
+            // The wizard, which sent the combine, shows a refusal.
             if(!_msg.IsStateOK)
             {
-                return PacketResult.POPUP_FAILURE;
+                return PacketResult.SUCCESS;
             }
             // Refreshes the slots holding the orb id at the wizard's current slot, since a combine
             // uses up one of that orb.
