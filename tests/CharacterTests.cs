@@ -106,12 +106,16 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				// Picked with Bran's panel open, Aria gets the orb.
+				// Picked with Bran's panel and orb wizard open, Aria gets the orb; the wizard closes.
 				game.OpenCharacter(102);
 				game.Player.Call("CharactersViewState.OnPressOrb true");
 				game.Player.RunFor(1f);
+				game.Player.Call("OrbUIView.OnPressOrb 0");
+				game.Player.RunFor(1f);
+				Saga.Characters.ItemWizard wizard = game.Player.Find<Saga.Characters.ItemWizard>();
 				game.Tap("icon_character_101_1");
 				game.Player.RunFor(1f);
+				Assert.Equal(Saga.Characters.ItemWizard.ContentLoadingState.NONE, wizard.createState);
 				game.Player.Call("OrbUIView.OnPressOrb 0");
 				game.Player.RunFor(1f);
 				game.Player.Call("ItemWizard.OnPressEquip");

@@ -92,10 +92,12 @@ namespace Saga.Characters
 		}
 
 		/// <summary>
-		/// Runs before the other listeners when a character is picked: an open panel follows it.
+		/// Runs before the other listeners when a character is picked: an open panel follows it
+		/// (an open orb wizard, which holds the character before, closes).
 		/// </summary>
 		public void OnSelect(int _characterId)
 		{
+			this.CloseView();
 			switch (this.viewState)
 			{
 				case ViewState.ORB:
