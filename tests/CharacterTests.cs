@@ -23,6 +23,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AGreyedCharactersDetailsShowItsProfile()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenCharacter(101);
+				game.Tap("icon_character_105_1");
+				game.Expect(() => game.ScreenShows("Enno"), "Enno picked");
+				game.Player.Call("CharacterStatusSummary.ShowCharacterDetail");
+				game.Expect(() => game.ScreenShows("A traveling healer with a kind heart."), "the profile of the detail popup");
+			}
+		}
+
+		[Fact]
 		public void HoldingEnhanceSpendsManaAndRaisesTheLevel()
 		{
 			using (Game game = new Game(CharacterSteps.WithSeed(_player => _player["level"] = 10)))
@@ -74,7 +87,10 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.OpenCharacter(103);
+				// Picked with Bran's panel open, Cael (magic) takes the oak staff.
+				game.OpenCharacter(102);
+				game.Player.Call("CharactersViewState.OnPressEquip true");
+				game.Tap("icon_character_103_1");
 				PickForFirstGearSlot(game, "icon_equip_500002");
 				game.Player.Call("EquipmentsUIView.OnEquip");
 
@@ -90,9 +106,16 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.OpenCharacter(101);
+				// Picked with Bran's panel and orb wizard open, Aria gets the orb; the wizard closes.
+				game.OpenCharacter(102);
 				game.Player.Call("CharactersViewState.OnPressOrb true");
 				game.Player.RunFor(1f);
+				game.Player.Call("OrbUIView.OnPressOrb 0");
+				game.Player.RunFor(1f);
+				Saga.Characters.ItemWizard wizard = game.Player.Find<Saga.Characters.ItemWizard>();
+				game.Tap("icon_character_101_1");
+				game.Player.RunFor(1f);
+				Assert.Equal(Saga.Characters.ItemWizard.ContentLoadingState.NONE, wizard.createState);
 				game.Player.Call("OrbUIView.OnPressOrb 0");
 				game.Player.RunFor(1f);
 				game.Player.Call("ItemWizard.OnPressEquip");
@@ -285,6 +308,15 @@ namespace Tests
 				Assert.Equal(12 - 5, game.ServerPlayer().ItemAmount(730006));
 				Assert.Equal(3000 - 100, game.ServerPlayer().Mana);
 				game.Expect(() => GameManager.Instance.itemHolder.Get(610006).amount == 3 && GameManager.Instance.itemHolder.Get(730006).amount == 7, "the client's items");
+
+				// Once more leaves 2 fragments; a third is refused, and the refusal shows once.
+				game.Expect(() => wizard.createState == Saga.Characters.ItemWizard.ContentLoadingState.RIGHT_CREATED, "the recipe again");
+				game.Player.Call("ItemWizard.OnPressCombine");
+				game.Expect(() => GameManager.Instance.itemHolder.Get(730006).amount == 2 && wizard.createState == Saga.Characters.ItemWizard.ContentLoadingState.RIGHT_CREATED, "the second combine");
+				game.Player.Call("ItemWizard.OnPressCombine");
+				game.Expect(() => game.ScreenShows("A network error occurred. 502-2"), "the refusal");
+				game.Player.RunFor(1f);
+				Assert.Single(game.Player.ScreenTexts(), _text => _text.Contains("502-2"));
 			}
 		}
 

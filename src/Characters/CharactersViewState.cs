@@ -92,6 +92,24 @@ namespace Saga.Characters
 		}
 
 		/// <summary>
+		/// Runs before the other listeners when a character is picked: an open panel follows it
+		/// (an open orb wizard, which holds the character before, closes).
+		/// </summary>
+		public void OnSelect(int _characterId)
+		{
+			this.CloseView();
+			switch (this.viewState)
+			{
+				case ViewState.ORB:
+					this.orbView.Open(_characterId);
+					break;
+				case ViewState.EQUIPMENT:
+					this.equipmentsView.Open(_characterId);
+					break;
+			}
+		}
+
+		/// <summary>
 		/// Runs before the other listeners when a character changes: an open panel is rebuilt for
 		/// the character shown.
 		/// </summary>
