@@ -259,13 +259,14 @@ namespace UnityEngine.StandIn
 						ApplyObjectData(partObject, (Dictionary<string, object>)pair.Value);
 					}
 				}
-				else if (typeof(Component).IsAssignableFrom(type) && pair.Value is string)
+				else if ((typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) && pair.Value is string)
 				{
 					// The prefab holds this part inside a frame of its own ("frame": the code shows and
 					// hides the part's parent), or inside another part (that part's field name): its
 					// blank moves into that frame or part.
-					Component part = field.GetValue(_component) as Component;
-					if (part != null && part.transform.parent == _component.transform)
+					object value = field.GetValue(_component);
+					Transform part = value is Component ? ((Component)value).transform : value is GameObject ? ((GameObject)value).transform : null;
+					if (part != null && part.parent == _component.transform)
 					{
 						Transform holder;
 						if (FRAME.Equals(pair.Value))
@@ -280,7 +281,7 @@ namespace UnityEngine.StandIn
 							object other = SerializedFields(_component.GetType()).First(f => f.Name == (string)pair.Value).GetValue(_component);
 							holder = other is Component ? ((Component)other).transform : ((GameObject)other).transform;
 						}
-						part.transform.SetParent(holder, false);
+						part.SetParent(holder, false);
 					}
 				}
 				else
