@@ -14,11 +14,14 @@ namespace Tests
 	/// </summary>
 	public class ChatTests
 	{
-		/// <summary>Logs in to HOME and waits until the chat window sits in its world channel's room.</summary>
+		/// <summary>
+		/// Logs in to HOME (the chat line shows once the login bonus is closed) and waits until the
+		/// chat window sits in its world channel's room.
+		/// </summary>
 		private static Game LogIn(ServerSettings _settings = null)
 		{
 			Game game = new Game(_settings);
-			game.LogInToHome();
+			game.LogInToHomeScreen();
 			Assert.True(game.Player.RunUntil(() => game.Servers.Chat.Occupants("world_1").Contains(GameManager.GetPlayer().playerId.ToString())));
 			return game;
 		}
@@ -119,14 +122,18 @@ namespace Tests
 		{
 			List<string> log = new List<string>();
 			using (Game game = LogIn(new ServerSettings { Log = _line => { lock (log) { log.Add(_line); } } })) {
-				// With the login bonus still up, its scene's event system is a second one: a tap is one tap all the same.
 				OpenChannels(game);
-				game.Tap("CH2");
+				// The caption of the listed group is no channel's button.
+				game.Player.Call("tap 1-50");
+				// The group picker lists the groups of 50 channels; picking one lists its channels.
+				game.Typed("ChatWorldChannels.OnClickChannelGroup");
+				Assert.True(game.Player.RunUntil(() => game.Player.Call("ChatWorldChannelGroupPanel.OnClick@51-100").Length == 0));
+				game.Tap("CH52");
 				string me = GameManager.GetPlayer().playerId.ToString();
-				Assert.True(game.Player.RunUntil(() => game.Servers.Chat.Occupants("world_2").Contains(me)));
+				Assert.True(game.Player.RunUntil(() => game.Servers.Chat.Occupants("world_52").Contains(me)));
 				Assert.DoesNotContain(me, game.Servers.Chat.Occupants("world_1"));
-				Assert.Equal(2, game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId).WorldChannel);
-				game.See("You joined channel 2.");
+				Assert.Equal(52, game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId).WorldChannel);
+				game.See("You joined channel 52.");
 				lock (log)
 				{
 					Assert.Single(log, "[Game] <- 1602");
@@ -166,6 +173,12 @@ namespace Tests
 				second.Chat.SendPrivateMessage(GameManager.GetPlayer().playerId.ToString(), "Hello Player", second.Profile());
 				game.See("Hello Player");
 				Assert.Contains(second.PlayerId, game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId).ChatRoster);
+
+				// In the list of conversations, the partner's name opens the conversation (the row's
+				// delete button stands apart).
+				game.Tap("backButton");
+				game.Tap("Second@Hello Player");
+				game.See("Hello Second");
 			}
 		}
 
@@ -229,11 +242,19 @@ namespace Tests
 		{
 			List<string> log = new List<string>();
 			using (Game game = new Game(new ServerSettings { Log = _line => { lock (log) { log.Add(_line); } } })) {
-				game.LogInToHome();
+				game.LogInToHomeScreen();
 				game.Tap("openButton");
 				game.Tap("connectTab");
 				Assert.True(game.Player.RunUntil(() => { lock (log) { return log.Contains("[Game] <- 5505"); } }));
 				Assert.NotNull(game.Player.Find<ConnectBattleRequestListUIView>());
+				game.See("Spring festival");
+
+				// The list closes with the window; with no request open, it says so.
+				game.Tap("closeButton");
+				Assert.False(game.ScreenShows("Spring festival"));
+				game.Servers.Change(w => { CoopWorld.Of(w).Rooms.Clear(); return 0; });
+				game.Tap("openButton");
+				game.See("No co-op requests.");
 
 				game.Tap("worldTab");
 				game.Player.Call("ChatWindow.CloseConnectChat");
@@ -302,56 +323,36 @@ namespace Tests
 			using (Game game = LogIn())
 			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
 				GuildRecord guild = MasterOfAGuild(game);
-				game.Servers.Change(w => { GuildWorld.Of(w).Join(guild, second.Player, GuildRoleId.MEMBER); return 0; });
+				game.Servers.Change(w => {
+					GuildWorld.Of(w).Join(guild, second.Player, GuildRoleId.MEMBER);
+					return w.FindPlayer(GameManager.GetPlayer().playerId).Follows.Add(900001);
+				});
 				game.Player.Call("GuildMain.Initialize");
 				Assert.True(game.Player.RunUntil(() => GameManager.GetGuild().playerGuild != null && GameManager.GetGuild().playerGuild.members.Count == 2));
 				second.ChatSignIn();
 
+				// The partner list opens on the followed players; its guild tab lists the guild's members.
 				game.Tap("openButton");
 				game.Tap("privateTab");
-				ChatPartnerListUIView partners = OpenPartnerList(game);
-				partners.OnGuildTab(true);
-				Assert.True(game.Player.RunUntil(() => partners.GetFriend(0) != null));
-				Pick(partners, 0);
-				partners.OpenPrivateChat();
+				game.Tap("partnerListButton");
+				game.See("Aria");
+				game.Typed("ChatPartnerListUIView.OnGuildTab true");
+				Assert.True(game.Player.RunUntil(() => game.Player.Call("ChatPartnerItem.SelectPlayer@Second").Length == 0));
+				game.See("Guild: Knights");
+				Assert.False(game.ScreenShows("Aria"));
+				game.Typed("ChatPartnerListUIView.OpenPrivateChat");
 
 				Say(game, "See you at the raid");
 				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.type == "chat" && m.body == "See you at the raid")));
 
 				// The history tab lists the partners chatted with.
 				game.Tap("backButton");
-				partners = OpenPartnerList(game);
-				partners.OnHistoryTab(true);
-				Assert.True(game.Player.RunUntil(() => partners.GetFriend(0) != null));
-				Assert.Equal(second.PlayerId, partners.GetFriend(0).playerId);
+				game.Tap("partnerListButton");
+				game.See("Aria");
+				game.Typed("ChatPartnerListUIView.OnHistoryTab true");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Guild: Knights") && !game.ScreenShows("Aria")));
+				game.Typed("ChatPartnerItem.SelectPlayer@Second");
 			}
-		}
-
-		/// <summary>
-		/// The private tab's partner button. The popup's prefab holds the partner list, which the
-		/// code never asks for by type, so the test puts it on the prefab's copy.
-		/// </summary>
-		private static ChatPartnerListUIView OpenPartnerList(Game _game)
-		{
-			_game.Tap("partnerListButton");
-			ChatOpenPopup popup = Wiring.Rows<ChatOpenPopup>().Last();
-			ChatPartnerListUIView list = popup.contents.transform.GetChild(0).gameObject.AddComponent<ChatPartnerListUIView>();
-			// The friend tab opens first.
-			Assert.True(_game.Player.RunUntil(() => Wiring.Field<List<OtherPlayer>>(list, "currentList") != null));
-			return list;
-		}
-
-		/// <summary>
-		/// A tap on the list's row of the partner at _index. The tree holds no row that binds the
-		/// list's partners (GetFriend) to a ChatPartnerItem, so the test binds one as such a row would.
-		/// </summary>
-		private static void Pick(ChatPartnerListUIView _list, int _index)
-		{
-			UnityEngine.GameObject row = new UnityEngine.GameObject("Partner");
-			row.transform.SetParent(_list.transform, false);
-			ChatPartnerItem item = row.AddComponent<ChatPartnerItem>();
-			item.Initialize(GameManager.GetFriendRequester(), _list.GetFriend(_index));
-			item.SelectPlayer();
 		}
 	}
 }

@@ -242,7 +242,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHome();
+				game.LogInToHomeScreen();
 				game.Tap("openButton");
 				game.Tap("connectTab");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Spring festival")));
@@ -450,7 +450,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHome();
+				game.LogInToHomeScreen();
 				game.Tap("openButton");
 				game.Tap("connectTab");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Spring festival")));
