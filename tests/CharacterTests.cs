@@ -258,11 +258,13 @@ namespace Tests
 			{
 				game.OpenCharacter(102);
 				PickForFirstGearSlot(game, "icon_equip_510001@icon_character_102_1");
+				Assert.True(game.ScreenShows("Leather armor"));
 				game.Player.Call("EquipmentsUIView.OnEquip");
 
 				game.Expect(() => game.ServerPlayer().Characters[102].Equipped[1][0] == 0, "the slot empty on the server");
 				Assert.Equal(0, game.ServerPlayer().Equipments[3].EquippedCharacterId);
 				game.Expect(() => GameManager.Instance.charactersHolder.Get(102).GetGear(0) == null && GameManager.Instance.equipmentHolder.Get(3).equippedCharacterId == 0, "the client's empty slot");
+				game.Expect(() => !game.ScreenShows("Leather armor") && !game.ScreenShows("Quick step"), "the slot empty on screen");
 			}
 		}
 

@@ -30,6 +30,9 @@ namespace Tests
 
 				game.Tap("Limited");
 				game.WaitForText("Summon once.");
+
+				game.Tap("Daily");
+				game.WaitForText("Log in today.");
 			}
 		}
 
