@@ -168,6 +168,27 @@ namespace Tests
 		}
 
 		[Fact]
+		public void JoiningAnOpenGuildFromItsPageShowsItAsTheOwnGuild()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				GuildRecord guild = MakeGuild(game, second.Player, "Knights");
+				EnterGuild(game);
+				ShowOther(game, guild);
+				game.See("Friendly folk");
+				Assert.True(game.ScreenShows("1/30"));
+
+				game.Player.Call("GuildInformationUIView.OnButtonRequest");
+				game.Ok();
+				game.See("You joined Knights.");
+				game.Ok();
+				game.See("2/30");
+				// The other guild's header and contents are gone.
+				Assert.False(game.ScreenShows("1/30") || game.ScreenShows("Friendly folk") || game.ScreenShows("Cancel request"));
+			}
+		}
+
+		[Fact]
 		public void SearchFindsAGuildByNameAndTheRecommendedListShowsIt()
 		{
 			using (Game game = LogIn())
@@ -291,6 +312,7 @@ namespace Tests
 				game.Ok();
 				Assert.True(game.Player.RunUntil(() => guild.Enrolls.Count == 0 && GameManager.GetGuild().enrollNum == 0));
 				Assert.Equal(0, third.Player.GuildId);
+				Assert.True(game.Player.RunUntil(() => !game.ScreenShows("Third")), "the turned-down request's row stays");
 			}
 		}
 
