@@ -58,6 +58,8 @@ namespace Tests
 				Assert.True(game.ScreenShows("The old bridge"));
 				Assert.True(game.ScreenShows("Cross the old bridge and defeat its guard."));
 				Assert.True(game.ScreenShows("8"));
+				// No speed tickets: the sweep area and its texts are hidden.
+				Assert.False(game.ScreenShows("X 0") || game.ScreenShows("Clear 0 times"));
 
 				// The boss's icon (the list's first): enemy icons show no picture in the stand-in.
 				game.Tap("IconChara(Clone)#1");
