@@ -15,11 +15,16 @@ namespace Tests
 			{
 				game.Player.RunFor(0.5f);
 				Assert.Equal(SoundPlayer.BGM.MAIN_THEMA, SoundPlayer.Instance.currentBGM);
-				Assert.Contains(SoundPlayer.Instance.GetComponentsInChildren<AudioSource>(true), s => s.isPlaying && s.clip.name == "main_thema");
+				AudioSource theme = SoundPlayer.Instance.GetComponentsInChildren<AudioSource>(true).Single(s => s.clip != null && s.clip.name == "main_thema");
+				// The music loops: it still plays once its clip has run through.
+				game.Player.RunFor(theme.clip.length + 0.5f);
+				Assert.True(theme.isPlaying);
 
 				game.LogInToHome();
 				Assert.Equal(SoundPlayer.BGM.HOME, SoundPlayer.Instance.currentBGM);
-				Assert.Contains(SoundPlayer.Instance.GetComponentsInChildren<AudioSource>(true), s => s.clip != null && s.clip.name == "home_loop");
+				AudioSource home = SoundPlayer.Instance.GetComponentsInChildren<AudioSource>(true).Single(s => s.clip != null && s.clip.name == "home_loop");
+				game.Player.RunFor(home.clip.length + 0.5f);
+				Assert.True(home.isPlaying);
 			}
 		}
 	}
