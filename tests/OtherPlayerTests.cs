@@ -16,6 +16,7 @@ namespace Tests
 				game.Typed("PlayerInformation.Show 900002 PLAYER UIRoot");
 				game.WaitForText("Looking for a guild.");
 				Assert.True(game.ScreenShows("Bram"));
+				Assert.True(game.ScreenShows("No guild"));
 
 				game.Tap("Party");
 				game.WaitForText("29900");

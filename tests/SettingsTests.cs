@@ -23,7 +23,8 @@ namespace Tests
 			{
 				game.LogInToHome();
 				game.Typed("GraphicsSettingPopup.Show");
-				game.Tap("MiddleQuality");
+				Assert.True(game.ScreenShows("Low") && game.ScreenShows("High"));
+				game.Tap("Medium");
 				Assert.Equal(2, QualitySettings.GetQualityLevel());
 				game.Tap("CloseButton");
 				Assert.Equal(1, QualitySettings.GetQualityLevel());
