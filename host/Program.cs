@@ -44,7 +44,6 @@ namespace Host
 				authUrl = servers.AuthUrl;
 				// A second host joins these servers with --auth.
 				Console.WriteLine("auth " + authUrl);
-				VoxelBusters.NativePlugins.WebView.SignInSite = servers.SignInPage;
 			}
 
 			GamePlayer player = new GamePlayer(dataPath, authUrl);

@@ -103,15 +103,18 @@ namespace Tests
 		[Fact]
 		public void PresentsAreReceivedOneOrAll()
 		{
-			using (Game game = new Game())
+			int receives = 0;
+			using (Game game = new Game(new GameServer.ServerSettings { Log = _line => { if (_line == "[Game] <- 1502") System.Threading.Interlocked.Increment(ref receives); } }))
 			{
 				game.LogInToHomeScreen();
 				game.Player.Call("HomeMain.PressStashButton");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 5")));
 
-				// The gem present's row, by its caption.
+				// The gem present's row, by its caption; a second quick tap lands on the loading screen.
 				game.Tap("Gems x 100");
+				game.Typed("tap Gems x 100");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 4")));
+				Assert.Equal(1, receives);
 				Assert.True(game.ScreenShows("x 100"));
 				Assert.Equal(150, GameManager.GetPlayer().gem);
 

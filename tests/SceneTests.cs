@@ -55,6 +55,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheServersProgramStartedForMaintenanceTurnsTheLogInAway()
+		{
+			ServerSettings settings = new ServerSettings();
+			bool waitForStdin = true;
+			Assert.True(GameServer.Program.Options(new[] { "--maintenance" }, settings, ref waitForStdin));
+			using (Game game = new Game(settings))
+			{
+				game.Player.RunFor(0.5f);
+				game.Player.Call("StartMain.OnStartButton");
+				game.Tap("No");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("The server is under maintenance.")));
+			}
+		}
+
+		[Fact]
 		public void AReservedMaintenanceStopsTheNextScene()
 		{
 			using (Game game = new Game())

@@ -38,7 +38,15 @@ namespace GameServer
 					return;
 				}
 				if (!context.Request.IsWebSocketRequest) {
-					context.Response.StatusCode = 400;
+					// The auth address also answers the member sign-in page (any host's web view asks it
+					// there): a redirect where the page sends the signed-in member.
+					string redirect = this.role == ServerRole.Auth ? this.servers.SignInPage(context.Request.Url.ToString()) : null;
+					if (redirect != null) {
+						context.Response.Redirect(redirect);
+					}
+					else {
+						context.Response.StatusCode = 400;
+					}
 					context.Response.Close();
 					continue;
 				}

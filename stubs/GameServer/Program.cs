@@ -6,8 +6,14 @@ namespace GameServer
 {
 	/// <summary>
 	/// Usage: GameServer [--auth-port N] [--game-port N] [--battle-port N] [--res-port N] [--chat-port N]
-	/// [--bundles DIR] [--seed FILE] [--quiet] [--no-stdin]. Defaults: auth 19000, game 19004,
-	/// battle 19006, res 19080, chat 19222. Runs until standard input closes (or, with --no-stdin, until killed).
+	/// [--bundles DIR] [--seed FILE] [--quiet] [--no-stdin] [--maintenance] [--maintenance-notice]
+	/// [--move-game] [--drop-on PACKET]. Defaults: auth 19000, game 19004, battle 19006, res 19080,
+	/// chat 19222. Runs until standard input closes (or, with --no-stdin, until killed).
+	/// The servers' states for a host that joins (--auth): --maintenance answers the log-in (103,
+	/// ServerSettings.AuthStateCode) and the game server's requests (GameMaintenance) with state 19,
+	/// --maintenance-notice pushes the maintenance notice, state 24 (MaintenanceReserved), --move-game
+	/// the move to another game server, packet 8 (RedirectGame), --drop-on drops the connection on
+	/// that packet (DropConnectionOn).
 	/// </summary>
 	public static class Program
 	{
@@ -22,23 +28,8 @@ namespace GameServer
 				Log = Console.WriteLine,
 			};
 			bool waitForStdin = true;
-			for (int i = 0; i < _args.Length; i++) {
-				string arg = _args[i];
-				string value = i + 1 < _args.Length ? _args[i + 1] : null;
-				switch (arg) {
-				case "--auth-port": settings.AuthPort = int.Parse(value); i++; break;
-				case "--game-port": settings.GamePort = int.Parse(value); i++; break;
-				case "--battle-port": settings.BattlePort = int.Parse(value); i++; break;
-				case "--res-port": settings.ResourcePort = int.Parse(value); i++; break;
-				case "--chat-port": settings.ChatPort = int.Parse(value); i++; break;
-				case "--bundles": settings.BundlesPath = value; i++; break;
-				case "--seed": settings.SeedPath = value; i++; break;
-				case "--quiet": settings.Log = null; break;
-				case "--no-stdin": waitForStdin = false; break;
-				default:
-					Console.Error.WriteLine("unknown argument: " + arg);
-					return 2;
-				}
+			if (!Options(_args, settings, ref waitForStdin)) {
+				return 2;
 			}
 
 			using (StandInServers servers = StandInServers.Start(settings)) {
@@ -65,6 +56,34 @@ namespace GameServer
 				stop.Wait();
 			}
 			return 0;
+		}
+
+		/// <summary>Sets what the arguments give (see the usage above); false at an unknown one.</summary>
+		public static bool Options(string[] _args, ServerSettings _settings, ref bool _waitForStdin)
+		{
+			for (int i = 0; i < _args.Length; i++) {
+				string arg = _args[i];
+				string value = i + 1 < _args.Length ? _args[i + 1] : null;
+				switch (arg) {
+				case "--auth-port": _settings.AuthPort = int.Parse(value); i++; break;
+				case "--game-port": _settings.GamePort = int.Parse(value); i++; break;
+				case "--battle-port": _settings.BattlePort = int.Parse(value); i++; break;
+				case "--res-port": _settings.ResourcePort = int.Parse(value); i++; break;
+				case "--chat-port": _settings.ChatPort = int.Parse(value); i++; break;
+				case "--bundles": _settings.BundlesPath = value; i++; break;
+				case "--seed": _settings.SeedPath = value; i++; break;
+				case "--quiet": _settings.Log = null; break;
+				case "--no-stdin": _waitForStdin = false; break;
+				case "--maintenance": _settings.AuthStateCode = 19; _settings.GameMaintenance = true; break;
+				case "--maintenance-notice": _settings.MaintenanceReserved = true; break;
+				case "--move-game": _settings.RedirectGame = true; break;
+				case "--drop-on": _settings.DropConnectionOn = int.Parse(value); i++; break;
+				default:
+					Console.Error.WriteLine("unknown argument: " + arg);
+					return false;
+				}
+			}
+			return true;
 		}
 	}
 }

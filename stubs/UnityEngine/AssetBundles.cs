@@ -76,9 +76,10 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>A bundle's cache file: by the bundle's path on its server (not the server's address, which may change between runs) and its version.</summary>
 		internal static string PathFor(string _url, string _version)
 		{
-			string key = _url.Split('?')[0];
+			string key = new Uri(_url).AbsolutePath;
 			string name;
 			using (SHA1 sha = SHA1.Create())
 			{

@@ -250,15 +250,51 @@ namespace UnityEngine.EventSystems
 			return false;
 		}
 
-		/// <summary>The object under the pointer (the stand-in aims the pointer at one object, not at screen points).</summary>
+		/// <summary>
+		/// The object under the pointer: the stand-in aims the pointer at one object, not at screen
+		/// points. As Unity's graphic raycast, the topmost raycast target that covers the point takes
+		/// it: an active graphic drawn above that object (a higher canvas sorting order, else later in
+		/// the hierarchy), not under a canvas group that lets raycasts through, and stretched over its
+		/// parent (anchors 0 to 1). The stand-in lays nothing out, so such a one stands for a graphic
+		/// over the whole screen: a popup's backdrop, the loading screen's mask.
+		/// </summary>
 		public void RaycastAll(PointerEventData _eventData, List<RaycastResult> _raycastResults)
 		{
 			_raycastResults.Clear();
 			GameObject target = UnityEngine.StandIn.Engine.PointerTarget;
 			if (target != null && target.activeInHierarchy)
 			{
-				_raycastResults.Add(new RaycastResult { gameObject = target, screenPosition = _eventData.position });
+				string under = DrawOrder(target);
+				GameObject cover = Object.FindObjectsOfType<UnityEngine.UI.Graphic>()
+					.Where(g => g.raycastTarget && g.enabled && g.rectTransform.anchorMin == Vector2.zero && g.rectTransform.anchorMax == Vector2.one && BlocksRaycasts(g.transform))
+					.Select(g => g.gameObject).Where(go => string.CompareOrdinal(DrawOrder(go), under) > 0)
+					.OrderBy(DrawOrder, StringComparer.Ordinal).LastOrDefault();
+				_raycastResults.Add(new RaycastResult { gameObject = cover ?? target, screenPosition = _eventData.position });
 			}
+		}
+
+		/// <summary>Where an object is drawn: its canvas's sorting order (a nested canvas's own when it overrides sorting), then its place in the hierarchy.</summary>
+		private static string DrawOrder(GameObject _object)
+		{
+			Canvas[] canvases = _object.GetComponentsInParent<Canvas>();
+			Canvas canvas = canvases.FirstOrDefault(c => c.overrideSorting) ?? canvases.LastOrDefault();
+			List<GameObject> roots = UnityEngine.StandIn.Engine.RootGameObjects().ToList();
+			return ((canvas == null ? 0 : canvas.sortingOrder) + 100000).ToString("D6") + string.Concat(_object.GetComponentsInParent<Transform>().Reverse()
+				.Select(t => "." + (t.parent == null ? roots.IndexOf(t.gameObject) : t.GetSiblingIndex()).ToString("D5")));
+		}
+
+		/// <summary>Whether the canvas groups over the object let it take raycasts (up to one that ignores its parents' groups).</summary>
+		private static bool BlocksRaycasts(Transform _transform)
+		{
+			for (Transform t = _transform; t != null; t = t.parent)
+			{
+				CanvasGroup group = t.gameObject.ComponentList.OfType<CanvasGroup>().FirstOrDefault(g => g.enabled);
+				if (group != null && (!group.blocksRaycasts || group.ignoreParentGroups))
+				{
+					return group.blocksRaycasts;
+				}
+			}
+			return true;
 		}
 
 		/// <summary>Each frame the first active input module of the current event system processes the input (a second event system stays idle).</summary>

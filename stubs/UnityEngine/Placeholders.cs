@@ -283,6 +283,11 @@ namespace UnityEngine.StandIn
 						part.transform.SetParent(holder, false);
 					}
 				}
+				else if (type == typeof(Vector2))
+				{
+					List<object> xy = (List<object>)pair.Value;
+					field.SetValue(_component, new Vector2((float)xy[0], (float)xy[1]));
+				}
 				else
 				{
 					field.SetValue(_component, type.IsEnum ? Enum.ToObject(type, pair.Value) : Convert.ChangeType(pair.Value, type, System.Globalization.CultureInfo.InvariantCulture));

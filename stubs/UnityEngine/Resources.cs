@@ -64,7 +64,8 @@ namespace UnityEngine
 		/// <summary>
 		/// Text assets and art files (an empty file whose extension gives the engine type) are read
 		/// from the Resources folder. A prefab's data file: JSON { "ComponentClass": { "field": value } } giving the values a
-		/// prefab would hold where a blank is not enough (for a field that is an array of engine
+		/// prefab would hold where a blank is not enough (a vector as a list of numbers: a
+		/// backdrop's "RectTransform": { "anchorMin": [0, 0], "anchorMax": [1, 1] }; for a field that is an array of engine
 		/// objects, the value is its length, or a list of each element's own data of the same form;
 		/// for a part, "frame" when it sits in a frame of its own, the field name of the part it sits
 		/// in, or its object's own data). "children": [ { "name": "Label", ... } ] lists the
@@ -109,12 +110,12 @@ namespace UnityEngine
 			return data;
 		}
 
-		/// <summary>A value of prefab data: a number, text, truth value, or (in a list or alone) an object's own data.</summary>
+		/// <summary>A value of prefab data: a number, text, truth value, a vector (a list of numbers), or (in a list or alone) an object's own data.</summary>
 		private static object PrefabValue(System.Text.Json.JsonElement _value)
 		{
 			return _value.ValueKind == System.Text.Json.JsonValueKind.Number ? (object)_value.GetDouble()
 				: _value.ValueKind == System.Text.Json.JsonValueKind.String ? (object)_value.GetString()
-				: _value.ValueKind == System.Text.Json.JsonValueKind.Array ? (object)_value.EnumerateArray().Select(e => (object)PrefabData(e)).ToList()
+				: _value.ValueKind == System.Text.Json.JsonValueKind.Array ? (object)_value.EnumerateArray().Select(e => e.ValueKind == System.Text.Json.JsonValueKind.Number ? (object)(float)e.GetDouble() : PrefabData(e)).ToList()
 				: _value.ValueKind == System.Text.Json.JsonValueKind.Object ? (object)PrefabData(_value)
 				: (object)(_value.ValueKind == System.Text.Json.JsonValueKind.True);
 		}

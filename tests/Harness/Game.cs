@@ -32,7 +32,6 @@ namespace Tests
 		{
 			ClearSingletons();
 			this.Servers = StandInServers.Start(_settings ?? new ServerSettings());
-			VoxelBusters.NativePlugins.WebView.SignInSite = this.Servers.SignInPage;
 			this.DataPath = _dataPath ?? Path.Combine(Path.GetTempPath(), "saga-test-" + Guid.NewGuid().ToString("N"));
 			this.Player = new GamePlayer(this.DataPath, this.Servers.AuthUrl);
 			this.Player.Start();
