@@ -14,11 +14,11 @@ namespace Tests
 	/// </summary>
 	public class ChatTests
 	{
-		/// <summary>Logs in to HOME and waits until the chat window sits in its world channel's room.</summary>
+		/// <summary>Logs in to HOME (the login bonus closed: its popup covers the chat) and waits until the chat window sits in its world channel's room.</summary>
 		private static Game LogIn(ServerSettings _settings = null)
 		{
 			Game game = new Game(_settings);
-			game.LogInToHome();
+			game.LogInToHomeScreen();
 			Assert.True(game.Player.RunUntil(() => game.Servers.Chat.Occupants("world_1").Contains(GameManager.GetPlayer().playerId.ToString())));
 			return game;
 		}
@@ -194,6 +194,7 @@ namespace Tests
 				game.Player.Call("GuildInformationUIView.OnButtonRequest");
 				game.Ok();
 				game.See("You joined Knights.");
+				game.Ok();
 				Assert.Equal(guild.Id, game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId).GuildId);
 
 				// The chat's guild tab has a button that goes to the own guild.
@@ -229,7 +230,7 @@ namespace Tests
 		{
 			List<string> log = new List<string>();
 			using (Game game = new Game(new ServerSettings { Log = _line => { lock (log) { log.Add(_line); } } })) {
-				game.LogInToHome();
+				game.LogInToHomeScreen();
 				game.Tap("openButton");
 				game.Tap("connectTab");
 				Assert.True(game.Player.RunUntil(() => { lock (log) { return log.Contains("[Game] <- 5505"); } }));
@@ -314,6 +315,8 @@ namespace Tests
 				Assert.True(game.Player.RunUntil(() => partners.GetFriend(0) != null));
 				Pick(partners, 0);
 				partners.OpenPrivateChat();
+				// The partner list's popup goes at the end of the frame; until then it covers the chat.
+				Assert.True(game.Player.RunUntil(() => partners == null));
 
 				Say(game, "See you at the raid");
 				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.type == "chat" && m.body == "See you at the raid")));

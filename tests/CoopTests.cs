@@ -9,10 +9,10 @@ namespace Tests
 	/// <summary>The co-op lobby (J066 badge, J065 matching and reservation, J067 request list, J068 history) and the co-op battle.</summary>
 	public class CoopTests
 	{
-		/// <summary>Logs in and waits for the co-op badge; with _tap, taps it and waits for the party it reserved a seat for.</summary>
+		/// <summary>Logs in, closes the login bonus (its popup covers HOME) and waits for the co-op badge; with _tap, taps it and waits for the party it reserved a seat for.</summary>
 		private static void LogInToTheBadge(Game _game, bool _tap = false)
 		{
-			_game.LogInToHome();
+			_game.LogInToHomeScreen();
 			Assert.True(_game.Player.RunUntil(() => _game.CoopBadge().activeSelf, 10));
 			if (_tap)
 			{
@@ -242,7 +242,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHome();
+				game.LogInToHomeScreen();
 				game.Tap("openButton");
 				game.Tap("connectTab");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Spring festival")));
@@ -383,7 +383,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHome();
+				game.LogInToHomeScreen();
 				UnityEngine.UI.Button banner = Wiring.Field<UnityEngine.UI.Button>(game.Player.Find<UIEventBanner>(), "bannerButton");
 				Assert.True(game.Player.RunUntil(() => banner.gameObject.activeSelf));
 				Assert.NotNull(banner.GetComponent<UnityEngine.UI.Image>().sprite);
@@ -398,7 +398,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHome();
+				game.LogInToHomeScreen();
 				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
 				using (CoopClient master = CoopClient.LogIn(game.Servers))
 				{
@@ -450,7 +450,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHome();
+				game.LogInToHomeScreen();
 				game.Tap("openButton");
 				game.Tap("connectTab");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Spring festival")));

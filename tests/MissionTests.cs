@@ -47,6 +47,10 @@ namespace Tests
 				Assert.Equal(gems + 5, game.ServerPlayer().GemFree);
 				Assert.Equal(gems + 5, GameManager.GetPlayer().gemFree);
 
+				// The list reloads behind the loading screen; then the popup closes.
+				Assert.True(game.Player.RunUntil(() => !LoadingManager.Instance.IsShowLoading));
+				game.Tap("CloseButton");
+				Assert.True(game.Player.RunUntil(() => !game.ScreenShows("You received:")));
 				game.Tap("Total");
 				game.Typed("AchievementContentView.OnChallenge@\"Follow a player.\"");
 				Assert.True(game.Player.RunUntil(() => game.Scene == SceneManager.SceneId.FRIEND_LIST));

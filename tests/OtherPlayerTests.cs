@@ -12,7 +12,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHome();
+				game.LogInToHomeScreen();
 				game.Typed("PlayerInformation.Show 900002 PLAYER UIRoot");
 				game.WaitForText("Looking for a guild.");
 				Assert.True(game.ScreenShows("Bram"));
@@ -29,7 +29,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHome();
+				game.LogInToHomeScreen();
 				GameServer.Account other = game.Servers.World.CreateAccount(null, false);
 				GameServer.GuildWorld.Of(game.Servers.World).Create(other.Player, "Wayfarers").Level = 3;
 
@@ -44,7 +44,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHome();
+				game.LogInToHomeScreen();
 				game.Typed("PlayerInformation.Show 123 PLAYER UIRoot");
 				game.WaitForText("A connection error occurred.");
 				game.Tap("OK");
@@ -59,7 +59,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHome();
+				game.LogInToHomeScreen();
 				game.Typed("PlayerInformation.Show 1 UIRoot");
 				game.WaitForText("Aria");
 				Assert.True(game.ScreenShows("47800"));
@@ -76,7 +76,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHome();
+				game.LogInToHomeScreen();
 				GameServer.World world = game.Servers.World;
 				string json = GameServer.Json.Serialize(GameServer.Social.ToJson(world, GameServer.Social.Find(world, 900003), game.ServerPlayer(), true));
 				ArenaRival rival = new ArenaRival(SimpleJSON.JSON.Parse(json));

@@ -12,7 +12,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHome();
+				game.LogInToHomeScreen();
 				Assert.True(game.Player.RunUntil(() => game.CoopBadge().activeSelf, 10));
 				game.Tap("connectBadge");
 				game.WaitFor(SceneManager.SceneId.PARTY);

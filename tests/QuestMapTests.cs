@@ -134,6 +134,9 @@ namespace Tests
 				Assert.True(game.Player.Find<StarTreasureUIView>().transform.Find("treasures1/openedImage").gameObject.activeSelf);
 
 				game.Player.RunFor(3f);
+				// The popup of the received gems covers the map until it is closed.
+				game.Typed("key escape");
+				Assert.True(game.Player.RunUntil(() => !game.ScreenShows("You received:")));
 				game.Tap("treasures1");
 				game.Await(() => game.ScreenShows("The item could not be received."), "the refusal of an opened chest");
 				Assert.Equal(60, game.ServerPlayer().GemFree);

@@ -143,6 +143,7 @@ namespace Tests
 
 				game.Tap("PK_DEBUG_PLAYER_MODIFY_MANA");
 				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().mana == limits.MANA_LIMIT));
+				game.Tap("OK");
 				game.Tap("PK_DEBUG_PLAYER_MODIFY_GEM_FREE");
 				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().gemFree + GameManager.GetPlayer().gemPaid == limits.GEM_LIMIT));
 			}

@@ -2,7 +2,6 @@
 // test sets them in ServerSettings (GameMaintenance, MaintenanceReserved, RedirectGame,
 // DropConnectionOn).
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 
 namespace GameServer
 {
@@ -12,13 +11,11 @@ namespace GameServer
 		public const int STATE_MAINTENANCE = 19;
 		public const int STATE_MAINTENANCE_RESERVED = 24;
 
-		/// <summary>The notices each connection has been sent (each goes once).</summary>
-		private static readonly ConditionalWeakTable<Session, HashSet<string>> noticesSent = new ConditionalWeakTable<Session, HashSet<string>>();
-
 		/// <summary>
 		/// Runs before a request is handled. True when the settings answer it instead: _reply is the
 		/// answer (state 19), or null when the connection was closed. Notices of packet 8 are pushed
-		/// first and the request is then handled as usual.
+		/// first, before each reply (the START screen does not take them: a player who logs in hears
+		/// of them on the screens after), and the request is then handled as usual.
 		/// </summary>
 		public static bool Intercept(Session _session, int _packetType, out Dictionary<string, object> _reply)
 		{
@@ -36,14 +33,13 @@ namespace GameServer
 				_reply = new Dictionary<string, object> { { "state_code", STATE_MAINTENANCE } };
 				return true;
 			}
-			HashSet<string> sent = noticesSent.GetOrCreateValue(_session);
-			if (settings.MaintenanceReserved && sent.Add("reserved")) {
+			if (settings.MaintenanceReserved) {
 				_session.Push(new Dictionary<string, object> {
 					{ "packet_type", PACKET_PRE_MAINTENANCE },
 					{ "state_code", STATE_MAINTENANCE_RESERVED },
 				});
 			}
-			if (settings.RedirectGame && sent.Add("redirect")) {
+			if (settings.RedirectGame) {
 				_session.Push(new Dictionary<string, object> {
 					{ "packet_type", PACKET_PRE_MAINTENANCE },
 					{ "game_addr", StandInServers.HOST },

@@ -71,14 +71,14 @@ namespace GameServer
 		public bool GameMaintenance { get; set; }
 
 		/// <summary>
-		/// When set, the game server pushes packet 8 with state 24 (maintenance reserved) before its
-		/// next reply on each connection: the client stops at its next scene.
+		/// When set, the game server pushes packet 8 with state 24 (maintenance reserved) before each
+		/// reply: the client stops at its next scene.
 		/// </summary>
 		public bool MaintenanceReserved { get; set; }
 
 		/// <summary>
 		/// When set, the game server pushes packet 8 {game_addr, game_port} (its own address) before
-		/// its next reply on each connection: the client reconnects there at its next scene.
+		/// each reply: the client reconnects there at its next scene.
 		/// </summary>
 		public bool RedirectGame { get; set; }
 

@@ -42,10 +42,10 @@ namespace Tests
 			_game.Player.Call("PartyFormation.OnStartButton");
 		}
 
-		/// <summary>From log-in: the co-op badge, the party of the characters locked, the room entered (INTERVAL).</summary>
+		/// <summary>From log-in (the login bonus closed: its popup covers HOME): the co-op badge, the party of the characters locked, the room entered (INTERVAL).</summary>
 		public static void EnterCoopRoom(this Game _game, params int[] _characterIds)
 		{
-			_game.LogInToHome();
+			_game.LogInToHomeScreen();
 			_game.EnterCoopRoomFromHome(_characterIds);
 		}
 
