@@ -1,5 +1,5 @@
 // Stands in for the game server's maintenance and move notices and for a dropped connection, as a
-// test sets them in ServerSettings (GameMaintenance, MaintenanceReserved, RedirectGame,
+// test or the servers' program sets them in ServerSettings (GameMaintenance, MaintenanceReserved, RedirectGame,
 // DropConnectionOn).
 using System.Collections.Generic;
 
