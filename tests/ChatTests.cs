@@ -15,7 +15,7 @@ namespace Tests
 	public class ChatTests
 	{
 		/// <summary>
-		/// Logs in to HOME (the chat line shows once the login bonus is closed) and waits until the
+		/// Logs in to HOME (the chat line shows once the login bonus is closed; its popup covers the chat) and waits until the
 		/// chat window sits in its world channel's room.
 		/// </summary>
 		private static Game LogIn(ServerSettings _settings = null)
@@ -207,6 +207,7 @@ namespace Tests
 				game.Player.Call("GuildInformationUIView.OnButtonRequest");
 				game.Ok();
 				game.See("You joined Knights.");
+				game.Ok();
 				Assert.Equal(guild.Id, game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId).GuildId);
 
 				// The chat's guild tab has a button that goes to the own guild.
@@ -341,6 +342,8 @@ namespace Tests
 				game.See("Guild: Knights");
 				Assert.False(game.ScreenShows("Aria"));
 				game.Typed("ChatPartnerListUIView.OpenPrivateChat");
+				// The partner list's popup goes at the end of the frame; until then it covers the chat.
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<ChatPartnerListUIView>() == null));
 
 				Say(game, "See you at the raid");
 				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.type == "chat" && m.body == "See you at the raid")));
