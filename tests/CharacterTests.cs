@@ -306,10 +306,11 @@ namespace Tests
 				game.Expect(() => wizard.createState == Saga.Characters.ItemWizard.ContentLoadingState.RIGHT_CREATED, "the recipe on the right");
 				game.Player.Call("ItemWizard.OnPressCombine");
 
-				game.Expect(() => game.ServerPlayer().ItemAmount(610006) == 3, "one more orb of speed on the server");
+				// The server is read once the client has its reply.
+				game.Expect(() => GameManager.Instance.itemHolder.Get(610006).amount == 3 && GameManager.Instance.itemHolder.Get(730006).amount == 7, "the client's items");
+				Assert.Equal(3, game.ServerPlayer().ItemAmount(610006));
 				Assert.Equal(12 - 5, game.ServerPlayer().ItemAmount(730006));
 				Assert.Equal(3000 - 100, game.ServerPlayer().Mana);
-				game.Expect(() => GameManager.Instance.itemHolder.Get(610006).amount == 3 && GameManager.Instance.itemHolder.Get(730006).amount == 7, "the client's items");
 
 				// Once more leaves 2 fragments; a third is refused, and the refusal shows once.
 				game.Expect(() => wizard.createState == Saga.Characters.ItemWizard.ContentLoadingState.RIGHT_CREATED, "the recipe again");

@@ -25,7 +25,7 @@ namespace Tests
 				Assert.True(game.ScreenShows(GameServer.Social.TotalPower(game.ServerPlayer()).ToString()));
 
 				// The popup's backdrop takes a touch on HOME's banner behind it, and closes the popup.
-				game.Typed("tap banner_home_1");
+				Assert.EndsWith("took the touch", game.Player.Call("tap banner_home_1"));
 				game.Player.RunFor(2f);
 				Assert.Null(game.Player.Find<PlayerInformationUIView>());
 				Assert.Equal(SceneManager.SceneId.HOME, game.Scene);

@@ -81,9 +81,10 @@ namespace Tests
 		/// <summary>Waits until something shows the label and taps it (the typed "tap label").</summary>
 		public void Tap(string _label)
 		{
-			if (!this.Player.RunUntil(() => this.Player.Call("tap " + _label).Length == 0, 30f))
+			// As a finger waits for the loading screen or a popup over the label to go.
+			if (!this.Player.RunUntil(() => this.Player.CoveredBy(_label) == null && this.Player.Call("tap " + _label).Length == 0, 30f))
 			{
-				throw new TimeoutException("nothing to tap shows \"" + _label + "\" on screen: " + string.Join(" | ", this.Player.ScreenTexts()));
+				throw new TimeoutException("nothing to tap shows \"" + _label + "\" on screen, or something lies over it (" + this.Player.CoveredBy(_label) + "): " + string.Join(" | ", this.Player.ScreenTexts()));
 			}
 		}
 
