@@ -112,7 +112,7 @@ namespace Tests
 
 				// The gem present's row, by its caption; a second quick tap lands on the loading screen.
 				game.Tap("Gems x 100");
-				game.Typed("tap Gems x 100");
+				Assert.EndsWith("took the touch", game.Player.Call("tap Gems x 100"));
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 4")));
 				Assert.Equal(1, receives);
 				Assert.True(game.ScreenShows("x 100"));
