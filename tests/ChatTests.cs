@@ -338,10 +338,9 @@ namespace Tests
 				game.Tap("partnerListButton");
 				game.See("Aria");
 				game.Typed("ChatPartnerListUIView.OnGuildTab true");
-				Assert.True(game.Player.RunUntil(() => game.Player.Call("ChatPartnerItem.SelectPlayer@Second").Length == 0));
-				game.See("Guild: Knights");
+				game.Tap("Second@Guild: Knights");
 				Assert.False(game.ScreenShows("Aria"));
-				game.Typed("ChatPartnerListUIView.OpenPrivateChat");
+				game.Tap("OK");
 				// The partner list's popup goes at the end of the frame; until then it covers the chat.
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<ChatPartnerListUIView>() == null));
 
@@ -354,7 +353,6 @@ namespace Tests
 				game.See("Aria");
 				game.Typed("ChatPartnerListUIView.OnHistoryTab true");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Guild: Knights") && !game.ScreenShows("Aria")));
-				game.Typed("ChatPartnerItem.SelectPlayer@Second");
 			}
 		}
 	}
