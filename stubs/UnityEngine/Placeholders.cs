@@ -247,9 +247,9 @@ namespace UnityEngine.StandIn
 					// The length, or the parts (by field name) it lists.
 					IList list = (IList)Activator.CreateInstance(type);
 					List<object> parts = pair.Value as List<object>;
+					Type element = type.GetGenericArguments()[0];
 					for (int i = 0; i < (parts != null ? parts.Count : Convert.ToInt32(pair.Value)); i++)
 					{
-						Type element = type.GetGenericArguments()[0];
 						list.Add(parts == null ? Blank(element, field.Name + i, _component.gameObject, 1)
 							: element == typeof(GameObject) ? PartObject(_component, (string)parts[i]) : PartObject(_component, (string)parts[i]).GetComponent(element));
 					}
