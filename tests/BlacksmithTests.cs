@@ -40,14 +40,14 @@ namespace Tests
 				Assert.True(game.ScreenShows("25%"));
 				GameServer.CharacterCatalog.Of(game.Servers.World).Random = new LowRolls();
 				game.Player.Call("BlacksmithMain.OnEnhanceButton");
-				game.Expect(() => !game.ServerPlayer().Equipments.ContainsKey(7), "the materials used up on the server");
+				game.Expect(() => GameManager.Instance.equipmentHolder.Get(4).level == 3, "the client's level, once the server is done");
+				Assert.False(game.ServerPlayer().Equipments.ContainsKey(7));
 				Assert.Equal(2, game.ServerPlayer().Equipments[4].SkillLevel);
 
 				// A 1-star and a 2-star material give 100 + 200 exp: level 3.
 				Assert.Equal(3, game.ServerPlayer().Equipments[4].Level);
 				Assert.False(game.ServerPlayer().Equipments.ContainsKey(8));
 				Assert.Equal(3000 - 2 * 50, game.ServerPlayer().Mana);
-				game.Expect(() => GameManager.Instance.equipmentHolder.Get(4).level == 3, "the client's level");
 				Assert.Null(GameManager.Instance.equipmentHolder.Get(7));
 				Assert.Equal(3000 - 100, GameManager.GetPlayer().mana);
 				Assert.Equal(2, GameManager.Instance.equipmentHolder.Get(4).skillLevel);
@@ -95,9 +95,9 @@ namespace Tests
 				game.Player.Call("BlacksmithMain.OnEvolutionButton");
 
 				game.Expect(() => game.ServerPlayer().Equipments[4].Star == 2, "the piece a star up on the server");
+				game.Expect(() => GameManager.Instance.equipmentHolder.Get(4).star == 2 && GameManager.Instance.equipmentHolder.Get(5) == null, "the client's piece and materials");
 				Assert.False(game.ServerPlayer().Equipments.ContainsKey(5));
 				Assert.Equal(3000 - 500, game.ServerPlayer().Mana);
-				game.Expect(() => GameManager.Instance.equipmentHolder.Get(4).star == 2 && GameManager.Instance.equipmentHolder.Get(5) == null, "the client's piece and materials");
 				Assert.Equal(20, GameManager.Instance.equipmentHolder.Get(4).maxLevel);
 			}
 		}

@@ -44,11 +44,11 @@ namespace Tests
 				game.Player.Call("EnhanceUIView.OnPointerDown 101");
 				game.Player.RunFor(2.5f);
 				game.Player.Call("EnhanceUIView.OnPointerUp");
-				game.Expect(() => game.ServerPlayer().Characters[101].Level > 1, "the server's level up");
+				game.Expect(() => GameManager.Instance.charactersHolder.Get(101).level > 1, "the client's level, once the server is done");
 
 				GameServer.CharacterState server = game.ServerPlayer().Characters[101];
+				Assert.Equal(GameManager.Instance.charactersHolder.Get(101).level, server.Level);
 				Assert.Equal(3000 - server.Exp, game.ServerPlayer().Mana);
-				game.Expect(() => GameManager.Instance.charactersHolder.Get(101).level == server.Level, "the client's level");
 				game.Expect(() => game.ScreenShows("Lv " + server.Level), "the level shown");
 			}
 		}
@@ -121,8 +121,8 @@ namespace Tests
 				game.Player.Call("ItemWizard.OnPressEquip");
 
 				game.Expect(() => game.ServerPlayer().Characters[101].OrbEquipped[0], "the orb in 101's first slot on the server");
-				Assert.Equal(2, game.ServerPlayer().ItemAmount(610001));
 				game.Expect(() => GameManager.Instance.charactersHolder.Get(101).GetOrbState(0) == Character.OrbState.EQUIPED, "the client's slot filled");
+				Assert.Equal(2, game.ServerPlayer().ItemAmount(610001));
 				game.Expect(() => GameManager.Instance.itemHolder.Get(610001).amount == 2, "the client's orb count");
 			}
 		}
@@ -269,8 +269,8 @@ namespace Tests
 				game.Tap("OK");
 
 				game.Expect(() => game.ServerPlayer().Characters[101].Equipped[1][1] == 1, "the sword in the second slot on the server");
-				Assert.Equal(0, game.ServerPlayer().Characters[101].Equipped[1][0]);
 				game.Expect(() => GameManager.Instance.charactersHolder.Get(101).GetGear(1) != null && GameManager.Instance.charactersHolder.Get(101).GetGear(1).id == 1 && GameManager.Instance.charactersHolder.Get(101).GetGear(0) == null, "the client's slots");
+				Assert.Equal(0, game.ServerPlayer().Characters[101].Equipped[1][0]);
 			}
 		}
 
@@ -285,8 +285,8 @@ namespace Tests
 				game.Player.Call("EquipmentsUIView.OnEquip");
 
 				game.Expect(() => game.ServerPlayer().Characters[102].Equipped[1][0] == 0, "the slot empty on the server");
-				Assert.Equal(0, game.ServerPlayer().Equipments[3].EquippedCharacterId);
 				game.Expect(() => GameManager.Instance.charactersHolder.Get(102).GetGear(0) == null && GameManager.Instance.equipmentHolder.Get(3).equippedCharacterId == 0, "the client's empty slot");
+				Assert.Equal(0, game.ServerPlayer().Equipments[3].EquippedCharacterId);
 				game.Expect(() => !game.ScreenShows("Leather armor") && !game.ScreenShows("Quick step"), "the slot empty on screen");
 			}
 		}
