@@ -299,7 +299,7 @@ namespace UnityEngine.StandIn
 				else if (type == typeof(Vector2))
 				{
 					List<object> xy = (List<object>)pair.Value;
-					field.SetValue(_component, new Vector2((float)xy[0], (float)xy[1]));
+					field.SetValue(_component, new Vector2(Convert.ToSingle(xy[0]), Convert.ToSingle(xy[1])));
 				}
 				else
 				{

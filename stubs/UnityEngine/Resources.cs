@@ -117,7 +117,7 @@ namespace UnityEngine
 		{
 			return _value.ValueKind == System.Text.Json.JsonValueKind.Number ? (object)_value.GetDouble()
 				: _value.ValueKind == System.Text.Json.JsonValueKind.String ? (object)_value.GetString()
-				: _value.ValueKind == System.Text.Json.JsonValueKind.Array ? (object)_value.EnumerateArray().Select(e => e.ValueKind == System.Text.Json.JsonValueKind.Number ? (object)(float)e.GetDouble() : PrefabValue(e)).ToList()
+				: _value.ValueKind == System.Text.Json.JsonValueKind.Array ? (object)_value.EnumerateArray().Select(PrefabValue).ToList()
 				: _value.ValueKind == System.Text.Json.JsonValueKind.Object ? (object)PrefabData(_value)
 				: (object)(_value.ValueKind == System.Text.Json.JsonValueKind.True);
 		}
