@@ -163,6 +163,11 @@ namespace Tests
 				{
 					if (!field.IsLiteral && !field.IsInitOnly && field.FieldType == type)
 					{
+						// The old one goes unfinalized: WorkerThread's finalizer would clear the next start's instance.
+						if (field.GetValue(null) != null)
+						{
+							GC.SuppressFinalize(field.GetValue(null));
+						}
 						field.SetValue(null, null);
 					}
 				}
