@@ -67,8 +67,8 @@ namespace Saga
 		private IEnumerator UpdateStaminaStatusText(GameObject content) {
 			Text textAdditional = content.transform.Find("TextAdditional").GetComponent<Text>();
 
+			int remainTime = GameManager.GetPlayer().staminaRecoverInterval;
 			while(GameManager.GetPlayer().stamina < GameManager.GetPlayer().staminaMax) {
-				int remainTime = GameManager.GetPlayer().staminaRecoverInterval;
 				// Seconds until the next point recovers, taken from the time to full recovery
 				// modulo the interval. Example: 250 s left, interval 300 → 250, shown as 04:10.
 				int currentRemainTime = (int)(Math.Ceiling((GameManager.GetPlayer().staminaRecoverEndTime - TimeUtil.UtcNow).TotalSeconds) % GameManager.GetPlayer().staminaRecoverInterval);

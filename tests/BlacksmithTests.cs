@@ -54,6 +54,25 @@ namespace Tests
 			}
 		}
 
+		[Fact]
+		public void EnhancingWithCopiesOfThePieceGivesHalfAgainAndShowsTheRate()
+		{
+			using (Game game = new Game())
+			{
+				OpenBlacksmith(game, "PressEnhanceButton", "icon_equip_500001#2");
+				game.Player.Call("BlacksmithMain.OnMaterial");
+				game.Tap("icon_equip_500001#3");
+				game.Player.Call("BlacksmithMain.OnDecideButtonForMaterials true");
+				game.Player.RunFor(0.1f);
+				game.Expect(() => !(Wiring.Field<EquipmentRequester>(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the enhancement's details");
+				game.Player.Call("BlacksmithMain.OnEnhanceButton");
+
+				game.Expect(() => game.ScreenShows("150%"), "the bonus rate");
+				// A 1-star sword gives 100 exp, half again.
+				Assert.Equal(150, game.ServerPlayer().Equipments[4].Exp);
+			}
+		}
+
 		/// <summary>Random numbers that are always the lowest (a roll of 0 of 100).</summary>
 		private sealed class LowRolls : System.Random
 		{
@@ -144,7 +163,7 @@ namespace Tests
 			{
 				OpenBlacksmith(game, "PressCapacityExpandButton");
 				game.Expect(() => game.ScreenShows("Raise the equipment limit by 10?"), "the raise confirmation");
-				game.Player.Call("ConfirmUseResourceUIView.OnOk");
+				game.Tap("OK");
 
 				game.Expect(() => game.ScreenShows("The equipment limit was raised."), "the raised message");
 				Assert.Equal(110, game.ServerPlayer().EquipmentMax);

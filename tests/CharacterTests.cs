@@ -147,7 +147,7 @@ namespace Tests
 				game.Player.Call("OrbUIView.OnPressGradeUp");
 				game.Player.RunFor(0.5f);
 				Assert.True(game.ScreenShows("Use mana to grade up?"));
-				game.Player.Call("ConfirmUseResourceUIView.OnOk");
+				game.Tap("OK");
 
 				game.Expect(() => game.ScreenShows("Grade up complete!"), "the grade-up popup");
 				Assert.Equal(2, game.ServerPlayer().Characters[101].Grade);
@@ -281,13 +281,13 @@ namespace Tests
 			{
 				game.OpenCharacter(102);
 				PickForFirstGearSlot(game, "icon_equip_510001@icon_character_102_1");
-				Assert.True(game.ScreenShows("Leather armor"));
+				Assert.True(game.ScreenShows("Leather armor") && game.ScreenShows("Remove"));
 				game.Player.Call("EquipmentsUIView.OnEquip");
 
 				game.Expect(() => game.ServerPlayer().Characters[102].Equipped[1][0] == 0, "the slot empty on the server");
 				game.Expect(() => GameManager.Instance.charactersHolder.Get(102).GetGear(0) == null && GameManager.Instance.equipmentHolder.Get(3).equippedCharacterId == 0, "the client's empty slot");
 				Assert.Equal(0, game.ServerPlayer().Equipments[3].EquippedCharacterId);
-				game.Expect(() => !game.ScreenShows("Leather armor") && !game.ScreenShows("Quick step"), "the slot empty on screen");
+				game.Expect(() => !game.ScreenShows("Leather armor") && !game.ScreenShows("Quick step") && !game.ScreenShows("Remove"), "the slot empty on screen, the list closed");
 			}
 		}
 

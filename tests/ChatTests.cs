@@ -55,6 +55,10 @@ namespace Tests
 			using (SecondClient second = SecondInWorld(game)) {
 				second.Chat.SendRoomMessage("world_1", "Hello all", second.Profile());
 				game.See("Second: Hello all");
+				// The closed window's chat line shows it for its clip's length; the channel button is the open window's.
+				game.Player.RunFor(0.5f);
+				Assert.True(game.ScreenShows("Second: Hello all"));
+				Assert.False(game.ScreenShows("CH1"));
 
 				game.Tap("openButton");
 				game.See("Hello all");

@@ -108,7 +108,7 @@ namespace Tests
 
 				game.Tap("Summon x1");
 				Assert.True(game.ScreenShows("Use your free summon?"));
-				game.Player.Call("ConfirmUseResourceUIView.OnOk");
+				game.Tap("OK");
 				game.SkipToResults();
 				Assert.Equal(3000, game.ServerPlayer().Mana);
 				int equipment = game.ServerPlayer().Equipments.Count;
@@ -116,7 +116,7 @@ namespace Tests
 
 				game.Player.Call("GachaUIView.RetryGachaEffect");
 				Assert.True(game.ScreenShows("Use mana to summon?"));
-				game.Player.Call("ConfirmUseResourceUIView.OnOk");
+				game.Tap("OK");
 				game.SkipToResults();
 
 				Assert.Equal(2000, game.ServerPlayer().Mana);
@@ -135,8 +135,11 @@ namespace Tests
 				game.OpenGacha();
 
 				game.Tap("Summon x10");
-				Assert.True(game.ScreenShows("Buy"));
-				game.Player.Call("UIRecommend.OnOk");
+				Assert.True(game.ScreenShows("Buy") && game.ScreenShows("Cancel"));
+				game.Tap("Cancel");
+				Assert.True(game.Player.RunUntil(() => !game.ScreenShows("Buy")));
+				game.Tap("Summon x10");
+				game.Tap("Buy");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<GemShopPopup>() != null));
 
 				Assert.Equal(50, game.ServerGems());
@@ -160,7 +163,7 @@ namespace Tests
 				game.SelectGachaMenu(2);
 				catalog.FindCategory(2).CloseAt = DateTime.UtcNow.AddSeconds(-1);
 				game.Tap("Summon x1");
-				game.Player.Call("ConfirmUseResourceUIView.OnOk");
+				game.Tap("OK");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("This summon is not open now.")));
 				game.Tap("OK");
 				game.WaitFor(SceneManager.SceneId.GACHA);
@@ -181,7 +184,7 @@ namespace Tests
 				game.SelectGachaMenu(2);
 
 				game.Tap("Summon x1");
-				game.Player.Call("ConfirmUseResourceUIView.OnOk");
+				game.Tap("OK");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<MessageBox>() != null && game.ScreenShows("OK")));
 				game.Tap("OK");
 

@@ -58,6 +58,7 @@ namespace Tests
 				game.Player.Call("InventoryDetailPopupUIView.OnSell");
 
 				game.Expect(() => game.ScreenShows("Sold."), "the sold message");
+				Assert.False(game.ScreenShows("Cancel"));
 				Assert.Equal(3, game.ServerPlayer().ItemAmount(10001));
 				Assert.Equal(3000 + 2 * 10, game.ServerPlayer().Mana);
 				Assert.Equal(3, GameManager.Instance.itemHolder.Get(10001).amount);
@@ -85,7 +86,7 @@ namespace Tests
 
 				game.Expect(() => game.ScreenShows("Sold."), "the sold message");
 				Assert.Equal(0, game.ServerPlayer().ItemAmount(10002));
-				game.Player.Call("UIRecommend.OnOk");
+				game.Tap("OK");
 				game.Expect(() => !ListedItems().Contains(10002), "the item off the list");
 				Assert.Contains(10001, ListedItems());
 			}

@@ -23,6 +23,7 @@ namespace Tests
 				Assert.True(game.ScreenShows(game.ServerPlayer().PlayerId.ToString()));
 				Assert.True(game.ScreenShows("100 EXP to next level"));
 				Assert.True(game.ScreenShows(GameServer.Social.TotalPower(game.ServerPlayer()).ToString()));
+				Assert.True(game.ScreenShows("No guild"));
 
 				// The popup's backdrop takes a touch on HOME's banner behind it, and closes the popup.
 				Assert.EndsWith("took the touch", game.Player.Call("tap banner_home_1"));

@@ -59,6 +59,7 @@ namespace Tests
 				game.OpenQuestMap(p => p.Clear(1001001, 1001002, 1001003));
 				game.StartQuestBattle(1001004);
 				Assert.Equal(20 - 10, game.ServerPlayer().Stamina);
+				System.DateTime counting = game.ServerPlayer().StaminaChangedAt;
 				// The quest's data: a 60 s wave and the big monster's boss camera.
 				Assert.InRange(BattleController.Instance.model.waveTimer, 1f, 60f);
 				Assert.Equal(1, Singleton<Quest>.Instance.cameraId);
@@ -67,6 +68,8 @@ namespace Tests
 				Assert.True(result.transform.Find("Failed").gameObject.activeSelf);
 
 				Assert.Equal(20 - 2, game.ServerPlayer().Stamina);
+				// The stamina given back keeps the time counted toward the next point since the start.
+				Assert.Equal(counting, game.ServerPlayer().StaminaChangedAt, System.TimeSpan.FromMilliseconds(5));
 				Assert.Equal(0, game.ServerPlayer().QuestStar(1001004));
 				Assert.Equal(3000, game.ServerPlayer().Mana);
 			}

@@ -90,12 +90,31 @@ namespace Tests
 				game.Typed("QuestDetailUIView.StartRaid");
 				game.Await(() => game.ScreenShows("Not enough stamina."), "the stamina recommendation");
 
-				game.Typed("UIRecommend.OnOk");
+				game.Tap("Buy");
 				game.Await(() => game.ScreenShows("Recover 20 stamina?"), "the stamina recovery");
 				game.Tap("ButtonBuy");
 				game.Await(() => GameManager.GetPlayer().stamina == 23, "the recovered stamina");
 				Assert.Equal(40, game.ServerPlayer().GemFree);
 				Assert.Equal(40, GameManager.GetPlayer().gem);
+			}
+		}
+
+		[Fact]
+		public void APointThatComesBackWhileTheRecoveryIsOfferedIsCounted()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap(p => { p.StaminaRecoverInterval = 6; p.Stamina = 0; });
+				game.OpenQuest(1001001);
+				game.Typed("QuestDetailUIView.QuestStart");
+				game.Await(() => game.ScreenShows("Not enough stamina."), "the stamina recommendation");
+				game.Tap("Buy");
+				game.Await(() => game.ScreenShows("Recover 20 stamina?"), "the stamina recovery");
+				int shown = GameManager.GetPlayer().stamina;
+
+				// The server gives a point back every 6 s of real time.
+				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().stamina > shown && game.ScreenShows(GameManager.GetPlayer().stamina + "/20"), float.MaxValue), "no point back in the header");
+				Assert.Contains(game.Player.ScreenTexts(), t => t.StartsWith("Next point in 00:0"));
 			}
 		}
 

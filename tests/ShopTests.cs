@@ -21,6 +21,8 @@ namespace Tests
 				ShopLineup lineup = game.ServerPlayer().ShopLineups[1];
 				Assert.Equal(lineup.Articles.Count, UnityEngine.Object.FindObjectsOfType<UIShopItem>().Length);
 				Assert.All(lineup.Articles, a => Assert.True(game.ScreenShows(a.SellContentAmount.ToString())));
+				// An equipment's icon shows its sell price only where pieces are picked for sale.
+				Assert.DoesNotContain("0", game.Player.ScreenTexts());
 			}
 		}
 	
@@ -67,12 +69,15 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.OpenShop();
-				UIShopItem row = game.ShopRows().First(r => r.Item.contentType == 3 && r.Item.sellContentType == 1).Row;
+				UIShopItem row = game.ShopRows().First(r => r.Item.contentType == 3 && r.Item.contentId == 10002 && r.Item.sellContentType == 1).Row;
 				ShopItem item = Wiring.Field<ShopItem>(row, "shopItem");
 				int mana = game.ServerPlayer().Mana;
 				int held;
 				game.ServerPlayer().Items.TryGetValue(item.contentId, out held);
 
+				game.TapShopRow(row);
+				// The popup lies over the list: its backdrop takes a tap on the potion's icon behind it.
+				Assert.StartsWith("Mask lies over", game.Player.Call("tap icon_3_10002"));
 				game.TapShopRow(row);
 				game.Player.Call("ShopMain.OnBuy");
 				game.WaitForText("Thank you!");

@@ -253,7 +253,8 @@ namespace Saga.Characters
 		}
 
 		/// <summary>
-		/// The reply's "items" are already in the item holder; both sides are rebuilt from it.
+		/// The reply's "items" are already in the item holder; both sides are rebuilt from it. A
+		/// refusal is left to the orb view, which shows it.
 		/// </summary>
 		[PacketDispatch(502)]
 		public PacketResult ReceiveCombine(IMessage _msg)
@@ -261,7 +262,7 @@ namespace Saga.Characters
 			LoadingManager.Instance.HideLoading();
 			if (!_msg.IsStateOK)
 			{
-				return PacketResult.POPUP_FAILURE;
+				return PacketResult.SUCCESS;
 			}
 
 			if (this.createState != ContentLoadingState.NONE)

@@ -615,10 +615,9 @@ namespace Saga.Characters
         [PacketDispatch(502)]
         public PacketResult ReceiveCombine(IMessage _msg)
         {
-            // The wizard, which sent the combine, shows a refusal.
             if(!_msg.IsStateOK)
             {
-                return PacketResult.SUCCESS;
+                return PacketResult.POPUP_FAILURE;
             }
             // Refreshes the slots holding the orb id at the wizard's current slot, since a combine
             // uses up one of that orb.

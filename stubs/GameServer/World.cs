@@ -252,13 +252,19 @@ namespace GameServer
 
 		/// <summary>
 		/// Stamina as of now: the points of its last change and one more for each
-		/// StaminaRecoverInterval since, up to StaminaMax. Setting it is a change.
+		/// StaminaRecoverInterval since, up to StaminaMax. Setting it is a change, which keeps the time
+		/// already counted toward the next point.
 		/// </summary>
 		[JsonIgnore]
 		public int Stamina
 		{
 			get { return this.StaminaPoints >= this.StaminaMax ? this.StaminaPoints : (int)Math.Min(this.StaminaMax, this.StaminaPoints + this.SecondsSinceStaminaChange() / this.StaminaRecoverInterval); }
-			set { this.StaminaPoints = value; this.StaminaChangedAt = DateTime.UtcNow; }
+			set
+			{
+				double counted = this.Stamina < this.StaminaMax ? (DateTime.UtcNow - this.StaminaChangedAt).TotalSeconds % this.StaminaRecoverInterval : 0;
+				this.StaminaPoints = value;
+				this.StaminaChangedAt = DateTime.UtcNow.AddSeconds(-counted);
+			}
 		}
 
 		/// <summary>Stamina at its last change.</summary>

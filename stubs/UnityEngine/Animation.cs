@@ -1,5 +1,6 @@
 // Stand-in for Unity's Animator and legacy Animation: they hold parameters and the current state;
-// a state finishes on the next frame (normalizedTime reaches 1), nothing is animated. Where the
+// an animator's state finishes on the next frame (normalizedTime reaches 1), a legacy Animation's
+// clip lasts its length; nothing is animated. Where the
 // game's logic rests on an animator controller (its animation events, state behaviours and
 // transitions), the controller is described in the Resources folder (AnimatorStateMachine) and
 // runs on the engine clock.
@@ -418,7 +419,7 @@ namespace UnityEngine
 		public float speed { get; set; } = 1f;
 		public float time { get; set; }
 		public float normalizedTime { get; set; }
-		public float length { get { return 1f; } }
+		public float length { get { return this.clip != null ? this.clip.length : 1f; } }
 		public WrapMode wrapMode { get; set; }
 		public AnimationClip clip { get; set; }
 	}
@@ -427,16 +428,16 @@ namespace UnityEngine
 	{
 		private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		private string playing;
-		private int playFrame = -1;
+		private float playTime;
 
 		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
 
-		/// <summary>A played clip is over on the next frame.</summary>
+		/// <summary>A played clip lasts its length on the engine clock.</summary>
 		public bool isPlaying
 		{
-			get { return this.playing != null && Time.frameCount <= this.playFrame; }
+			get { return this.playing != null && Time.time < this.playTime + this[this.playing].length; }
 		}
 
 		public AnimationState this[string _name]
@@ -466,7 +467,7 @@ namespace UnityEngine
 		public bool Play(string _animation)
 		{
 			this.playing = _animation;
-			this.playFrame = Time.frameCount;
+			this.playTime = Time.time;
 			return true;
 		}
 

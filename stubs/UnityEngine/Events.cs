@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEvents: runtime listeners added and invoked in order.
 using System;
 using System.Collections.Generic;
+using UnityEngine.StandIn;
 
 namespace UnityEngine.Events
 {
@@ -13,8 +14,13 @@ namespace UnityEngine.Events
 	{
 		protected readonly List<Delegate> listeners = new List<Delegate>();
 
-		/// <summary>The call a prefab wires in the inspector: a method (no arguments) of a component, run before the listeners; a copy keeps it.</summary>
-		internal Object persistentTarget;
+		/// <summary>
+		/// The call a prefab wires in the inspector: a method (no arguments) of a component of that class on
+		/// the wired object or above it (found when called, so a component the code adds to the prefab's
+		/// root is found), run before the listeners; a copy keeps it.
+		/// </summary>
+		internal GameObject persistentOwner;
+		internal Type persistentType;
 		internal string persistentMethod;
 
 		public void RemoveAllListeners()
@@ -51,9 +57,10 @@ namespace UnityEngine.Events
 
 		public void Invoke()
 		{
-			if (this.persistentTarget != null)
+			Component target = this.persistentOwner != null ? Placeholders.LinkedAncestor(this.persistentType, null, this.persistentOwner) : null;
+			if (target != null)
 			{
-				this.persistentTarget.GetType().GetMethod(this.persistentMethod).Invoke(this.persistentTarget, null);
+				target.GetType().GetMethod(this.persistentMethod).Invoke(target, null);
 			}
 			foreach (Delegate d in this.listeners.ToArray())
 			{

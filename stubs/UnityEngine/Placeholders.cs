@@ -121,7 +121,7 @@ namespace UnityEngine.StandIn
 		/// generator, a panel's scene main) to that object: an empty field of a project component
 		/// type is linked to the nearest such component on the owner or its parents.
 		/// </summary>
-		private static Component LinkedAncestor(Type _type, object _target, GameObject _owner)
+		internal static Component LinkedAncestor(Type _type, object _target, GameObject _owner)
 		{
 			if (_owner == null || !typeof(Component).IsAssignableFrom(_type) || IsEngineType(_type))
 			{
@@ -263,37 +263,23 @@ namespace UnityEngine.StandIn
 					{
 						ApplyObjectData(partObject, (Dictionary<string, object>)pair.Value);
 					}
+					object holder;
+					if (((Dictionary<string, object>)pair.Value).TryGetValue(IN, out holder))
+					{
+						SitPart(_component, field, (string)holder);
+					}
 				}
 				else if ((typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) && pair.Value is string)
 				{
-					// The prefab holds this part inside a frame of its own ("frame": the code shows and
-					// hides the part's parent), or inside another part (that part's field name): its
-					// blank moves into that frame or part.
-					object value = field.GetValue(_component);
-					Transform part = value is Component ? ((Component)value).transform : value is GameObject ? ((GameObject)value).transform : null;
-					if (part != null && part.parent == _component.transform)
-					{
-						Transform holder;
-						if (FRAME.Equals(pair.Value))
-						{
-							GameObject frame = new GameObject(field.Name + "Frame", _component.gameObject.isAsset);
-							frame.isPlaceholder = true;
-							frame.transform.SetParent(_component.transform, false);
-							holder = frame.transform;
-						}
-						else
-						{
-							holder = PartObject(_component, (string)pair.Value).transform;
-						}
-						part.SetParent(holder, false);
-					}
+					SitPart(_component, field, (string)pair.Value);
 				}
 				else if (typeof(UnityEventBase).IsAssignableFrom(type) && pair.Value is string)
 				{
 					// A call wired in the inspector, "Class.Method": a method of that component on the object or above it.
 					string[] call = ((string)pair.Value).Split('.');
 					UnityEventBase unityEvent = (UnityEventBase)field.GetValue(_component);
-					unityEvent.persistentTarget = LinkedAncestor(ComponentType(call[0]), null, _component.gameObject);
+					unityEvent.persistentOwner = _component.gameObject;
+					unityEvent.persistentType = ComponentType(call[0]);
 					unityEvent.persistentMethod = call[1];
 				}
 				else if (type == typeof(Vector2))
@@ -308,6 +294,35 @@ namespace UnityEngine.StandIn
 			}
 		}
 
+		/// <summary>
+		/// The prefab holds this part inside a frame of its own ("frame": the code shows and hides the
+		/// part's parent), or inside another part (that part's field name, or "field/child" for a child
+		/// of it), or inside a child that the prefab data lists (its name): its blank moves there.
+		/// </summary>
+		private static void SitPart(Component _component, FieldInfo _field, string _holder)
+		{
+			object value = _field.GetValue(_component);
+			Transform part = value is Component ? ((Component)value).transform : value is GameObject ? ((GameObject)value).transform : null;
+			if (part != null && part.parent == _component.transform)
+			{
+				Transform holder;
+				if (FRAME.Equals(_holder))
+				{
+					GameObject frame = new GameObject(_field.Name + "Frame", _component.gameObject.isAsset);
+					frame.isPlaceholder = true;
+					frame.transform.SetParent(_component.transform, false);
+					holder = frame.transform;
+				}
+				else
+				{
+					string[] path = _holder.Split(new[] { '/' }, 2);
+					holder = !SerializedFields(_component.GetType()).Any(f => f.Name == path[0]) ? _component.transform.Find(_holder)
+						: path.Length > 1 ? PartObject(_component, path[0]).transform.Find(path[1]) : PartObject(_component, path[0]).transform;
+				}
+				part.SetParent(holder, false);
+			}
+		}
+
 		/// <summary>The object of the component's part that the field of that name holds.</summary>
 		private static GameObject PartObject(Component _component, string _field)
 		{
@@ -317,6 +332,12 @@ namespace UnityEngine.StandIn
 
 		/// <summary>The prefab data value that puts a part field's blank in a frame of its own.</summary>
 		private const string FRAME = "frame";
+
+		/// <summary>The key of a part's own data that names the part it sits in, as the string form does.</summary>
+		private const string IN = "in";
+
+		/// <summary>The key of an object's own data that sets it inactive (false), as the prefab saves it.</summary>
+		private const string IS_ACTIVE = "m_IsActive";
 
 		/// <summary>The prefab data key of the children an object holds: a list of each child's own data, with its "name".</summary>
 		private const string CHILDREN = "children";
@@ -344,6 +365,11 @@ namespace UnityEngine.StandIn
 				}
 			}
 			MakeChildren(_object, _data);
+			object active;
+			if (_data.TryGetValue(IS_ACTIVE, out active))
+			{
+				_object.SetActive((bool)active);
+			}
 		}
 
 		/// <summary>Makes the children the prefab data names under an object, each from its own data.</summary>
@@ -572,7 +598,8 @@ namespace UnityEngine.StandIn
 			if (unityEvent != null)
 			{
 				UnityEventBase copy = (UnityEventBase)Activator.CreateInstance(_value.GetType());
-				copy.persistentTarget = (Object)MapValue(unityEvent.persistentTarget, _map);
+				copy.persistentOwner = (GameObject)MapValue(unityEvent.persistentOwner, _map);
+				copy.persistentType = unityEvent.persistentType;
 				copy.persistentMethod = unityEvent.persistentMethod;
 				return copy;
 			}

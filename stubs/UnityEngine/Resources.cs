@@ -69,7 +69,8 @@ namespace UnityEngine
 		/// objects, the value is its length, or a list of each element's own data of the same form,
 		/// or for a list, of the field names of the parts it holds;
 		/// for a part, "frame" when it sits in a frame of its own, the field name of the part it sits
-		/// in, or its object's own data; for an event such as a button's "m_OnClick", the
+		/// in ("field/child" for a child of that part) or of a child the data lists, or its object's own data ("in" naming where it
+		/// sits, as the string does; "m_IsActive": false for an object saved inactive); for an event such as a button's "m_OnClick", the
 		/// "Class.Method" the inspector wires it to). "children": [ { "name": "Label", ... } ] lists the
 		/// children an object holds, each with its own data; an object inside the prefab (a part,
 		/// an element, a child) carries the components its data names, the prefab's root those the

@@ -211,12 +211,12 @@ namespace Tests
 				+ "\n" + string.Join("\n", _game.Player.Log.Where(l => !l.StartsWith("Warning: Master")).TakeLast(10)));
 		}
 
-		/// <summary>OK on the newest confirmation (a RecommendPopup): the typed call on the one that shows its OK label.</summary>
+		/// <summary>Taps OK on the newest notice or confirmation (a RecommendPopup): the label its shown OK button has.</summary>
 		public static void Ok(this Game _game)
 		{
 			UIRecommend popup = null;
 			Xunit.Assert.True(_game.Player.RunUntil(() => (popup = Wiring.Rows<UIRecommend>().LastOrDefault()) != null), "no confirmation");
-			_game.Typed("UIRecommend.OnOk@\"" + Wiring.Field<UnityEngine.UI.Text>(popup, "textOKButton").text + "\"");
+			_game.Tap(new[] { "textSingleOKButton", "textOKButton" }.Select(f => Wiring.Field<UnityEngine.UI.Text>(popup, f)).First(t => t.gameObject.activeInHierarchy).text);
 		}
 	}
 

@@ -46,7 +46,7 @@ namespace Tests
 		{
 			_game.OpenGacha();
 			_game.Tap("Summon x10");
-			_game.Player.Call("UIRecommend.OnOk");
+			_game.Tap("Buy");
 			_game.Player.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIGemShopPanel>().Length > 0 && !LoadingManager.Instance.IsShowLoading);
 		}
 

@@ -43,9 +43,9 @@ namespace GameServer
 
 		/// <summary>
 		/// 1703 {sequence_id, material_sequence_ids} -> {equipments, player, success_type, success_rate}:
-		/// the materials are used up for exp (half again when they are all the same piece), the mana is
-		/// the material count times the piece's level cost; the skill goes up on a roll of the
-		/// preview's skill_level_up_rate. 203 short of mana, 2 when a material can't be used.
+		/// the materials are used up for exp (half again when they are all the same piece: success_rate is
+		/// the percent given), the mana is the material count times the piece's level cost; the skill goes
+		/// up on a roll of the preview's skill_level_up_rate. 203 short of mana, 2 when a material can't be used.
 		/// </summary>
 		[Packet(1703)]
 		private static Dictionary<string, object> Enhance(Session _session, Dictionary<string, object> _request)
@@ -68,7 +68,7 @@ namespace GameServer
 			}
 			Dictionary<string, object> reply = CharacterGrowthHandlers.Reply(player, null, null, new[] { enhancement.Target.SequenceId }, true);
 			reply["success_type"] = enhancement.Bonus;
-			reply["success_rate"] = 100;
+			reply["success_rate"] = enhancement.Rate;
 			return reply;
 		}
 
@@ -219,6 +219,8 @@ namespace GameServer
 			public EquipmentState Result;
 			public int Mana;
 			public int Bonus = BONUS_NORMAL;
+			/// <summary>Percent of the materials' exp that the piece gets.</summary>
+			public int Rate = 100;
 			public int SkillRate;
 
 			public static Enhancement Of(Session _session, Dictionary<string, object> _request)
@@ -252,8 +254,9 @@ namespace GameServer
 				int exp = enhancement.Materials.Sum(material => player.Catalog.ByStar("enhance_exp_by_star", material.Star) + material.Exp / 2);
 				if (enhancement.Materials.All(material => material.EquipmentId == target.EquipmentId)) {
 					enhancement.Bonus = BONUS_HYPER;
-					exp += exp / 2;
+					enhancement.Rate = 150;
 				}
+				exp = exp * enhancement.Rate / 100;
 
 				Dictionary<string, object> master = player.Catalog.Equipment(target.EquipmentId);
 				int skill = CharacterCatalog.Int(master, "auto_skill_id");
