@@ -23,19 +23,27 @@ namespace Tests
 			}
 		}
 
+		/// <summary>Opens the enhancement of the second sword (piece 4) with the tapped materials and waits for its details.</summary>
+		private static void PickEnhancement(Game _game, params string[] _materials)
+		{
+			OpenBlacksmith(_game, "PressEnhanceButton", "icon_equip_500001#2");
+			_game.Player.Call("BlacksmithMain.OnMaterial");
+			foreach (string material in _materials)
+			{
+				_game.Tap(material);
+			}
+			_game.Player.Call("BlacksmithMain.OnDecideButtonForMaterials true");
+			_game.Player.RunFor(0.1f);
+			_game.Expect(() => !(Wiring.Field<EquipmentRequester>(_game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the enhancement's details");
+		}
+
 		[Fact]
 		public void EnhancingUsesTheMaterialsAndManaAndRaisesTheLevel()
 		{
 			using (Game game = new Game())
 			{
-				OpenBlacksmith(game, "PressEnhanceButton", "icon_equip_500001#2");
-				game.Player.Call("BlacksmithMain.OnMaterial");
-				game.Tap("icon_equip_510001#2");
-				game.Tap("icon_equip_510002");
-				game.Player.Call("BlacksmithMain.OnDecideButtonForMaterials true");
+				PickEnhancement(game, "icon_equip_510001#2", "icon_equip_510002");
 				game.Expect(() => game.ScreenShows("100"), "the cost of two materials");
-				game.Player.RunFor(0.1f);
-				game.Expect(() => !(Wiring.Field<EquipmentRequester>(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the enhancement's details");
 				// The sword of the same skill gives the skill a chance of 25 %, which the server rolls (here low enough).
 				Assert.True(game.ScreenShows("25%"));
 				GameServer.CharacterCatalog.Of(game.Servers.World).Random = new LowRolls();
@@ -59,12 +67,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				OpenBlacksmith(game, "PressEnhanceButton", "icon_equip_500001#2");
-				game.Player.Call("BlacksmithMain.OnMaterial");
-				game.Tap("icon_equip_500001#3");
-				game.Player.Call("BlacksmithMain.OnDecideButtonForMaterials true");
-				game.Player.RunFor(0.1f);
-				game.Expect(() => !(Wiring.Field<EquipmentRequester>(game.Player.Find<BlacksmithMain>(), "requester")).waiting, "the enhancement's details");
+				PickEnhancement(game, "icon_equip_500001#3");
 				game.Player.Call("BlacksmithMain.OnEnhanceButton");
 
 				game.Expect(() => game.ScreenShows("150%"), "the bonus rate");
