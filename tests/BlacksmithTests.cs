@@ -240,6 +240,8 @@ namespace Tests
 				OpenBlacksmith(game, "PressShopButton");
 				game.WaitFor(SceneManager.SceneId.SHOP);
 				Assert.True(game.Player.RunUntil(() => game.ShopRows().Any() && game.ShopRows().All(r => r.Item.sellContentId == 5002)));
+				// An equipment's icon shows its sell price only where pieces are picked for sale.
+				Assert.DoesNotContain("0", game.Player.ScreenTexts());
 				Assert.Equal((int)ShopMain.TAB.BLACK_SMITH, SceneManager.Instance.LoadSceneData(SceneManager.SceneId.SHOP));
 			}
 		}

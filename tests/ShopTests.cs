@@ -21,8 +21,6 @@ namespace Tests
 				ShopLineup lineup = game.ServerPlayer().ShopLineups[1];
 				Assert.Equal(lineup.Articles.Count, UnityEngine.Object.FindObjectsOfType<UIShopItem>().Length);
 				Assert.All(lineup.Articles, a => Assert.True(game.ScreenShows(a.SellContentAmount.ToString())));
-				// An equipment's icon shows its sell price only where pieces are picked for sale.
-				Assert.DoesNotContain("0", game.Player.ScreenTexts());
 			}
 		}
 	
@@ -69,15 +67,12 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.OpenShop();
-				UIShopItem row = game.ShopRows().First(r => r.Item.contentType == 3 && r.Item.contentId == 10002 && r.Item.sellContentType == 1).Row;
+				UIShopItem row = game.ShopRows().First(r => r.Item.contentType == 3 && r.Item.sellContentType == 1).Row;
 				ShopItem item = Wiring.Field<ShopItem>(row, "shopItem");
 				int mana = game.ServerPlayer().Mana;
 				int held;
 				game.ServerPlayer().Items.TryGetValue(item.contentId, out held);
 
-				game.TapShopRow(row);
-				// The popup lies over the list: its backdrop takes a tap on the potion's icon behind it.
-				Assert.StartsWith("Mask lies over", game.Player.Call("tap icon_3_10002"));
 				game.TapShopRow(row);
 				game.Player.Call("ShopMain.OnBuy");
 				game.WaitForText("Thank you!");
@@ -97,6 +92,9 @@ namespace Tests
 				// The line-up holds only the speed ticket, which a new player has never held.
 				GameServer.ShopCatalog.Of(game.Servers.World).Find(1).Goods.RemoveAll(g => g.ContentId != 10003);
 				game.OpenShop();
+				game.Player.Call("UIShopItem.OnClick");
+				// The item's popup lies over the list: its backdrop takes a tap on the ticket's icon behind it.
+				Assert.StartsWith("Mask lies over", game.Player.Call("tap icon_3_10003"));
 				game.Player.Call("UIShopItem.OnClick");
 				game.Player.Call("ShopMain.OnBuy");
 				game.WaitForText("Thank you!");
