@@ -447,7 +447,7 @@ namespace UnityEngine
 				AnimationState s;
 				if (!this.states.TryGetValue(_name, out s))
 				{
-					s = new AnimationState { name = _name, clip = new AnimationClip { name = _name } };
+					s = new AnimationState { name = _name, clip = this.clip != null && this.clip.name == _name ? this.clip : new AnimationClip { name = _name } };
 					this.states[_name] = s;
 				}
 				return s;

@@ -21,6 +21,10 @@ namespace GameServer
 		private const int BONUS_NORMAL = 1;
 		private const int BONUS_HYPER = 2;
 
+		/// <summary>Percent of the materials' exp given with and without the same-piece bonus (the reply's success_rate).</summary>
+		private const int RATE_NORMAL = 100;
+		private const int RATE_HYPER = 150;
+
 		/// <summary>Chance in percent that each material of the piece's own skill adds to a skill level-up (rolled at the enhancement).</summary>
 		private const int SKILL_RATE_PER_MATERIAL = 25;
 
@@ -220,7 +224,7 @@ namespace GameServer
 			public int Mana;
 			public int Bonus = BONUS_NORMAL;
 			/// <summary>Percent of the materials' exp that the piece gets.</summary>
-			public int Rate = 100;
+			public int Rate = RATE_NORMAL;
 			public int SkillRate;
 
 			public static Enhancement Of(Session _session, Dictionary<string, object> _request)
@@ -254,7 +258,7 @@ namespace GameServer
 				int exp = enhancement.Materials.Sum(material => player.Catalog.ByStar("enhance_exp_by_star", material.Star) + material.Exp / 2);
 				if (enhancement.Materials.All(material => material.EquipmentId == target.EquipmentId)) {
 					enhancement.Bonus = BONUS_HYPER;
-					enhancement.Rate = 150;
+					enhancement.Rate = RATE_HYPER;
 				}
 				exp = exp * enhancement.Rate / 100;
 
