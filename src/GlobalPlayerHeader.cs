@@ -6,7 +6,8 @@ namespace Saga
 	/// <summary>
 	/// The header shown on most scenes ("UIRoot/GlobalPlayerHeader"): stamina, mana and gems of
 	/// the player. SceneMainBase registers it as a player listener, so it follows every player
-	/// update; ChangeMana also lets a screen show a mana amount it is about to spend.
+	/// update; ChangeMana also lets a screen show a mana amount it is about to spend. While it is
+	/// shown, each stamina point that comes back is applied to the player.
 	/// </summary>
 	public class GlobalPlayerHeader : MonoBehaviour, NotifyHandler.INotifyListener, Player.IChangeParameterListener
 	{
@@ -27,6 +28,15 @@ namespace Saga
 			if (Instance == this)
 			{
 				Instance = null;
+			}
+		}
+
+		private void Update()
+		{
+			Player player = GameManager.GetPlayer();
+			if (player != null)
+			{
+				player.UpdateStaminaRecovery();
 			}
 		}
 

@@ -187,6 +187,24 @@ namespace Saga
 			this.NotifyChangeParameter();
 		}
 
+		/// <summary>
+		/// Applies the points that came back since the last reply, counted as the stamina charge
+		/// popup counts them: the points still missing are the time left to full recovery over the
+		/// interval, rounded up.
+		/// </summary>
+		public void UpdateStaminaRecovery()
+		{
+			if (this.staminaRecoverInterval <= 0 || this.stamina >= this.staminaMax)
+			{
+				return;
+			}
+			int missing = Math.Max(0, (int)Math.Ceiling(Math.Ceiling((this.staminaRecoverEndTime - TimeUtil.UtcNow).TotalSeconds) / this.staminaRecoverInterval));
+			if (this.staminaMax - missing > this.stamina)
+			{
+				this.SetStamina(this.staminaMax - missing);
+			}
+		}
+
 		public void SetGuildId(int _guildId)
 		{
 			if (this.guildId == _guildId)

@@ -119,6 +119,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void APointThatComesBackWhilePlayingStartsAQuest()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap(p => { p.StaminaRecoverInterval = 8; p.Stamina = 4; });
+				Assert.True(game.ScreenShows("4/20"));
+
+				// The server gives a point back every 8 s of real time; the quest costs 5.
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("5/20"), float.MaxValue), "no point back in the header");
+				game.StartQuestBattle(1001001);
+				Assert.Equal(0, game.ServerPlayer().Stamina);
+			}
+		}
+
+		[Fact]
 		public void ASweepSpendsStaminaAndTicketsAndReturnsEachRunsRewards()
 		{
 			using (Game game = new Game())
