@@ -316,7 +316,7 @@ namespace Tests
 				game.Tap("Invite");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<InviteMessageUIView>() != null));
 				game.Typed("type inputMessage Join Knights!");
-				game.Typed("InviteMessageUIView.OnOK");
+				game.Tap("OK");
 
 				Assert.True(second.WaitChat(() => second.Messages.Any(m => m.type == "chat" && m.body.StartsWith("Join Knights!") && m.properties["link"] == "invite_guild:" + guild.Id)));
 			}

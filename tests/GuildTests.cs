@@ -83,7 +83,7 @@ namespace Tests
 				game.Player.Call("GuildGenerateUIView.ShowEmblemPopup");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<EmblemEditorUIView>() != null));
 				Assert.Equal(GuildWorld.Of(game.Servers.World).EmblemEquipments, Wiring.Field<System.Collections.Generic.List<int>>(game.Player.Find<EmblemEditorUIView>(), "equipments"));
-				game.Player.Call("EmblemEditorUIView.OnSubmit");
+				game.Tap("OK");
 				game.Player.Call("GuildGenerateUIView.CreateGuild");
 				game.See("The guild was created.");
 				game.Ok();
@@ -408,13 +408,13 @@ namespace Tests
 				game.Typed("GuildMemberUIView.OnRoleAction@" + second.Player.Name);
 				game.Player.RunFor(0.2f);
 				game.Typed("GuildRoleListUIView.OnGive@\"Sub master\"");
-				game.Player.Call("GuildConfirmChangeRoleUIView.OnOK");
+				game.Tap("OK");
 				game.See("The role was given.");
 				Assert.Equal(GuildRoleId.SUB_MASTER, guild.Member(second.PlayerId).Role);
 				game.Ok();
 
 				game.Typed("GuildRoleListUIView.OnChange@Master");
-				game.Player.Call("GuildConfirmChangeRoleUIView.OnOK");
+				game.Tap("OK");
 				game.See("Are you sure?");
 				game.Ok();
 				game.See("The role was changed.");
@@ -512,10 +512,36 @@ namespace Tests
 				EnterGuild(game);
 
 				game.See("The guild master has not played for 14 days. Become the new master?");
-				game.Player.Call("ChangeGuildMasterUIView.OnOk");
+				game.Tap("OK");
 				game.See("The guild master was changed.");
 				Assert.Equal(GuildRoleId.MASTER, guild.Member(Me(game).PlayerId).Role);
 				Assert.Equal(GuildRoleId.MEMBER, guild.Member(second.PlayerId).Role);
+			}
+		}
+
+		[Fact]
+		public void AMemberWhoTicksTheBoxIsNotAskedAgainToday()
+		{
+			using (Game game = LogIn())
+			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
+				GuildRecord guild = MakeGuild(game, second.Player, "Knights");
+				game.Servers.Change(w => {
+					GuildWorld.Of(w).Join(guild, w.FindPlayer(Me(game).PlayerId), GuildRoleId.MEMBER);
+					second.Player.GuildLastSeen = DateTime.UtcNow.AddDays(-15);
+					return 0;
+				});
+				EnterGuild(game);
+				game.See("The guild master has not played for 14 days. Become the new master?");
+				game.Tap("Don't show again today");
+				game.Tap("Cancel");
+
+				game.Typed("HomeMainMenu.PressToHome");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				EnterGuild(game);
+				game.See("Knights");
+				game.Player.RunFor(2f);
+				Assert.False(game.ScreenShows("The guild master has not played for 14 days. Become the new master?"));
+				Assert.Equal(GuildRoleId.MASTER, guild.Member(second.PlayerId).Role);
 			}
 		}
 

@@ -118,7 +118,8 @@ namespace Tests
 				Assert.True(game.ScreenShows("x 100"));
 				Assert.Equal(150, GameManager.GetPlayer().gem);
 
-				game.Player.Call("StashUIView.OnReceiveAll");
+				game.Tap("CloseButton");
+				game.Tap("Receive all");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 0")));
 				Assert.Empty(game.ServerPlayer().Presents);
 				Assert.Equal(3, GameManager.GetPlayer().level);
@@ -136,7 +137,7 @@ namespace Tests
 				// Any reply that carries the player brings the new gem count: the profile's.
 				game.Player.Call("HomePlayerInfo.ShowPopupPlayerInformation");
 				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().gem == 99950));
-				game.Player.Call("key escape");
+				game.Tap("CloseButton");
 				game.Player.Call("HomeMain.PressStashButton");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 5")));
 
@@ -146,12 +147,55 @@ namespace Tests
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("You cannot hold more than 99999 gems.")));
 				// The list reloads its page after a receive; a player taps on once it has.
 				game.Player.RunFor(1f);
+				game.Tap("ButtonOk");
 
 				// The server gives what fits and keeps the gem presents.
-				game.Player.Call("StashUIView.OnReceiveAll");
+				game.Tap("Receive all");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 2")));
 				Assert.All(game.ServerPlayer().Presents, p => Assert.Equal(2, p.Content.Type));
 				Assert.Equal(99950, game.ServerPlayer().GemFree);
+			}
+		}
+
+		[Fact]
+		public void APresentOfACharacterHeldComesAsItsSoulStones()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHomeScreen();
+				game.ServerPlayer().AddPresent(new GameServer.Content { Type = GameServer.Content.CHARACTER, Id = 101, Amount = 1 }, 0, null, DateTimeOffset.UtcNow.AddDays(1).ToUnixTimeSeconds());
+				game.Player.Call("HomeMain.PressStashButton");
+				game.Tap("Aria");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("You received:")));
+
+				// Closing what was received shows what it became.
+				game.Tap("ButtonOk");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Aria was turned into Aria's soul stone.") && game.ScreenShows("+10")));
+				Assert.Equal(35, game.ServerPlayer().ItemAmount(4000101));
+				game.Tap("OK");
+				Assert.True(game.Player.RunUntil(() => !game.ScreenShows("Aria was turned into Aria's soul stone.")));
+			}
+		}
+
+		[Fact]
+		public void TheBoxTurnsItsPagesOfTwenty()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHomeScreen();
+				for (int i = 0; i < 20; i++)
+				{
+					game.ServerPlayer().AddPresent(new GameServer.Content { Type = GameServer.Content.MANA, Amount = 100 + i }, 0, null, DateTimeOffset.UtcNow.AddDays(1).ToUnixTimeSeconds());
+				}
+				game.Player.Call("HomeMain.PressStashButton");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("1/2")));
+				Assert.False(game.ScreenShows("<"));
+
+				game.Tap(">");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("2/2") && game.ScreenShows("Mana x 119")));
+				Assert.False(game.ScreenShows(">"));
+				game.Tap("<");
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("1/2") && !game.ScreenShows("Mana x 119")));
 			}
 		}
 

@@ -53,9 +53,9 @@ namespace Tests
 				game.Player.RunFor(0.5f);
 				game.Tap("icon_3_10001");
 				Assert.True(game.ScreenShows("Potion"));
-				game.Player.Call("InventoryDetailPopupUIView.OnPlus");
+				game.Tap("+");
 				Assert.True(game.ScreenShows("2/5"));
-				game.Player.Call("InventoryDetailPopupUIView.OnSell");
+				game.Tap("Sell");
 
 				game.Expect(() => game.ScreenShows("Sold."), "the sold message");
 				Assert.False(game.ScreenShows("Cancel"));
@@ -75,14 +75,14 @@ namespace Tests
 				game.Player.Call("InventoryMain.OnItem");
 				game.Player.RunFor(0.5f);
 				game.Tap("icon_3_10002");
-				game.Player.Call("InventoryDetailPopupUIView.OnMinus");
+				game.Tap("-");
 				Assert.True(game.ScreenShows("1/3"));
 				for (int i = 0; i < 4; i++)
 				{
-					game.Player.Call("InventoryDetailPopupUIView.OnPlus");
+					game.Tap("+");
 				}
 				Assert.True(game.ScreenShows("3/3"));
-				game.Player.Call("InventoryDetailPopupUIView.OnSell");
+				game.Tap("Sell");
 
 				game.Expect(() => game.ScreenShows("Sold."), "the sold message");
 				Assert.Equal(0, game.ServerPlayer().ItemAmount(10002));
@@ -99,8 +99,8 @@ namespace Tests
 			{
 				OpenInventory(game);
 				game.Tap("icon_item_4000104");
-				game.Player.Call("InventoryDetailPopupUIView.OnMax");
-				game.Player.Call("InventoryDetailPopupUIView.OnSell");
+				game.Tap("MAX");
+				game.Tap("Sell");
 
 				game.Expect(() => game.ScreenShows("Sold."), "the sold message");
 				Assert.Equal(0, game.ServerPlayer().ItemAmount(4000104));

@@ -143,7 +143,7 @@ namespace Tests
 				Assert.True(game.ScreenShows("X 5"));
 				game.Typed("QuestDetailUIView.StartRaidSeveralTimes");
 				game.Await(() => game.ScreenShows("Use 3 speed tickets?"), "the sweep confirmation");
-				game.Typed("ConfirmRaidUIView.OnOk");
+				game.Tap("OK");
 				game.Await(() => game.Player.Find<RaidResultPopupUIView>() != null && game.Player.Find<RaidResultPopupUIView>().IsFinishAnimation(), "the sweep results");
 
 				GameServer.Player server = game.ServerPlayer();

@@ -10,6 +10,25 @@ namespace Tests
 	public class ShopTests
 	{
 		[Fact]
+		public void ALimitedShopsNoticeWaitsOrOpensTheShop()
+		{
+			using (Game game = new Game())
+			{
+				game.LogInToHomeScreen();
+				game.Typed("RandomShopOpenPopup.Show 3");
+				game.Player.RunFor(1.5f);
+				game.Tap("Later");
+				Assert.True(game.Player.RunUntil(() => !game.ScreenShows("Later")));
+
+				game.Typed("RandomShopOpenPopup.Show 3");
+				game.Player.RunFor(1.5f);
+				game.Tap("Go to Medal exchange");
+				game.WaitFor(SceneManager.SceneId.SHOP);
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<ShopMain>().shopId == 3));
+			}
+		}
+
+		[Fact]
 		public void TheShopShowsItsTabsAndTheLineupOfTheServer()
 		{
 			using (Game game = new Game())

@@ -56,7 +56,7 @@ namespace GameServer
 				bool isNew = this.player.AddCharacter(_entry.ContentId);
 				if (!isNew) {
 					Dictionary<string, object> master = this.player.Catalog.Character(_entry.ContentId);
-					int souls = CharacterCatalog.Int(GrowthMasters.Of(this.session).ConvertSoulStones[CharacterCatalog.Int(master, "init_star") - 1], "souls");
+					int souls = SoulStones(this.session, master);
 					int soulItemId = CharacterCatalog.Int(master, "soul_item_id");
 					this.player.AddItem(soulItemId, souls);
 					this.itemIds.Add(soulItemId);
@@ -81,6 +81,12 @@ namespace GameServer
 			}
 			}
 			return row;
+		}
+
+		/// <summary>The soul stones a character already held converts to: as many as its initial star gives.</summary>
+		public static int SoulStones(Session _session, Dictionary<string, object> _master)
+		{
+			return CharacterCatalog.Int(GrowthMasters.Of(_session).ConvertSoulStones[CharacterCatalog.Int(_master, "init_star") - 1], "souls");
 		}
 
 		/// <summary>The reply keys of the models the draws changed.</summary>

@@ -113,7 +113,8 @@ namespace GameServer
 	/// Gives contents to a player, within the limits of the common master: gems (209), stamina
 	/// (204); mana stops at its cap; player exp raises the level by the player master. Items,
 	/// characters, tokens and equipment go to the characters' model (Model/Characters.cs), within
-	/// its limits (an item's maximum, a character held already: 2; a full equipment box: 219).
+	/// its limits (an item's maximum: 2; a full equipment box: 219); a character held already
+	/// comes as its soul stones.
 	/// </summary>
 	public static class Contents
 	{
@@ -159,7 +160,7 @@ namespace GameServer
 				return STATE_OK;
 			case Content.CHARACTER:
 				if (!player.AddCharacter(_content.Id)) {
-					return STATE_NOT_GIVEN;
+					return ConvertToSoulStones(_session, _content.Id, _reply);
 				}
 				_reply["characters"] = CharacterRows.CharactersJson(player);
 				return STATE_OK;
@@ -178,6 +179,36 @@ namespace GameServer
 				return STATE_OK;
 			}
 			return STATE_NOT_GIVEN;
+		}
+
+		/// <summary>
+		/// A character already held comes as its soul stones, as a draw gives them; the reply's
+		/// "convert" (a JSON array of {before_type, before_id, after_type, after_id, after_amount})
+		/// tells the client what became what.
+		/// </summary>
+		private static int ConvertToSoulStones(Session _session, int _characterId, Dictionary<string, object> _reply)
+		{
+			Dictionary<string, object> master = _session.Player.Catalog.Character(_characterId);
+			if (master == null) {
+				return STATE_NOT_GIVEN;
+			}
+			int soulItemId = CharacterCatalog.Int(master, "soul_item_id");
+			int souls = GachaGrants.SoulStones(_session, master);
+			if (!_session.Player.AddItem(soulItemId, souls)) {
+				return STATE_NOT_GIVEN;
+			}
+			object earlier;
+			List<object> convert = _reply.TryGetValue("convert", out earlier) ? (List<object>)Json.Parse((string)earlier) : new List<object>();
+			convert.Add(new Dictionary<string, object> {
+				{ "before_type", Content.CHARACTER },
+				{ "before_id", _characterId },
+				{ "after_type", Content.ITEM },
+				{ "after_id", soulItemId },
+				{ "after_amount", souls },
+			});
+			_reply["convert"] = Json.Serialize(convert);
+			_reply["items"] = CharacterRows.ItemsJson(_session.Player);
+			return STATE_OK;
 		}
 
 		/// <summary>
