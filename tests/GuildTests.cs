@@ -61,6 +61,20 @@ namespace Tests
 			Assert.True(_game.Player.RunUntil(() => Wiring.Field<GuildData>(information, "data") != null && Wiring.Field<GuildData>(information, "data").guildId == _guild.Id));
 		}
 
+		/// <summary>The player is a member of the second player's guild, whose master has been away 15 days, and enters it: the takeover is offered.</summary>
+		private static GuildRecord JoinAMasterLongAway(Game _game, SecondClient _second)
+		{
+			GuildRecord guild = MakeGuild(_game, _second.Player, "Knights");
+			_game.Servers.Change(w => {
+				GuildWorld.Of(w).Join(guild, w.FindPlayer(Me(_game).PlayerId), GuildRoleId.MEMBER);
+				_second.Player.GuildLastSeen = DateTime.UtcNow.AddDays(-15);
+				return 0;
+			});
+			EnterGuild(_game);
+			_game.See("The guild master has not played for 14 days. Become the new master?");
+			return guild;
+		}
+
 		/// <summary>The second player joins (or asks to join) through the game server.</summary>
 		private static void Join(SecondClient _second, GuildRecord _guild)
 		{
@@ -503,15 +517,7 @@ namespace Tests
 		{
 			using (Game game = LogIn())
 			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
-				GuildRecord guild = MakeGuild(game, second.Player, "Knights");
-				game.Servers.Change(w => {
-					GuildWorld.Of(w).Join(guild, w.FindPlayer(Me(game).PlayerId), GuildRoleId.MEMBER);
-					second.Player.GuildLastSeen = DateTime.UtcNow.AddDays(-15);
-					return 0;
-				});
-				EnterGuild(game);
-
-				game.See("The guild master has not played for 14 days. Become the new master?");
+				GuildRecord guild = JoinAMasterLongAway(game, second);
 				game.Tap("OK");
 				game.See("The guild master was changed.");
 				Assert.Equal(GuildRoleId.MASTER, guild.Member(Me(game).PlayerId).Role);
@@ -524,14 +530,7 @@ namespace Tests
 		{
 			using (Game game = LogIn())
 			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
-				GuildRecord guild = MakeGuild(game, second.Player, "Knights");
-				game.Servers.Change(w => {
-					GuildWorld.Of(w).Join(guild, w.FindPlayer(Me(game).PlayerId), GuildRoleId.MEMBER);
-					second.Player.GuildLastSeen = DateTime.UtcNow.AddDays(-15);
-					return 0;
-				});
-				EnterGuild(game);
-				game.See("The guild master has not played for 14 days. Become the new master?");
+				GuildRecord guild = JoinAMasterLongAway(game, second);
 				game.Tap("Don't show again today");
 				game.Tap("Cancel");
 
