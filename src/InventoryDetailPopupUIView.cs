@@ -30,8 +30,8 @@ namespace Saga
 
 		void Awake ()
 		{
-			// The handler is registered in Awake and removed only when a sell result arrives or
-			// Dispose is called.
+			// The handler is registered in Awake and removed when a sell result arrives or the
+			// popup is destroyed.
 			packetDispatchHandler = Network.Instance.GetPacketHandler(this);
 			Network.Instance.RegisterPacketHandler(packetDispatchHandler);
 		}
@@ -154,6 +154,11 @@ namespace Saga
 		public void Dispose()
 		{
 			Network.Instance.UnregisterPacketHandler(packetDispatchHandler);
+		}
+
+		void OnDestroy()
+		{
+			Dispose ();
 		}
 	}
 }

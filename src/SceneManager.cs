@@ -137,7 +137,9 @@ namespace Saga
 
 		/// <summary>
 		/// Loads the scene with the data it reads through LoadSceneData (null clears it). The
-		/// current scene goes on the history for BackScene. False for an id with no scene.
+		/// current scene goes on the history for BackScene, but for a battle, which is over once
+		/// left (a shop opened from its result goes back to where the battle began). False for an
+		/// id with no scene.
 		/// </summary>
 		public bool LoadScene(SceneId _id, object _data = null)
 		{
@@ -146,7 +148,7 @@ namespace Saga
 				return false;
 			}
 			this.sceneData[_id] = _data;
-			if (this.CurrentScene != SceneId.DUMMY && this.CurrentScene != SceneId.UNKNOWN && this.CurrentScene != SceneId.NONE)
+			if (this.CurrentScene != SceneId.DUMMY && this.CurrentScene != SceneId.UNKNOWN && this.CurrentScene != SceneId.NONE && this.CurrentScene != SceneId.QUEST_BATTLE)
 			{
 				this.sceneList.Add(this.CurrentScene);
 			}

@@ -75,6 +75,12 @@ namespace Tests
 			return guild;
 		}
 
+		/// <summary>Whether a picture of that art shows.</summary>
+		private static bool ShowsPicture(string _art)
+		{
+			return UnityEngine.Object.FindObjectsOfType<Image>().Any(i => i.enabled && i.sprite != null && i.sprite.name == _art);
+		}
+
 		/// <summary>The second player joins (or asks to join) through the game server.</summary>
 		private static void Join(SecondClient _second, GuildRecord _guild)
 		{
@@ -97,7 +103,11 @@ namespace Tests
 				game.Player.Call("GuildGenerateUIView.ShowEmblemPopup");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<EmblemEditorUIView>() != null));
 				Assert.Equal(GuildWorld.Of(game.Servers.World).EmblemEquipments, Wiring.Field<System.Collections.Generic.List<int>>(game.Player.Find<EmblemEditorUIView>(), "equipments"));
+				// A part of the skill tab, picked, shows on the form.
+				game.Tap("Skill");
+				game.Tap("icon_skill_10003");
 				game.Tap("OK");
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<EmblemEditorUIView>() == null && ShowsPicture("icon_skill_10003")));
 				game.Player.Call("GuildGenerateUIView.CreateGuild");
 				game.See("The guild was created.");
 				game.Ok();
@@ -106,6 +116,7 @@ namespace Tests
 				GuildRecord guild = GuildWorld.Of(game.Servers.World).Guilds.Values.Single();
 				Assert.Equal("Knights", guild.Name);
 				Assert.Equal(1, guild.CfgActivity);
+				Assert.Equal((0, 10003), (guild.EmblemEquipmentId, guild.EmblemSkillId));
 				Assert.Equal(GuildRoleId.MASTER, guild.Member(Me(game).PlayerId).Role);
 				Assert.True(game.ScreenShows("1/30"));
 				Assert.Equal(GuildConst.ROLE.MASTER, GameManager.GetGuild().playerRole);
@@ -336,9 +347,17 @@ namespace Tests
 			using (Game game = LogIn())
 			using (SecondClient second = SecondClient.LogIn(game.Servers)) {
 				GuildRecord guild = MakeGuild(game, Me(game), "Knights", GuildJoinRule.APPROVE);
+				guild.EmblemSkillId = 10002;
 				Join(second, guild);
 				EnterGuild(game);
 				game.Player.Call("GuildInformationUIView.OnButtonManagement");
+
+				// The editor opens on the skill emblem; a part of the equipment tab replaces it.
+				game.Player.Call("GuildManageUIView.ShowEmblemPopup");
+				game.Tap("Equipment");
+				game.Tap("icon_equip_500002");
+				game.Tap("OK");
+				Assert.True(game.Player.RunUntil(() => (guild.EmblemEquipmentId, guild.EmblemSkillId) == (500002, 0)));
 
 				game.Player.Call("GuildManageUIView.EditGuildName");
 				game.Typed("type inputFieldForGuildName Night Knights");

@@ -74,6 +74,10 @@ namespace Tests
 				OpenInventory(game);
 				game.Player.Call("InventoryMain.OnItem");
 				game.Player.RunFor(0.5f);
+				// A popup closed without selling has no say in the next sale.
+				game.Tap("icon_3_10001");
+				game.Typed("key escape");
+				game.Player.RunFor(0.5f);
 				game.Tap("icon_3_10002");
 				game.Tap("-");
 				Assert.True(game.ScreenShows("1/3"));
@@ -86,7 +90,9 @@ namespace Tests
 
 				game.Expect(() => game.ScreenShows("Sold."), "the sold message");
 				Assert.Equal(0, game.ServerPlayer().ItemAmount(10002));
+				Assert.Single(game.Player.ScreenTexts(), "Sold.");
 				game.Tap("OK");
+				Assert.True(game.Player.RunUntil(() => !game.ScreenShows("Sold.")));
 				game.Expect(() => !ListedItems().Contains(10002), "the item off the list");
 				Assert.Contains(10001, ListedItems());
 			}

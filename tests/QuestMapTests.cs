@@ -138,7 +138,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.OpenQuestMap(p => { p.Clear(1001001); p.AddItem(19001, 5); });
+				game.OpenQuestMap(p => { p.Clear(1001001); p.AddItem(19001, 5); p.WanderingMerchantChance = 1; });
 				game.OpenQuest(1001001);
 				Assert.True(game.ScreenShows("X 5"));
 				game.Typed("QuestDetailUIView.StartRaidSeveralTimes");
@@ -154,6 +154,14 @@ namespace Tests
 				Assert.Equal(3 + 1, Quest.Instance.GetRaidResult().Count);
 				Assert.Equal(server.Mana, GameManager.GetPlayer().mana);
 				Assert.True(game.ScreenShows("X 2"));
+
+				// The wandering merchant came with the sweep: its notice follows the results.
+				game.Tap("CloseButton");
+				game.WaitForText("Wandering merchant is here!");
+				game.Player.RunFor(1.5f);
+				game.Tap("Go to Wandering merchant");
+				game.WaitFor(SceneManager.SceneId.SHOP);
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<ShopMain>().shopId == 2 && game.ShopRows().Count == 3));
 			}
 		}
 	

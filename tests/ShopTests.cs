@@ -9,22 +9,51 @@ namespace Tests
 	/// <summary>The shop: its tabs and line-up (J080), buying (J081), refreshing (J082), redeeming (J083), medals (J084); the gem shop (J085).</summary>
 	public class ShopTests
 	{
+		/// <summary>Wins quest 1001001 from the map and waits for the wandering merchant's notice on its result.</summary>
+		private static void WinAndMeetTheMerchant(Game _game)
+		{
+			_game.StartQuestBattle(1001001);
+			_game.TurnOnAuto();
+			_game.WaitForResult();
+			_game.WaitForText("Wandering merchant is here!");
+			_game.Player.RunFor(1.5f);
+		}
+
 		[Fact]
-		public void ALimitedShopsNoticeWaitsOrOpensTheShop()
+		public void TheWanderingMerchantComesAfterAWonQuestUntilItsTimeIsOver()
 		{
 			using (Game game = new Game())
 			{
-				game.LogInToHomeScreen();
-				game.Typed("RandomShopOpenPopup.Show 3");
-				game.Player.RunFor(1.5f);
+				game.OpenQuestMap(p => p.WanderingMerchantChance = 1);
+				WinAndMeetTheMerchant(game);
 				game.Tap("Later");
 				Assert.True(game.Player.RunUntil(() => !game.ScreenShows("Later")));
+				game.Typed("BattleUIView.OnNextButton");
+				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
 
-				game.Typed("RandomShopOpenPopup.Show 3");
-				game.Player.RunFor(1.5f);
-				game.Tap("Go to Medal exchange");
+				ShopCatalog.Of(game.Servers.World).Find(2).AppearSeconds = 10;
+				WinAndMeetTheMerchant(game);
+				game.Tap("Go to Wandering merchant");
 				game.WaitFor(SceneManager.SceneId.SHOP);
-				Assert.True(game.Player.RunUntil(() => game.Player.Find<ShopMain>().shopId == 3));
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<ShopMain>().shopId == 2 && game.ShopRows().Count == 3));
+				Assert.True(game.ScreenShows("Closes in 00:00"));
+				// The quest's drops are offered for sale first.
+				game.Tap("CancelButton");
+				game.TapShopRow(game.ShopRows().Single(r => r.Item.contentId == 10002).Row);
+				game.Player.Call("ShopMain.OnBuy");
+				game.WaitForText("Thank you!");
+				Assert.Equal(50 - 15, game.ServerPlayer().GemFree);
+
+				// The merchant's time is on the real clock.
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("This shop has closed."), float.MaxValue), "the merchant's leaving");
+				game.Ok();
+				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
+				game.Typed("QuestMapMain.PressBackButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				game.OpenShop();
+				game.Tap("CancelButton");
+				game.Tap("Wandering merchant");
+				game.WaitForText("Wandering merchant shows up now and then when you use stamina.");
 			}
 		}
 
@@ -189,6 +218,7 @@ namespace Tests
 				int dateNo = game.ServerPlayer().ShopLineups[1].DateNo;
 
 				game.Player.Call("ShopMain.ShowRefreshPopup");
+				game.WaitForText("Refresh the goods with Gems?");
 				game.Tap("OkButton");
 				game.WaitForText("New goods are in!");
 

@@ -341,6 +341,7 @@ namespace GameServer
 				Stamina = this.Player.Stamina,
 				StaminaMax = this.Player.StaminaMax,
 				StaminaRecoverInterval = this.Player.StaminaRecoverInterval,
+				WanderingMerchantChance = this.Player.WanderingMerchantChance,
 				EquipmentMax = this.Player.EquipmentMax,
 				FollowLimit = this.Player.FollowLimit,
 				IconId = this.Player.IconId,
@@ -380,6 +381,9 @@ namespace GameServer
 
 		[JsonPropertyName("stamina_recover_interval")]
 		public int StaminaRecoverInterval { get; set; } = 300;
+
+		[JsonPropertyName("wandering_merchant_chance")]
+		public double WanderingMerchantChance { get; set; }
 
 		[JsonPropertyName("equipment_max")]
 		public int EquipmentMax { get; set; } = 100;

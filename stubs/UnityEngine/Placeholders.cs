@@ -289,7 +289,7 @@ namespace UnityEngine.StandIn
 				}
 				else
 				{
-					field.SetValue(_component, type.IsEnum ? Enum.ToObject(type, pair.Value) : Convert.ChangeType(pair.Value, type, System.Globalization.CultureInfo.InvariantCulture));
+					field.SetValue(_component, type.IsEnum ? Enum.ToObject(type, Convert.ToInt64(pair.Value)) : Convert.ChangeType(pair.Value, type, System.Globalization.CultureInfo.InvariantCulture));
 				}
 			}
 		}

@@ -32,6 +32,8 @@ namespace Tests
 		{
 			ClearSingletons();
 			this.Servers = StandInServers.Start(_settings ?? new ServerSettings());
+			// The wandering merchant comes only where a test makes its chance certain.
+			this.Servers.World.Seed.Player.WanderingMerchantChance = 0;
 			this.DataPath = _dataPath ?? Path.Combine(Path.GetTempPath(), "saga-test-" + Guid.NewGuid().ToString("N"));
 			this.Player = new GamePlayer(this.DataPath, this.Servers.AuthUrl);
 			this.Player.Start();

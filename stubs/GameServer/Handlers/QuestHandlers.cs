@@ -109,9 +109,10 @@ namespace GameServer
 
 		/// <summary>
 		/// 604 {enc: base64(RC4(JSON {qk, cleared_quest: 1 won, 2 lost, 3 retired, star, party}))}
-		/// -> {player, characters, items}. A win keeps the best stars, counts a play and gives the
-		/// player's and the party's experience, the mana and every enemy's drops; a loss or a
-		/// retire gives back the stamina beyond the quest's failed_spend_stamina.
+		/// -> {player, characters, items, shop_info when the wandering shop comes}. A win keeps the
+		/// best stars, counts a play and gives the player's and the party's experience, the mana and
+		/// every enemy's drops; a loss or a retire gives back the stamina beyond the quest's
+		/// failed_spend_stamina.
 		/// </summary>
 		[Packet(604)]
 		private static Dictionary<string, object> QuestEnd(Session _session, Dictionary<string, object> _request)
@@ -137,7 +138,11 @@ namespace GameServer
 			else {
 				player.Stamina += Math.Max(0, run.SpentStamina - quest.FailedSpendStamina);
 			}
-			return QuestRewards.PlayerReply(_session);
+			Dictionary<string, object> reply = QuestRewards.PlayerReply(_session);
+			if (data.GetInt("cleared_quest") == 1) {
+				ShopHandlers.Wander(_session, reply);
+			}
+			return reply;
 		}
 
 		/// <summary>60001 {wave log} -> {}: the quest battle's wave log is taken in.</summary>
@@ -149,7 +154,7 @@ namespace GameServer
 
 		/// <summary>
 		/// 605 {quest_id, chapter_id, additional_id, amount} -> {quest: JSON [{exp, mana, items:
-		/// {item_id: amount}}] one per sweep, bonus (mana), player, characters, items}: sweeps a
+		/// {item_id: amount}}] one per sweep, bonus (mana), player, characters, items, shop_info}: sweeps a
 		/// quest cleared with three stars, each sweep spending its stamina and a speed ticket and
 		/// giving what a win gives; the whole sweep adds a bonus. 202 without the stamina for them
 		/// all.
@@ -196,6 +201,7 @@ namespace GameServer
 			Dictionary<string, object> reply = QuestRewards.PlayerReply(_session);
 			reply["quest"] = Json.Serialize(results);
 			reply["bonus"] = bonus;
+			ShopHandlers.Wander(_session, reply);
 			return reply;
 		}
 

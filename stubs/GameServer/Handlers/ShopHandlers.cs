@@ -162,9 +162,34 @@ namespace GameServer
 			};
 		}
 
+		/// <summary>
+		/// Now and then (the player's WanderingMerchantChance) the wandering shop comes to a player
+		/// who spent stamina: it stays its AppearSeconds with a new line-up, and the reply's
+		/// shop_info (JSON {shop_id, character_name, remain_time}) tells the client.
+		/// </summary>
+		internal static void Wander(Session _session, Dictionary<string, object> _reply)
+		{
+			DateTime now = DateTime.UtcNow;
+			Player player = _session.Player;
+			ShopCatalog catalog = ShopCatalog.Of(_session.World);
+			ShopDefinition shop = catalog.Shops.FirstOrDefault(s => s.AppearSeconds > 0);
+			if (shop == null || player.Level < shop.PlayerLevelLimitations || catalog.Random.NextDouble() >= player.WanderingMerchantChance) {
+				return;
+			}
+			ShopLineup old;
+			player.ShopLineups.TryGetValue(shop.ShopId, out old);
+			player.ShopLineups[shop.ShopId] = catalog.NewLineup(shop, old == null ? 1 : old.DateNo + 1, now, _session.Account.TimeZone);
+			player.WanderingShopsUntil[shop.ShopId] = now.AddSeconds(shop.AppearSeconds);
+			_reply["shop_info"] = Json.Serialize(new Dictionary<string, object> {
+				{ "shop_id", shop.ShopId },
+				{ "character_name", shop.Display.GetString("character_name") },
+				{ "remain_time", shop.AppearSeconds },
+			});
+		}
+
 		private static bool IsVisitable(Player _player, ShopDefinition _shop, DateTime _now)
 		{
-			return _shop != null && _shop.IsOpen(_now) && !_shop.IsLockedFor(_player);
+			return _shop != null && _shop.IsOpen(_now) && !_shop.IsLockedFor(_player, _now);
 		}
 
 		/// <summary>The player's line-up of the shop, renewed when its restock time has come.</summary>
@@ -247,7 +272,7 @@ namespace GameServer
 				{ "icon_name", display.GetString("icon_name") },
 				{ "character_name", display.GetString("character_name") },
 				{ "serif_id", display.GetInt("serif_id") },
-				{ "is_lock", _shop.IsLockedFor(_player) ? 1 : 0 },
+				{ "is_lock", _shop.IsLockedFor(_player, _now) ? 1 : 0 },
 				{ "player_level_limitations", _shop.PlayerLevelLimitations },
 				{ "permanent_player_level", 0 },
 				{ "sell_content_type", display.GetInt("sell_content_type") },
@@ -256,8 +281,9 @@ namespace GameServer
 				{ "reset_content_id", _shop.ResetContentId },
 				{ "reset_content_amount", _shop.ResetContentAmount },
 			};
-			if (_shop.CloseAt != null) {
-				row["remain_time"] = Math.Max(0, (int)Math.Ceiling((_shop.CloseAt.Value - _now).TotalSeconds));
+			DateTime? closeAt = _shop.CloseAtFor(_player, _now);
+			if (closeAt != null) {
+				row["remain_time"] = Math.Max(0, (int)Math.Ceiling((closeAt.Value - _now).TotalSeconds));
 			}
 			ShopLineup lineup;
 			if (_player.ShopLineups.TryGetValue(_shop.ShopId, out lineup) && lineup.NextUpdateAt != null) {

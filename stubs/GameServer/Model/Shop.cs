@@ -37,7 +37,8 @@ namespace GameServer
 
 		public int PlayerLevelLimitations { get; set; }
 
-		public bool AlwaysLocked { get; set; }
+		/// <summary>Seconds a wandering shop stays once it has come to a player (ShopHandlers.Wander); 0 for a shop that does not wander.</summary>
+		public int AppearSeconds { get; set; }
 
 		/// <summary>The line-up renews by itself at the restock hours.</summary>
 		public bool Restocks { get; set; }
@@ -55,9 +56,20 @@ namespace GameServer
 
 		public List<ShopGoods> Goods { get; set; }
 
-		public bool IsLockedFor(Player _player)
+		/// <summary>Under the shop's level, or a wandering shop that is not with the player now.</summary>
+		public bool IsLockedFor(Player _player, DateTime _now)
 		{
-			return this.AlwaysLocked || _player.Level < this.PlayerLevelLimitations;
+			return _player.Level < this.PlayerLevelLimitations || (this.AppearSeconds > 0 && this.CloseAtFor(_player, _now) == null);
+		}
+
+		/// <summary>When the shop closes to the player (UTC): a wandering shop's time with the player while it stays, else the shop's own; null when none.</summary>
+		public DateTime? CloseAtFor(Player _player, DateTime _now)
+		{
+			DateTime until;
+			if (this.AppearSeconds > 0) {
+				return _player.WanderingShopsUntil.TryGetValue(this.ShopId, out until) && _now < until ? until : (DateTime?)null;
+			}
+			return this.CloseAt;
 		}
 
 		public bool IsOpen(DateTime _now)
@@ -151,7 +163,7 @@ namespace GameServer
 					ShopId = node.GetInt("shop_id"),
 					Display = node,
 					PlayerLevelLimitations = node.GetInt("player_level_limitations"),
-					AlwaysLocked = node.ContainsKey("always_locked") && (bool)node["always_locked"],
+					AppearSeconds = node.GetInt("appear_seconds"),
 					Restocks = node.ContainsKey("restocks") && (bool)node["restocks"],
 					CloseAt = openSeconds > 0 ? _openedAt.AddSeconds(openSeconds) : (DateTime?)null,
 					ResetContentType = node.GetInt("reset_content_type"),
@@ -178,6 +190,12 @@ namespace GameServer
 	{
 		/// <summary>The current line-up of each shop visited, by shop id.</summary>
 		public Dictionary<int, ShopLineup> ShopLineups { get; } = new Dictionary<int, ShopLineup>();
+
+		/// <summary>Until when (UTC) each wandering shop that came to the player stays, by shop id.</summary>
+		public Dictionary<int, DateTime> WanderingShopsUntil { get; } = new Dictionary<int, DateTime>();
+
+		/// <summary>The chance (0 to 1) that a wandering shop comes when a quest won or a sweep spends stamina (from the seed).</summary>
+		public double WanderingMerchantChance { get; set; }
 
 		/// <summary>The medals a new player starts with (friend points), through the token model.</summary>
 		[NewPlayer]
