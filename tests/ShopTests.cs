@@ -31,7 +31,7 @@ namespace Tests
 				game.Typed("BattleUIView.OnNextButton");
 				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
 
-				ShopCatalog.Of(game.Servers.World).Find(2).AppearSeconds = 10;
+				ShopCatalog.Of(game.Servers.World).Find(2).AppearSeconds = 20;
 				WinAndMeetTheMerchant(game);
 				game.Tap("Go to Wandering merchant");
 				game.WaitFor(SceneManager.SceneId.SHOP);
