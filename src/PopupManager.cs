@@ -6,7 +6,8 @@ namespace Saga
 {
 	/// <summary>
 	/// Shows queued popups one at a time: the next popup is made when the one showing is gone.
-	/// Popups queued for HOME wait until the HOME scene asks for them (CheckContents).
+	/// Popups queued for HOME wait until the HOME scene asks for them (CheckContents); the others
+	/// belong to the scene they were queued in and go with it.
 	/// </summary>
 	public class PopupManager : MonoBehaviour
 	{
@@ -59,6 +60,12 @@ namespace Saga
 				this.immediate.Enqueue(this.waitForHome.Dequeue());
 			}
 			this.ShowNext();
+		}
+
+		/// <summary>Drops the popups still queued for the scene that is left; those waiting for HOME stay.</summary>
+		public void DropQueued()
+		{
+			this.immediate.Clear();
 		}
 
 		private void Update()

@@ -74,6 +74,18 @@ namespace Saga
 		}
 
 		/// <summary>
+		/// The back key pauses a running wave as the pause button does; before the battle and on its
+		/// result it does nothing, and the result is left by its own buttons.
+		/// </summary>
+		public override void PressBackButton()
+		{
+			if (this.battleController.model != null)
+			{
+				this.battleController.uiView.OnPauseButton();
+			}
+		}
+
+		/// <summary>
 		/// The battle process for a battle id; ids that are not a quest, boss, crusade, arena or
 		/// test battle run the debug battle set up in the scene.
 		/// </summary>

@@ -138,8 +138,9 @@ namespace Saga
 		/// <summary>
 		/// Loads the scene with the data it reads through LoadSceneData (null clears it). The
 		/// current scene goes on the history for BackScene, but for a battle, which is over once
-		/// left (a shop opened from its result goes back to where the battle began). False for an
-		/// id with no scene.
+		/// left (a shop opened from its result goes back to where the battle began), and for the
+		/// party that enters a co-op battle's room, which is over with the room. False for an id
+		/// with no scene.
 		/// </summary>
 		public bool LoadScene(SceneId _id, object _data = null)
 		{
@@ -148,7 +149,8 @@ namespace Saga
 				return false;
 			}
 			this.sceneData[_id] = _data;
-			if (this.CurrentScene != SceneId.DUMMY && this.CurrentScene != SceneId.UNKNOWN && this.CurrentScene != SceneId.NONE && this.CurrentScene != SceneId.QUEST_BATTLE)
+			bool over = this.CurrentScene == SceneId.QUEST_BATTLE || this.CurrentScene == SceneId.CONNECT_BATTLE || (_id == SceneId.CONNECT_BATTLE && this.CurrentScene == SceneId.PARTY);
+			if (this.CurrentScene != SceneId.DUMMY && this.CurrentScene != SceneId.UNKNOWN && this.CurrentScene != SceneId.NONE && !over)
 			{
 				this.sceneList.Add(this.CurrentScene);
 			}
@@ -191,6 +193,7 @@ namespace Saga
 			this.DisposeAll();
 			this.backKeyActions.Clear();
 			this.backKeyEnabled = true;
+			PopupManager.Instance.DropQueued();
 
 			LoadingManager.Instance.FadeOut();
 			while (LoadingManager.Instance.isFadeing)

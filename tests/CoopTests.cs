@@ -131,13 +131,13 @@ namespace Tests
 				game.WaitForCoopSequence("BATTLE");
 
 				GameServer.Player server = game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
-				int exp = server.Exp, mana = server.Mana, item = server.ItemAmount(10001);
+				int exp = server.Exp, mana = server.Mana, item = server.ItemAmount(11001);
 				game.Player.Call("ConnectBattleUIView.OnForceWinButton");
 				game.WaitForCoopSequence("RESULT");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<ConnectBattleUIView>().resultView?.transform.Find("Win/ButtnNext").gameObject.activeInHierarchy == true));
 				Assert.Equal(exp + 60, server.Exp);
 				Assert.Equal(mana + 500, server.Mana);
-				Assert.Equal(item + 2, server.ItemAmount(10001));
+				Assert.Equal(item + 2, server.ItemAmount(11001));
 				Assert.Equal(server.Mana, GameManager.GetPlayer().mana);
 
 				game.Player.Call("ConnectBattleUIView.OnHomeButton");
@@ -163,6 +163,31 @@ namespace Tests
 			}
 		}
 	
+
+		[Fact]
+		public void TheGuildReachedFromTheBattlesChatGoesBackHomeNotIntoTheRoomLeft()
+		{
+			List<string> log = new List<string>();
+			using (Game game = new Game(new ServerSettings { Log = _line => { lock (log) { log.Add(_line); } } }))
+			{
+				game.LogInToHome();
+				game.PlayAgainAfter(p => GuildWorld.Of(game.Servers.World).Create(p, "Knights"));
+				game.CloseLoginBonus();
+				game.EnterCoopRoomFromHome(101);
+				Assert.True(game.Player.RunUntil(() => game.Servers.Chat.Occupants("guild_" + game.ServerPlayer().GuildId).Contains(GameManager.GetPlayer().playerId.ToString())));
+
+				game.Tap("openButton");
+				game.Tap("guildTab");
+				game.Tap("guildButton");
+				game.WaitForText("Leave the co-op battle and go to the guild?");
+				game.Tap("OkButton");
+				game.WaitFor(SceneManager.SceneId.GUILD);
+				lock (log) { log.Clear(); }
+				game.Typed("key escape");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				lock (log) { Assert.DoesNotContain("[Battle] <- 5002", log); }
+			}
+		}
 
 		[Fact]
 		public void AnEmoticonReachesTheOtherPlayerOfTheRoom()

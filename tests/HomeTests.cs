@@ -18,8 +18,8 @@ namespace Tests
 				game.LogInToHomeScreen();
 
 				Assert.NotNull(game.Player.Find<BannerScrollView>());
-				// Three welcome presents, today's login bonus and the one-time welcome bonus.
-				Assert.Equal(5, GameManager.GetGameAnnounce().PresentBoxCount);
+				// Four welcome presents, today's login bonus and the one-time welcome bonus.
+				Assert.Equal(6, GameManager.GetGameAnnounce().PresentBoxCount);
 				Assert.False(GameManager.GetFeature().IsUnlock("guild"));
 				Assert.True(game.ScreenShows("Lv 1"));
 			}
@@ -108,12 +108,12 @@ namespace Tests
 			{
 				game.LogInToHomeScreen();
 				game.Player.Call("HomeMain.PressStashButton");
-				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 5")));
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 6")));
 
 				// The gem present's row, by its caption; a second quick tap lands on the loading screen.
 				game.Tap("Gems x 100");
 				Assert.EndsWith("took the touch", game.Player.Call("tap Gems x 100"));
-				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 4")));
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 5")));
 				Assert.Equal(1, receives);
 				Assert.True(game.ScreenShows("x 100"));
 				Assert.Equal(150, GameManager.GetPlayer().gem);
@@ -139,7 +139,7 @@ namespace Tests
 				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().gem == 99950));
 				game.Tap("CloseButton");
 				game.Player.Call("HomeMain.PressStashButton");
-				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 5")));
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 6")));
 
 				// The client refuses the gem present by itself.
 				long gems = game.ServerPlayer().Presents.First(p => p.Content.Type == 2).Id;

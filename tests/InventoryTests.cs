@@ -39,7 +39,7 @@ namespace Tests
 
 				game.Player.Call("InventoryMain.OnItem");
 				game.Player.RunFor(0.5f);
-				Assert.Equal(new[] { 10001, 10002, 10004, 10005 }, ListedItems());
+				Assert.Equal(new[] { 11001, 11002, 11004, 11005 }, ListedItems());
 			}
 		}
 
@@ -51,7 +51,7 @@ namespace Tests
 				OpenInventory(game);
 				game.Player.Call("InventoryMain.OnItem");
 				game.Player.RunFor(0.5f);
-				game.Tap("icon_3_10001");
+				game.Tap("icon_3_11001");
 				Assert.True(game.ScreenShows("Potion"));
 				game.Tap("+");
 				Assert.True(game.ScreenShows("2/5"));
@@ -59,9 +59,9 @@ namespace Tests
 
 				game.Expect(() => game.ScreenShows("Sold."), "the sold message");
 				Assert.False(game.ScreenShows("Cancel"));
-				Assert.Equal(3, game.ServerPlayer().ItemAmount(10001));
+				Assert.Equal(3, game.ServerPlayer().ItemAmount(11001));
 				Assert.Equal(3000 + 2 * 10, game.ServerPlayer().Mana);
-				Assert.Equal(3, GameManager.Instance.itemHolder.Get(10001).amount);
+				Assert.Equal(3, GameManager.Instance.itemHolder.Get(11001).amount);
 				Assert.Equal(3000 + 2 * 10, GameManager.GetPlayer().mana);
 			}
 		}
@@ -75,10 +75,10 @@ namespace Tests
 				game.Player.Call("InventoryMain.OnItem");
 				game.Player.RunFor(0.5f);
 				// A popup closed without selling has no say in the next sale.
-				game.Tap("icon_3_10001");
+				game.Tap("icon_3_11001");
 				game.Typed("key escape");
 				game.Player.RunFor(0.5f);
-				game.Tap("icon_3_10002");
+				game.Tap("icon_3_11002");
 				game.Tap("-");
 				Assert.True(game.ScreenShows("1/3"));
 				for (int i = 0; i < 4; i++)
@@ -89,12 +89,12 @@ namespace Tests
 				game.Tap("Sell");
 
 				game.Expect(() => game.ScreenShows("Sold."), "the sold message");
-				Assert.Equal(0, game.ServerPlayer().ItemAmount(10002));
+				Assert.Equal(0, game.ServerPlayer().ItemAmount(11002));
 				Assert.Single(game.Player.ScreenTexts(), "Sold.");
 				game.Tap("OK");
 				Assert.True(game.Player.RunUntil(() => !game.ScreenShows("Sold.")));
-				game.Expect(() => !ListedItems().Contains(10002), "the item off the list");
-				Assert.Contains(10001, ListedItems());
+				game.Expect(() => !ListedItems().Contains(11002), "the item off the list");
+				Assert.Contains(11001, ListedItems());
 			}
 		}
 

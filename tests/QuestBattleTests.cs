@@ -40,11 +40,15 @@ namespace Tests
 				Assert.InRange(server.QuestStar(1001001), 1, 3);
 				Assert.Equal(3000 + 100, server.Mana);
 				Assert.Equal(30, server.Exp);
-				Assert.Equal(5 + 1, server.ItemAmount(10001));
+				Assert.Equal(5 + 1, server.ItemAmount(11001));
 				Assert.Equal(50, server.Characters[101].Exp);
 				Assert.Equal(server.Mana, GameManager.GetPlayer().mana);
 				Assert.Contains(1, GameServer.Missions.ClearedIds(game.Servers.World, server));
 
+				// The back key does not leave the result; its Next does.
+				game.Typed("key escape");
+				game.Player.RunFor(1f);
+				Assert.Equal(SceneManager.SceneId.QUEST_BATTLE, game.Scene);
 				game.Typed("BattleUIView.OnNextButton");
 				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
 				Assert.True(game.ScreenShows(server.QuestStar(1001001) + "/9"));
@@ -181,8 +185,10 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				BattleModel model = StartFirstQuest(game);
-				game.Typed("BattleUIView.OnPauseButton");
-				Assert.Equal(BattleConst.QuestBattlePhase.PAUSE, model.currentPhase);
+				// The back key pauses as the pause button does.
+				game.Typed("key escape");
+				game.Await(() => model.currentPhase == BattleConst.QuestBattlePhase.PAUSE, "the pause");
+				Assert.Equal(20 - 5, game.ServerPlayer().Stamina);
 				float timer = model.waveTimer;
 				game.Player.RunFor(3f);
 				Assert.Equal(timer, model.waveTimer);
@@ -256,27 +262,58 @@ namespace Tests
 			}
 		}
 	
+		/// <summary>Wins quest 1001001 with Aria, a helper not yet followed, while the wandering merchant is sure to come: its notice shows first.</summary>
+		private static void WinWithAHelperAndTheMerchant(Game _game)
+		{
+			_game.OpenQuestMap(p => p.WanderingMerchantChance = 1);
+			_game.OpenQuest(1001001);
+			_game.Typed("QuestDetailUIView.QuestStart");
+			_game.Await(() => _game.Player.Find<PartyFormation>() != null && _game.Player.Find<PartyFormation>().IsInitialized, "the party formation");
+			_game.Typed("UIScrollUnitContainer.ShowMercenaryArea");
+			_game.Tap("Aria");
+			_game.Typed("PartyFormation.OnStartButton");
+			_game.WaitForBattle();
+			Assert.Equal(900001, _game.ServerPlayer().CurrentQuest.RentalPlayerId);
+			_game.TurnOnAuto();
+			_game.WaitForResult();
+			_game.WaitForText("Wandering merchant is here!");
+			_game.Player.RunFor(1.5f);
+		}
+
 		[Fact]
 		public void AfterAWinWithAHelperTheFollowQuestionFollowsTheHelper()
 		{
 			using (Game game = new Game())
 			{
-				game.OpenQuestMap();
-				game.OpenQuest(1001001);
-				game.Typed("QuestDetailUIView.QuestStart");
-				game.Await(() => game.Player.Find<PartyFormation>() != null && game.Player.Find<PartyFormation>().IsInitialized, "the party formation");
-				game.Typed("UIScrollUnitContainer.ShowMercenaryArea");
-				game.Tap("Aria");
-				game.Typed("PartyFormation.OnStartButton");
-				game.WaitForBattle();
-				Assert.Equal(900001, game.ServerPlayer().CurrentQuest.RentalPlayerId);
-				game.TurnOnAuto();
-				game.WaitForResult();
+				WinWithAHelperAndTheMerchant(game);
+				game.Tap("Later");
 
 				game.Await(() => Object.FindObjectsOfType<FollowConfirmPopup>().Length > 0, "the follow question");
 				game.Tap("ButtonOK");
 				game.WaitForText("You are now following Aria.");
 				Assert.Contains(900001, game.ServerPlayer().Follows);
+			}
+		}
+
+		[Fact]
+		public void ThePopupsQueuedOnTheResultGoWithItAndTheBackKeyWorksWhereThePlayerGoes()
+		{
+			using (Game game = new Game())
+			{
+				WinWithAHelperAndTheMerchant(game);
+				game.Tap("Go to Wandering merchant");
+				game.WaitFor(SceneManager.SceneId.SHOP);
+				Assert.True(game.Player.RunUntil(() => game.Player.Find<ShopMain>().shopId == 2 && game.ShopRows().Count == 3));
+				game.Player.RunFor(1f);
+				Assert.Empty(Object.FindObjectsOfType<FollowConfirmPopup>());
+
+				// The first key closes the side panel, the next ones go back.
+				game.Typed("key escape");
+				game.Player.RunFor(0.5f);
+				game.Typed("key escape");
+				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
+				game.Typed("key escape");
+				game.WaitFor(SceneManager.SceneId.HOME);
 			}
 		}
 	}

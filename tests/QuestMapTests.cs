@@ -150,7 +150,7 @@ namespace Tests
 				Assert.Equal(20 - 3 * 5, server.Stamina);
 				Assert.Equal(2, server.ItemAmount(19001));
 				Assert.Equal(3000 + 3 * 100 + 30, server.Mana);
-				Assert.Equal(5 + 3, server.ItemAmount(10001));
+				Assert.Equal(5 + 3, server.ItemAmount(11001));
 				Assert.Equal(3 + 1, Quest.Instance.GetRaidResult().Count);
 				Assert.Equal(server.Mana, GameManager.GetPlayer().mana);
 				Assert.True(game.ScreenShows("X 2"));

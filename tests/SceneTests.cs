@@ -166,7 +166,7 @@ namespace Tests
 			{
 				game.LogInToHomeScreen();
 				game.Player.Call("HomeMain.PressStashButton");
-				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 5")));
+				Assert.True(game.Player.RunUntil(() => game.ScreenShows("Inbox: 6")));
 				long exp = game.ServerPlayer().Presents.First(p => p.Content.Type == 7).Id;
 				game.Player.Call("HomeMain.ReceiveStash " + exp);
 				Assert.True(game.Player.RunUntil(() => GameManager.GetPlayer().level == 3));

@@ -37,21 +37,19 @@ namespace Tests
 				game.WaitFor(SceneManager.SceneId.SHOP);
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<ShopMain>().shopId == 2 && game.ShopRows().Count == 3));
 				Assert.True(game.ScreenShows("Closes in 00:00"));
-				// The quest's drops are offered for sale first.
-				game.Tap("CancelButton");
-				game.TapShopRow(game.ShopRows().Single(r => r.Item.contentId == 10002).Row);
+				game.TapShopRow(game.ShopRows().Single(r => r.Item.contentId == 11002).Row);
 				game.Player.Call("ShopMain.OnBuy");
 				game.WaitForText("Thank you!");
 				Assert.Equal(50 - 15, game.ServerPlayer().GemFree);
 
-				// The merchant's time is on the real clock.
+				// The merchant's time is on the real clock; its notice lies over an article's popup left open.
+				game.TapShopRow(game.ShopRows().First(r => r.Item.contentId != 11002).Row);
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("This shop has closed."), float.MaxValue), "the merchant's leaving");
 				game.Ok();
 				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
 				game.Typed("QuestMapMain.PressBackButton");
 				game.WaitFor(SceneManager.SceneId.HOME);
 				game.OpenShop();
-				game.Tap("CancelButton");
 				game.Tap("Wandering merchant");
 				game.WaitForText("Wandering merchant shows up now and then when you use stamina.");
 			}
@@ -64,6 +62,8 @@ namespace Tests
 			{
 				game.OpenShop();
 
+				// A new player holds nothing that the shop would offer to buy.
+				Assert.Null(game.Player.Find<ShopRedeemPopup>());
 				Assert.True(game.ScreenShows("General store"));
 				Assert.True(game.ScreenShows("Medal exchange"));
 				ShopLineup lineup = game.ServerPlayer().ShopLineups[1];
@@ -138,15 +138,23 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				// The line-up holds only the speed ticket, which a new player has never held.
-				GameServer.ShopCatalog.Of(game.Servers.World).Find(1).Goods.RemoveAll(g => g.ContentId != 10003);
+				GameServer.ShopCatalog.Of(game.Servers.World).Find(1).Goods.RemoveAll(g => g.ContentId != 19001);
 				game.OpenShop();
 				game.Player.Call("UIShopItem.OnClick");
 				// The item's popup lies over the list: its backdrop takes a tap on the ticket's icon behind it.
-				Assert.StartsWith("Mask lies over", game.Player.Call("tap icon_3_10003"));
+				Assert.StartsWith("Mask lies over", game.Player.Call("tap icon_3_19001"));
 				game.Player.Call("UIShopItem.OnClick");
 				game.Player.Call("ShopMain.OnBuy");
 				game.WaitForText("Thank you!");
-				Assert.Equal(1, game.ServerPlayer().Items[10003]);
+				Assert.Equal(1, game.ServerPlayer().Items[19001]);
+
+				// It is the sweep's ticket: a quest cleared with three stars can be swept once.
+				game.ReopenQuestMap(p => p.Clear(1001001));
+				game.OpenQuest(1001001);
+				Assert.True(game.ScreenShows("X 1"));
+				game.Typed("QuestDetailUIView.StartRaid");
+				game.Tap("OK");
+				game.Await(() => game.ServerPlayer().ItemAmount(19001) == 0, "the ticket spent");
 			}
 		}
 
@@ -252,19 +260,31 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
+				// A new player's presents hold two old coins, an exchange item that the shops buy.
+				game.LogInToHomeScreen();
+				game.Player.Call("HomeMain.PressStashButton");
+				game.Tap("Receive all");
+				game.WaitForText("Inbox: 0");
+				game.Tap("CloseButton");
 				game.OpenShop();
 				int mana = game.ServerPlayer().Mana;
-				int worth = GameManager.Instance.itemHolder.GetRedeemItems().Sum(i => i.sellPrice * i.amount);
-				Assert.True(worth > 0);
-				Assert.True(game.ScreenShows(worth.ToString()));
+				Assert.Equal(2, game.ServerPlayer().ItemAmount(10001));
+				game.WaitForText("Old coin");
+				Assert.True(game.ScreenShows("200"));
 
 				game.Tap("OkButton");
 				game.WaitForText("Here you go.");
 
-				Assert.Equal(mana + worth, game.ServerPlayer().Mana);
-				Assert.Equal(mana + worth, GameManager.GetPlayer().mana);
-				Assert.DoesNotContain(game.ServerPlayer().Items, i => i.Key >= 10001 && i.Key <= 10999 && i.Value > 0);
+				Assert.Equal(mana + 200, game.ServerPlayer().Mana);
+				Assert.Equal(mana + 200, GameManager.GetPlayer().mana);
+				Assert.Equal(0, game.ServerPlayer().ItemAmount(10001));
 				Assert.Empty(GameManager.Instance.itemHolder.GetRedeemItems());
+
+				// The next visit offers nothing.
+				game.Typed("ShopMain.PressBackButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+				game.OpenShop();
+				Assert.Null(game.Player.Find<ShopRedeemPopup>());
 			}
 		}
 

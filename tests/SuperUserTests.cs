@@ -33,15 +33,15 @@ namespace Tests
 				game.OpenScene("SuperUser");
 				game.Player.Call("SuperUser.ChangePage 3");
 
-				game.Player.Call("type inputSearchWord ^1000[24]");
+				game.Player.Call("type inputSearchWord ^1100[24]");
 				game.Player.Call("SuperUser.NarrowDownItem");
 				game.Player.RunFor(0.1f);
 
-				Assert.True(game.ScreenShows("10002@Stamina drink"));
-				Assert.True(game.ScreenShows("10004@EXP scroll"));
-				Assert.False(game.ScreenShows("10003@Speed ticket"));
+				Assert.True(game.ScreenShows("11002@Stamina drink"));
+				Assert.True(game.ScreenShows("11004@EXP scroll"));
+				Assert.False(game.ScreenShows("11001@Potion"));
 				game.Player.Call("SUAddItemUIView.OnClick");
-				Assert.Equal("10002", UnityEngine.GameObject.Find("SuperUserMain/selectedItemIdText").GetComponent<UnityEngine.UI.InputField>().text);
+				Assert.Equal("11002", UnityEngine.GameObject.Find("SuperUserMain/selectedItemIdText").GetComponent<UnityEngine.UI.InputField>().text);
 			}
 		}
 
