@@ -153,9 +153,13 @@ namespace Saga
 		{
 			if (_isActive)
 			{
-				// Each activation pushes a back-key action, which Hide pops, so showing twice
-				// without hiding leaves an extra entry.
+				// Each activation pushes a back-key action, which Hide or a hide by this method
+				// pops, so showing twice without hiding leaves an extra entry.
 				SceneManager.Instance.AddBackKeyActionEvent(Hide);
+			}
+			else if (gameObject.activeSelf)
+			{
+				SceneManager.Instance.RemoveBackKeyActionEvent();
 			}
 			gameObject.SetActive(_isActive);
 			if (_isActive && _type == 5)

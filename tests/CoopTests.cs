@@ -164,17 +164,28 @@ namespace Tests
 		}
 	
 
-		[Fact]
-		public void TheGuildReachedFromTheBattlesChatGoesBackHomeNotIntoTheRoomLeft()
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void TheGuildReachedFromTheBattlesChatGoesBackHomeNotIntoTheRoomLeft(bool _fromTheResult)
 		{
 			List<string> log = new List<string>();
 			using (Game game = new Game(new ServerSettings { Log = _line => { lock (log) { log.Add(_line); } } }))
 			{
+				UnityEngine.StandIn.Engine.DebugBuild = _fromTheResult;
 				game.LogInToHome();
 				game.PlayAgainAfter(p => GuildWorld.Of(game.Servers.World).Create(p, "Knights"));
 				game.CloseLoginBonus();
 				game.EnterCoopRoomFromHome(101);
 				Assert.True(game.Player.RunUntil(() => game.Servers.Chat.Occupants("guild_" + game.ServerPlayer().GuildId).Contains(GameManager.GetPlayer().playerId.ToString())));
+				if (_fromTheResult)
+				{
+					game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
+					game.Tap("OK");
+					game.WaitForCoopSequence("BATTLE");
+					game.Player.Call("ConnectBattleUIView.OnForceWinButton");
+					game.WaitForCoopSequence("RESULT");
+				}
 
 				game.Tap("openButton");
 				game.Tap("guildTab");
@@ -182,6 +193,8 @@ namespace Tests
 				game.WaitForText("Leave the co-op battle and go to the guild?");
 				game.Tap("OkButton");
 				game.WaitFor(SceneManager.SceneId.GUILD);
+				CoopRoom room = CoopWorld.Of(game.Servers.World).Rooms.Values.Single();
+				Assert.Equal(_fromTheResult ? CoopPartyState.FINISHED : CoopPartyState.LEFT, room.Find(GameManager.GetPlayer().playerId).PartyState);
 				lock (log) { log.Clear(); }
 				game.Typed("key escape");
 				game.WaitFor(SceneManager.SceneId.HOME);

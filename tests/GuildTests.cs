@@ -103,7 +103,7 @@ namespace Tests
 				game.Player.Call("GuildGenerateUIView.ShowEmblemPopup");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<EmblemEditorUIView>() != null));
 				Assert.Equal(GuildWorld.Of(game.Servers.World).EmblemEquipments, Wiring.Field<System.Collections.Generic.List<int>>(game.Player.Find<EmblemEditorUIView>(), "equipments"));
-				game.Await(() => GuildWorld.Of(game.Servers.World).EmblemEquipments.Where(id => id != 0).All(id => ShowsPicture("icon_equip_" + id)), "each part's picture");
+				game.Await(() => GuildWorld.Of(game.Servers.World).EmblemEquipments.All(id => ShowsPicture(id == 0 ? "icon_guild_default" : "icon_equip_" + id)), "each part's picture");
 				// A part of the skill tab, picked, shows on the form.
 				game.Tap("Skill");
 				game.Tap("icon_skill_10003");
@@ -121,6 +121,7 @@ namespace Tests
 				Assert.Equal(GuildRoleId.MASTER, guild.Member(Me(game).PlayerId).Role);
 				Assert.True(game.ScreenShows("1/30"));
 				Assert.Equal(GuildConst.ROLE.MASTER, GameManager.GetGuild().playerRole);
+				game.Await(() => ShowsPicture("icon_guild_frame_skill") && ShowsPicture("icon_guild_frame_equip"), "the emblem's frames");
 			}
 		}
 

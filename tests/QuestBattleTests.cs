@@ -30,8 +30,10 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				StartFirstQuest(game);
+				BattleModel model = StartFirstQuest(game);
 				Assert.Equal(15, game.ServerPlayer().Stamina);
+				game.Typed("BattleUIView.OnPauseButton");
+				game.Tap("RetryButton");
 				game.TurnOnAuto();
 				BattleResultUIView result = game.WaitForResult();
 				Assert.True(result.transform.Find("Win").gameObject.activeSelf);
@@ -45,10 +47,12 @@ namespace Tests
 				Assert.Equal(server.Mana, GameManager.GetPlayer().mana);
 				Assert.Contains(1, GameServer.Missions.ClearedIds(game.Servers.World, server));
 
-				// The back key does not leave the result; its Next does.
+				// The back key does not leave the result nor resume or pause its battle; its Next does.
+				BattleConst.QuestBattlePhase phase = model.currentPhase;
 				game.Typed("key escape");
 				game.Player.RunFor(1f);
 				Assert.Equal(SceneManager.SceneId.QUEST_BATTLE, game.Scene);
+				Assert.Equal(phase, model.currentPhase);
 				game.Typed("BattleUIView.OnNextButton");
 				game.WaitFor(SceneManager.SceneId.QUEST_MAP);
 				Assert.True(game.ScreenShows(server.QuestStar(1001001) + "/9"));
@@ -192,10 +196,16 @@ namespace Tests
 				float timer = model.waveTimer;
 				game.Player.RunFor(3f);
 				Assert.Equal(timer, model.waveTimer);
-				game.Typed("BattleUIView.OnResumeButton");
+				// Resumed by its button, the menu leaves the back key to pause again and then resume.
+				game.Tap("RetryButton");
 				game.Await(() => model.waveTimer < timer, "the clock to run again");
+				game.Typed("key escape");
+				game.Await(() => model.currentPhase == BattleConst.QuestBattlePhase.PAUSE, "the second pause");
+				game.Typed("key escape");
+				game.Await(() => model.currentPhase == BattleConst.QuestBattlePhase.BATTLE_WAVE, "the second resume");
 
-				game.Typed("BattleUIView.OnRetireButton");
+				game.Typed("BattleUIView.OnPauseButton");
+				game.Tap("RetireButton");
 				Assert.True(game.ScreenShows("1"));
 				game.Tap("OkButton");
 				game.WaitFor(SceneManager.SceneId.QUEST_MAP);

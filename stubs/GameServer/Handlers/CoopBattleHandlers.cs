@@ -446,7 +446,8 @@ namespace GameServer
 				CoopRoom room;
 				CoopRoomPlayer seat;
 				Dictionary<string, object> error = FindSeat(_session, _request, out room, out seat);
-				if (error != null) {
+				// A finished room is always left: only a seat not the sender's is refused.
+				if (error != null && (seat == null || seat.Session != _session)) {
 					return error;
 				}
 				int state = _request.GetInt("party_state", CoopPartyState.LEFT) == CoopPartyState.SUSPENDED ? CoopPartyState.SUSPENDED : CoopPartyState.LEFT;
