@@ -575,8 +575,8 @@ namespace Saga
 			if (!optionsView.activeSelf)
 			{
 				optionsView.SetActive(true);
-				// The back key closes the options view; HideConnectBattleOption removes this
-				// handler again when it closes the view.
+				// The back key closes the options view; HideConnectBattleOption and
+				// OnHideOptionsView remove this handler again when they close the view.
 				SceneManager.Instance.AddBackKeyActionEvent(HideConnectBattleOption);
 			}
 		}
@@ -1393,7 +1393,7 @@ namespace Saga
 
 		#region 非同期ボタン
 		/// <summary>
-		/// This closes the view without removing the back-key handler that ShowConnectBattleOption
+		/// This closes the view and removes the back-key handler that ShowConnectBattleOption
 		/// registered.
 		/// </summary>
 		public void OnHideOptionsView()
@@ -1401,6 +1401,7 @@ namespace Saga
 			if (optionsView.activeSelf)
 			{
 				optionsView.SetActive(false);
+				SceneManager.Instance.RemoveBackKeyActionEvent();
 			}
 		}
 

@@ -289,7 +289,9 @@ namespace Saga {
 			if(core == null || core.PrefabPath == null) {
 				return false;
 			}
-			if(!effectContainers[core.PrefabPath].Release(_instance)) {
+			// An effect still playing when the battle disposed its containers has none to go back to.
+			EffectContainer container;
+			if(!effectContainers.TryGetValue(core.PrefabPath, out container) || !container.Release(_instance)) {
 				return false;
 			}
 

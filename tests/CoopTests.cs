@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using GameServer;
 using Saga;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -163,6 +165,30 @@ namespace Tests
 			}
 		}
 	
+
+		[Fact]
+		public void TheBackKeyOpensAndClosesTheBattlesOptionsAlsoAfterTheirResume()
+		{
+			using (Game game = new Game())
+			{
+				game.EnterCoopRoom(101);
+				game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
+				game.Tap("OK");
+				game.WaitForCoopSequence("BATTLE");
+				GameObject options = (GameObject)typeof(ConnectBattleUIView).GetField("optionsView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game.Player.Find<ConnectBattleUIView>());
+				Assert.False(options.activeSelf);
+				foreach (string line in new[] { "key escape", "ConnectBattleUIView.OnRetryButton", "ConnectBattleUIView.OnPauseButton", "ConnectBattleUIView.OnRetryButton", "key escape", "key escape", "key escape" })
+				{
+					bool shown = !options.activeSelf;
+					game.Typed(line);
+					game.Await(() => options.activeSelf == shown, line + (shown ? " to show" : " to hide") + " the options");
+				}
+				game.Typed("ConnectBattleUIView.OnRetireButton");
+				game.WaitForText("Leave the co-op battle you joined?");
+				game.Tap("OkButton");
+				game.WaitFor(SceneManager.SceneId.HOME);
+			}
+		}
 
 		[Theory]
 		[InlineData(false)]

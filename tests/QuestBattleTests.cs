@@ -215,6 +215,32 @@ namespace Tests
 		}
 
 		[Fact]
+		public void InABossWaveThePauseMenuAnswersAndTheBossGaugeFollowsTheBoss()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap(p => p.Clear(1001001, 1001002, 1001003));
+				game.StartQuestBattle(1001004);
+				BattleModel model = BattleController.Instance.model;
+				// The menu is hidden until the first pause.
+				Assert.Equal("nothing to tap shows RetryButton", game.Player.Call("tap RetryButton"));
+				CharacterBaseModel boss = null;
+				game.Await(() => (boss = model.partyManager.enemyParty.Select(a => (CharacterBaseModel)a.model).FirstOrDefault(m => m.IsBoss())) != null && boss.currentHp < boss.HP, "the boss's first wound");
+				BattleUIView ui = Assert.Single(Object.FindObjectsOfType<BattleUIView>());
+				game.Await(() => ui.bossHpGuage.transform.localScale.x < 1f, "the boss gauge to follow the boss");
+
+				game.Typed("key escape");
+				game.Await(() => model.currentPhase == BattleConst.QuestBattlePhase.PAUSE, "the pause");
+				game.Tap("RetryButton");
+				game.Await(() => model.currentPhase == BattleConst.QuestBattlePhase.BATTLE_WAVE, "the resume by the menu");
+				game.Typed("key escape");
+				game.Await(() => model.currentPhase == BattleConst.QuestBattlePhase.PAUSE, "the second pause");
+				game.Tap("RetireButton");
+				Assert.True(game.ScreenShows("2"));
+			}
+		}
+
+		[Fact]
 		public void WithoutAutoTheNextWaveWaitsForItsButtonAndTheDebugButtonDefeatsEachWave()
 		{
 			using (Game game = new Game())
