@@ -21,6 +21,9 @@ namespace Tests
 
 				game.Typed("TestMotion.OnSelectionPanel 0");
 				game.Tap("102");
+				// The star is changed once the chosen character shows, as a player sees it.
+				System.Func<int, bool> shows = _star => Object.FindObjectsOfType<CharacterBaseView>().Any(v => v.characterBaseModel != null && v.characterBaseModel.info.characterId == 102 && v.characterBaseModel.info.DisplayLevel == _star);
+				Assert.True(game.Player.RunUntil(() => shows(1)));
 				game.Typed("TestMotion.OnClickRight");
 				Assert.Equal(2, motion.star);
 				motion.sliderSpeed.value = 0.5f;
@@ -28,7 +31,7 @@ namespace Tests
 				Assert.Equal("0.5", motion.textSpeed.text);
 				game.Typed("TestMotion.OnChangeCamera");
 				Assert.Equal("カメラ移動\nXZ", GameObject.Find("UIRoot/ButtonMode/Text").GetComponent<UnityEngine.UI.Text>().text);
-				Assert.True(game.Player.RunUntil(() => Object.FindObjectsOfType<CharacterBaseView>().Any(v => v.characterBaseModel != null && v.characterBaseModel.info.characterId == 102)));
+				Assert.True(game.Player.RunUntil(() => shows(2)));
 				game.Tap("攻撃");
 				game.Typed("TestMotion.OnSkill");
 				game.Player.RunFor(3);
