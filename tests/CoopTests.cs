@@ -128,9 +128,7 @@ namespace Tests
 				UnityEngine.StandIn.Engine.DebugBuild = true;
 				game.EnterCoopRoom(101);
 
-				game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
-				game.Tap("OK");
-				game.WaitForCoopSequence("BATTLE");
+				game.StartCoopBattleAlone();
 
 				GameServer.Player server = game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
 				int exp = server.Exp, mana = server.Mana, item = server.ItemAmount(11001);
@@ -172,9 +170,7 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.EnterCoopRoom(101);
-				game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
-				game.Tap("OK");
-				game.WaitForCoopSequence("BATTLE");
+				game.StartCoopBattleAlone();
 				GameObject options = (GameObject)typeof(ConnectBattleUIView).GetField("optionsView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game.Player.Find<ConnectBattleUIView>());
 				Assert.False(options.activeSelf);
 				foreach (string line in new[] { "key escape", "ConnectBattleUIView.OnRetryButton", "ConnectBattleUIView.OnPauseButton", "ConnectBattleUIView.OnRetryButton", "key escape", "key escape", "key escape" })
@@ -206,9 +202,7 @@ namespace Tests
 				Assert.True(game.Player.RunUntil(() => game.Servers.Chat.Occupants("guild_" + game.ServerPlayer().GuildId).Contains(GameManager.GetPlayer().playerId.ToString())));
 				if (_fromTheResult)
 				{
-					game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
-					game.Tap("OK");
-					game.WaitForCoopSequence("BATTLE");
+					game.StartCoopBattleAlone();
 					game.Player.Call("ConnectBattleUIView.OnForceWinButton");
 					game.WaitForCoopSequence("RESULT");
 				}
@@ -379,9 +373,7 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.EnterCoopRoom(101);
-				game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
-				game.Tap("OK");
-				game.WaitForCoopSequence("BATTLE");
+				game.StartCoopBattleAlone();
 				ConnectBattleModel model = game.CoopModel();
 				CharacterBaseModel character = (CharacterBaseModel)model.partyManager.playerParty[0].model;
 
@@ -405,9 +397,7 @@ namespace Tests
 			{
 				UnityEngine.StandIn.Engine.DebugBuild = true;
 				game.EnterCoopRoom(101);
-				game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
-				game.Tap("OK");
-				game.WaitForCoopSequence("BATTLE");
+				game.StartCoopBattleAlone();
 				ConnectBattleModel model = game.CoopModel();
 				ConnectBattleUIView ui = game.Player.Find<ConnectBattleUIView>();
 
@@ -496,9 +486,7 @@ namespace Tests
 				game.EnterCoopRoom(101);
 				GameServer.Player server = game.Servers.World.FindPlayer(GameManager.GetPlayer().playerId);
 				int exp = server.Exp;
-				game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
-				game.Tap("OK");
-				game.WaitForCoopSequence("BATTLE");
+				game.StartCoopBattleAlone();
 
 				game.WaitForCoopSequence("RESULT");
 				Assert.True(game.Player.RunUntil(() => game.Player.Find<ConnectBattleUIView>().resultView?.transform.Find("Failed/ButtnNext").gameObject.activeInHierarchy == true));

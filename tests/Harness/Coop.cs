@@ -63,6 +63,14 @@ namespace Tests
 			_game.WaitForCoopSequence("INTERVAL");
 		}
 
+		/// <summary>In a room of its own: the start button, OK to start alone, and the battle begun (BATTLE).</summary>
+		public static void StartCoopBattleAlone(this Game _game)
+		{
+			_game.Player.Call("ConnectBattleUIView.OnBattleStartButton");
+			_game.Tap("OK");
+			_game.WaitForCoopSequence("BATTLE");
+		}
+
 		public static ConnectBattleMain CoopMain(this Game _game)
 		{
 			return _game.Player.Find<ConnectBattleMain>();
