@@ -58,7 +58,7 @@ namespace Saga
 			// 上書きしない設定かつ、保存済みであれば保存しない
 			if (isOverWrite == false) {
 				Account tmp = LoadFromInvolatileStorage();
-				if (tmp != null) {
+				if (tmp != null && !tmp.isEmpty) {
 					return false;
 				}
 			}
@@ -71,7 +71,7 @@ namespace Saga
 				}
 
 				// ファイルオープン
-				using (FileStream fs = File.Open(Account.ExternalStorageFilePath, FileMode.OpenOrCreate))
+				using (FileStream fs = File.Open(Account.ExternalStorageFilePath, FileMode.Create))
 				{
 					Dictionary<string,object> dict = new Dictionary<string, object>();
 					dict[KEY_PLAYER_ID] = playerId;
@@ -102,7 +102,7 @@ namespace Saga
 			// 上書きしない設定かつ、保存済みであれば保存しない
 			if (isOverWrite == false) {
 				Account tmp = LoadFromVolatileStorage();
-				if (tmp != null) {
+				if (tmp != null && !tmp.isEmpty) {
 					return false;
 				}
 			}
