@@ -65,6 +65,11 @@ namespace Saga
             Vector3 vector = this.model.GetWavePosition(0);
             this.view.Angle = new Vector2(5f, 0f);
             this.view.SetLookTargetPosition(vector + new Vector3(0f, 1f, -5f));
+            GameObject pauseButton = GameObject.Find("UIRoot/HeaderArea/ButtonPause");
+            if (pauseButton != null)
+            {
+                pauseButton.SetActive(true);
+            }
             this.model.currentPhase = BattleConst.QuestBattlePhase.BATTLE_WAVE;
             this.model.WaveInit();
         }
