@@ -79,6 +79,7 @@ namespace Saga
 
 			string[] schemes = _scheme.Split (new char[]{'/', '?', '&'});
 			if (schemes.Length < 2 || schemes [0] != "ateamid") {
+				LoadingManager.Instance.HideLoading ();
 				return false;
 			}
 
