@@ -32,6 +32,7 @@ namespace Saga
 		private void Init(int _index)
 		{
 			int count = this.assetNames.Length;
+			this.currentIndex = _index;
 			this.elements = new Sprite[this.assetNames.Length];
 
 			// Imageコンポーネントを取得
@@ -51,7 +52,7 @@ namespace Saga
 							this.elements[i] = System.Array.Find<Object>(obj, res => res.name == this.assetNames[i]) as Sprite;
 						}
 
-						SetImageParam(_index);
+						SetImageParam(this.currentIndex);
 					}
 				});
 		}
