@@ -64,6 +64,7 @@ namespace Saga
 		public void Clear()
 		{
 			charactersTotalList.Clear();
+			rankingCache = null;
 		}
 		
 		public List< AttackValueParams > GetForRanking( bool _useCache = true, bool _isAvoidSameMvp = false )
