@@ -18,8 +18,8 @@ namespace Saga
         // 多角形グラフの数値入れる
         public void SetUp(Character _character, int _polygonal = 5)
         {
-            // rates is never cleared, so a second SetUp appends five more values while the chart
-            // still reads only the first five.
+            // rates is cleared first, so each SetUp replaces the five values the chart reads.
+            this.rates.Clear();
             polygonalNumber = _polygonal;
             // Maps a revision of -100..+100 onto 0..100; for example +20 gives (20 + 100) / 200 *
             // 100 = 60.
@@ -35,6 +35,7 @@ namespace Saga
             this.rates.Add(lightRate);
             float darkRate = ((float) _character.revisionAttrDark + 100) / 200 * 100;
             this.rates.Add(darkRate);
+            SetVerticesDirty();
         }
 
         protected override void OnPopulateMesh(Mesh m)
