@@ -193,6 +193,12 @@ namespace Saga
 					break;
 				}
 			}
+
+			// Gauges below the selected one are full
+			for (int index = 0; index < this.gaugeIndex; index++)
+			{
+				this.gauges[index].SetValue(100);
+			}
 		}
 
 	}
