@@ -947,9 +947,8 @@ namespace Saga
 		[GlobalNotification]
 		public void GlobalNotifyTresureRemove(string _actorId)
 		{
-			// Contains matches part of the id, so every box whose id contains _actorId is dropped
-			// from the pool.
-			partyManager.tresureBoxs.RemoveAll(x => x.ActorId.Contains(_actorId));
+			// Only the box whose id equals _actorId is dropped from the pool.
+			partyManager.tresureBoxs.RemoveAll(x => x.ActorId == _actorId);
 			RemoveActorWithId(_actorId);
 		}
 		
@@ -1157,7 +1156,7 @@ namespace Saga
 		public virtual void RemoveSkill(string _actorId)
 		{
 			// アクター.
-			partyManager.skillActors.RemoveAll(x => x.ActorId.Contains(_actorId));
+			partyManager.skillActors.RemoveAll(x => x.ActorId == _actorId);
 
 			// 削除予定リスト.
 			RemoveActorWithId(_actorId);
