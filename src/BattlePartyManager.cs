@@ -697,7 +697,7 @@ namespace Saga
                 }
             }
 
-            return true;
+            return null != maxActor && null != minActor;
         }
 
         /// <summary>
@@ -729,8 +729,8 @@ namespace Saga
                 }
             }
 
-            // Reads the cached ends again. If SaveMaxMinActor found no enabled actor they are null
-            // here and this throws.
+            // Reads the cached ends again. SaveMaxMinActor returns false when it found no enabled
+            // actor, so they are set here.
             CharacterBaseView maxView = maxActor.view as CharacterBaseView;
             CharacterBaseView minView = minActor.view as CharacterBaseView;
 
@@ -889,8 +889,8 @@ namespace Saga
             {
                 // ランダムの場合最大5人にランダムで攻撃する.
                 connectionCount = UnityEngine.Random.Range(
-                    Extensions.ToInt(BattleConst.TargetCount.MAX_1),
-                    Extensions.ToInt(BattleConst.TargetCount.MAX_5) + 1
+                    Extensions.ToInt(BattleConst.TargetCount.MAX_1) + 1,
+                    Extensions.ToInt(BattleConst.TargetCount.MAX_5) + 2
                 );
             }
             else
