@@ -81,9 +81,8 @@ public class BattleResultUIView : MonoBehaviour, IDisposable {
 			}
 			else if( this.rate >= 1 )
 			{
-				// toRate is lowered by one on each rollover, but the end check above only runs
+				// toRate is the fill on the final level, and the end check above only runs
 				// after upLevelNum reaches 0.
-				this.toRate--;
 				// The overshoot past 1 is kept, so a large frame delta is not lost.
 				this.rate = this.rate % 1;
 				this.uiView.ShowLevelUp();
@@ -464,9 +463,9 @@ public class BattleResultUIView : MonoBehaviour, IDisposable {
 			lv++;
 		}
 
-		// The starting fill uses the requirement for level 0, not prevLevel. A result below zero
+		// The starting fill uses the requirement for prevLevel. A result below zero
 		// is clamped.
-		float current = player.toNextExp (0);
+		float current = player.toNextExp (player.prevLevel);
 		this.resultPlayerExpCurrent = current > 0 ? _current / (float)current : 0;
 		if( this.resultPlayerExpCurrent < 0 )
 		{
@@ -645,6 +644,10 @@ public class BattleResultUIView : MonoBehaviour, IDisposable {
 					while(currentExp > 0)
 					{
 						tonext = Character.GetToNextLevelExp (level);
+						if( tonext <= 0 )
+						{
+							break;
+						}
 						if( currentExp >= tonext )
 						{
 							toUp++;
