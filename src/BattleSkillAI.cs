@@ -308,6 +308,12 @@ namespace Saga
                 // 親シーケンスが止まったならば、子シーケンスも動かす
                 if ((parentSeq != null) && (parentSeq.IsFinished(this.totalDelta)))
                 {
+                    // 終了したシーケンスのスキルアクターの位置にエフェクトの位置を合わせる
+                    var chainEffect = chainSeq as SkillSeqEffect;
+                    if ((chainEffect != null) && (chainEffect.type == SkillSeqEffect.ParentType.SKILL_ACTOR_ROOT))
+                    {
+                        chainEffect.SetPosition(parentSeq.skillActor.view.transform.position);
+                    }
                     pickup.Add(chainSeq);
                 }
             }
@@ -497,7 +503,7 @@ namespace Saga
             {
                 this.battleModel.passiveSkills.Remove(this);
             }
-            else if (this.ownerActor != null)
+            else if ((this.ownerActor != null) && (this.ownerActor.skillLogic == this))
             {
                 // Clears the owner's skill logic outright rather than restoring an earlier value.
                 this.ownerActor.skillLogic = null;		
