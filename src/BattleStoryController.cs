@@ -71,11 +71,11 @@ namespace Saga
                 List<StoryParam> storyList2 = new List<StoryParam>();
                 JSONNode node = list[key];
                 //単一のストーリーであればそのまま追加
-                if (node.ContainsKey("characterId"))
+                if (node.ContainsKey("character_id"))
                 {
                     storyList2.Add(CreateStoryParam(node));
 
-                    int id = node["characterId"].AsInt;
+                    int id = node["character_id"].AsInt;
                     if (!characterIds.Contains(id))
                     {
                         characterIds.Add(id);
