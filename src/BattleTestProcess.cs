@@ -70,9 +70,9 @@ namespace Saga
 			dictionary["rewardExpPlayer"] = 0;
 			dictionary["rewardExpCharacter"] = 0;
 			dictionary["rewardItems"] = null;
-			dictionary["wave1Time"] = configDatas[TestBattleConfigPopup.ConfigType.WAVE_TIME_1.ToString()].ToInt();
-			dictionary["wave2Time"] = configDatas[TestBattleConfigPopup.ConfigType.WAVE_TIME_2.ToString()].ToInt();
-            dictionary["wave3Time"] = configDatas[TestBattleConfigPopup.ConfigType.WAVE_TIME_3.ToString()].ToInt();
+			if (configDatas.ContainsKey(TestBattleConfigPopup.ConfigType.WAVE_TIME_1.ToString())) dictionary["wave1Time"] = configDatas[TestBattleConfigPopup.ConfigType.WAVE_TIME_1.ToString()].ToInt();
+			if (configDatas.ContainsKey(TestBattleConfigPopup.ConfigType.WAVE_TIME_2.ToString())) dictionary["wave2Time"] = configDatas[TestBattleConfigPopup.ConfigType.WAVE_TIME_2.ToString()].ToInt();
+            if (configDatas.ContainsKey(TestBattleConfigPopup.ConfigType.WAVE_TIME_3.ToString())) dictionary["wave3Time"] = configDatas[TestBattleConfigPopup.ConfigType.WAVE_TIME_3.ToString()].ToInt();
             return dictionary;
 		}
 
