@@ -195,7 +195,8 @@ namespace Saga
 			}
 
 			// オートボタンのロック説明ウィンドウ初期化
-			LockedDescription		= popupRoot.transform.Find("LockedDescription").gameObject;
+			Transform lockedTransform	= popupRoot.transform.Find("LockedDescription");
+			LockedDescription		= (lockedTransform != null) ? lockedTransform.gameObject : null;
 			if(LockedDescription != null)
 			{
 				textLockedDescription	= LockedDescription.transform.Find("TextDiscription").gameObject.GetComponent<StyledText>();

@@ -193,7 +193,8 @@ namespace Saga
 			skillDetails.gameObject.SetActive(false);
 			cutinImage.material = Character.CreateStandingOutlineMaterialInstance();
 
-			LockedDescription = popupRoot.transform.Find("LockedDescription").gameObject;
+			Transform lockedTransform = popupRoot.transform.Find("LockedDescription");
+			LockedDescription = (lockedTransform != null) ? lockedTransform.gameObject : null;
 			if (LockedDescription != null)
 			{
 				textLockedDescription = LockedDescription.transform.Find("TextDescription").gameObject.GetComponent<StyledText>();
