@@ -596,7 +596,7 @@ namespace Saga
 		{
 			selectIds.Remove( _id );
 
-			_view.HideSelectIcon();
+			if( _view != null )		_view.HideSelectIcon();
 
 			for( var i = 0; i < selectIds.Count; i++ )
 			{
@@ -727,8 +727,11 @@ namespace Saga
 				}
 
 				// The icon can be null when the item is not currently drawn in the list.
-				icon.Initialize( _equipment, EquipmentIcon.DefineParts.BASIC_ICON, true );
-				OnListItemPostUpdate( icon, _equipment );
+				if( icon != null )
+				{
+					icon.Initialize( _equipment, EquipmentIcon.DefineParts.BASIC_ICON, true );
+					OnListItemPostUpdate( icon, _equipment );
+				}
 			};
 
 			popup.SetEnhanceAction( new UnityEngine.Events.UnityAction( () => {
