@@ -96,6 +96,18 @@ namespace Saga
 				{
 					base.RemoveSprite(_image);
 					values.Remove(_image.name);
+
+					if (values.Count == 1)
+					{
+						foreach (int remaining in values.Values)
+						{
+							DispString(remaining);
+						}
+					}
+					else if (values.Count == 0)
+					{
+						text.text = string.Empty;
+					}
 				}
 				else if (values.Count == 1)
 				{

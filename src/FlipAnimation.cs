@@ -69,6 +69,13 @@ namespace Saga
 		public virtual void RemoveSprite(Sprite _image)
 		{
 			this.sprites.Remove(_image);
+
+			// Update stops cycling at one sprite, so the one left is shown now.
+			if (this.sprites.Count == 1)
+			{
+				this.index = 0;
+				this.image.sprite = this.sprites[0];
+			}
 		}
 
 		public bool ContainsSprite(Sprite _image)
