@@ -378,7 +378,7 @@ namespace Saga
 				if( counterAilment != null )
 				{
 					AttackInformation atkInfo_cnt = new AttackInformation();
-					atkInfo_cnt.SetActorId( _attacker.actorId );
+					atkInfo_cnt.SetActorId( _defensive.actorId );
 					atkInfo_cnt.element = counterAilment.element;
 					atkInfo_cnt.SetAttackType( counterAilment.attackType );
 					atkInfo_cnt.atkRate = counterAilment.value/100.0f;
@@ -439,9 +439,11 @@ namespace Saga
 							// swap and the hit lands on the attacker.
 							if( damage > def.hp ){ damage = def.hp; }
 							CharacterBaseModel temp = _attacker; _attacker = _defensive; _defensive = temp;
-							// Reads _defensiveActor, which is not swapped, so defController still
-							// refers to the original defender.
+							Actor tempActor = _defensiveActor; _defensiveActor = atkActor; atkActor = tempActor;
+							// Reads the swapped _defensiveActor, so defController now refers to the
+							// original attacker.
 							defController = _defensiveActor.controller as CharacterBaseController;
+							def = _defensive.AffectParameter();
 							_bonus |= BattleConst.Bonus.MIRROR;
 							_atkInfo.enableDodge = false;
 						}
@@ -454,7 +456,7 @@ namespace Saga
 
 			// スキルポイント加算値
 			_atkInfo.skillPoint = GetDamageSkillPointBase(def, damage);
-			// The skill point is computed from the pre-swap defender's parameters.
+			// The skill point is computed from the current defender's parameters.
 			_atkInfo.value = damage;
 
 			// ヘヴィ
