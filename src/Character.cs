@@ -542,15 +542,15 @@ namespace Saga
 
 				public virtual Skill GetSkill (int _skillId)
 				{
-						// Assumes an action skill is set; actionSkill is null when the skill id
-						// was 0.
-						if (actionSkill.skillId == _skillId) {
+						// actionSkill is null when the skill id was 0 or never set, so it is
+						// checked before use.
+						if (actionSkill != null && actionSkill.skillId == _skillId) {
 								return actionSkill;
 						}
 			
 						var aGears = GetsEquipment (1);
 						Equipment aGear = aGears.Find (e => {
-								return e.autoSkillId == _skillId;
+								return e != null && e.autoSkillId == _skillId;
 						});
 						if (aGear != null) {
 								return aGear.skill;
@@ -558,7 +558,7 @@ namespace Saga
 			
 						var aAccessorys = GetsEquipment (2);
 						Equipment aAccessory = aAccessorys.Find (e => {
-								return e.autoSkillId == _skillId;
+								return e != null && e.autoSkillId == _skillId;
 						});
 						if (aAccessory != null) {
 								return aAccessory.skill;
