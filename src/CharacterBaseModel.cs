@@ -700,8 +700,8 @@ namespace Saga {
 			// Revision-group ailments always add a new entry, so several can stack. Other ailments
 			// of the same id and attack type have their value and count overwritten.
 			Ailment data = GetAilment(_id, _attackType);
-			// Ailment.Create may return null. In that case data stays null and the code below
-			// dereferences it.
+			// Ailment.Create may return null. In that case nothing is added and the method
+			// returns.
 			if(data == null || isRevisionGroup) {
 				data = Ailment.Create(this, _id, _actionCount, _value, _attackType, _element, _type);
 				if(data != null) {
@@ -716,6 +716,7 @@ namespace Saga {
 				data.value = _value;
 				data.actionCount = _actionCount;
 			}
+			if(data == null) return;
 			//========================================
 			// スキル無効ならスキルをキャンセル
 			//========================================
