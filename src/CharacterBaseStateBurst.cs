@@ -9,12 +9,13 @@ namespace Saga
 
 		/// <summary>
 		/// Clips whose name contains "burst" count as already triggered, so only other clips fire
-		/// onAttack. The flag is never reset to false on entry, so once set it stays set for later
-		/// entries too.
+		/// onAttack. The flag is reset to false on each entry before this check, so every entry
+		/// starts fresh.
 		/// </summary>
 		public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex, UnityEngine.Experimental.Director.AnimatorControllerPlayable controller)
 		{
 			string animationName = animator.GetCurrentAnimatorClipInfo(0)[0].clip.name;
+			isSetTrigger = false;
 			
 			if (animationName.Contains("burst"))
 			{
