@@ -1303,7 +1303,11 @@ namespace Saga
 					target = hips;
 					if (defineData.bodyEmitter != null)
 					{
-						_pos += defineData.bodyEmitter.transform.localPosition;
+						_pos += defineData.bodyEmitter.transform.position;
+					}
+					else
+					{
+						_pos += Emitter.transform.position;
 					}
 					result.transform.position = _pos;
 					result.transform.SetParent(target, true);
