@@ -193,6 +193,15 @@ namespace Saga
             }
         }
 
+		void OnDestroy()
+		{
+			if (charaPopup != null)
+			{
+				Destroy(charaPopup);
+				charaPopup = null;
+			}
+		}
+
 		void CallClicked()
         {
             if (notifyClicked != null) { notifyClicked(character); }
