@@ -277,7 +277,10 @@ namespace Saga
                     }
                     // The angle is stored on the view rather than the model, so the other stage
                     // picks up the same facing when it is shown.
-                    characterViews[(currentDisplayLevel - 1)].transform.rotation = Quaternion.Euler(0f, angle, 0f);
+                    if (characterViews[(currentDisplayLevel - 1)] != null)
+                    {
+                        characterViews[(currentDisplayLevel - 1)].transform.rotation = Quaternion.Euler(0f, angle, 0f);
+                    }
                 });
                 trigger.triggers.Add(beginDragTrigger);
             }
@@ -434,6 +437,12 @@ namespace Saga
                 UnityEngine.Object.Destroy(this.charaCamera.gameObject);
                 this.charaCamera = null;
             }
+            if (this.renderTexture != null)
+            {
+                this.renderTexture.Release();
+                UnityEngine.Object.Destroy(this.renderTexture);
+                this.renderTexture = null;
+            }
             // Both stage slots may hold a model, and empty slots are skipped.
             for (int i = 0; i < 2; i++)
             {
@@ -581,6 +590,7 @@ namespace Saga
                             define.weaponPairs[i].EqipWeapon();
                         }
                     }
+                    if (define.weaponPairs != null)
                     foreach (var weaponPair in define.weaponPairs)
                     {
                         if(weaponPair == null || weaponPair.weapon == null){
