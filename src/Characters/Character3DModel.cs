@@ -103,7 +103,7 @@ namespace Saga.Characters
 				// The selection may have changed while the bundle was loading; a stale result is
 				// dropped instead of shown.
 				if (this.characterId != _character.characterId) {
-					CharacterDispose();
+					if(_callback != null) { _callback(); }
 					return;
 				}
 
@@ -249,9 +249,9 @@ namespace Saga.Characters
 				CharacterAnimation(CharacterConst.CharacterState.AUTO_01);
 				break;
 			case CharactersUIViewModel.RefreshOption.EVOLUTION:
-				// The old actor is disposed directly, and CreateCharacter builds the evolved model
+				// The old actor is disposed, and CreateCharacter builds the evolved model
 				// in its place.
-				characterActor.Dispose();
+				CharacterDispose();
 				CreateCharacter(GameManager.Instance.charactersHolder.Get(_characterId), () => {
 					SoundPlayer.Instance.PlayCharacterVoice(_characterId, CharacterConst.VoiceType.EVOLUSION, false);
 				});
