@@ -124,6 +124,7 @@ namespace Saga.Characters
 			var modelPath = Character.GetModelPrefabPath(_chara);
 			if (this.actorCache.ContainsKey(modelPath)) {
 				var actor = this.actorCache[modelPath];
+				this.CharacterDispose(false);
 				SetActorActive(actor, true);
 				SetCharacterActor(actor);
 				var model = (actor.model as CharacterBaseModel);
