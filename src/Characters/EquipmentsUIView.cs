@@ -186,6 +186,10 @@ public class EquipmentsUIView : MonoBehaviour, System.IDisposable {
             {
                 cell.gameObject.SetActive(false);
             }
+            foreach (var cell in accessoryCells)
+            {
+                cell.gameObject.SetActive(false);
+            }
         }
         else
         {
