@@ -42,8 +42,8 @@ namespace Saga
 				if (this.playerId != null)
 				{
 					// Only the part of the id after its first five characters is shown; ids
-					// shorter than five characters make Substring throw.
-					this.playerId.text = string.Format("[ID:*****{0}]", this.chatContent.TargetId.Substring(5));
+					// of five characters or fewer show nothing after the mask.
+					this.playerId.text = string.Format("[ID:*****{0}]", this.chatContent.TargetId.Length > 5 ? this.chatContent.TargetId.Substring(5) : string.Empty);
 				}
 
 				this.dateTime = value.dateTime;
