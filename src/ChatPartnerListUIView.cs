@@ -181,13 +181,19 @@ namespace Saga
 					yield return null;
 				}
 
-				this.currentList = new List<OtherPlayer>();
+				var friends = new List<OtherPlayer>();
 				foreach (var op in GameManager.Instance.friendsHolder.GetFollows())
 				{
-					this.currentList.Add(op.Value);
+					friends.Add(op.Value);
 				}
-				this.partnerDictionary.SetList(this.currentTab, this.currentList);
+				this.partnerDictionary.SetList(ChatPartnerDictionary.TabCategory.FRIEND, friends);
 				LoadingManager.Instance.HideLoading();
+				// A tab opened during the wait keeps its own list; this one stays cached for later.
+				if (this.currentTab != ChatPartnerDictionary.TabCategory.FRIEND)
+				{
+					yield break;
+				}
+				this.currentList = friends;
 			}
 			this.InitInfiniteScroll(this.currentList.Count);
 		}
@@ -237,6 +243,12 @@ namespace Saga
 						yield return null;
 					}
 
+					// A tab changed during the wait may have added its replies, so the list is not kept.
+					if (this.currentTab != ChatPartnerDictionary.TabCategory.GUILD)
+					{
+						LoadingManager.Instance.HideLoading();
+						yield break;
+					}
 					this.partnerDictionary.SetList(this.currentTab, this.currentList);
 					LoadingManager.Instance.HideLoading();
 				}
@@ -285,6 +297,12 @@ namespace Saga
 					yield return null;
 				}
 				
+				// A tab changed during the wait may have added its replies, so the list is not kept.
+				if (this.currentTab != ChatPartnerDictionary.TabCategory.HISTORY)
+				{
+					LoadingManager.Instance.HideLoading();
+					yield break;
+				}
 				this.partnerDictionary.SetList(this.currentTab, this.currentList);
 				LoadingManager.Instance.HideLoading();
 			}
