@@ -361,7 +361,7 @@ namespace Saga
 			}
 			else
 			{
-				if (view.lookTarget.transform.position.y < pos.y)
+				if (view.lookTarget.transform.position.y > pos.y)
 				{
 					pos.y = Mathf.Max(pos.y -= Time.smoothDeltaTime * 0.5f, 0.5f);
 					view.lookTarget.transform.position = pos;

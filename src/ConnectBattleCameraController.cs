@@ -447,13 +447,13 @@ namespace Saga
                 //到達位置より低ければ
                 if (_followTargetPos.y < followTargetPos.y)
                 {
-                    // Steps toward the goal at 0.5 units per second. The second branch repeats the
-                    // first test, so the downward step is never taken.
+                    // Steps toward the goal at 0.5 units per second. The second branch takes the
+                    // downward step.
                     followTargetPos.y = Mathf.Max(followTargetPos.y += Time.smoothDeltaTime * 0.5f, 0.5f);
                     view.lookTarget.transform.position = followTargetPos;
                 }
                 //到達位置より高ければ
-                else if (view.lookTarget.transform.position.y < followTargetPos.y)
+                else if (view.lookTarget.transform.position.y > followTargetPos.y)
                 {
                     followTargetPos.y = Mathf.Max(followTargetPos.y -= Time.smoothDeltaTime * 0.5f, 0.5f);
                     view.lookTarget.transform.position = followTargetPos;
