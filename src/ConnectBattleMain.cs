@@ -1041,9 +1041,8 @@ namespace Saga
 				}
 				string unloadPath = Character.GetModelPrefabPath(character.characterId, character.DisplayLevel);
 				Singleton<ResourceManager>.Instance.Unload(unloadPath, false);
-				// A spawn effect is placed at each new actor. It reads actor.view even when
-				// CreatePlayerCharacter returned null.
-				GameObject effect = Singleton<EffectManager>.Instance.Get("Additional/Effects/Battle/Common/Prefab/EF_Battle_0014");
+				// A spawn effect is placed at each new actor that CreatePlayerCharacter returned.
+				GameObject effect = actor != null ? Singleton<EffectManager>.Instance.Get("Additional/Effects/Battle/Common/Prefab/EF_Battle_0014") : null;
 				if (effect != null)
 				{
 					effect.transform.SetParent(this.model.fieldTransfrom);
@@ -1267,7 +1266,7 @@ namespace Saga
 				}
 			}
 			int defeatEnemies = this.model.partyManager.enemyParty.Count - 1;
-			while (defeatEnemies < 0)
+			while (defeatEnemies > 0)
 			{
 				defeatEnemies = this.model.partyManager.enemyParty.Count - 1;
 				for (int i = 0; i < this.model.partyManager.enemyParty.Count; i++)
@@ -2093,7 +2092,8 @@ namespace Saga
 		/// <summary>
 		/// While IsNeedSync is set, a resync request (5045 or 5046) is outstanding, and further
 		/// sync snapshots are ignored so they cannot trigger duplicate requests. JoinNotification
-		/// clears the flag when a join arrives with from_sync set.
+		/// clears the flag when a join arrives with from_sync set, and EnemiesSyncNotification
+		/// when the enemy list arrives.
 		/// </summary>
 		private void BattleSyncNotification(IMessage _msg)
 		{
@@ -2310,6 +2310,7 @@ namespace Saga
 		/// </summary>
 		private bool EnemiesSyncNotification(IMessage _msg)
 		{
+			this.IsNeedSync = false;
 			if (_msg.MessageData.ContainsKey("boss_step"))
 			{
 				this.battleStep = _msg.MessageData["boss_step"].ToInt();
