@@ -1053,6 +1053,7 @@ namespace Saga
 
 			yield return new WaitForSeconds(1.0f);
 
+			roarEffect.SetActive(true);
 			roarImage1.gameObject.SetActive(true);
 			roarImage2.gameObject.SetActive(true);
 			var roarCounter1 = 0;
