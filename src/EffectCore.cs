@@ -89,7 +89,7 @@ namespace Saga
             {
                 if (particleSystems[i].isPaused)
                 {
-                    break;
+                    continue;
                 }
                 particleSystems[i].Pause(true);
             }
@@ -98,7 +98,7 @@ namespace Saga
             {
                 if (animators[i].speed == 0)
                 {
-                    break;
+                    continue;
                 }
                 animators[i].speed = 0;
             }
@@ -113,7 +113,7 @@ namespace Saga
             {
                 if (particleSystems[i].isPlaying)
                 {
-                    break;
+                    continue;
                 }
                 particleSystems[i].Play(true);
             }
@@ -122,7 +122,7 @@ namespace Saga
             {
                 if (animators[i].speed == 1)
                 {
-                    break;
+                    continue;
                 }
                 animators[i].speed = 1;
             }
