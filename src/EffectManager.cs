@@ -45,7 +45,7 @@ namespace Saga {
 
 		public void Run()
 		{
-			if (lateLoadPathes.Count == 0)
+			if (enumerator == null)
 			{
 				return;
 			}
@@ -54,11 +54,11 @@ namespace Saga {
 			{
 				loadPathesQue.Enqueue(val);
 			}
+			lateLoadPathes.Clear();
 			bool isContinue = enumerator.MoveNext();
-			if (!isContinue)
+			if (isContinue)
 			{ return; }
 
-			lateLoadPathes.Clear();
 			enumerator = null;
 		}
 
@@ -428,7 +428,7 @@ namespace Saga {
 							if (nextReleaseInstance != null)
 							{
 								// 実行中の削除になるためないインスタンスが生成される可能性もある
-								Release(nextReleaseInstance);
+								Singleton<EffectManager>.Instance.Release(nextReleaseInstance);
 								continue;
 							}
 						}
