@@ -83,10 +83,12 @@ namespace Saga
 				return;
 			}
 			List<EmoticonUIView> list = null;
-			if(emoticonCache.TryGetValue(_view.name, out list))
+			if(!emoticonCache.TryGetValue(_view.name, out list))
 			{
-				list.Add(_view);
+				list = new List<EmoticonUIView>();
+				emoticonCache.Add(_view.name, list);
 			}
+			list.Add(_view);
 		}
 	}
 }
