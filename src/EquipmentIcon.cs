@@ -417,7 +417,7 @@ namespace Saga
 			}
 
 			// ボタン押下
-			if (notifyClicked != null || longPressAction != null)
+			if (notifyClicked != null || longPressAction != null || clickAction != null)
 			{
 				// イベント登録有り
 				if (_isPressed)
