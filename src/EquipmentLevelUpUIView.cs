@@ -206,12 +206,14 @@ namespace Saga
 			{
 				textSkillName.text = afterEquipment.skill.skillName;
 				textSkillLevel.text = afterEquipment.skillLevel.ToString();
+				textSkillLevel.gameObject.SetActive(true);
 				textSkillLevel.SetColor(afterEquipment.skillLevel == afterEquipment.maxSkillLevel ? StyledText.COLORS.RED : StyledText.COLORS.NAVY);
 			}
 			else
 			{
-				// The skill name is left as it was, and the level text is never turned back on
-				// when the panel is reused.
+				// The skill name is cleared and the level text is hidden; both are set again
+				// when the panel is reused for an item with a skill.
+				textSkillName.text = string.Empty;
 				textSkillLevel.gameObject.SetActive(false);
 			}
 
