@@ -31,21 +31,36 @@ namespace Saga
 
             EventTrigger.Entry onPointerDown = new EventTrigger.Entry();
             onPointerDown.eventID = EventTriggerType.PointerDown;
+#if UNITY_EDITOR
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(onPointerDown.callback, new UnityAction<BaseEventData>(OnPointerDown));
+#else
             onPointerDown.callback.AddListener(new UnityAction<BaseEventData>(OnPointerDown));
+#endif
 
             eventTrigger.triggers.Add(onPointerDown);
 
             EventTrigger.Entry onPointerUp = new EventTrigger.Entry();
             onPointerUp.eventID = EventTriggerType.PointerUp;
+#if UNITY_EDITOR
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(onPointerUp.callback, new UnityAction<BaseEventData>(OnPointerUp));
+#else
             onPointerUp.callback.AddListener(new UnityAction<BaseEventData>(OnPointerUp));
+#endif
 
             eventTrigger.triggers.Add(onPointerUp);
 
             EventTrigger.Entry onPointerExit = new EventTrigger.Entry();
             onPointerExit.eventID = EventTriggerType.PointerExit;
+#if UNITY_EDITOR
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(onPointerExit.callback, new UnityAction<BaseEventData>(OnPointerExit));
+#else
             onPointerExit.callback.AddListener(new UnityAction<BaseEventData>(OnPointerExit));
+#endif
 
             eventTrigger.triggers.Add(onPointerExit);
+#if UNITY_EDITOR
+            UnityEditor.EditorUtility.SetDirty(eventTrigger);
+#endif
         }
 
         public void OnPointerDown(BaseEventData pointer)
