@@ -672,7 +672,6 @@ public class AssetBundleManager : MonoBehaviour
 			return;
 
 			case LoadingState.IN_QUEUE:
-			loadCancels.Add(_assetPath);
 			break;
 		}
 
@@ -694,6 +693,7 @@ public class AssetBundleManager : MonoBehaviour
 
 		if(isRelease)
 		{
+			if(loadQueue.Contains(_assetPath)) loadCancels.Add(_assetPath);
 			if(loadingBundles.Contains(_assetPath)) loadingBundles.Remove(_assetPath);
 			dependecies.Remove(_assetPath);
 			operation.Close(_unloadAllLoadedObjects);
