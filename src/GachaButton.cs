@@ -308,9 +308,9 @@ if (LimitChecker.IsEquipmentLimit())
 }
 			else
 			if (
-				(_gacha.master.contentType == 2 && amount >= GameManager.GetPlayer().gem && !_gacha.IsRollableFree()) //ジュエル消費ガチャ
+				(_gacha.master.contentType == 2 && amount > GameManager.GetPlayer().gem && !_gacha.IsRollableFree()) //ジュエル消費ガチャ
 				||
-				(_gacha.master.contentType == 1 && amount >= GameManager.GetPlayer().mana && !_gacha.IsRollableFree())) //マナ消費ガチャ
+				(_gacha.master.contentType == 1 && amount > GameManager.GetPlayer().mana && !_gacha.IsRollableFree())) //マナ消費ガチャ
 			{
 				_callback();
 			}

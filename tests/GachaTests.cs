@@ -70,6 +70,8 @@ namespace Tests
 				int souls = game.ServerPlayer().Items.Where(i => i.Key >= 4000000).Sum(i => i.Value);
 
 				game.Tap("Summon x1");
+				Assert.True(game.ScreenShows("Use gems to summon?"));
+				game.Tap("OK");
 				game.SkipToResults();
 
 				Assert.Equal(1, Wiring.Field<UnityEngine.Transform>(game.Player.Find<GachaUIView>(), "gachaInputPanel").Find("ItemGrid").childCount);
@@ -92,6 +94,7 @@ namespace Tests
 				game.OpenFromMenu("PressToSummon", SceneManager.SceneId.GACHA);
 
 				game.Tap("Summon x10");
+				game.Tap("OK");
 				game.SkipToResults(10);
 				Assert.Equal(10, Wiring.Field<UnityEngine.Transform>(game.Player.Find<GachaUIView>(), "gachaInputPanel").Find("ItemGrid").childCount);
 			}
@@ -156,6 +159,7 @@ namespace Tests
 				catalog.FindCategory(1).Gachas[0].GachaId = 1003;
 
 				game.Tap("Summon x1");
+				game.Tap("OK");
 				Assert.True(game.Player.RunUntil(() => game.ScreenShows("This summon has ended.")));
 				game.Tap("OK");
 				game.WaitFor(SceneManager.SceneId.GACHA);
