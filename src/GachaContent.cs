@@ -474,6 +474,8 @@ namespace Saga
                 // actor生成後のコールバック
                 if (_actorCreatedCallback != null)
                     _actorCreatedCallback();
+                // Wait a frame so the handle is stored before it is cleared below.
+                yield return null;
             }
             else
             {
@@ -481,8 +483,9 @@ namespace Saga
                 // Every branch of the callback decrements this again, so Initialize's wait cannot
                 // hang on a cancelled load.
                 this.assetBundleLoadCount++;
+                int appealId = currentAppeal.id;
                 GetAssetBundle(characterPrefabPath, AssetType.COMMON, (_pathes) => {
-                    if (currentAppealCoroutine == null || stopAppeal) {
+                    if (currentAppealCoroutine == null || stopAppeal || currentAppeal.id != appealId) {
                         assetBundleLoadCount--;
                         return;
                     }
@@ -741,6 +744,12 @@ namespace Saga
             }
             else
             {
+                if (this.currentBalloon == null)
+                {
+                    this.currentBalloon = Instantiate(ResourceManager.Instance.Fetch<GameObject>(path));
+                    this.currentBalloonText = this.currentBalloon.transform.Find("ImageBalloon/BalloonText").GetComponent<I18nText>();
+                    this.currentBalloon.transform.SetParent(balloonEmitter, false);
+                }
                 this.currentBalloon.SetActive(true);
                 this.currentBalloonText.SetText(string.Format("balloon_{0}", model.balloonType), "gacha");
             }
