@@ -19,6 +19,8 @@ namespace Saga
         /// </summary>
         public void UpdateItem(int count)
         {
+            StopAllCoroutines();
+
             // 子オブジェクト削除
             foreach (Transform child in transform)
             {
@@ -85,15 +87,17 @@ namespace Saga
                         StartCoroutine(CreateEquipmentIconCroutine(equipment, displayContent, callback));
                     }
                     break;
-                // An item content starts no coroutine, so the callback never runs and every later
-                // content in this row is left without an icon; the same happens for any unknown
+                // An item content starts no coroutine, so the callback is called directly to
+                // continue with the later contents in this row; the same happens for any unknown
                 // type.
                 case 3:
                     {
                         // アイテム（表示なし）
+                        callback();
                     }
                     break;
                 default:
+                    callback();
                     break;
             }
         }
