@@ -86,11 +86,8 @@ namespace Saga
 					clearMissionIds.Add(id.ToInt());
 				}
 
-				// An empty list leaves MissionCount unchanged rather than setting it to zero.
-				if (clearMissionIds.Count > 0)
-				{
-					GameManager.GetGameAnnounce().MissionCount = clearMissionIds.Count;
-				}
+				// An empty list sets MissionCount to zero.
+				GameManager.GetGameAnnounce().MissionCount = clearMissionIds.Count;
 			}
 
 			IsCompleted = true;
