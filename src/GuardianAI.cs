@@ -79,7 +79,7 @@ namespace Saga
 						if( model.IsAttackFullCharge() == true )
 						{
 							//対象プレイヤーのロッテリー
-							GetTargetPlayerId();
+							targetPlayerId = GetTargetPlayerId();
 
 							//対象者数
 							targetList = GetTargets();
