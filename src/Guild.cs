@@ -470,10 +470,13 @@ public class Guild : GameManager.IStateChange {
 		return PacketResult.SUCCESS;
 	}
 	
+	private int? leaveTargetId;
+
 /// 脱退
 	public void LeaveGuild(int? player_id = null)
 	{
 		waiting = true;
+		leaveTargetId = player_id;
 		Dictionary<string, object> data = new Dictionary<string, object>();
 		// Without an id the request carries no target, which means the player leaves; with an id a
 		// member is removed.
@@ -493,8 +496,9 @@ public class Guild : GameManager.IStateChange {
 		state = _msg.StateCode;
 		waiting = false;
 		
-		// Local guild state is cleared only on state 1; any other code leaves the guild untouched.
-		if(state == 1)
+		// Local guild state is cleared only on state 1 when the player left; any other code, or
+		// removing another member, leaves the guild untouched.
+		if(state == 1 && (leaveTargetId == null || leaveTargetId == GameManager.GetPlayer().playerId))
 		{
 			playerRole = GuildConst.ROLE.MEMBER;
 			playerGuild = null;
