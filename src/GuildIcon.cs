@@ -76,8 +76,8 @@ namespace Saga
 				Singleton<ResourceManager>.Instance.GetAssetBundle(path, AssetType.SPRITESHEET, true, (_pathes) =>
 				{
 					// The callback can run after the icon is destroyed; Unity's overloaded null
-					// check on gameObject catches that.
-					if (gameObject == null) return;
+					// check on this catches that.
+					if (this == null) return;
 
 					this.imageSkillFrame.sprite = Singleton<ResourceManager>.Instance.FetchGuildSprite("icon_guild_frame_skill");
 					this.imageEquipmentFrame.sprite = Singleton<ResourceManager>.Instance.FetchGuildSprite("icon_guild_frame_equip");
@@ -105,6 +105,7 @@ namespace Saga
 						{
 							// ロードの必要なし
 							this.SetEquipmentIcon(id);
+							this.isLoading = false;
 						}
 						else
 						{
@@ -120,17 +121,20 @@ namespace Saga
 					}
 				}
 
-				// When the equipment was already loaded, the list stays empty and isLoading is not
-				// reset here.
+				// When the equipment was already loaded, the list stays empty and isLoading was
+				// cleared above.
 				if (0 < loadList.Count)
 				{
+					int? requestedId = this.equipmentId;
 					Singleton<ResourceManager>.Instance.GetAssetBundle(loadList, false, (_pathes) =>
 					{
-						if (gameObject == null)
+						if (this == null)
 							return;
 
-						if (this != null)
-							loadedAction();
+						if (this.equipmentId != requestedId)
+							return;
+
+						loadedAction();
 						
 						this.isLoading = false;
 					});
