@@ -90,8 +90,9 @@ namespace Saga
         public void UpdateData(List<GuildMember> _members)
         {
             SetMaster(_members);
-            // This refreshes the row count from the new master list, but members keeps the old
-            // copy until InitializeList is called again.
+            InitializeList();
+            Sort();
+            // This refreshes the rows from the new master list, in the chosen order.
             infiniteScroll.UpdateItems(_members.Count);
         }
 
