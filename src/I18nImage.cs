@@ -14,6 +14,7 @@ namespace Saga
         public bool isLoaded = false;
         public string filePath = string.Empty;
         public Action loadedAction;
+        private Color? colorBeforeHidden;
 
         protected override void Awake()
         {
@@ -51,9 +52,18 @@ namespace Saga
                         if (sprite != null)
                         {
                             this.sprite = sprite;
+                            if (colorBeforeHidden.HasValue)
+                            {
+                                color = colorBeforeHidden.Value;
+                                colorBeforeHidden = null;
+                            }
                         }
                         else
                         {
+                            if (!colorBeforeHidden.HasValue)
+                            {
+                                colorBeforeHidden = color;
+                            }
                             color = new Color(0f, 0f, 0f, 0f);
                         }
                         
