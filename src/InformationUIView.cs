@@ -114,6 +114,9 @@ namespace Saga
 			LoadingManager.Instance.ShowLoading (1.0f);
 			// Only the most recently started timeout is kept, and DidFinishLoadEvent stops that
 			// one.
+			if (checkOutRoutineWork != null) {
+				StopCoroutine (checkOutRoutineWork);
+			}
 			checkOutRoutineWork = CheckTimeout ();
 			StartCoroutine (checkOutRoutineWork);
 		}
