@@ -64,15 +64,19 @@ namespace Saga
 			bool _isPopup = false,
 			ItemIcon.NotifyClickedIcon _clicked = null )
 		{
-			// Type 3 is drawn as a real Item icon; that path ignores _clicked, so the callback is
-			// never attached.
+			// Type 3 is drawn as a real Item icon; the callback is attached to it afterwards.
 			if( _contentType == 3 )
 			{
 				// アイテム用インスタンス作成
 				Item	icon_item = Item.Create( _contentId, _amount );
 
 				// アイテムIconインスタンス作成
-				return CreateIcon( icon_item, _defParts, _isPopup );
+				ItemIcon	item_icon = CreateIcon( icon_item, _defParts, _isPopup );
+				if( item_icon != null )
+				{
+					item_icon.notifyClickedIcon = _clicked;
+				}
+				return item_icon;
 			}
 
 			// プレハブ取得
