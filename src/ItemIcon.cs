@@ -608,10 +608,12 @@ namespace Saga
             // when isPopup is set and an Item, not plain content, is shown.
             if (notifyLongPressed != null)
             {
+                state = STATE.LONG_PRESS;
                 notifyLongPressed(item);
             }
             else if (isPopup && item != null)
             {
+                state = STATE.LONG_PRESS;
                 var UIRoot = GameObject.Find("UIRoot").transform;
 
                 if(item.category.Equals(ItemConst.Category.ORB_AND_CORE))

@@ -133,6 +133,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void HoldingAnItemsIconShowsItsInformationAndOffersNoPurchase()
+		{
+			using (Game game = new Game())
+			{
+				GameServer.ShopCatalog.Of(game.Servers.World).Find(1).Goods.RemoveAll(g => g.ContentId != 19001);
+				game.OpenShop();
+				game.Typed("hold icon_3_19001 1");
+				game.Expect(() => game.Player.Find<ItemInformationPopup>() != null, "the item's information");
+				Assert.Null(game.Player.Find<ShopItemPopup>());
+			}
+		}
+
+		[Fact]
 		public void AnItemNeverHeldCanBeBought()
 		{
 			using (Game game = new Game())
