@@ -235,6 +235,7 @@ public void Initialize(List<ReceivedItem> _items, int _state, bool _isStash, Lis
 
 		textTitle.text = I18n.Instance.t("received_the_following") + this.GetConvertedText(_converted);
 	}else {// 複数
+		ShowMulti();
 		// The item list is generated first so each row can be handed the full list before the
 		// scroll is sized to the item count.
 		infiniteScroll.GenerateItemList();
