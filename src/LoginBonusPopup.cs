@@ -46,8 +46,8 @@ namespace Saga
 			Text itemAmount = loginBonusHolder.transform.Find("ItemAmount").GetComponent<Text>();
             Transform iconTrans = null;
 			string itemNameStr = string.Empty;
-			// Only four content types are handled; any other leaves iconTrans null and SetParent
-			// below throws.
+			// Only four content types are handled; any other leaves iconTrans null and no icon
+			// is shown.
 			switch(_obtainItem.ContentType) {
 				case ReceivedItem.CONTENT_TYPE_SOUL_CRYSTAL: {
 					iconTrans = ItemHelper.CreateIcon(ItemConst.TYPE.MANA, 0, _obtainItem.ContentAmount, ItemIcon.DefineParts.FRAME).transform;
@@ -82,7 +82,9 @@ namespace Saga
 			}else {
 				title.text = I18n.Instance.t("login_bonus_reward");
 			}
-			iconTrans.SetParent(iconEmitter.transform, false);
+			if(iconTrans != null) {
+				iconTrans.SetParent(iconEmitter.transform, false);
+			}
 
 			itemName.text = itemNameStr;
 			itemAmount.text = "x " + _obtainItem.ContentAmount;
