@@ -39,17 +39,16 @@ namespace Saga
 		{
 			Dictionary<string, object> parameters = ( Dictionary<string, object> )Json.Deserialize( _jsonNode );
 
-			// An existing character is reused, but it is still added to the list again, and a
-			// second Add to either dictionary with the same id throws.
+			// An existing character is reused, and its sort and reward are replaced.
 			Character character = this.characters.Find( x => x.characterId == parameters["character_id"].ToInt() );
 			if( character == null )
 			{
 				character = Character.Create( parameters );
+				this.characters.Add( character );
 			}
 			character.UpdateByServerParameters( new Dictionary<string, object>() { { "user_name", this.ownerPlayer.name } } );
-			this.characters.Add( character );
-			this.charactersSort.Add( character.characterId, _sort );
-			this.charactersReward.Add( character.characterId, _medal );
+			this.charactersSort[character.characterId] = _sort;
+			this.charactersReward[character.characterId] = _medal;
 		}
 
 		public int GetSort( int characterId )
