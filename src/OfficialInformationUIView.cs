@@ -43,6 +43,8 @@ namespace Saga
             // back from I18n is not guaranteed.
             System.Array.Sort(keys);
             Dictionary<string, AssetType> imagePaths = new Dictionary<string, AssetType>();
+            List<string> pathList = new List<string>();
+            List<string> pathKeys = new List<string>();
             for (int i = 0; i < count; i++)
             {
                 // The key is read as a number and padded to four digits, so key "7" maps to
@@ -51,17 +53,19 @@ namespace Saga
                 // A key with no matching asset is skipped, so imagePaths can hold fewer entries
                 // than count.
                 if (!Singleton<ResourceManager>.Instance.IsExist(path)) continue;
+                pathList.Add(path);
+                pathKeys.Add(keys[i]);
                 if (!imagePaths.ContainsKey(path))
                 {
                     imagePaths.Add(path, AssetType.SPRITE);
                 }
             }
-            var assetPaths = imagePaths.Keys.ToArray();
+            var assetPaths = pathList.ToArray();
             Singleton<ResourceManager>.Instance.GetAssetBundle(imagePaths, true, (_paths) =>
              {
-                 // This loop runs over count, but assetPaths holds only the paths that passed the
-                 // checks above.
-                 for (int i = 0; i < count; i++)
+                 // assetPaths holds only the paths that passed the checks above, and pathKeys holds
+                 // the key for each of them at the same index.
+                 for (int i = 0; i < assetPaths.Length; i++)
                  {
                      GameObject linkButton = Instantiate(prefab);
                      if (linkButton == null) continue;
@@ -71,7 +75,7 @@ namespace Saga
                      linkButton.transform.SetParent(informationContent.transform, false);
                      // The key is stored as the object name, and the click handler reads it back
                      // from there to find the link text.
-                     linkButton.name = keys[i].ToString();
+                     linkButton.name = pathKeys[i].ToString();
                      linkButton.GetComponent<Button>().onClick.AddListener(() =>
                      {
                          OnClickLinkButton(linkButton.name.ToInt());
