@@ -382,10 +382,11 @@ namespace Saga
                     this.questDetailEvent.Stop();
                     return;
                 }
-                // Divides by spendStamina, so a quest costing zero stamina would throw here.
-                if (raidNum > Saga.GameManager.GetPlayer().stamina / questInformation.spendStamina)
+                // Divides by spendStamina, so a quest costing zero stamina skips this cap.
+                if (questInformation.spendStamina != 0 && raidNum > Saga.GameManager.GetPlayer().stamina / questInformation.spendStamina)
                 {
-                    this.raidNum = Saga.GameManager.GetPlayer().stamina / questInformation.spendStamina;
+                    this.raidNum = Math.Max(Saga.GameManager.GetPlayer().stamina / questInformation.spendStamina, 1);
+                    ChangeRaidSeveralTimesText();
                     SoundPlayer.Instance.PlayButtonCancel();
                     this.questDetailEvent.Stop();
                     return;

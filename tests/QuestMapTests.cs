@@ -100,6 +100,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ASweepRaisedWithTooLittleStaminaForOneRunStillAsksForTheStamina()
+		{
+			using (Game game = new Game())
+			{
+				game.OpenQuestMap(p => { p.Clear(1001001); p.AddItem(19001, 5); p.Stamina = 3; });
+				game.OpenQuest(1001001);
+				game.Typed("QuestDetailUIView.PlusRaidNum");
+				game.Typed("QuestDetailUIView.StartRaidSeveralTimes");
+				game.Await(() => game.ScreenShows("Not enough stamina."), "the stamina recommendation");
+				Assert.False(game.ScreenShows("Use 0 speed tickets?"));
+			}
+		}
+
+		[Fact]
 		public void APointThatComesBackWhileTheRecoveryIsOfferedIsCounted()
 		{
 			using (Game game = new Game())
