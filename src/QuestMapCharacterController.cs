@@ -16,6 +16,7 @@ namespace Saga
         Coroutine animationChangeCoroutine;
         int characterId = 101001;
         bool isReady;
+        int loadRequestId;
         public bool ready { get { return this.isReady; } }
 
         public QuestMapCharacterController()
@@ -37,6 +38,7 @@ namespace Saga
                 if (this.animationChangeCoroutine != null) this.main.StopCoroutine(this.animationChangeCoroutine);
             }
             this.characterId = _characterId;
+            int requestId = ++this.loadRequestId;
             Character chara = GameManager.Instance.charactersHolder.Get(this.characterId);
             // An unknown character leaves the preview empty and not ready.
             if (chara == null)
@@ -49,6 +51,7 @@ namespace Saga
             // then.
             Singleton<ResourceManager>.Instance.GetAssetBundle(path, AssetType.COMMON, false, delegate(Object loaded)
             {
+                if (requestId != this.loadRequestId) return;
                 this.actor = Actor.CreateCharacterBase(null, chara, true);
 
                 var controller = this.actor.controller as CharacterBaseController;
@@ -130,6 +133,7 @@ namespace Saga
                 this.actor = null;
                 if (this.animationChangeCoroutine != null) this.main.StopCoroutine(this.animationChangeCoroutine);
             }
+            this.loadRequestId++;
             this.isReady = false;
         }
     }
