@@ -99,7 +99,7 @@ namespace Saga {
                     var _currentDistance = _destinationY - this.infiniteScroll.GetCurrentPosition().y;
                     // Stops once the target is passed in either direction; with an offset, runs
                     // once more towards the position without it.
-                    if ((_distance > 0 && _currentDistance <= 0) || (_distance < 0 && _currentDistance >= 0)) {
+                    if (_distance == 0 || (_distance > 0 && _currentDistance <= 0) || (_distance < 0 && _currentDistance >= 0)) {
                         /* 1回offsetを補正した位置でスクロールする、もしくは端数部分を考慮して止める */
                         if (_offset != 0) {
                             _offset = 0;
