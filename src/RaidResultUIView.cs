@@ -85,6 +85,7 @@ namespace Saga
 			if (generator.CheckLast(_num))
 			{
 				DisplayForBonus();
+				SetGetItems(_raidResult.items);
 				isBonusObject = true;
 			}
 			else
