@@ -108,6 +108,10 @@ namespace Saga
 					while(!_dataArena.IsInitialized) {
 						yield return null;
 					}
+					if(typeTab != _typeTab) {
+						LoadingManager.Instance.HideLoading();
+						yield break;
+					}
 					aggregating = _dataArena.IsAggregating;
 					SetRankingData(_dataArena.Data, _dataArena.MyRank, _dataArena.MyParam);
 					tabTitleKey = "ranking_arena_title";
@@ -121,6 +125,10 @@ namespace Saga
 					while(!_dataTotalPower.IsInitialized) {
 						yield return null;
 					}
+					if(typeTab != _typeTab) {
+						LoadingManager.Instance.HideLoading();
+						yield break;
+					}
 					aggregating = _dataTotalPower.IsAggregating;
 					SetRankingData(_dataTotalPower.Data, _dataTotalPower.MyRank, _dataTotalPower.MyParam);
 					tabTitleKey = "ranking_total_power_title";
@@ -131,6 +139,10 @@ namespace Saga
 					var _dataGuild = GameManager.Instance.rankingHolder.GetGuild();
 					while(!_dataGuild.IsInitialized) {
 						yield return null;
+					}
+					if(typeTab != _typeTab) {
+						LoadingManager.Instance.HideLoading();
+						yield break;
 					}
 					aggregating = _dataGuild.IsAggregating;
 					SetRankingData(_dataGuild.Data, _dataGuild.MyRank, _dataGuild.MyParam);
@@ -150,6 +162,10 @@ namespace Saga
 					var _dataRookiePower = GameManager.Instance.rankingHolder.GetRookiePower();
 					while(!_dataRookiePower.IsInitialized) {
 						yield return null;
+					}
+					if(typeTab != _typeTab) {
+						LoadingManager.Instance.HideLoading();
+						yield break;
 					}
 					aggregating = _dataRookiePower.IsAggregating;
 					SetRankingData(_dataRookiePower.Data, _dataRookiePower.MyRank, _dataRookiePower.MyParam);
