@@ -377,7 +377,8 @@ namespace Saga
             {
                 return false;
             }
-            this.LoadSpriteInAtlas(DIR_SOUL_ICON, itemAssetFileName, itemResName, _callback);
+            string itemAssetPath = GetItemAssetPath(_itemId);
+            this.LoadSpriteInAtlas(itemAssetPath.Substring(0, itemAssetPath.Length - itemAssetFileName.Length), itemAssetFileName, itemResName, _callback);
             return true;
         }
 
@@ -526,8 +527,11 @@ namespace Saga
             string resName = GetOtherItemResName(_contentType, _contentId);
             UnityEngine.Object[] objArray = this.FetchWithSubAssets<Sprite>(path, name);
             UnityEngine.Object[] objArray2 = objArray;
-            // Unlike the character and item fetches, this path has no null check on the sub-asset
-            // array.
+            // Like the character and item fetches, a null sub-asset array returns null.
+            if (objArray2 == null)
+            {
+                return null;
+            }
             UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray2, item => item.name == resName);
             return (Sprite) obj3;
         }
@@ -578,6 +582,10 @@ namespace Saga
             string name = ASSET_SHOP_ICON;
             UnityEngine.Object[] objArray = this.FetchWithSubAssets<Sprite>(path, name);
             UnityEngine.Object[] objArray2 = objArray;
+            if (objArray2 == null)
+            {
+                return null;
+            }
             UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray2, item => item.name == _resName);
             return (Sprite) obj3;
         }
@@ -596,6 +604,10 @@ namespace Saga
             string resName = string.Format("frm_character_{0:00}", _grade);
             UnityEngine.Object[] objArray = this.FetchWithSubAssets<Sprite>(path, name);
             UnityEngine.Object[] objArray2 = objArray;
+            if (objArray2 == null)
+            {
+                return null;
+            }
             UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray2, item => item.name == resName);
             return (Sprite) obj3;
         }
@@ -607,6 +619,10 @@ namespace Saga
             string resName = string.Format("icon_character_type_{0}", _type);
             UnityEngine.Object[] objArray = this.FetchWithSubAssets<Sprite>(path, name);
             UnityEngine.Object[] objArray2 = objArray;
+            if (objArray2 == null)
+            {
+                return null;
+            }
             UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray2, item => item.name == resName);
             return (Sprite) obj3;
         }
@@ -618,6 +634,10 @@ namespace Saga
             string resName = string.Format("frm_star_{0:00}", _star);
             UnityEngine.Object[] objArray = this.FetchWithSubAssets<Sprite>(path, name);
             UnityEngine.Object[] objArray2 = objArray;
+            if (objArray2 == null)
+            {
+                return null;
+            }
             UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray2, item => item.name == resName);
             return (Sprite) obj3;
         }
@@ -649,6 +669,10 @@ namespace Saga
             string resName = string.Format("icon_equip_base{0}_{1:00}", _type, _star - 1);
             UnityEngine.Object[] objArray = this.FetchWithSubAssets<Sprite>(path, name);
             UnityEngine.Object[] objArray2 = objArray;
+            if (objArray2 == null)
+            {
+                return null;
+            }
             UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray2, item => item.name == resName);
             return (Sprite) obj3;
         }
@@ -683,6 +707,10 @@ namespace Saga
             string orbFrameResName = GetOrbFrameResName(_grade, _orbCategory);
             UnityEngine.Object[] objArray = this.FetchWithSubAssets<Sprite>(path, orbFrameAssetFileName);
             UnityEngine.Object[] objArray2 = objArray;
+            if (objArray2 == null)
+            {
+                return null;
+            }
             UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray2, item => item.name == orbFrameResName);
             return (Sprite) obj3;
         }
