@@ -59,9 +59,9 @@ namespace Saga
 			// width 200 and rate 0.5 gives x = 110.
 			imageExp.fillAmount = _rate;
 			gaugeFlash.localPosition = new Vector2(imageExp.rectTransform.rect.width * _rate + 10f, gaugeFlash.localPosition.y);
-			// Compares against 100 while fillAmount uses 0 to 1, so the max display only shows for
-			// rates of 100 or more.
-			if (_rate >= 100f)
+			// Compares against 1 like fillAmount, so the max display shows for a full bar
+			// (rates of 1 or more).
+			if (_rate >= 1f)
 			{
 				// レベルMAX経験値バー表示
 				DisplayExpMax();
