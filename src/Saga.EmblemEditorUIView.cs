@@ -78,6 +78,8 @@ namespace Saga
             generatorEquipment.onClick += (GuildIcon _icon) =>
             {
                 SoundPlayer.Instance.PlayButtonOK();
+                equipmentId = _icon.equipmentId.ToInt();
+                skillId = 0;
 
                 if (selectedGuildIcon != null)
                 {
@@ -112,6 +114,8 @@ namespace Saga
             generatorSkill.onClick += (GuildIcon _icon) =>
             {
                 SoundPlayer.Instance.PlayButtonOK();
+                skillId = _icon.skillId.ToInt();
+                equipmentId = 0;
 
                 if (selectedGuildIcon != null)
                 {
