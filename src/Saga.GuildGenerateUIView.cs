@@ -115,9 +115,8 @@ namespace Saga
         {
             SoundPlayer.Instance.PlayButtonOK();
 
-            // The check runs on the input text, which holds the last edited value, while the
-            // request sends the label text. Before any edit the input is empty.
-            if (!Utility.CheckCharacters(inputField.text, GuildConst.GUILD_NAME_MAX))
+            // The check runs on the label text, which is the name the request sends.
+            if (!Utility.CheckCharacters(textGuildName.text, GuildConst.GUILD_NAME_MAX))
             {
                 MessageBox.Show(String.Format(I18n.Instance.t("error_character_limit_over_with_num", "error"), GuildConst.GUILD_NAME_MAX));
                 return;

@@ -142,6 +142,22 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ANameRefusedForItsLengthLeavesTheShownNameToCreateTheGuildWith()
+		{
+			using (Game game = LogIn()) {
+				EnterGuild(game);
+				game.Player.Call("GuildMain.ShowGenerate");
+				game.Player.Call("GuildGenerateUIView.EditGuildName");
+				game.Typed("type guildGenerate/inputField Knights of the long road");
+				game.Player.Call("GuildGenerateUIView.ChangeGuildName");
+				game.See("Please use 16 characters or fewer.");
+				game.Tap("OK");
+				game.Player.Call("GuildGenerateUIView.CreateGuild");
+				game.See("The guild was created.");
+			}
+		}
+
+		[Fact]
 		public void OwnGuildShowsItsMembersLevelAndActivity()
 		{
 			using (Game game = LogIn())
