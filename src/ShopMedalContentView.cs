@@ -24,13 +24,19 @@ namespace Saga
         private int shopId = 0;
 
         private Color COLOR_INTERACTIVE = new Color(0.5f, 0.5f, 0.5f, 1f);
+        private bool hasDefaultColors = false;
+        private Color defaultButtonColor;
+        private Color defaultTextColor;
 
         public void Initialize(int _tokenId, int _tokenAmount, int _shopId, bool _isLock)
         {
-            // An amount of -1 returns before anything is touched. The cell keeps its previous
-            // icon, text, ids and button state.
+            // An amount of -1 hides the icon, text and buttons of the cell and returns.
             if (_tokenAmount == -1)
             {
+                iconEmitter.SetActive(false);
+                tokenAmountObject.SetActive(false);
+                detailButton.gameObject.SetActive(false);
+                shopButton.gameObject.SetActive(false);
                 return;
             }
 
@@ -57,12 +63,24 @@ namespace Saga
             detailButton.gameObject.SetActive(true);
 
             shopButton.gameObject.SetActive(true);
-            // Only the locked case changes the button's colours and interactable flag.
+            // The locked case greys the button; otherwise its original colours and interactable flag are restored.
+            if (!hasDefaultColors)
+            {
+                defaultButtonColor = shopButton.GetComponent<Image>().color;
+                defaultTextColor = shopButton.GetComponentInChildren<Text>().color;
+                hasDefaultColors = true;
+            }
             if (_isLock)
             {
                 shopButton.GetComponent<Image>().color = COLOR_INTERACTIVE;
                 shopButton.interactable = false;
                 shopButton.GetComponentInChildren<Text>().color = COLOR_INTERACTIVE;
+            }
+            else
+            {
+                shopButton.GetComponent<Image>().color = defaultButtonColor;
+                shopButton.interactable = true;
+                shopButton.GetComponentInChildren<Text>().color = defaultTextColor;
             }
         }
 
