@@ -56,14 +56,14 @@ namespace Saga
         private int closeRemainTimeSeconds = 0;
 
         /// <summary>
-        /// CountDownTimer stores truncated seconds. Truncation toward zero maps any remaining time
-        /// between -1 and 1 second to 0, so the per-frame check does not step past it.
+        /// CountDownTimer stores truncated seconds. Any value at or below 0 counts as finished,
+        /// including one reached after a long gap between frames.
         /// </summary>
         public bool isFinishCountDown
         {
             get
             {
-                return closeRemainTimeSeconds == 0;
+                return closeRemainTimeSeconds <= 0;
             }
         }
 
