@@ -116,9 +116,9 @@ namespace Saga
         {
             if (_onMoveEndDelegate != null)
             {
-                // Delegates are added, never removed, so each later move end runs every callback
-                // registered so far.
-                this.OnMoveEndDelegate += _onMoveEndDelegate;
+                // A given delegate replaces the previous callback, so each move end runs only the
+                // latest one.
+                this.OnMoveEndDelegate = _onMoveEndDelegate;
             }
 
             // _speed is seconds per unit of distance: 10 units at 0.1 gives a 1-second tween, and
@@ -132,7 +132,7 @@ namespace Saga
         {
             if (_onMoveEndDelegate != null)
             {
-                this.OnMoveEndDelegate += _onMoveEndDelegate;
+                this.OnMoveEndDelegate = _onMoveEndDelegate;
             }
 
             var time = Vector3.Distance(this.transform.position, _pos) * _speed;
