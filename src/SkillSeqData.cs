@@ -55,8 +55,8 @@ namespace Saga
 		}
 
 		/// <summary>
-		/// Deep-copies every step list. sequences is not cleared first, so copying into a used
-		/// instance appends to the old steps.
+		/// Deep-copies every step list. sequences is cleared first, so copying into a used
+		/// instance replaces the old steps.
 		/// </summary>
 		public void Copy(SkillSeqData _base)
 		{
@@ -70,6 +70,7 @@ namespace Saga
 				name				= string.Copy(_base.name);
 			}
 
+			sequences.Clear();
 			seqActivate.Clear();
 			seqEffect.Clear();
 			seqObject.Clear();
