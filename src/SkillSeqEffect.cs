@@ -167,11 +167,13 @@ namespace Saga
 						}
 					}
 
-					// Rotation is set without an effect null check, so ULTIMATE_1 needs the effect
-					// to load.
-					Vector3 angle2    = Quaternion.LookRotation(target - average).eulerAngles;
-					effect.transform.rotation = Quaternion.Euler(angle2);
-					this.battleModel.NotifyExecuteUltimateburst(resPath, effect.transform.position, effect.transform.rotation);
+					// Rotation is set only when the effect has loaded.
+					if (effect != null)
+					{
+						Vector3 angle2    = Quaternion.LookRotation(target - average).eulerAngles;
+						effect.transform.rotation = Quaternion.Euler(angle2);
+						this.battleModel.NotifyExecuteUltimateburst(resPath, effect.transform.position, effect.transform.rotation);
+					}
 					break;
 			};
 
