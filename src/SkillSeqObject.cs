@@ -122,6 +122,9 @@ namespace Saga
             addTargetPosition = new Vector3 (_target.addTargetPosition.x, _target.addTargetPosition.y, _target.addTargetPosition.z);
 
             isTarget	 = _target.isTarget;
+            targetCount  = _target.targetCount;
+            addTargetNormalize = _target.addTargetNormalize;
+            isRotationToTarget = _target.isRotationToTarget;
             delay 		 = _target.delay;
             speed 		 = _target.speed;
             targetType 	 = _target.targetType;
