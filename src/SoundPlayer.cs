@@ -125,6 +125,7 @@ namespace Saga
 
 		private int bgmIndex;			// 現在BGMが再生されているインデックス
 		private bool bgmFading = false;	// BGM切り替え中か
+		private bool bgmStopping = false;	// StopBGM asked, source not stopped yet
 
 		public bool enabledSE = true;
 
@@ -246,6 +247,8 @@ namespace Saga
 		[RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.AfterSceneLoad)]
 		private static void Instantiate()
 		{
+			if (instance != null)
+				return;
 			instance = Instantiate(Resources.Load<SoundPlayer>(SoundPlayerPrefab));
 			instance.name = "SoundPlayer";
 			DontDestroyOnLoad(instance.gameObject);
@@ -484,8 +487,8 @@ namespace Saga
 			else
 			{
 				// Only the active source is compared, so asking for the track that is already
-				// playing does nothing, even while a fade is underway.
-				if (BackgroundMusicAudioSource[bgmIndex].clip == bgmClips[path])
+				// playing does nothing, even while a fade is underway, unless a stop is pending.
+				if (!bgmStopping && BackgroundMusicAudioSource[bgmIndex].clip == bgmClips[path])
 				{
 					return;	// 既に再生中
 				}
@@ -576,6 +579,7 @@ namespace Saga
 		/// </summary>
 		public void StopBGM()
 		{
+			bgmStopping = true;
 			StartCoroutine(StopBGMCoroutine());
 		}
 
@@ -593,6 +597,8 @@ namespace Saga
 			// source or clip meanwhile.
 			yield return StartCoroutine(FadeBGM(false, 1f, bgmIndex));
 			BackgroundMusicAudioSource[bgmIndex].Stop();
+			BackgroundMusicAudioSource[bgmIndex].clip = null;
+			bgmStopping = false;
 			bgmFading = false;
 		}
 
@@ -940,7 +946,7 @@ namespace Saga
 			if (value > 0)
 			{
 				// 対数的に音量を変化
-				volume = 33.22f * Mathf.Log(Mathf.Clamp(value, 0f, 1f));
+				volume = 33.22f * Mathf.Log10(Mathf.Clamp(value, 0f, 1f));
 			}
 			else
 			{

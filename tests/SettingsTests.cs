@@ -56,7 +56,7 @@ namespace Tests
 				Assert.True(mixer.GetFloat("Voice_Volume", out db));
 				Assert.Equal(-80f, db);
 				Assert.True(mixer.GetFloat("BGM_Volume", out db));
-				Assert.Equal(33.22f * Mathf.Log(0.5f), db, 3);
+				Assert.Equal(33.22f * Mathf.Log10(0.5f), db, 3);
 			}
 		}
 
