@@ -120,14 +120,15 @@ namespace Saga
 					}
 					break;
 				case 3:
-					// The callback runs before the panel is hidden, on the frame after the fade
+					// The callback runs after the panel is hidden, on the frame after the fade
 					// ends.
-					if (callback != null) callback();
+					System.Action finished = callback;
 					target.SetActive(false);
 					phase = 0;
 					timer = 0;
 					target = null;
 					callback = null;
+					if (finished != null) finished();
 					break;
 			}
 		}
