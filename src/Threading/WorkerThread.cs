@@ -218,13 +218,20 @@ namespace Saga.Threading
 						return;
 					}
 
-					WorkRequest request = channel.TakeRequest();
-					if(request == null)
+					try
 					{
-						continue;
-					}
+						WorkRequest request = channel.TakeRequest();
+						if(request == null)
+						{
+							continue;
+						}
 
-					request.Execute();
+						request.Execute();
+					}
+					catch(System.Exception e)
+					{
+						Debug.LogException(e);
+					}
 				}
 			}
 
@@ -234,11 +241,12 @@ namespace Saga.Threading
 			}
 
 			/// <summary>
-			/// The flag is checked only between requests, not while waiting in TakeRequest.
+			/// The flag is checked between requests; the interrupt wakes a worker waiting in TakeRequest.
 			/// </summary>
 			public void Exit()
 			{
 				isExit = true;
+				thread.Interrupt();
 			}
 		}	// Worker
 	}
