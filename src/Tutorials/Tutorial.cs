@@ -321,7 +321,7 @@ namespace Saga.Tutorials
 					}
 				}
 
-				List<object> scriptList = (List<object>)steps[currentVer.ToString()];
+				List<object> scriptList = (List<object>)steps[steps.ContainsKey(progress.version.ToString()) ? progress.version.ToString() : currentVer.ToString()];
 				for( int i = 0; i < scriptList.Count; i++ ) {
 					progress.steps.Add(scriptList[i].ToString());
 				}
