@@ -113,6 +113,7 @@ namespace Saga
 			}
 
 			Dictionary<string, AssetType> path = new Dictionary<string, AssetType>();
+			Dictionary<string, Dictionary<string, object>> pathEvent = new Dictionary<string, Dictionary<string, object>>();
 
 			for(int i = 0;i < eventList.Count;i++) {
 				var data = eventList[i] as Dictionary<string, object>;
@@ -126,6 +127,7 @@ namespace Saga
 
 				if(!path.ContainsKey(filePath)) {
 					path.Add(filePath, AssetType.SPRITE);
+					pathEvent.Add(filePath, data);
 				}
 			}
 
@@ -135,10 +137,11 @@ namespace Saga
 					if(sprite != null) {
 						spriteArray.Add(sprite);
 						var ed=new Dictionary<string, object>();
-						// eventList[i] is looked up by the index of the loaded path. This lines up
-						// with the event only when no entry was skipped or deduplicated.
-						ed.Add("event_id",((Dictionary<string, object>)eventList[i])["event_id"].ToInt());
-						ed.Add("category",((Dictionary<string, object>)eventList[i])["category"].ToInt());
+						// The event data is looked up by the loaded path, so each sprite keeps
+						// the id and category of the event it was loaded for.
+						var evt = pathEvent[_paths[i]];
+						ed.Add("event_id",evt["event_id"].ToInt());
+						ed.Add("category",evt["category"].ToInt());
 						eventStoreData.Add(ed);
 					}
 				}
