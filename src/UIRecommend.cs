@@ -76,8 +76,8 @@ namespace Saga
 					if (_params.ContainsKey("title"))
 					{
 						// If the "shop" file is already loaded, the coroutine sets the body before
-						// StartCoroutine returns. Otherwise the text arrives on a later frame,
-						// after the visibility checks at the end of this method have run.
+						// StartCoroutine returns. Otherwise the text arrives on a later frame, and the
+						// coroutine then shows the body itself.
 						StartCoroutine(SetTextBodyByKey("shop_name_" + _params["title"], "shop"));
 					}
 					if (_params.ContainsKey("player_level"))
@@ -442,6 +442,7 @@ namespace Saga
 			{
 				textBody.text = I18n.Instance.t(_key, _fileName);
 			}
+			textBody.gameObject.SetActive(textBody.text != string.Empty);
 
 			yield return null;
 		}
