@@ -184,6 +184,7 @@ namespace Saga
 		{
 			// The first entry of charaIds is the main actor; any reason to abort goes straight to
 			// END without moving the camera or hiding the UI.
+			partyAreaPos = partyArea.transform.position;
 			Actor actor = this.model.FindActor( charaIds[0].ActorId );
 			if( actor == null ){
 				SetNextPhase( Phase.ULTIMATEBURST_END );
@@ -303,7 +304,8 @@ namespace Saga
 			Singleton<BattleLogicManager>.Instance.AddRange( effectLogic.RunBattleWaveMain() );
 			
 			int sameUltimateCharaCount = 0;
-			foreach( Actor member in model.partyManager.playerParty ){
+			List<Actor> burstParty = ( charaIds[0].model.partyType == CharacterConst.PartyType.ENEMY ) ? model.partyManager.enemyParty : model.partyManager.playerParty;
+			foreach( Actor member in burstParty ){
 				if(!member.controller.IsEnable())continue;
 				CharacterBaseController memberController = member.controller as CharacterBaseController;
 				memberController.view.gameObject.SetLayerRecursively( LayerMask.NameToLayer( "FieldObject" ) );
@@ -349,6 +351,7 @@ namespace Saga
 		public void SetUltimateburstCharaIds( string _mainActorId )
 		{
 			mainActorId = _mainActorId;
+			ultimateTotalParamater = 0;
 			charaIds = new List<CharacterBaseController>();
 			Actor actor = model.FindActor( _mainActorId );
 			CharacterBaseController controller = actor.controller as CharacterBaseController;
@@ -369,8 +372,8 @@ namespace Saga
 				if( !memberController.model.IsEnableSkill() )continue;
 				if( ultimateId == memberController.model.info.ultimeteSkillId ){
 					charaIds.Add( memberController );
-					// The total only adds the supporting members, not the main actor, and it is
-					// never reset between bursts.
+					// The total only adds the supporting members, not the main actor, and it
+					// starts from zero for each burst.
 					ultimateTotalParamater += memberController.model.info.totalPower;
 				}
 			}
