@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Arena battles (J040): the arena party against a rival of the board, its end and its ranking.</summary>
+	/// <summary>Arena battles: the arena party against a rival of the board, its end and its ranking.</summary>
 	public class ArenaBattleTests
 	{
 		[Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The blacksmith: enhance (J058), evolve (J059), sell (J060), raise the limit (J061), favourites (J062), sort (J063), to the shop (J064).</summary>
+	/// <summary>The blacksmith: enhance, evolve, sell, raise the limit, favourites, sort, to the shop.</summary>
 	public class BlacksmithTests
 	{
 		// The starter's pieces by sequence id: 1 sword (on Aria), 2 ring (on Aria), 3 armor (on Bran),

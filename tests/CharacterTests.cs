@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The character screen: browse (J046), level up (J047), equipment (J048), orbs (J049-J051), evolve and release (J052, J053), to the blacksmith (J054).</summary>
+	/// <summary>The character screen: browse, level up, equipment, orbs, evolve and release, to the blacksmith.</summary>
 	public class CharacterTests
 	{
 		[Fact]

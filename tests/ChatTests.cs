@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The chat overlay (J111-J113, J100, J014) between the game's player and a second player,
+	/// The chat overlay between the game's player and a second player,
 	/// through the stand-in chat server.
 	/// </summary>
 	public class ChatTests

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The co-op lobby (J066 badge, J065 matching and reservation, J067 request list, J068 history) and the co-op battle.</summary>
+	/// <summary>The co-op lobby (its badge, matching and reservation, request list and history) and the co-op battle.</summary>
 	public class CoopTests
 	{
 		/// <summary>Logs in, closes the login bonus (its popup covers HOME) and waits for the co-op badge; with _tap, taps it and waits for the party it reserved a seat for.</summary>

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Crusade battles (J041): the crusade party against the opponents the crusade screen gives, and the crusade's progress.</summary>
+	/// <summary>Crusade battles: the crusade party against the opponents the crusade screen gives, and the crusade's progress.</summary>
 	public class CrusadeBattleTests
 	{
 		/// <summary>

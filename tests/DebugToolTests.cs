@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The debug windows and scenes: the account window (J120), the effect test scene (J119), the win-pose test and the server choice (J122)</summary>
+	/// <summary>The debug windows and scenes: the account window, the effect test scene, the win-pose test and the server choice</summary>
 	public class DebugToolTests
 	{
 		[Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Local notifications scheduled when the app goes away (J129), and the deep link the app is started with (J132).</summary>
+	/// <summary>Local notifications scheduled when the app goes away, and the deep link the app is started with.</summary>
 	public class DeviceTests
 	{
 		[Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>J123: the settings store keeps keys and values encrypted in PlayerPrefs.</summary>
+	/// <summary>The settings store keeps keys and values encrypted in PlayerPrefs.</summary>
 	public class EncryptedPlayerPrefsTests
 	{
 		public EncryptedPlayerPrefsTests()

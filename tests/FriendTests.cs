@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Follow, unfollow, block and unblock another player (J108).</summary>
+	/// <summary>Follow, unfollow, block and unblock another player.</summary>
 	public class FriendTests
 	{
 		private static void OpenProfile(Game _game, string _name, string _comment)

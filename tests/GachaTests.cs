@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The gacha screen: its categories (J077), a draw and its errors (J078), the legal notice (J079).</summary>
+	/// <summary>The gacha screen: its categories, a draw and its errors, the legal notice.</summary>
 	public class GachaTests
 	{
 		[Fact]

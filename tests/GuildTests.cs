@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The guild scene (J086-J099, J101) against the stand-in guild server, with a second player where a job needs one.</summary>
+	/// <summary>The guild scene against the stand-in guild server, with a second player where a job needs one.</summary>
 	public class GuildTests
 	{
 		/// <summary>Logs the game's player in to HOME.</summary>

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The HOME screen: its start-up checks (J016), login bonus (J017), news (J018), present box (J019), banners (J025), buttons (J026).</summary>
+	/// <summary>The HOME screen: its start-up checks, login bonus, news, present box, banners, buttons.</summary>
 	public class HomeTests
 	{
 		[Fact]

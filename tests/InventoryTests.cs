@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The inventory: its tabs (J055), selling an item (J056), an orb's information and where to get it (J057).</summary>
+	/// <summary>The inventory: its tabs, selling an item, an orb's information and where to get it.</summary>
 	public class InventoryTests
 	{
 		/// <summary>The item ids that the inventory's list shows.</summary>

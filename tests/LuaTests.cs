@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The Lua bridge (J126) and its smoke-test scene _TestLuaMain (J118).</summary>
+	/// <summary>The Lua bridge and its smoke-test scene _TestLuaMain.</summary>
 	public class LuaTests
 	{
 		[Fact]

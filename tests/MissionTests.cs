@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The missions (J104), taking a reward or going where a mission is done (J105).</summary>
+	/// <summary>The missions, taking a reward or going where a mission is done.</summary>
 	public class MissionTests
 	{
 		private static void OpenMissions(Game _game)

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Another player's profile and party (J110) and the arena lobby's pieces (J106).</summary>
+	/// <summary>Another player's profile and party and the arena lobby's pieces.</summary>
 	public class OtherPlayerTests
 	{
 		[Fact]

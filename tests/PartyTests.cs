@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Party formation: forming and saving a party (J043), picking a helper for a quest (J044).</summary>
+	/// <summary>Party formation: forming and saving a party, picking a helper for a quest.</summary>
 	public class PartyTests
 	{
 		[Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The player's own profile (J020) and its edits: name (J021), comment (J022), avatar (J023), id copy and guild (J024).</summary>
+	/// <summary>The player's own profile and its edits: name, comment, avatar, id copy and guild.</summary>
 	public class ProfileTests
 	{
 		private static void OpenProfile(Game _game)

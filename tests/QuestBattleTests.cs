@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Quest battles: start (J030), fight (J036), results (J037), retire (J038), debug buttons (J042), following the helper (J039), the debug battle (J121).</summary>
+	/// <summary>Quest battles: start, fight, results, retire, debug buttons, following the helper, the debug battle.</summary>
 	public class QuestBattleTests
 	{
 		/// <summary>Logs in and starts the first quest's battle; with _fight, auto play off and its first wave's fight begun.</summary>

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The quest map: chapters (J028), quest details (J029), sweeps (J031), star chests (J032), character quests (J033), stamina (J034), stories (J035).</summary>
+	/// <summary>The quest map: chapters, quest details, sweeps, star chests, character quests, stamina, stories.</summary>
 	public class QuestMapTests
 	{
 		[Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The rankings (J102) and a ranked player's profile (J103).</summary>
+	/// <summary>The rankings and a ranked player's profile.</summary>
 	public class RankingTests
 	{
 		[Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Resource download (J009, J124, J125) and the network layer's answers to failures (J127).</summary>
+	/// <summary>Resource download and the network layer's answers to failures.</summary>
 	public class ResourceTests
 	{
 		[Fact]

@@ -7,7 +7,7 @@ using SceneId = Saga.SceneManager.SceneId;
 
 namespace Tests
 {
-	/// <summary>Entering a scene (J010), maintenance, moves and lost connections (J011), back and home (J012), level-up and unlock notices (J013).</summary>
+	/// <summary>Entering a scene, maintenance, moves and lost connections, back and home, level-up and unlock notices.</summary>
 	public class SceneTests
 	{
 		[Fact]

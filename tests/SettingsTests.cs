@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The option screen's parts (J109): graphics quality, sound volumes, push notices, account link.</summary>
+	/// <summary>The option screen's parts: graphics quality, sound volumes, push notices, account link.</summary>
 	public class SettingsTests
 	{
 		private static bool CheckMark(string _quality)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The shop: its tabs and line-up (J080), buying (J081), refreshing (J082), redeeming (J083), medals (J084); the gem shop (J085).</summary>
+	/// <summary>The shop: its tabs and line-up, buying, refreshing, redeeming, medals; the gem shop.</summary>
 	public class ShopTests
 	{
 		/// <summary>Wins quest 1001001 from the map and waits for the wandering merchant's notice on its result.</summary>

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>J130: each scene sets its music, which the sound player loads and plays.</summary>
+	/// <summary>Each scene sets its music, which the sound player loads and plays.</summary>
 	public class SoundTests
 	{
 		[Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The START screen's other buttons: transfer in (J003), support (J004), transfer help (J005), cache clear (J006), quit (J008).</summary>
+	/// <summary>The START screen's other buttons: transfer in, support, transfer help, cache clear, quit.</summary>
 	public class StartMenuTests
 	{
 		[Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The START screen: log-in (J001), account storage (J002, J007, J128) and log-in errors.</summary>
+	/// <summary>The START screen: log-in, account storage and log-in errors.</summary>
 	public class StartTests
 	{
 		[Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The admin screen SuperUser (J115) and the stand-in's admin packets 100001-100034.</summary>
+	/// <summary>The admin screen SuperUser and the stand-in's admin packets 100001-100034.</summary>
 	public class SuperUserTests
 	{
 		[Fact]

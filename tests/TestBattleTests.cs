@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The battle builder TestBattle (J116): units, equipment, parameters from 100029/100031, saved setups.</summary>
+	/// <summary>The battle builder TestBattle: units, equipment, parameters from 100029/100031, saved setups.</summary>
 	public class TestBattleTests
 	{
 		private static string Shown(Game _game, string _field)

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The motion viewer TestMotion (J117): its character, star, speed, camera, stage and skill controls, and adding a character.</summary>
+	/// <summary>The motion viewer TestMotion: its character, star, speed, camera, stage and skill controls, and adding a character.</summary>
 	public class TestMotionTests
 	{
 		[Fact]

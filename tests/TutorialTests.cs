@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The beginner and per-scene tutorials (J114), run by the tutorial's core script.</summary>
+	/// <summary>The beginner and per-scene tutorials, run by the tutorial's core script.</summary>
 	public class TutorialTests
 	{
 		[Fact]
