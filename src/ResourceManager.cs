@@ -162,8 +162,7 @@ namespace Saga
                 // The asset handed to the load callback is not used. The sprites come from the
                 // bundle's sub-assets, which are keyed by the atlas file name.
                 UnityEngine.Object[] objArray = this.FetchWithSubAssets<Sprite>(_assetPath, _fileName);
-                UnityEngine.Object[] objArray2 = objArray;
-                UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray2, item => item.name == _resName);
+                UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray, item => item.name == _resName);
                 if (_callback != null)
                 {
                     _callback((Sprite) obj3);
@@ -526,13 +525,12 @@ namespace Saga
             string name = ASSET_OTHER_ITEM;
             string resName = GetOtherItemResName(_contentType, _contentId);
             UnityEngine.Object[] objArray = this.FetchWithSubAssets<Sprite>(path, name);
-            UnityEngine.Object[] objArray2 = objArray;
             // Like the character and item fetches, a null sub-asset array returns null.
-            if (objArray2 == null)
+            if (objArray == null)
             {
                 return null;
             }
-            UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray2, item => item.name == resName);
+            UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray, item => item.name == resName);
             return (Sprite) obj3;
         }
 
@@ -581,12 +579,11 @@ namespace Saga
             string path = DIR_CONSUME_ICON + ASSET_SHOP_ICON;
             string name = ASSET_SHOP_ICON;
             UnityEngine.Object[] objArray = this.FetchWithSubAssets<Sprite>(path, name);
-            UnityEngine.Object[] objArray2 = objArray;
-            if (objArray2 == null)
+            if (objArray == null)
             {
                 return null;
             }
-            UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray2, item => item.name == _resName);
+            UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray, item => item.name == _resName);
             return (Sprite) obj3;
         }
 
@@ -603,12 +600,11 @@ namespace Saga
             // "frm_character_03".
             string resName = string.Format("frm_character_{0:00}", _grade);
             UnityEngine.Object[] objArray = this.FetchWithSubAssets<Sprite>(path, name);
-            UnityEngine.Object[] objArray2 = objArray;
-            if (objArray2 == null)
+            if (objArray == null)
             {
                 return null;
             }
-            UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray2, item => item.name == resName);
+            UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray, item => item.name == resName);
             return (Sprite) obj3;
         }
 
@@ -618,12 +614,11 @@ namespace Saga
             string name = DIR_CHARACTER_FRAME_FILE;
             string resName = string.Format("icon_character_type_{0}", _type);
             UnityEngine.Object[] objArray = this.FetchWithSubAssets<Sprite>(path, name);
-            UnityEngine.Object[] objArray2 = objArray;
-            if (objArray2 == null)
+            if (objArray == null)
             {
                 return null;
             }
-            UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray2, item => item.name == resName);
+            UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray, item => item.name == resName);
             return (Sprite) obj3;
         }
 
@@ -633,12 +628,11 @@ namespace Saga
             string name = DIR_CHARACTER_FRAME_FILE;
             string resName = string.Format("frm_star_{0:00}", _star);
             UnityEngine.Object[] objArray = this.FetchWithSubAssets<Sprite>(path, name);
-            UnityEngine.Object[] objArray2 = objArray;
-            if (objArray2 == null)
+            if (objArray == null)
             {
                 return null;
             }
-            UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray2, item => item.name == resName);
+            UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray, item => item.name == resName);
             return (Sprite) obj3;
         }
 
@@ -668,12 +662,11 @@ namespace Saga
             // "icon_equip_base2_00".
             string resName = string.Format("icon_equip_base{0}_{1:00}", _type, _star - 1);
             UnityEngine.Object[] objArray = this.FetchWithSubAssets<Sprite>(path, name);
-            UnityEngine.Object[] objArray2 = objArray;
-            if (objArray2 == null)
+            if (objArray == null)
             {
                 return null;
             }
-            UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray2, item => item.name == resName);
+            UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray, item => item.name == resName);
             return (Sprite) obj3;
         }
 
@@ -706,12 +699,11 @@ namespace Saga
             string orbFrameAssetFileName = GetOrbFrameAssetFileName(_orbCategory);
             string orbFrameResName = GetOrbFrameResName(_grade, _orbCategory);
             UnityEngine.Object[] objArray = this.FetchWithSubAssets<Sprite>(path, orbFrameAssetFileName);
-            UnityEngine.Object[] objArray2 = objArray;
-            if (objArray2 == null)
+            if (objArray == null)
             {
                 return null;
             }
-            UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray2, item => item.name == orbFrameResName);
+            UnityEngine.Object obj3 = Array.Find<UnityEngine.Object>(objArray, item => item.name == orbFrameResName);
             return (Sprite) obj3;
         }
 
