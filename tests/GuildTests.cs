@@ -87,15 +87,21 @@ namespace Tests
 			Assert.Equal(1, _second.Send(1907, new System.Collections.Generic.Dictionary<string, object> { { "guild_id", _guild.Id }, { "invite_flag", 0 } }).GetInt("state_code"));
 		}
 
+		/// <summary>Opens the guild creation form and gives the guild a name.</summary>
+		private static void NameANewGuild(Game _game, string _name)
+		{
+			EnterGuild(_game);
+			_game.Player.Call("GuildMain.ShowGenerate");
+			_game.Player.Call("GuildGenerateUIView.EditGuildName");
+			_game.Typed("type guildGenerate/inputField " + _name);
+			_game.Player.Call("GuildGenerateUIView.ChangeGuildName");
+		}
+
 		[Fact]
 		public void CreatingAGuildMakesThePlayerItsMaster()
 		{
 			using (Game game = LogIn()) {
-				EnterGuild(game);
-				game.Player.Call("GuildMain.ShowGenerate");
-				game.Player.Call("GuildGenerateUIView.EditGuildName");
-				game.Typed("type guildGenerate/inputField Knights");
-				game.Player.Call("GuildGenerateUIView.ChangeGuildName");
+				NameANewGuild(game, "Knights");
 				game.Player.Call("GuildGenerateUIView.ShowActivityPopup");
 				game.Player.RunFor(0.2f);
 				game.Tap("Every day");
@@ -129,11 +135,7 @@ namespace Tests
 		public void AGuildNameWithAnNgWordIsRefused()
 		{
 			using (Game game = LogIn()) {
-				EnterGuild(game);
-				game.Player.Call("GuildMain.ShowGenerate");
-				game.Player.Call("GuildGenerateUIView.EditGuildName");
-				game.Typed("type guildGenerate/inputField badword club");
-				game.Player.Call("GuildGenerateUIView.ChangeGuildName");
+				NameANewGuild(game, "badword club");
 				game.Player.Call("GuildGenerateUIView.CreateGuild");
 
 				game.See("The text has words that cannot be used.");
@@ -145,11 +147,7 @@ namespace Tests
 		public void ANameRefusedForItsLengthLeavesTheShownNameToCreateTheGuildWith()
 		{
 			using (Game game = LogIn()) {
-				EnterGuild(game);
-				game.Player.Call("GuildMain.ShowGenerate");
-				game.Player.Call("GuildGenerateUIView.EditGuildName");
-				game.Typed("type guildGenerate/inputField Knights of the long road");
-				game.Player.Call("GuildGenerateUIView.ChangeGuildName");
+				NameANewGuild(game, "Knights of the long road");
 				game.See("Please use 16 characters or fewer.");
 				game.Tap("OK");
 				game.Player.Call("GuildGenerateUIView.CreateGuild");
