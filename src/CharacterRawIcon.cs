@@ -99,16 +99,16 @@ namespace Saga
             this.character = _chara;
             this.defParts = _parts;
 
-			this.SetImages(_parts);
-			this.SetActives(true, _parts);
-
             // Set the disable image material.
             if (this.disableMaterial == null)
             {
                 // Each icon holds its own instance of the grayscale material, created once on
-                // first Initialize.
+                // first Initialize, before SetImages greys a defeated icon with it.
                 this.disableMaterial = GameObject.Instantiate<Material>(Resources.Load<Material>("QuestBattle/GrayScale"));
             }
+
+			this.SetImages(_parts);
+			this.SetActives(true, _parts);
 		}
 
         /// <summary>

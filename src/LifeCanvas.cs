@@ -45,7 +45,7 @@ namespace Saga
         /// <summary>
         /// This is static, so it is shared by every LifeCanvas. While one keyed balloon is up,
         /// ShowSerifText(int, bool) refuses on all characters. The skill overload ignores it but
-        /// still sets and clears it.
+        /// still sets and clears it. Hiding any canvas clears it too.
         /// </summary>
         public static bool isBalloonDisp = false;
         private GameObject self11;
@@ -180,9 +180,19 @@ namespace Saga
             if (!_active)
             {
                 iTween.Stop(gameObject);
+                // The stopped fade never reaches its last callback, so the bar is hidden and
+                // isLifeDisp cleared here, and the next LifeCanvasIn after a show starts again.
+                LifeCanvasOut();
             }
 
             gameObject.SetActive(_active);
+        }
+
+        // Hiding the canvas (or its character) stops a running ShowText before it clears the
+        // shared balloon guard, so it is cleared here.
+        private void OnDisable()
+        {
+            isBalloonDisp = false;
         }
 
         // ------------------------------------------------------------------------------------------ //
@@ -499,7 +509,19 @@ namespace Saga
             string iconName = "icon_status_";
             // Must build the same icon name and pick the same strip as AddStatusEffect, so _value
             // needs the same sign as when the effect was added.
-            if(_type == BattleConst.EffectParamsType.PASSIVE)
+            if (_id.ToInt() >= 8 && _id.ToInt() <= 13)
+            {
+                iconName += SkillConst.StatusAliment.INVALID.ToInt();
+                switch (_id)
+                {
+                    case CharacterConst.Parameter.REVISION_FIRE: iconName += SkillConst.StatusAliment.INVALID_FIRE; break;
+                    case CharacterConst.Parameter.REVISION_WATER: iconName += SkillConst.StatusAliment.INVALID_WATER; break;
+                    case CharacterConst.Parameter.REVISION_EARTH: iconName += SkillConst.StatusAliment.INVALID_EARTH; break;
+                    case CharacterConst.Parameter.REVISION_LIGHT: iconName += SkillConst.StatusAliment.INVALID_LIGHT; break;
+                    case CharacterConst.Parameter.REVISION_DARK: iconName += SkillConst.StatusAliment.INVALID_DARK; break;
+                }
+            }
+            else if(_type == BattleConst.EffectParamsType.PASSIVE)
             {
                 iconName += (SkillConst.StatusAliment.BUFF.ToInt() + _id.ToInt());
             }

@@ -381,7 +381,7 @@ namespace Saga
                 questInformationsSorted.Sort((a, b) => b.y - a.y);
                 foreach (QuestInformation i in questInformationsSorted)
                 {
-                    this.questInformations.Add(i.questId, i);
+                    this.questInformations[i.questId] = i;
                 }
             }
             if (_parameters.ContainsKey("star_info"))
@@ -425,10 +425,11 @@ namespace Saga
                                     reward.AddReward(item["id"].ToInt(), item["type"].ToInt(), item["amount"].ToInt());
                                 }
                             }
+                            // A chest sent again replaces the one held for its star count.
+                            this.starRewards.RemoveAll(r => r.starNum == reward.starNum);
                             this.starRewards.Add(reward);
                         }
-                        // Added chests accumulate across updates and are then re-sorted by star
-                        // count.
+                        // The chests are then re-sorted by star count.
                         this.starRewards.Sort(CompareByStarNum);
                     }
                 }

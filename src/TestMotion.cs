@@ -503,6 +503,15 @@ namespace Saga
 		{
 			string path;
 			Vector3 pos = Vector3.zero;
+			// A missing model is reported before the shown character is taken away, so it stays.
+			path = Character.GetModelPrefabPath(characterId, this.star);
+			if (!Singleton<ResourceManager>.Instance.IsExist(path))
+			{
+				MessageBox.Show("データが見つかりませんでした", "エラー", (_sender, _result) => { },
+					TextAnchor.MiddleCenter, MessageBoxConst.MsgBoxButton.OK);
+				return;
+			}
+
 			if (actor)
 			{
 				// 前のキャラを消す
@@ -541,14 +550,6 @@ namespace Saga
 						pos.z = float.Parse(param[6]);
 					}
 				}
-			}
-
-			path = Character.GetModelPrefabPath(characterId, this.star);
-			if (!Singleton<ResourceManager>.Instance.IsExist(path))
-			{
-				MessageBox.Show("データが見つかりませんでした", "エラー", (_sender, _result) => { },
-					TextAnchor.MiddleCenter, MessageBoxConst.MsgBoxButton.OK);
-				return;
 			}
 
 			Singleton<ResourceManager>.Instance.GetAssetBundle(path, AssetType.COMMON, false, _res =>

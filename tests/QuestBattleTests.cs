@@ -74,6 +74,9 @@ namespace Tests
 				game.TurnOnAuto();
 				BattleResultUIView result = game.WaitForResult();
 				Assert.True(result.transform.Find("Failed").gameObject.activeSelf);
+				// The defeated party's icons are greyed.
+				Assert.True(game.Player.RunUntil(() => result.GetComponentsInChildren<ResultUnitUIView>(true).Length == 3));
+				Assert.All(result.GetComponentsInChildren<ResultUnitUIView>(true), u => Assert.StartsWith("GrayScale", u.Icon.transform.Find("Icon").GetComponent<UnityEngine.UI.Image>().material.name));
 
 				Assert.Equal(20 - 2, game.ServerPlayer().Stamina);
 				// The stamina given back keeps the time counted toward the next point since the start.
